@@ -1,0 +1,89 @@
+using DrateNo.Plugins;
+using DrateNo.Utility;
+using System.Windows;
+
+namespace AfterSaleServiceS
+{
+    /// <summary>
+    /// Plugin entry point that opens the after-sales window matching the host's TableText and
+    /// DataTable.
+    /// </summary>
+    class AfterSaleServiceSExt : Plugin
+    {
+        private Window form = null;
+        private ITweiBao weiBao = null;
+        private RepairCorS customer = null;
+
+        /// <summary>
+        /// Returns false only for a service record whose state has no form; every other path shows
+        /// a window owned by the host work area.
+        /// </summary>
+        public override bool Initialize(IPluginHost host)
+        {
+            switch (base.TableText)
+            {
+                case DataTableText.供应商返修:
+                case DataTableText.供应商维修:
+                case DataTableText.收到的维护:
+                case DataTableText.发出的维修:
+                    customer = new RepairCorS();
+                    customer.Init(base.TableText, this.DataTable as ELLADOR.Data.Table.RepairS);
+                    customer.Owner = host.WorkAreaWindow;
+                    customer.Show();
+                    break;
+                case DataTableText.维修点维护:
+                    weiBao = new ITweiBao();
+                    weiBao.Init(this.DataTable as ELLADOR.Data.Table.WeiBaoS);
+                    weiBao.Owner = host.WorkAreaWindow;
+                    weiBao.Show();
+                    break;
+                // Any unlisted table kind is handled as a service record; a DataTable that is not
+                // one opens an empty registration form.
+                case DataTableText.售后服务登记:
+                default:
+                    var Services = this.DataTable as ELLADOR.Data.Table.AfterSaleServiceS;
+                    if (Services == null)
+                        form = new BaoZhang(null);
+                    else
+                    {
+                        switch (Services.Enable)
+                        {
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已登记:
+                                // A registered record opens for editing only when Tag is "Edit";
+                                // otherwise it goes to the next step.
+                                if (this.Tag != null && this.Tag.ToString() == "Edit")
+                                    form = new BaoZhang(Services);
+                                else
+                                    form = new XiaDan(Services);
+                                break;
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已完工:
+                                form = new WanGong(Services);
+                                break;
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已回访:
+                                form = new FanKui(Services);
+                                break;
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已评价:
+                                form = new PingJia(Services);
+                                break;
+                            default:
+                                return false;
+                        }
+                    }
+                    form.Owner = host.WorkAreaWindow;
+                    form.Show();
+                    break;
+            }
+
+            return true;
+        }
+        /// <summary>
+        /// Closes whichever windows this plugin opened; fields never set stay null and are skipped.
+        /// </summary>
+        public override void Terminate()
+        {
+            if (form != null) form.Close();
+            if (weiBao != null) weiBao.Close();
+            if (customer != null) customer.Close();
+        }
+    }
+}

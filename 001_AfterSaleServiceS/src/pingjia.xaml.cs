@@ -1,0 +1,56 @@
+using System.Windows;
+
+using ELLADOR.Data.Table;
+
+using DrateNo.Utility;
+
+namespace AfterSaleServiceS
+{
+    /// <summary>
+    /// 维修记录.xaml 的交互逻辑
+    /// </summary>
+    public partial class PingJia : Window
+    {
+        public PingJia(ELLADOR.Data.Table.AfterSaleServiceS ass)
+            : base()
+        {
+            InitializeComponent();
+            this.doubleUpDownKaoHeFenShu.Value = ELLADOR.Data.Table.SysConfig.SysConfigParams.DefaultKaoHeFenShu;
+
+            this.textBoxKaoHeYiJian.Focus();
+            InitEvent(ass);
+        }
+
+        void InitEvent(ELLADOR.Data.Table.AfterSaleServiceS ass)
+        {
+            this.checkBoxZuoFei.Click += (ss, ee) =>
+                {
+                    // Voiding forces the score to 0; unticking does not restore the previous
+                    // score.
+                    if (this.checkBoxZuoFei.IsChecked == true)
+                        this.doubleUpDownKaoHeFenShu.Value = 0;
+                };
+
+            this.buttonOK.Click += (ss, ee) =>
+             {
+                 // Score and opinion are written before the update call in both branches, so a
+                 // voided job also stores them.
+                 ass.KaoHeFenShu = (double)this.doubleUpDownKaoHeFenShu.Value.Value;
+                 ass.KaoHeYiJian = this.textBoxKaoHeYiJian.Text;
+
+                 var result = DataTableS.EnumDatabaseStatus.Successful;
+                 // Update(5) is used when voiding and Update(4) when scoring; the window closes
+                 // only on success.
+                 if (this.checkBoxZuoFei.IsChecked == true)
+                     result = ass.Update(5);
+                 else
+                     result = ass.Update(4);
+
+                 if (result == DataTableS.EnumDatabaseStatus.Successful)
+                     this.Close();
+                 else
+                     MessageWindow.Show(result.ToString());
+             };
+        }
+    }
+}

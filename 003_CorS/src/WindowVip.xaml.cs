@@ -1,0 +1,82 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using ELLADOR.Data.Table;
+using DrateNo.Utility;
+
+namespace CorS
+{
+	/// <summary>
+	/// WindowVip.xaml 的互動邏輯
+	/// </summary>
+	public partial class WindowVip : Window
+	{
+		private ELLADOR.Data.Table.CorS order;
+
+		public WindowVip()
+		{
+			InitializeComponent();
+			InitEvent();
+		}
+
+		public void Init(ELLADOR.Data.Table.CorS obj)
+		{
+			order = obj;
+			uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.客戶VIP編號);
+
+			// New memberships default to starting today and lasting one year; InitOrder overwrites
+			// both for an existing entry.
+			datePickerVipStart.SelectedDate = DateTime.Now;
+			datePickerVipEnd.SelectedDate = DateTime.Now.AddYears(1);
+
+			InitOrder();
+			customerSinfo1.Init(true);
+		}
+
+		private void InitOrder()
+		{
+			if (order == null) return;
+
+			customerSinfo1.SelectedObjectId = order.Id;
+			uCUniqueS1.SelectedObjectId = order.VipUniqueSId;
+			textBoxVipNO.Text = order.VipNO;
+
+			datePickerVipStart.SelectedDate = order.VipDateStart;
+			datePickerVipEnd.SelectedDate = order.VipDateEnd;
+			checkBoxVipEnable.IsChecked = order.VipUsed;
+
+			textBlockRemainIntegral.Text = order.VipRemainIntegral.ToString();
+
+			// Save is enabled only when the entry's Id is -1.
+			buttonSave.IsEnabled = (order.Id == -1);
+		}
+
+		private void InitEvent()
+		{
+			// Picking another customer switches which entry Save will update.
+			customerSinfo1.CorSChanged += ee => { order = ee; };
+			InitOrder();
+
+			buttonSave.Click += (ss, ee) => { Save(); };
+		}
+
+		private void Save()
+		{
+			// With no entry loaded Save does nothing.
+			if (order == null) return;
+
+			// Value throws if a date picker has been cleared.
+			order.VipDateStart = datePickerVipStart.SelectedDate.Value;
+			order.VipDateEnd = datePickerVipEnd.SelectedDate.Value;
+			order.VipNO = textBoxVipNO.Text;
+			order.VipUniqueSId = uCUniqueS1.SelectedObjectId;
+			order.VipUsed = (checkBoxVipEnable.IsChecked == true);
+
+			var result = order.Update();
+			// The window stays open on failure and shows the status name.
+			if (result == DataTableS.EnumDatabaseStatus.Success) Close();
+			else MessageWindow.Show(result.ToString());
+		}
+	}
+}

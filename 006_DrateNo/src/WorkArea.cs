@@ -1,0 +1,1696 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
+using DrateNo.Utility;
+using DrateNo.Utility.Configuration;
+using DrateNo.Utility.Net;
+using DrateNo.Utility.Login;
+using DrateNo.Utility.Print;
+using DrateNo.Utility.Search;
+using DrateNo.Utility.IO;
+using FSLib.IPMessager.Entity;
+using System.Collections.ObjectModel;
+using DrateNo.Plugins;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using ELLADOR.Data.Interface;
+namespace DrateNo
+{
+    /// <summary>
+    /// WorkArea.xaml 的交互逻辑
+    /// </summary>
+    public partial class WorkArea : Window
+    {
+        MessageForm messageForm = new MessageForm();
+
+        private double scrollVerticalOffset = 0;
+
+        ELLADOR.Data.Table.SysConfig sysConfig = null;
+
+        public MenuItemBinding selectedMenu = null;
+
+        DrateNo.Plugins.PluginManager pluginManager = new DrateNo.Plugins.PluginManager();
+
+
+        /// <summary>
+        /// 获取插件管理器
+        /// </summary>
+        public DrateNo.Plugins.PluginManager PluginManager
+        {
+            get { return pluginManager; }
+        }
+        /// <summary>
+        /// 获取顶部菜单
+        /// </summary>
+        public System.Windows.Controls.Menu ITopMenu
+        {
+            get { return TopMenu; }
+        }
+        /// <summary>
+        /// 获取底部菜单
+        /// </summary>
+        public System.Windows.Controls.Menu IBottomMenu
+        {
+            get { return bottomMenu; }
+        }
+
+        public WorkArea()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 启动工作区
+        /// </summary>
+        public void Init()
+        {
+            if (!LoginUtility.ShowLoginWindowSuccess(ELLADOR.Data.Table.UserS.EnumFlag.None))    // 登入失败
+            {
+                System.Environment.Exit(0);     // 退出
+                return;
+            }
+            InitSysVar();
+            if (!ELLADOR.Data.DbDefine.JieZhuan.HasValue)
+                MessageWindow.Show("系统未开账");
+            else
+                InitMenu();
+            InitToolBar();            // 初始化顶部工具栏
+            InitTreeView();       // 初始化左侧 树状菜单
+            InitPagePanel();     // 初始化主工作界面
+            InitAlertMessage();
+            InitCpuEvent();
+            InitCheckDateIsChangedEvent();
+            InitRefreshDataEvent();
+
+            LoadUserUIparams();
+            InitNet();
+            this.Dispatcher.BeginInvoke((Action)InitPlugin);
+            LoadMessage();
+        }
+
+        private void LoadMessage()
+        {
+            TopMenuClick(ELLADOR.Data.Table.SysConfig.EnumModel.Message);  // 客服中心
+            MenuItemBinding mib = this.treeViewLeftMenu.Items[0] as MenuItemBinding;
+            selectedMenu = mib.SubItems[0];
+            TreeViewNodeClick();
+        }
+
+        private void InitNet()
+        {
+            NetUtility.StartNet();       // 启动IPMessage通道
+            NetUtility.LanClient.OnlineHost.HostOnline += (ss, ee) => OnlineHost(ee);
+            NetUtility.LanClient.OnlineHost.HostOffline += (ss, ee) => OfflineHost(ee);
+            NetUtility.LanClient.Commander.TextMessageReceived += (ss, ee) => TextMessageReceived(ee);
+        }
+
+
+        /// <summary>
+        /// 初始化 工具栏
+        /// </summary>
+        private void InitToolBarTopUI()
+        {
+            {
+                FrameworkElement element = this.toolBarTop.Template.FindName("OverflowGrid", this.toolBarTop) as FrameworkElement;
+                if (element != null)
+                {
+                    element.Visibility = Visibility.Collapsed;
+                }
+            }
+            {
+                FrameworkElement element = this.toolBarTop.Template.FindName("MainPanelBorder", this.toolBarTop) as FrameworkElement;
+                if (element != null)
+                {
+                    element.Margin = new Thickness();
+                }
+            }
+        }
+        private void InitSysVar()
+        {
+            sysConfig = ELLADOR.Data.Table.SysConfig.SysConfigParams;
+            ELLADOR.Data.Table.StoreS.GetDefault();
+
+            this.Title = ELLADOR.Data.DbDefine.SystemName;
+
+            this.Closed += (s, ee) => ThisClose();
+
+            this.SizeChanged += (ss, ee) => MessageFormLocation();
+            this.Loaded += (ss, ee) => InitMessageForm();
+            this.LocationChanged += (ss, ee) => MessageFormLocation();
+        }
+
+
+        private void InitPlugin()
+        {
+            //创建插件主机
+            DefaultPluginHost host = new DefaultPluginHost();
+            //初始化系统主机
+            host.Initialize(this);   // 将工作区实例 主机插件ps：this
+            pluginManager.Initialize(host);   // 初始化插件管理器
+            //载入扩展功能，可多个
+            this.pluginManager.LoadAllExtension();                      // 载入外路扩展插件
+        }
+        /// <summary>
+        /// 工作区 底部提示告警
+        /// </summary>
+        private void InitAlertMessage()
+        {
+            new System.Windows.Forms.Timer()
+            {
+                Interval = DrateNoConfig.UserConfig.AlertTime * 60000
+            }.Start();
+        }
+
+        /// <summary>
+        /// 加载顶部模块菜单
+        /// </summary>
+        private void InitMenu()
+        {
+            foreach (ELLADOR.Data.Table.SysConfig.Model model in ELLADOR.Data.Table.SysConfig.SysConfigParams.AllModel())
+            {
+                if (!model.MenuShow || !model.Used)
+                    continue;
+                MenuItem mi = new MenuItem();
+                mi.Header = model.ModelText;
+                mi.Tag = model.ModelText;
+                mi.Click += (ss, ee) => TopMenuClick((ELLADOR.Data.Table.SysConfig.EnumModel)mi.Tag);
+                TopMenu.Items.Add(mi);
+            }
+        }
+
+        private void InitTreeView()
+        {
+            this.treeViewLeftMenu.MouseUp += (ss, ee) =>
+                {
+                    if (this.treeViewLeftMenu.SelectedItems.Count == 0)
+                        return;
+                    MenuItemBinding item = this.treeViewLeftMenu.SelectedItems[0] as MenuItemBinding;
+                    if (item == null)
+                        return;
+                    if (item == selectedMenu)
+                        return;
+                    selectedMenu = item;
+                    TreeViewNodeClick();
+                };
+        }
+
+        private void InitPagePanel()
+        {
+            this.uCPagePanel1.ModeChanged += (ss, ee) => PagePanelModeChanged(ee);
+            this.uCPagePanel1.ItemDoubleClick += (ss) => PagePanelItemDoubleClick();
+            this.uCPagePanel1.HyperlinkClick += (ee) => PagePanelItemClick(ee);
+
+            this.uCPagePanel1.ScrollMove += new DrateNo.Utility.UC.UCPagePanel.dScrollMove(uCPagePanel1_ScrollMove);
+        }
+
+        void uCPagePanel1_ScrollMove(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.GroupDataCount == 0)
+                return;
+            RoutedCommand rc = (RoutedCommand)e.Command;
+            if (rc.Name == "LineDown")
+            {
+                ScrollViewerAutomationPeer peer;
+                if (e.Source is ListView)
+                {
+                    var listpeer = new ListViewAutomationPeer(e.Source as ListView);
+                    peer = listpeer.GetPattern(PatternInterface.Scroll) as ScrollViewerAutomationPeer;
+                }
+                else
+                {
+                    var gridpeer = new DataGridAutomationPeer(e.Source as DataGrid);
+                    peer = gridpeer.GetPattern(PatternInterface.Scroll) as ScrollViewerAutomationPeer;
+                }
+
+                ScrollViewer control;
+                control = (ScrollViewer)peer.Owner;
+                if (control.VerticalOffset == scrollVerticalOffset)
+                {
+                    if (control.VerticalOffset < 1)
+                        return;
+                    ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint += ELLADOR.Data.Table.SysConfig.SysConfigParams.GroupDataCount;
+                    BeginBindData();
+                }
+                else
+                    scrollVerticalOffset = control.VerticalOffset;
+            }
+        }
+        private void InitToolBar()
+        {
+            // 修复工具栏溢出
+            this.toolBarTop.Loaded += (ss, ee) => InitToolBarTopUI();
+            //按钮 的 事件
+            this.buttonNew.Click += (ss, ee) => NewObj();                  // 新建      
+            this.buttonSearch.Click += (ss, ee) => SearchObjByWindow();         // 搜索
+            this.textBoxSearch.TextChanged += (ss, ee) => SearchObjByText();    // 快捷搜索
+
+            this.buttonHelp.Click += (ss, ee) => OpenHelp();
+            this.button_import.Click += (ss, ee) => EventImport();      // 导入
+            this.button_Export.Click += (ss, ee) => EventExport();      // 导出
+            this.button_zuofei.Click += (ss, ee) => EventZuoFei();      // 注销
+            this.button_print.Click += (ss, ee) => Print();        // 打印
+            this.button_printList.Click += (ss, ee) => PrintList();   // 打印列表
+            this.button_refresh.Click += (ss, ee) => BeginBindData();    // 刷新
+
+            this.button_edit.Click += (ss, ee) => EditObj();    // 编辑
+
+            this.expanderConfig.Header = ELLADOR.Data.Table.UserS.LoginUser._GroupSName;
+            this.expanderConfig.Expanded += (ss, ee) => ExpanderConfigOpen();
+            this.expanderConfig.MouseLeave += (ss, ee) => ExpanderConfigClose();
+            this.buttonAppConfig.Click += (ss, ee) => OpenSysconfig();
+            this.buttonLogoff.Click += (ss, ee) => LoginOff();             // 退出
+            this.buttonPrintConfig.Click += (ss, ee) => PrintConfig();     //打印机
+            this.buttonCalc.Click += (ss, ee) => OpenCalc();
+        }
+
+
+
+        void LoadUserUIparams()
+        {
+            var x = DrateNoConfig.UserConfig.DataGridBinding.Find(f => f.TableText == DataTableText.Schedule);
+            if (x != null)
+            {
+                var x1 = x.Items.Find(f => f.BindingName.Contains("Flag"));
+                if (x1 != null)
+                {
+                    x1.BindingName = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "_Flag" : "Flag";
+                    x1.ColumnType = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "image" : "";
+                }
+            }
+        }
+        DispatcherTimer timer;
+        private void InitRefreshDataEvent()
+        {
+            if (DrateNoConfig.AppConfig.ReloadDataTime <= 60)
+                return;
+            timer = new DispatcherTimer();
+            timer.Interval = new TimeSpan(0, 0, DrateNoConfig.AppConfig.ReloadDataTime);
+            timer.Tick += (ss, ee) => BeginBindData();
+            timer.Start();
+        }
+        private void InitCpuEvent()
+        {
+            CPU.InsertTableObject += new CPU.TableObject(CPU_InsertTableObject);
+            CPU.ShenHeTableObject += new CPU.TableObject(CPU_ShenHeTableObject);
+            CPU.ReloadTableList += new CPU.TableObject(CPU_ReloadTableList);
+        }
+
+        private void InitCheckDateIsChangedEvent()
+        {
+            Microsoft.Win32.SystemEvents.TimeChanged += (object ss, EventArgs ee) =>
+            {
+                if (DateTime.Now.Date != ELLADOR.Data.Table.SysConfig.SysConfigParams.LastLoginDate.Date)
+                    LoginOff();
+            };
+        }
+        void CPU_ShenHeTableObject(IDataTable table)
+        {
+            BeginBindData();
+        }
+
+        void CPU_InsertTableObject(IDataTable table)
+        {
+            if (selectedMenu.MustRefreshSubItem)
+                TopMenuClick(ELLADOR.Data.Table.SysConfig.EnumModel.Home);
+            BeginBindData();
+        }
+        void CPU_ReloadTableList(IDataTable table)
+        {
+            if (selectedMenu.MustRefreshSubItem)
+                TopMenuClick(ELLADOR.Data.Table.SysConfig.EnumModel.Home);
+            BeginBindData();
+        }
+
+        /// <summary>
+        /// 物流
+        /// </summary>
+        private void WuLiu(StoreOrderS order)
+        {
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && (int)ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.WuLiu_Storage) > 1)
+                pluginManager.LoadPlugin("WuLiuS.dll", null, DataTableText.WuLiu_Storage, null, order.OrderNO);
+        }
+
+        #region 关闭及消息窗口
+        private void ThisClose()
+        {
+            NetUtility.CloseNet();
+            MessageFormClose();
+            pluginManager.UnloadAllExtension();
+            ConfigSerializer.SaveConfig(DrateNoConfig.UserConfig, ELLADOR.Data.Table.UserS.LoginUser.Id);
+            ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, ELLADOR.Data.DbDefine.appConfigFile, true);
+        }
+
+        private void InitMessageForm()
+        {
+            messageForm.Owner = this;
+            messageForm.Width = DrateNoConfig.UserConfig.MessageFormWidth;
+            messageForm.Height = DrateNoConfig.UserConfig.MessageFormHeight;
+            ShowMessageForm();
+            MessageFormLocation();
+        }
+
+        private void MessageFormClose()
+        {
+            if (messageForm == null)
+                return;
+            DrateNoConfig.UserConfig.MessageFormWidth = messageForm.Width;
+            DrateNoConfig.UserConfig.MessageFormHeight = messageForm.Height;
+            messageForm.Close();
+        }
+
+        private void MessageFormLocation()
+        {
+            if (messageForm == null)
+                return;
+            if (this.WindowState == WindowState.Maximized)
+            {
+                messageForm.Left = SystemParameters.FullPrimaryScreenWidth - messageForm.Width;
+                messageForm.Top = (SystemParameters.FullPrimaryScreenHeight - messageForm.Height) / 2;
+            }
+            else
+            {
+                messageForm.Left = this.Width - messageForm.Width + this.Left;
+                messageForm.Top = (this.Height - messageForm.Height) / 2 + this.Top;
+            }
+        }
+
+        private void HideMessageForm()
+        {
+            messageForm.Hide();
+        }
+
+        private void ShowMessageForm()
+        {
+            if (DrateNoConfig.UserConfig.ShowMessageWindow)
+                messageForm.Show();
+        }
+
+        private void TextMessageReceived(MessageEventArgs e)
+        {
+            messageForm.AddMessage(e.Message.UserName + "：" + e.Message.NormalMsg);
+        }
+
+        private void OnlineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
+        {
+            messageForm.AddMessage(e.Host.NickName + " 上线");
+            CheckDHserver();
+        }
+
+        private void OfflineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
+        {
+            messageForm.AddMessage(e.Host.NickName + " 下线");
+            CheckDHserver();
+        }
+
+        private void CheckDHserver()
+        {
+            if (NetUtility.ServerHost != null)
+                netState.ImageSource = new BitmapImage(new Uri("Pack://application:,,,/DrateNo;component/Images/yesnet_64.png"));
+            else
+                netState.ImageSource = new BitmapImage(new Uri("Pack://application:,,,/DrateNo;component/Images/nonet_64.png"));
+        }
+        #endregion
+
+        /// <summary>
+        /// 加载左侧菜单
+        /// </summary>
+        /// <param name="mode"></param>
+        internal void TopMenuClick(SysConfig.EnumModel mode)
+        {
+            List<MenuItemBinding> items = new List<MenuItemBinding>();
+            UserS user = UserS.LoginUser;
+            switch (mode)
+            {
+                case SysConfig.EnumModel.Home:
+                    items.Add(AddHouse());
+                    items.Add(AddHouseMoney());
+                    items.Add(AddCustomerSMenu());
+                    items.Add(AddHouseStatue());
+                    break;
+                case SysConfig.EnumModel.ITdb:   // 信息资料
+                    items.Add(AddITdbGroup());
+                    items.Add(AddITdbOther());
+                    break;
+                case SysConfig.EnumModel.Project:
+                    items.Add(AddProjectSMenu());
+                    items.Add(AddCustomerSMenu());
+                    items.Add(AddSchedule());
+                    break;
+                case SysConfig.EnumModel.Message:       //客服中心
+                    items.Add(AddMessageS());
+                    break;
+                case SysConfig.EnumModel.Purchase:
+                    items.Add(AddPurchaseMenu());
+                    items.Add(AddSupplierSMenu());
+                    items.Add(AddProductSMenu(DataTableText.ProductSBySupplier));
+                    items.Add(AddWuLiu(DataTableText.WuLiu_Purchase));
+                    break;
+                case SysConfig.EnumModel.Store:
+                    items.Add(AddStoreSMenu1());
+                    items.Add(AddStoreSMenu2());
+                    items.Add(AddStore());
+                    items.Add(AddProductSMenu(DataTableText.ProductS));
+                    items.Add(AddWuLiu(DataTableText.WuLiu_Storage));
+                    break;
+                case SysConfig.EnumModel.Sales:
+                    items.Add(AddSalesMenu());
+                    items.Add(AddCustomerSMenu());
+                    items.Add(AddProductSMenu(DataTableText.ProductSByCustomer));
+                    items.Add(AddVipMenu());
+                    items.Add(AddWuLiu(DataTableText.WuLiu_Sales));
+                    break;
+                case SysConfig.EnumModel.POS:
+                    items.Add(AddPosMenu());
+                    items.Add(AddLianSuoMenu());
+                    items.Add(AddCustomerSMenu());
+                    items.Add(AddProductSMenu(DataTableText.ProductSByCustomer));
+                    items.Add(AddVipMenu());
+                    items.Add(AddCouponsMenu());
+                    break;
+                case SysConfig.EnumModel.AfterSaleService:
+                    items.Add(AddAfterSaleServiceS());
+                    items.Add(AddIT());
+                    items.Add(AddRepairS());
+                    items.Add(AddServiceSandRepairS());
+                    items.Add(AddSupplierSMenu());
+                    items.Add(AddCustomerSMenu());
+                    break;
+                case SysConfig.EnumModel.Money:
+                    items.Add(AddMoney1());
+                    items.Add(AddMoney3());
+                    items.Add(AddInvoice());
+                    break;
+                case SysConfig.EnumModel.Report:
+                    System.Diagnostics.Process.Start(ELLADOR.Data.DbDefine.baseDir + "ReportS.exe ", QuoteArgument(ELLADOR.Data.Table.UserS.LoginUser.UserNO) + " " + QuoteArgument(ELLADOR.Data.Table.UserS.LoginUser.Password));
+                    return;
+                case SysConfig.EnumModel.Car:
+                    items.Add(AddCar());
+                    items.Add(AddCar2());
+                    items.Add(AddCustomerSMenu());
+                    break;
+            }
+
+            items.RemoveAll(f => f == null);
+
+            this.treeViewLeftMenu.ItemsSource = items;
+        }
+
+        private static string QuoteArgument(object value)
+        {
+            string text = Convert.ToString(value) ?? string.Empty;
+            StringBuilder sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in text)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (c == '"')
+                    sb.Append('\\', backslashes * 2 + 1).Append('"');
+                else
+                    sb.Append('\\', backslashes).Append(c);
+                backslashes = 0;
+            }
+            sb.Append('\\', backslashes * 2).Append('"');
+            return sb.ToString();
+        }
+        #region 菜单
+        private MenuItemBinding AddHouse()
+        {
+            MenuItemBinding root = new MenuItemBinding() { Name = "房屋管理", DllFile = "HouseS.dll", MustRefreshSubItem = true };
+            foreach (var house in ELLADOR.Data.Table.HouseS.GetList(ELLADOR.Data.Table.HouseS.EnumEnable.未删除))
+            {
+                var item1 = AddMenuItem(root, "HouseS.dll", DataTableText.HouseS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+                item1.Name = house.Name;
+                item1.CanNew = false;
+                item1.Tag = house.Id;
+                for (int i = 1; i <= house.Floor; i++)
+                {
+                    var item2 = AddMenuItem(item1, "HouseS.dll", DataTableText.RoomS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+                    item2.Name = "第" + i + "层";
+                    item2.CanNew = false;
+                    item2.Tag = house.Id + "." + i;
+                }
+            }
+            return root;
+        }
+        private MenuItemBinding AddHouseMoney()
+        {
+            MenuItemBinding root = new MenuItemBinding() { Name = "费用管理" };
+            AddMenuItem(root, "UniqueS.dll", DataTableText.PCMoney, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 电脑
+            AddMenuItem(root, "UniqueS.dll", DataTableText.MeiYeMoney, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 煤业
+            AddMenuItem(root, "UniqueS.dll", DataTableText.DiaoDianMoney, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 吊点
+            return root;
+        }
+        private MenuItemBinding AddHouseStatue()
+        {
+            MenuItemBinding root = new MenuItemBinding() { Name = "房屋及费用状态" };
+            AddMenuItem(root, "HouseS.dll", DataTableText.PCMoneyS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 电脑
+            AddMenuItem(root, "HouseS.dll", DataTableText.MeiYeMoneyS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 煤业
+            AddMenuItem(root, "HouseS.dll", DataTableText.DiaoDianMoneyS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);            // 吊点
+            return root;
+        }
+
+        private MenuItemBinding AddITdbGroup()
+        {
+            MenuItemBinding item = new MenuItemBinding() { Name = "设备资料" };
+            var item1 = AddMenuItem(item, "ItDbS.dll", DataTableText.IT, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            if (item1 != null)
+            {
+                item1.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
+                var mi = new MenuItem() { Header = "网络设备搜索" };
+                mi.Click += (ss, ee) => pluginManager.LoadPlugin("ItDbS.dll", string.Empty, DataTableText.None);
+                item1.ContextMenuItems.Add(mi);
+            }
+            AddMenuItem(item, "ItDbS.dll", DataTableText.Monitor, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+
+            AddMenuItem(item, "GroupS.dll", DataTableText.ITGroup, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.ITName, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            return item;
+        }
+        private MenuItemBinding AddITdbOther()
+        {
+            MenuItemBinding item = new MenuItemBinding() { Name = "其它" };
+            AddMenuItem(item, "ITdbS.dll", DataTableText.ITdbSchedule, false);
+            return item;
+        }
+        private MenuItemBinding AddMessageS()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "消息中心"
+            };
+            AddMenuItem(item, "MessageS.dll", DataTableText.MessageS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, false);
+            AddMenuItem(item, "MessageS.dll", DataTableText.Schedule, "ScheduleS", ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            return item;
+        }
+        private MenuItemBinding AddProjectSMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "项目管理"
+            };
+            AddMenuItem(item, "ProjectS.dll", DataTableText.ProjectS, true);
+            AddMenuItem(item, "ProjectS.dll", DataTableText.ScheduleInProjectS, "ScheduleInProjectS", true);
+            AddMenuItem(item, "ProjectS.dll", DataTableText.FeedbackInProjectS, "FeedbackInProjectS", true);
+            return item;
+        }
+        private MenuItemBinding AddSchedule()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "项目计划"
+            };
+            AddMenuItem(item, "UniqueS.dll", DataTableText.Schedule_ProjectS, true);
+            return item;
+        }
+        private MenuItemBinding AddPurchaseMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "采购单据",
+            };
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderListS, true);
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderSFromOrderS, true);
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderS, true);
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderSForCreate, true);
+            return item;
+        }
+        private MenuItemBinding AddSalesMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "批发单据",
+            };
+            AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderListS, true);
+            AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderSFromOrderS, true);
+            AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderS, true);
+            AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderSForCreate, true);
+            return item;
+        }
+
+        private MenuItemBinding AddPosMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "零售终端"
+            };
+            var mib = AddMenuItem(item, "PosUtility.dll", DataTableText.PosS, false);
+            if (mib != null)
+            {
+                mib.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
+                编辑收银员列表(mib);
+            }
+
+            AddMenuItem(item, "PosUtility.dll", DataTableText.POSBanUseS, false);
+            return item;
+        }
+
+        private MenuItemBinding AddLianSuoMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "连锁门店"
+            };
+            AddMenuItem(item, "StoreS.dll", DataTableText.LianSuo_Store, true);
+            AddMenuItem(item, "PosUtility.dll", DataTableText.LianSuo_Request_Store, false);
+            AddMenuItem(item, "PosUtility.dll", DataTableText.LianSuo_Back_Store, true);
+            return item;
+        }
+        private MenuItemBinding AddSupplierSMenu()
+        {
+            MenuItemBinding menu = new MenuItemBinding()
+            {
+                Name = "供应商资料"
+            };
+            AddMenuItem(menu, "CorS.dll", DataTableText.SupplierS, true);
+            AddMenuItem(menu, "GroupS.dll", DataTableText.CorSGroupS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.LinkManS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.CaiWuS, true);
+            return menu;
+        }
+        private MenuItemBinding AddCustomerSMenu()
+        {
+            MenuItemBinding menu = new MenuItemBinding()
+            {
+                Name = "客户资料"
+            };
+            var mi1 = AddMenuItem(menu, "CorS.dll", DataTableText.CustomerS, true);
+            if (mi1 != null)
+            {
+                mi1.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
+                合并已选项目(mi1);
+            }
+            AddMenuItem(menu, "GroupS.dll", DataTableText.CorSGroupS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.LinkManS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.CaiWuS, true);
+            return menu;
+        }
+        private MenuItemBinding AddVipMenu()
+        {
+            MenuItemBinding menu = new MenuItemBinding()
+            {
+                Name = "会员信息"
+            };
+            AddMenuItem(menu, "CorS.dll", DataTableText.VipS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.VipGroupS, true);
+            return menu;
+        }
+
+        private MenuItemBinding AddCouponsMenu()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "促销管理"
+            };
+            AddMenuItem(item, "PromotionS.dll", DataTableText.CouponsS, true);
+            AddMenuItem(item, "PromotionS.dll", DataTableText.PromotionS, true);
+            return item;
+        }
+        private MenuItemBinding AddProductSMenu(DataTableText tableText)
+        {
+            MenuItemBinding menu = new MenuItemBinding()
+            {
+                Name = "商品资料"
+            };
+            switch (tableText)
+            {
+                case DataTableText.ProductSBySupplier:
+                    {
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSOnlyQCOrder, true);
+                        AddMenuItem(menu, "ProductS.dll", tableText, true);
+                        break;
+                    }
+                case DataTableText.ProductSByCustomer:
+                    {
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSSetmeal, true);
+                        var mi2 = AddMenuItem(menu, "ProductS.dll", tableText, true);
+                        if (mi2 != null)
+                        {
+                            mi2.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
+                            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UsePos)
+                                POS禁售列表(mi2);
+                            合并已选项目(mi2);
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        AddMenuItem(menu, "ProductS.dll", tableText, true);
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSForOrderS, true);
+                        break;
+                    }
+            }
+            AddMenuItem(menu, "GroupS.dll", DataTableText.ProductGroupS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductBrandS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductTypeS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.InspectionStandardS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.CheckResultS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductUnitS, true);
+            AddMenuItem(menu, "ProductS.dll", DataTableText.SetmealS, true);
+            return menu;
+        }
+        private MenuItemBinding AddStoreSMenu1()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "单据出入库"
+            };
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSsZuoFei, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSeZuoFei, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSsNotAudit, "StoreOrderS", true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSeNotAudit, "StoreOrderS", true);
+            return item;
+        }
+        private MenuItemBinding AddStoreSMenu2()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "商品出入库"
+            };
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSHbk, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSypk, "StoreOrderS", false);
+            return item;
+        }
+
+        private MenuItemBinding AddStore()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "仓库资料"
+            };
+            AddMenuItem(item, "StoreS.dll", DataTableText.AllocationS, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.AdjustAveragePriceS, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.CheckStoreS, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.StoreS, true);
+            return item;
+        }
+        private MenuItemBinding AddAfterSaleServiceS()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "客服中心"
+            };
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSUnCheckd, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSChecking, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSWaitSend, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSCheckeding, true);
+            return item;
+        }
+        private MenuItemBinding AddIT()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "外包服务"
+            };
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.WeiBaoS, "WeiBaoS", true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.WeiBaoName, true);
+            return item;
+        }
+        private MenuItemBinding AddRepairS()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "坏件保修"
+            };
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.RepairS, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.RepairSs, true);
+            return item;
+        }
+        private MenuItemBinding AddServiceSandRepairS()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "维护资料"
+            };
+            AddMenuItem(item, "UniqueS.dll", DataTableText.CityS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.LowServiceS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.MiddleServiceS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.HightServiceS, true);
+            return item;
+        }
+        private MenuItemBinding AddMoney3()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "账务资料"
+            };
+            AddMenuItem(item, "UniqueS.dll", DataTableText.BankS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.AccountS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.PayItemS, true);
+            return item;
+        }
+        private MenuItemBinding AddMoney2()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "凭证"
+            };
+            AddMenuItem(item, "PayS.dll", DataTableText.PingZhengS, true);
+            return item;
+        }
+        private MenuItemBinding AddMoney1()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "结算单"
+            };
+            AddMenuItem(item, "PayS.dll", DataTableText.PayOutS, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.PayInS, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.PayOverOutS, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.PayOverInS, true);
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UsePos)
+                AddMenuItem(item, "PayS.dll", DataTableText.PosOrderS, "PosOrderS", false);
+            AddMenuItem(item, "PayS.dll", DataTableText.BankMoneyS, "BankMoneyS", true);
+            return item;
+        }
+        private MenuItemBinding AddInvoice()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "发票管理"
+            };
+            AddMenuItem(item, "PayS.dll", DataTableText.PayInInvoiceS, false);
+            AddMenuItem(item, "PayS.dll", DataTableText.PayOutInvoiceS, false);
+            return item;
+        }
+        /// <summary>
+        /// 车辆
+        /// </summary>
+        /// <returns></returns>
+        private MenuItemBinding AddCar()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "车辆管理"
+            };
+            AddMenuItem(item, "CarS.dll", DataTableText.CarS, true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarQianDaoS, "CarDriveS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarFaCheS, "CarDriveS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarOilS, "CarOilS", true);
+            return item;
+        }
+        private MenuItemBinding AddCar2()
+        {
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "车辆维护"
+            };
+            AddMenuItem(item, "CarS.dll", DataTableText.CarJiaShiS, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarJiuYouS, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarBaoYangS, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarBaoXianS, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.CarYearS, "CarHealthS", true);
+            return item;
+        }
+        private MenuItemBinding AddWuLiu(DataTableText tableText)
+        {
+            if (!sysConfig.UseWuLiuS)
+                return null;
+            MenuItemBinding item = new MenuItemBinding()
+            {
+                Name = "物流管理",
+            };
+            switch (tableText)
+            {
+                case DataTableText.WuLiu_Purchase:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Purchase, true);
+                    break;
+                case DataTableText.WuLiu_Storage:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Storage, true);
+                    break;
+                case DataTableText.WuLiu_Sales:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Sales, true);
+                    break;
+                default:
+                    break;
+            }
+            AddMenuItem(item, "CorS.dll", DataTableText.WuLiuS, true);
+            return item;
+        }
+        #endregion
+
+        #region 菜单生成
+        private void AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, string tableName, bool canNew = true)
+        {
+            AddMenuItem(items, dllFile, tableText, tableName, ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(tableText), canNew);
+        }
+        private MenuItemBinding AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, bool canNew = true)
+        {
+            return AddMenuItem(items, dllFile, tableText, null, ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(tableText), canNew);
+
+        }
+        private MenuItemBinding AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, DrateNo.Utility.UC.PagePanel.PageListView.EnumModeTemplete tem, bool canNew = true)
+        {
+            var x = AddMenuItem(items, dllFile, tableText, null, ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(tableText), canNew);
+            if (x != null)
+                x.DataTempleteName = tem;
+            return x;
+        }
+
+        private MenuItemBinding AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, string tableName, ELLADOR.Data.Table.UserS.EnumAuthority haveAuthority, bool canNew = true)
+        {
+            if (haveAuthority == ELLADOR.Data.Table.UserS.EnumAuthority.None)
+                return null;
+            MenuItemBinding subsubMenu = new MenuItemBinding()
+            {
+                DllFile = dllFile,
+                TableText = tableText,
+                TableName = tableName,
+                CanNew = ((int)haveAuthority > 1),
+            };
+            subsubMenu.CanNew = canNew;
+            items.SubItems.Add(subsubMenu);
+            return subsubMenu;
+        }
+
+        private void POS禁售列表(MenuItemBinding mib)
+        {
+            var mi = new MenuItem() { Header = "添加到POS禁售列表" };
+            mi.Click += (ss, ee) =>
+            {
+                if (uCPagePanel1.SelectedItem == null) return;
+
+                PluginManager.LoadPlugin("PosUtility.dll", null, DataTableText.POSBanUseS, uCPagePanel1.SelectedItem as ProductS);
+            };
+            mib.ContextMenuItems.Add(mi);
+        }
+        private void 合并已选项目(MenuItemBinding mib)
+        {
+            var mi = new MenuItem() { Header = "合并已选项目" };
+            mi.Click += (ss, ee) =>
+            {
+                if (uCPagePanel1.SelectedItems.Count != 2)
+                {
+                    MessageWindow.Show("请选择两个项目,第一个项目将会合并到第二个项目.");
+                    return;
+                }
+
+                IDataTable table = (IDataTable)uCPagePanel1.SelectedItems[0];
+                IDataTable table1 = (IDataTable)uCPagePanel1.SelectedItems[1];
+
+                if (MessageWindow.Show("", "确定要合并吗?", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                    return;
+                ELLADOR.Data.Utility utility = new ELLADOR.Data.Utility();
+                utility.MergeProperty(table.TableName + "Id", table.Id, table1.Id);
+                SQLdata.ExecuteNonQuery("delete from " + table.TableName + " where Id=" + table.Id);
+                MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.Success.ToString());
+            };
+            mib.ContextMenuItems.Add(mi);
+        }
+
+        private void 编辑收银员列表(MenuItemBinding mib)
+        {
+            var mi = new MenuItem() { Header = "编辑收银员列表" };
+            mi.Click += (ss, ee) =>
+            {
+                if (uCPagePanel1.SelectedItem == null) return;
+
+                PluginManager.LoadPlugin("PosUtility.dll", null, DataTableText.POSCashierListS, uCPagePanel1.SelectedItem as PosS);
+            };
+            mib.ContextMenuItems.Add(mi);
+        }
+        #endregion
+        #region 工具栏 事件
+        /// <summary>
+        /// 顶部工具栏
+        /// </summary>
+        private void NewObj()
+        {
+            if (selectedMenu == null)
+                return;
+            selectedMenu.DataTable = null;
+            // dllFile 可被替换; Args 为空; obj ,基表 做为参数 传入，修改东西 不需要 经过 该类
+            this.pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + selectedMenu.DllFile, null, selectedMenu.TableText, selectedMenu.DataTable, selectedMenu.Tag);
+        }
+        private void EditObj()
+        {
+            selectedMenu.DataTable = uCPagePanel1.SelectedItem as DataTableS;
+            this.pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + selectedMenu.DllFile, null, selectedMenu.TableText, selectedMenu.DataTable, "Edit");
+        }
+        /// <summary>
+        /// 窗口 搜索对象
+        /// </summary>
+        private void SearchObjByWindow()
+        {
+            if (selectedMenu == null)
+                return;
+            var ws = new WindowSearch();
+            ws.Init(selectedMenu, uCPagePanel1.Items.GetType().GetGenericTypeDefinition());
+            ws.ShowDialog();
+            if (ws.Items != null)
+                uCPagePanel1.LoadData(null, ws.Items);
+        }
+        /// <summary>
+        /// 工具条 关键字 搜索对象
+        /// </summary>
+        private void SearchObjByText()
+        {
+            if (selectedMenu == null)
+                return;
+            if (string.IsNullOrEmpty(this.textBoxSearch.Text))
+            {
+                BeginBindData();
+            }
+            else
+            {
+                StringBuilder sb = new StringBuilder();
+                selectedMenu.UserParams.Items.ForEach(f =>
+                    {
+                        if (f.CanSearch)
+                            sb.Append(f.BindingName + ",");
+                    });
+
+                DrateNo.Utility.Search.SearchUtility su = new DrateNo.Utility.Search.SearchUtility();
+                uCPagePanel1.LoadData(null, su.Search(uCPagePanel1.Items, this.textBoxSearch.Text, sb.ToString().Split(',')));
+            }
+        }
+
+        private void OpenHelp()
+        {
+            System.Diagnostics.Process.Start("http://www.softvendor.example/download.html");
+        }
+        /// <summary>
+        /// 工具栏 导入
+        /// </summary>
+        private void EventImport()
+        {
+            FileTools ft = new FileTools();
+            if (selectedMenu == null)
+                return;
+            var dt1 = ft.ImportFileToDataTable(selectedMenu.TableName);
+            if (dt1 == null) return;
+            int err = 0;
+            int ok = 0;
+            FileTools f = new FileTools();
+            foreach (System.Data.DataRow rows in dt1.Rows)
+            {
+                var obj = f.CreateInstance(selectedMenu.TableName);
+                foreach (var x in obj.GetType().GetProperties())
+                {
+                    if (!dt1.Columns.Contains(x.Name)) continue;
+                    try
+                    {
+                        switch (x.PropertyType.ToString())
+                        {
+                            case "System.String":
+                                x.SetValue(obj, rows[x.Name], null);
+                                break;
+                            case "System.Int64":
+                                x.SetValue(obj, Convert.ToInt64(rows[x.Name]), null);
+                                break;
+                            case "System.Double":
+                                x.SetValue(obj, Convert.ToDouble(rows[x.Name]), null);
+                                break;
+                            case "System.Boolean":
+                                x.SetValue(obj, Convert.ToBoolean(rows[x.Name]), null);
+                                break;
+                            default:
+                                break;
+                        }
+                    }
+                    catch
+                    { }
+                }
+                DataTableS.EnumDatabaseStatus res = obj.Insert();
+                if (res == DataTableS.EnumDatabaseStatus.Success)
+                    ok++;
+                else
+                    err++;
+            }
+            MessageWindow.Show(ok + " 条数据导入成功," + err + " 条数据导入失败.");
+        }
+
+        /// <summary>
+        /// 工具栏 导出
+        /// </summary>
+        private void EventExport()
+        {
+            FileTools ft = new FileTools();
+            ft.ExportDataGridToFile(this.uCPagePanel1.DataGridObj);
+        }
+        /// <summary>
+        /// 工具栏 注销
+        /// </summary>
+        private void EventZuoFei()
+        {
+            if (selectedMenu.Authority < ELLADOR.Data.Table.UserS.EnumAuthority.Edit)
+            {
+                MessageWindow.Show("权限不足");
+                return;
+            }
+            if (MessageWindow.Show("", "确定要作废选中项目吗?", MessageBoxButton.YesNo) == MessageBoxResult.No)
+                return;
+
+            var tab = selectedMenu.TableText;
+            switch (tab)
+            {
+                case DataTableText.POSBanUseS:
+                    var obj = uCPagePanel1.SelectedItem as ProductS;
+                    if (obj != null)
+                    {
+                        obj.UpdatePosCanNotUseList(string.Empty);
+                    }
+                    break;
+                default:
+                    var t = uCPagePanel1.SelectedItem as IDataTable;
+                    if (t != null)
+                        MessageWindow.Show(t.ZuoFei().ToString());
+                    break;
+            }
+            BeginBindData();
+        }
+        #endregion
+        #region 工具栏_辅助元素 事件
+
+        private void ExpanderConfigOpen()
+        {
+            this.expanderConfig.Cursor = Cursors.Hand;
+        }
+
+        private void ExpanderConfigClose()
+        {
+            this.expanderConfig.Cursor = Cursors.Arrow;
+            this.expanderConfig.IsExpanded = false;
+        }
+
+        private void OpenSysconfig()
+        {
+            this.pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "SysConfig.dll", null, DataTableText.SysConfig);
+        }
+        /// <summary>
+        /// 工具栏 退出
+        /// </summary>
+        private void LoginOff()
+        {
+
+            NetUtility.LanClient.OffLine();
+
+            HideMessageForm();
+            ConfigSerializer.SaveConfig(DrateNoConfig.UserConfig, ELLADOR.Data.Table.UserS.LoginUser.Id);
+            this.Hide();
+
+            if (!LoginUtility.ShowLoginWindowSuccess(ELLADOR.Data.Table.UserS.EnumFlag.None))    // 登入失败
+            {
+                System.Environment.Exit(0);     // 退出
+                return;
+            }
+            ShowMessageForm();
+            NetUtility.StartNet();       // 启动IPMessage通道
+            this.Show();
+        }
+
+        /// <summary>
+        /// 页打印配置
+        /// </summary>
+        private void PrintConfig()
+        {
+            var x = new DrateNo.Utility.Print.PrintConfig();
+            var config = DrateNoConfig.AppConfig.PrintConfigItems.FirstOrDefault(f => f.TableText == selectedMenu.TableText.ToString());
+            if (config == null)
+                DrateNoConfig.AppConfig.PrintConfigItems.Add(config = new DrateNo.Utility.Configuration.PrintConfig() { TableText = selectedMenu.TableText.ToString() });
+            x.Init(config);
+            x.ShowDialog();
+        }
+
+        /// <summary>
+        /// 计算器
+        /// </summary>
+        private void OpenCalc()
+        {
+            System.Diagnostics.Process.Start("calc.exe");
+        }
+
+        #endregion
+        #region 打印、导出事件
+
+        /// <summary>
+        /// 打印表单
+        /// </summary>
+        private void Print()
+        {
+            var x = this.uCPagePanel1.SelectedItem as IOrder;
+            if (x == null)
+            {
+                MessageWindow.Show("请选择需要打印的单据");
+            }
+            else
+                DrateNo.Utility.Print.PrintForm.ShowPrint(uCPagePanel1.SelectedItem as IDataTable, selectedMenu.TableText, string.Empty);
+        }
+        /// <summary>
+        /// 打印列表
+        /// </summary>
+        private void PrintList()
+        {
+            this.uCPagePanel1.Mode = DrateNo.Utility.UC.UCPagePanel.EnumMode.DataGrid;
+            DrateNo.Utility.Print.PrintForm.ShowPrintList(this.uCPagePanel1.DataGridObj);
+        }
+        #endregion
+        #region PagePanel 事件
+        private void PagePanelItemClick(object item)
+        {
+            switch (selectedMenu.TableText)
+            {
+                case DataTableText.WuLiu_Purchase:
+                case DataTableText.WuLiu_Storage:
+                case DataTableText.WuLiu_Sales:
+                    var x = item as WuLiuS;
+                    if (x != null)
+                        System.Diagnostics.Process.Start(x._Http);
+                    break;
+                case DataTableText.ProjectS:
+                    var y = item as ProjectS;
+                    if (y != null)
+                        System.Diagnostics.Process.Start(y.Url);
+                    break;
+                default:
+                    break;
+            }
+        }
+        private void PagePanelItemDoubleClick()
+        {
+            switch (selectedMenu.TableText)
+            {
+                case DataTableText.PosS:
+                    PosS ps = uCPagePanel1.SelectedItem as PosS;
+                    switch (ps.Enable)
+                    {
+                        case PosS.EnumEnable.普通:
+                            if (MessageWindow.Show("", "确定要停用 " + ps.PosNO + " 吗?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                ps.UpdateTo(PosS.EnumEnable.停用);
+                            break;
+                        case PosS.EnumEnable.需审核:
+                            if (MessageWindow.Show("", "确定要审核 " + ps.PosNO + " 吗?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                ps.UpdateTo(PosS.EnumEnable.普通);
+                            break;
+                        case PosS.EnumEnable.停用:
+                            if (MessageWindow.Show("", "确定要启用 " + ps.PosNO + " 吗?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                                ps.UpdateTo(PosS.EnumEnable.普通);
+                            break;
+                        default:
+                            break;
+                    }
+                    break;
+                default:
+                    selectedMenu.DataTable = uCPagePanel1.SelectedItem as DataTableS;
+                    PluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + selectedMenu.DllFile, null, selectedMenu.TableText, selectedMenu.DataTable, selectedMenu.Tag);
+                    break;
+            }
+
+        }
+        private void PagePanelModeChanged(DrateNo.Utility.UC.UCPagePanel.EnumMode ee)
+        {
+            if (selectedMenu != null)
+                selectedMenu.UserParams.Mode = ee;
+        }
+
+        void TreeViewNodeClick()
+        {
+            if (string.IsNullOrEmpty(selectedMenu.DllFile))
+                return;
+            if (selectedMenu.MustRefreshSubItem)
+                buttonNew.IsEnabled = true;
+            else
+            {
+                ConfigDataGridTopWhenSelectedMenuChanged();     // 选择菜单后 配置数据网格 顶层
+                ConfigUCPagePanelWhenSelectedMenuChanged();     // 选择菜单后 配置主区域； 类型为PagePanel
+
+                ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint = 0;
+                BeginBindData();
+            }
+        }
+        private void ConfigDataGridTopWhenSelectedMenuChanged()
+        {
+            if (selectedMenu == null)
+                buttonNew.IsEnabled = false;
+            else
+                this.buttonNew.IsEnabled = selectedMenu.CanNew;
+        }
+        private void ConfigUCPagePanelWhenSelectedMenuChanged()
+        {
+            this.uCPagePanel1.ContextMenu.Items.Clear();
+            if (selectedMenu.ContextMenuItems != null)
+                foreach (var x in selectedMenu.ContextMenuItems)
+                    this.uCPagePanel1.ContextMenu.Items.Add(x);
+
+            this.uCPagePanel1.Init(selectedMenu.UserParams, selectedMenu.DataTempleteName);
+        }
+        #endregion
+        /// <summary>
+        /// 绑定 树状菜单 的数据网格
+        /// </summary>
+        private void BeginBindData()
+        {
+            if (selectedMenu == null) return;
+            IList objItems = null;
+            #region load
+            switch (selectedMenu.TableText)
+            {
+                case DataTableText.CouponsS:
+                    objItems = CouponsS.GetList(null, null, CouponsS.EnumEnable.可用);
+                    break;
+                case DataTableText.PromotionS:
+                    objItems = PromotionS.GetList(null, null, PromotionS.EnumEnable.普通);
+                    break;
+                case DataTableText.Schedule:
+                    var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
+                    foreach (var x in schedule)
+                    {
+                        switch ((int)x.Flag)
+                        {
+                            case 0:
+                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage0;
+                                break;
+                            case 1:
+                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage1;
+                                break;
+                            case 2:
+                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage2;
+                                break;
+                            case 3:
+                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage3;
+                                break;
+                        }
+                    }
+                    objItems = schedule;
+                    break;
+                case DataTableText.HouseS:
+                    objItems = RoomS.GetList((long)selectedMenu.Tag, null, RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
+                    break;
+                case DataTableText.RoomS:
+                    var x1 = selectedMenu.Tag.ToString().Split('.');
+                    objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
+                    break;
+                case DataTableText.IT:
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.电脑, ItDbS.EnumEnable.未删除, ItDbS.EnumEnable.自用);
+                    break;
+                case DataTableText.Monitor:
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.显示器, ItDbS.EnumEnable.未删除, ItDbS.EnumEnable.自用);
+                    break;
+                case DataTableText.PosS:
+                    objItems = PosS.GetList();
+                    break;
+                case DataTableText.POSBanUseS:
+                    objItems = ProductS.GetListWherePosCanNotUsed();
+                    break;
+                case DataTableText.LianSuo_Store:
+                    objItems = StoreS.GetList(true, StoreS.EnumEnable.未删除);
+                    break;
+                case DataTableText.LianSuo_Request_Store:
+                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Request, null, PosRequestS.EnumEnable.已审核);
+                    break;
+                case DataTableText.LianSuo_Back_Store:
+                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Back, null, PosRequestS.EnumEnable.未审核, PosRequestS.EnumEnable.已审核);
+                    break;
+                case DataTableText.ProjectS:
+                    objItems = ProjectS.GetList(ProjectS.EnumEnable.未开始, ProjectS.EnumEnable.进行中, ProjectS.EnumEnable.沟通中);
+                    break;
+                case DataTableText.ScheduleInProjectS:
+                    objItems = ScheduleInProjectS.GetList();
+                    break;
+                case DataTableText.FeedbackInProjectS:
+                    objItems = FeedbackInProjectS.GetList();
+                    break;
+                case DataTableText.WuLiu_Purchase:
+                case DataTableText.WuLiu_Storage:
+                case DataTableText.WuLiu_Sales:
+                    objItems = WuLiuS.GetList((WuLiuS._EnumFlag)Enum.Parse(typeof(WuLiuS._EnumFlag), selectedMenu.TableText.ToString()));
+                    break;
+                case DataTableText.WuLiuS:
+                    objItems = CorS.GetWuLiuList();
+                    break;
+                case DataTableText.BankMoneyS:
+                    objItems = BankMoneyS.GetList(DateTime.Now.AddMonths(-1), null);
+                    break;
+                case DataTableText.PayOutS:
+                case DataTableText.PayInS:
+                    objItems = PayS.GetList(null, null, (PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), selectedMenu.TableText.ToString()), new int[] { 0 });
+                    break;
+                case DataTableText.PayOverOutS:
+                case DataTableText.PayOverInS:
+                    objItems = PayS.GetList(DateTime.Now.AddMonths(-1), null, (PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), selectedMenu.TableText.ToString()), null);
+                    break;
+                case DataTableText.PayOutInvoiceS:
+                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.付款, false);
+                    break;
+                case DataTableText.PayInInvoiceS:
+                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款, false);
+                    break;
+                case DataTableText.PosOrderS:
+                    objItems = PosOrderS.GetListForNoPay(null, null, null, null);
+                    break;
+                case DataTableText.CarS:
+                    objItems = CarS.GetList();
+                    break;
+                case DataTableText.CarQianDaoS:
+                    objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.正常);
+                    break;
+                case DataTableText.CarFaCheS:
+                    objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.发车, CarDriveS.EnumEnable.结束);
+                    break;
+                case DataTableText.CarOilS:
+                    objItems = CarOilS.GetList(DateTime.Now.AddMonths(-1), null);
+                    break;
+                case DataTableText.CarJiaShiS:
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.驾驶证);
+                    break;
+                case DataTableText.CarJiuYouS:
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.久游);
+                    break;
+                case DataTableText.CarBaoYangS:
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保养);
+                    break;
+                case DataTableText.CarBaoXianS:
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保险);
+                    break;
+                case DataTableText.CarYearS:
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.年检);
+                    break;
+                case DataTableText.AllocationS:
+                    objItems = AllocationS.GetList(null, null, AllocationS.EnumEnable.普通);
+                    break;
+                case DataTableText.AdjustAveragePriceS:
+                    objItems = AdjustAveragePriceS.GetList(null, null, null);
+                    break;
+                case DataTableText.CheckStoreS:
+                    objItems = CheckStoreS.GetList(null, null, new int[] { 0 });
+                    break;
+                case DataTableText.StoreOrderSsZuoFei:
+                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.普通);
+                    break;
+                case DataTableText.StoreOrderSeZuoFei:
+                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.普通);
+                    break;
+                case DataTableText.StoreOrderSsNotAudit:
+                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.未审核);
+                    break;
+                case DataTableText.StoreOrderSeNotAudit:
+                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.未审核);
+                    break;
+                case DataTableText.StoreOrderSHbk:
+                    objItems = ProductSIO.GetList(false, ProductSIO.EnumEnable.普通);
+                    break;
+                case DataTableText.StoreOrderSypk:
+                    objItems = ProductSIO.GetList(true, ProductSIO.EnumEnable.普通);
+                    break;
+                case DataTableText.StoreS:
+                    objItems = StoreS.GetList(false, StoreS.EnumEnable.未删除);
+                    break;
+                case DataTableText.ProductS:
+                    objItems = ProductS.GetList(null, new int[] { 0, 1, 2 }, null, false);
+                    break;
+                case DataTableText.ProductSForOrderS:
+                    objItems = ProductS.GetWuLiaoList(null, null);
+                    break;
+                case DataTableText.ProductSByCustomer:
+                    objItems = ProductS.GetList(null, new int[] { 0, 1, 3, 4 }, null, false);
+                    break;
+                case DataTableText.ProductSSetmeal:
+                    objItems = ProductS.GetWuLiaoList(null, true);
+                    break;
+                case DataTableText.ProductSBySupplier:
+                    objItems = ProductS.GetList(null, new int[] { 0, 2 }, null, false);
+                    break;
+                case DataTableText.ProductSOnlyQCOrder:
+                    objItems = ProductS.GetWuLiaoList(null, false);
+                    break;
+                case DataTableText.SupplierS:
+                    objItems = CorS.GetList(null, new int[] { 0 }, new Int32[] { 1, 2 });
+                    break;
+                case DataTableText.CustomerS:
+                    objItems = CorS.GetList(null, new int[] { 0 }, new Int32[] { 0, 2 });
+                    break;
+                case DataTableText.VipS:
+                    objItems = CorS.GetVipList();
+                    break;
+                case DataTableText.CorSGroupS:
+                case DataTableText.ProductGroupS:
+                case DataTableText.ITGroup:
+                    objItems = GroupS.GetList((GroupS.EnumFlag)Enum.Parse(typeof(GroupS.EnumFlag), selectedMenu.TableText.ToString()), GroupS.EnumEnable.普通);
+                    break;
+                case DataTableText.VipGroupS:
+                case DataTableText.LinkManS:
+                case DataTableText.ProductTypeS:
+                case DataTableText.InspectionStandardS:
+                case DataTableText.CheckResultS:
+                case DataTableText.ProductUnitS:
+                case DataTableText.ProductBrandS:
+                case DataTableText.MeiYeMoney:
+                case DataTableText.DiaoDianMoney:
+                case DataTableText.PCMoney:
+                case DataTableText.ITName:
+                case DataTableText.Schedule_ProjectS:
+                case DataTableText.WeiBaoName:
+                case DataTableText.CaiWuS:
+                case DataTableText.CityS:
+                case DataTableText.LowServiceS:
+                case DataTableText.MiddleServiceS:
+                case DataTableText.HightServiceS:
+                case DataTableText.BankS:
+                case DataTableText.PayItemS:
+                case DataTableText.AccountS:
+                    objItems = UniqueS.GetList((UniqueS.EnumFlag)Enum.Parse(typeof(UniqueS.EnumFlag), selectedMenu.TableText.ToString()), UniqueS.EnumEnable.普通);
+                    break;
+                case DataTableText.PurchaseOrderListS:
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.有效 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已审核, PurchaseOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.PurchaseOrderSFromOrderS:
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.未进货 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.PurchaseOrderS:
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.进货中 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.SalesOrderSFromOrderS:
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.有效 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已审核, SalesOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.SalesOrderListS:
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.待提货 }, null);
+                    break;
+                case DataTableText.SalesOrderS:
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.待出库 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.SalesOrderSForCreate:
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.已出库 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已复核 });
+                    break;
+                case DataTableText.ServiceSUnCheckd:
+                    objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
+                    break;
+                case DataTableText.ServiceSChecking:
+                    objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
+                    break;
+                case DataTableText.ServiceSWaitSend:
+                    objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
+                    break;
+                case DataTableText.ServiceSCheckeding:
+                    objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
+                    break;
+                case DataTableText.WeiBaoS:
+                    objItems = WeiBaoS.GetList(WeiBaoS.EnumFlag.维护中);
+                    break;
+                case DataTableText.RepairS:
+                case DataTableText.RepairSs:
+                case DataTableText.RepairSw:
+                case DataTableText.RepairSb:
+                    objItems = RepairS.GetList(null, null, new RepairS.EnumEnable[] { (RepairS.EnumEnable)Enum.Parse(typeof(RepairS.EnumEnable), selectedMenu.TableText.ToString()) });
+                    break;
+                default:
+                    break;
+            }
+            #endregion
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint == 0)
+                this.uCPagePanel1.Dispatcher.Invoke((Action)(() => this.uCPagePanel1.LoadData(GetGroupItems(), objItems)));
+            else
+            {
+                var objs = new ArrayList(this.uCPagePanel1.Items);
+                objs.AddRange(objItems);
+                this.uCPagePanel1.Dispatcher.Invoke((Action)(() => this.uCPagePanel1.LoadData(null, objs)));
+            }
+        }
+        private IList<ELLADOR.Data.Table.GroupS> GetGroupItems()
+        {
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint != 0)
+                return null;
+
+            IList<ELLADOR.Data.Table.GroupS> group = null;
+            switch (selectedMenu.TableText)
+            {
+                case DataTableText.CorSGroupS:
+                case DataTableText.SupplierS:
+                case DataTableText.CustomerS:
+                case DataTableText.VipS:
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.客户, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    break;
+                case DataTableText.ProductGroupS:
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    break;
+                case DataTableText.ITGroup:
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.设备, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    break;
+                case DataTableText.ProductS:
+                case DataTableText.ProductSForOrderS:
+                case DataTableText.ProductSBySupplier:
+                case DataTableText.ProductSOnlyQCOrder:
+                case DataTableText.ProductSByCustomer:
+                case DataTableText.ProductSSetmeal:
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    break;
+                default:
+                    break;
+            }
+            return group;
+        }
+
+        IList GetMessageS()
+        {
+            if (selectedMenu == null || selectedMenu.TableText != DataTableText.MessageS)
+                return null;
+            ObservableCollection<MessageS> allMessageS = ELLADOR.Data.Table.MessageS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);  // 读取系统消息表
+
+            if (sysConfig.UseAfterSaleServiceS)
+            {
+                var y = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.完成 });
+                double d;
+                foreach (var x in y)
+                {
+                    var z = WeiBaoS.WeiBaoFlag(x.CorSId);
+                    if (z != null)
+                    {
+                        d = z.DoubleValue;
+                        x._WeiBaoFlag = z.Name;
+                    }
+                    else
+                        d = sysConfig.RequestTime;
+                    if (x.BaoXiuDateTime.AddHours(d) < DateTime.Now)
+                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.BaoXiuDateTime, Name = x._CorSName + " 售后超期未派单" });
+                }
+
+                if (sysConfig.WeiBaoAlertDay != 0)
+                    foreach (var x in WeiBaoS.GetListWhereWillEnd(WeiBaoS.EnumFlag.维护中, sysConfig.WeiBaoAlertDay))
+                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.EndDateTime, Name = x._CorSName + " 维保即将到期" });
+            }
+            if (sysConfig.UsePayS)
+            {
+
+                PayS nos = new PayS();
+                nos.GetList(true, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未付款" }));
+                nos.GetList(false, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未收款" }));
+            }
+            return allMessageS;
+        }
+
+
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using DrateNo.Utility;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using DrateNo.Utility.Configuration;
+
+namespace POS.Templete.WuJinTemplete
+{
+    /// <summary>
+    /// Interaction logic for PageLogin.xaml
+    /// </summary>
+    public partial class PageLogin : Page, ILoginTemplete
+    {
+        private dLoginToSaleEvent db;
+        public event dLoginToSaleEvent Logined
+        {
+            add
+            {
+                dLoginToSaleEvent di;
+                dLoginToSaleEvent temp = db;
+                do
+                {
+                    di = temp;
+                    dLoginToSaleEvent s = (dLoginToSaleEvent)Delegate.Combine(di, value);
+                    temp = System.Threading.Interlocked.CompareExchange(ref db, s, di);
+                } while (temp != di);
+            }
+            remove
+            {
+                dLoginToSaleEvent di;
+                dLoginToSaleEvent temp = db;
+                do
+                {
+                    di = temp;
+                    dLoginToSaleEvent s = (dLoginToSaleEvent)Delegate.Remove(di, value);
+                    temp = System.Threading.Interlocked.CompareExchange(ref db, s, di);
+                } while (temp != di);
+            }
+        }
+        #region 初始化
+        public PageLogin()
+        {
+            InitializeComponent();
+            InitVar();
+            InitEvent();
+            InitUI();
+        }
+
+        /// <summary>
+        /// 初始化变量
+        /// </summary>
+        private void InitVar()
+        {
+            comboBoxName.DisplayMemberPath = "_LoginName";
+            comboBoxName.SelectedValuePath = "Password";
+            comboBoxName.ItemsSource = ELLADOR.Data.Table.UserS.GetLoginUserForPos(App.Pos.PosNO);
+            comboBoxName.Text = DrateNoConfig.AppConfig.LastPosName;
+            textBoxPwd.Focus();
+        }
+
+        /// <summary>
+        /// 初始化界面样式
+        /// </summary>
+        private void InitUI()
+        {
+            this.Background = App.BackgroundBrush;
+            this.Foreground = App.ForegroundBrush;
+            androidPassword1.GridBackgroundBrush = this.Background;
+            foreach (UIElement element in this.mainGrid.Children)
+            {
+                ContentControl control = element as ContentControl;
+                if (control != null)
+                {
+                    control.Background = App.BackgroundBrush;
+                    control.Foreground = App.ForegroundBrush;
+                }
+            }
+
+        }
+        #endregion
+
+        #region 事件
+        private void InitEvent()
+        {
+            buttonLogin.Click += (ss, ee) => Login(EnumMode.零售模式);
+            androidPassword1.InputCompleted += (ss, ee) => InputPassword();
+        }
+
+        private void InputPassword()
+        {
+            textBoxPwd.Password = androidPassword1.Password;
+            Login(EnumMode.零售模式);
+        }
+        #endregion
+
+        #region 登陆方法
+
+        /// <summary>
+        /// 登陆方法
+        /// </summary>
+        private void Login(EnumMode mode)
+        {
+            if (string.IsNullOrEmpty(comboBoxName.Text))
+            {
+                MessageWindow.Show("请选择用户");
+                return;
+            }
+            if ((string)comboBoxName.SelectedValue != textBoxPwd.Password)
+            {
+                MessageWindow.Show("用户名或密码错误");
+                textBoxPwd.Clear();
+                textBoxPwd.Focus();
+                return;
+            }
+            if (checkBoxPwd.IsChecked.Value)
+            {
+                checkBoxPwd.IsChecked = false;
+                ChangePwdWindow window = new ChangePwdWindow();
+                window.Init((UserS)comboBoxName.SelectedItem);
+                window.ShowDialog();
+            }
+
+            DrateNoConfig.AppConfig.LastPosName = comboBoxName.Text;
+            textBoxPwd.Clear();
+            if (db != null)
+                db((UserS)comboBoxName.SelectedItem, mode);
+        }
+        #endregion
+    }
+}

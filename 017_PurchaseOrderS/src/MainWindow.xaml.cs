@@ -1,0 +1,406 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
+using CorS;
+using DrateNo.Utility;
+using DrateNo.Utility.Configuration;
+using DrateNo.Utility.Print;
+using ELLADOR.Data.Interface;
+using ELLADOR.Data.Table;
+using ProductS;
+using StoreS;
+using UniqueS;
+
+namespace PurchaseOrderS
+{
+    using PurchaseOrderS = ELLADOR.Data.Table.PurchaseOrderS;
+
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        #region 成员变量
+        /// <summary>
+        /// Replaced wholesale when browsing, creating or copying; every handler reads this field,
+        /// so it must never be null after Init.
+        /// </summary>
+        private PurchaseOrderS order = null; //要操作的单据
+        /// <summary>
+        /// Key under which the product list's column layout is stored per user; InitVar switches it
+        /// for 采退订单, so InitVar must run before the list is initialised with it.
+        /// </summary>
+        private DataTableText tableText = DataTableText.采购订单商品; //用于保存表格控件的名字
+        #endregion
+
+        #region 对外方法Init
+        public MainWindow()
+        {
+            InitializeComponent();
+            InitEvent();
+        }
+
+        //初始化　
+        public void Init(PurchaseOrderS.EnumFlag flag, PurchaseOrderS obj)
+        {
+            this.buttonCopyXJ.IsEnabled = false;
+            // A null obj starts a fresh order of the given type; otherwise the passed order is
+            // shown as is.
+            this.order = obj == null ? new PurchaseOrderS(flag) : obj;
+            this.InitVar();//初始化变量，判断是哪类订单
+            this.productSListInfoObject.Init(DrateNoConfig.UserConfig.GetUserUIparams(this.tableText));//初始化商品列表控件
+            this.productSListInfoObject.ShowAverage = false;//初始化在列表上是否显示平均成本的信息
+            this.corSelect1.Init(false);//初始化供应商选择控件
+            this.userSelect1.Init(UserS.EnumFlag.销售员_采购员);//初始化员工选择控件
+            this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票);
+            // Runs last because it assigns selected ids to the selector controls, which are
+            // initialised in the lines above.
+            this.InitOrder();
+        }
+        #endregion
+
+        #region Init成员方法
+        //先于InitOrder调用，初始化跟订单类型有关的变量
+        void InitVar()
+        {
+            // Only adjusts controls for the type; it never resets the ones it changes, so copying
+            // into another type can leave a previous type's settings in place.
+            switch (order.Flag)
+            {
+                case PurchaseOrderS.EnumFlag.采购订单:
+                    this.buttonNew.Content = "采购单（新）";
+                    break;
+                case PurchaseOrderS.EnumFlag.采购退货单:
+                    this.labelDate.Content = "退货日期";
+                    this.productSListInfoObject.Foreground = Brushes.Red;
+                    this.buttonNew.Content = "退货单（新）";
+                    this.uCUniqueSInvoice.IsEnabled = false;
+                    this.doubleUpDownAdvance.IsEnabled = false;
+                    break;
+                case PurchaseOrderS.EnumFlag.采退订单:
+                    tableText = DataTableText.采退订单;
+                    this.expanderNew.IsEnabled = false;
+                    break;
+                default:
+                    break;
+            }
+
+            string str = order.Flag.ToString();
+            this.Title = str;
+            this.labelTitle.Content = str;
+        }
+
+        void InitOrder()
+        {
+            Debug.Assert(order != null);
+            // True means the order is locked: audited (审核过) or voided (作废单) orders can no longer
+            // be edited, saved, audited or voided.
+            bool enable = order.Enable == PurchaseOrderS.EnumEnable.审核过 || order.Enable == PurchaseOrderS.EnumEnable.作废单;
+            this.dateTimeUpDownKaiDan.IsReadOnly = enable;
+            this.dateTimeUpDownDaoHuo.IsReadOnly = enable;
+            this.corSelect1.IsEnabled = !enable;
+            this.userSelect1.IsReadOnly = enable;
+            this.textBoxNote.IsReadOnly = enable;
+            this.uCStoreS1.IsEnabled = !enable;
+            this.checkBoxDefault.IsEnabled = !enable;
+            this.buttonZuoFei.IsEnabled = !enable;
+            this.buttonSave.IsEnabled = !enable;
+            this.buttonShenHe.IsEnabled = !enable;
+            this.uCUniqueSInvoice.IsEnabled = !enable;
+            // Advance payment is editable only on 采购订单, and only while unlocked; every other type
+            // keeps it disabled.
+            if (order.Flag == PurchaseOrderS.EnumFlag.采购订单)
+                this.doubleUpDownAdvance.IsEnabled = !enable;
+            else
+                this.doubleUpDownAdvance.IsEnabled = false;
+
+            //以下显示订单信息
+            this.dateTimeUpDownKaiDan.Value = this.order.OrderDateTime;
+            this.dateTimeUpDownDaoHuo.Value = this.order.ArrivalDateTime;
+            this.label1OrderNo.Content = this.order.OrderNO;
+            this.corSelect1.SelectedObjectId = this.order.CorSId;
+            this.userSelect1.SelectedValue = order.OperatorerSId;
+            this.uCStoreS1.SelectedObjectId = this.order.StoreSId;
+            this.textBoxStoreAddress.Text = this.order.Address;
+            this.textBoxNote.Text = order.Note;
+            this.uCUniqueSInvoice.SelectedObjectId = this.order.InvoiceType;
+            this.doubleUpDownAdvance.Value = this.order.Advance;
+            this.productSListInfoObject.ItemsSource = this.order.ProductSList;
+
+            // Reset first so a previously loaded locked order does not leave the list read-only
+            // for a new one.
+            this.productSListInfoObject.IsReadOnly = false;
+            if (order.Flag == PurchaseOrderS.EnumFlag.采购退货单)
+                this.productSListInfoObject.MustHasStoreS = true;//退货单的商品必须指定仓库
+            else
+                this.productSListInfoObject.MustHasStoreS = false;
+
+            this.productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.有库存的商品;
+            // Id -1 marks an order not yet in the database; it shows no status text and stays
+            // editable.
+            if (order.Id == -1)
+                this.productSListInfoObject.EnableText = string.Empty;
+            else
+                switch (order.Enable)
+                {
+                    // Any stored order in one of these states makes the product lines read-only,
+                    // even 未审核, while header fields still follow the audited/voided rule above.
+                    case PurchaseOrderS.EnumEnable.未审核:
+                    case PurchaseOrderS.EnumEnable.审核过:
+                    case PurchaseOrderS.EnumEnable.作废单:
+                    case PurchaseOrderS.EnumEnable.读取:
+                        this.productSListInfoObject.EnableText = order.Enable.ToString();
+                        this.productSListInfoObject.IsReadOnly = true;
+                        break;
+                    default:
+                        this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : order.Enable.ToString();
+                        break;
+                }
+        }
+        #endregion
+
+        #region 事件
+        void InitEvent()
+        {
+            this.uCStoreS1.SelectedObjectEvent += (ELLADOR.Data.Table.StoreS ee) =>
+                this.ChangedStoreS(ee);
+
+            // Cancelling the save prompt keeps the window open.
+            this.Closing += (ss, ee) =>
+                ee.Cancel = !this.DataSaveOrCancel();
+
+            // The supplier is written to the order immediately, unlike the other header fields
+            // which are copied in OrderSave.
+            this.corSelect1.CorSChanged += (ee) =>
+                this.order.CorSId = this.corSelect1.SelectedObjectId;
+
+            this.buttonPre.Click += (ss, ee) =>
+                this.OrderPre();
+
+            this.buttonNext.Click += (ss, ee) =>
+                this.OrderNext();
+
+            this.doubleUpDownDefault.ValueChanged += (ss, ee) =>
+                this.ChangeQuantity();
+
+            this.checkBoxDefault.Checked += (ss, ee) =>
+                this.ChangeQuantity();
+
+            this.buttonZuoFei.Click += (ss, ee) =>
+                this.OrderZuoFei();
+
+            this.buttonSave.Click += (ss, ee) =>
+                this.OrderSave();
+
+            this.buttonShenHe.Click += (ss, ee) =>
+                this.OrderShenHe();
+
+            this.buttonPrint.Click += (ss, ee) =>
+                PrintForm.ShowPrint(this.order, DataTableText.采购订单, "采购\\采购订单.frx");
+
+            this.buttonNew.Click += (ss, ee) =>
+            {
+                this.OrderNew();
+                this.expanderNew.IsExpanded = false;
+            };
+
+            this.buttonCopyXJ.Click += (ss, ee) =>
+            {
+                // Only saved orders can be copied; a new unsaved order is left untouched.
+                if (order.Id == -1) return;
+                // The clone replaces the current order, so the original is no longer referenced by
+                // this window.
+                order = (PurchaseOrderS)order.CloneObject(PurchaseOrderS.EnumFlag.销售订单);
+                this.OrderCopy();
+            };
+
+            this.buttonCopyPF.Click += (ss, ee) =>
+            {
+                if (order.Id == -1) return;
+                order = (PurchaseOrderS)order.CloneObject(PurchaseOrderS.EnumFlag.采购订单);
+                this.OrderCopy();
+            };
+
+            this.buttonCopyTH.Click += (ss, ee) =>
+            {
+                if (order.Id == -1) return;
+                order = (PurchaseOrderS)order.CloneObject(PurchaseOrderS.EnumFlag.采购退货单);
+                this.OrderCopy();
+            };
+            this.expanderNew.MouseLeave += (ss, ee) => this.expanderNew.IsExpanded = false;
+        }
+
+        void ChangedStoreS(ELLADOR.Data.Table.StoreS ee)
+        {
+            if (order.Flag == PurchaseOrderS.EnumFlag.采购退货单)
+                this.productSListInfoObject.StoreS = ee;
+            // Selecting a store overwrites any address typed by hand.
+            this.textBoxStoreAddress.Text = ee.Address;
+        }
+
+        //如果要统一调整全部商品的数量则用到这个方法
+        void ChangeQuantity()
+        {
+            // Applies only while the checkbox is ticked; unticking does not restore earlier
+            // quantities.
+            if (this.checkBoxDefault.IsChecked == true && this.doubleUpDownDefault.Value.HasValue)
+                this.productSListInfoObject.ResetAllProductQuantity(
+                        this.doubleUpDownDefault.Value.Value);
+        }
+
+        //上一订单
+        void OrderPre()
+        {
+            // Browsing is limited to orders of the same type as the current one.
+            PurchaseOrderS temp = PurchaseOrderS.GetPreObject(order.Id, order.Flag);
+            if (temp == null)
+                MessageWindow.Show("没有上一条记录了");
+            else
+            {
+                this.order = temp;
+                this.InitOrder();
+            }
+        }
+
+        //下一订单
+        void OrderNext()
+        {
+            PurchaseOrderS temp = PurchaseOrderS.GetNextObject(order.Id, order.Flag);
+            if (temp == null)
+                MessageWindow.Show("没有下一条记录了");
+            else
+            {
+                this.order = temp;
+                this.InitOrder();
+            }
+        }
+
+        //新订单
+        void OrderNew()
+        {
+            if (this.DataSaveOrCancel())
+            {
+                // Keeps the current type, so a copied order's type carries into the next new
+                // order.
+                this.order = new PurchaseOrderS(order.Flag);
+                this.InitOrder();
+            }
+        }
+
+        void OrderZuoFei()
+        {
+            if (this.order.Id == -1) return;
+
+            if (MessageWindow.Show("", "确定要作废此单据吗?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            {
+                DataTableS.EnumDatabaseStatus state = this.order.ZuoFei();
+                MessageWindow.Show(state.ToString());
+                // After a successful void the window moves to a fresh order, which may first
+                // prompt to save.
+                if (state == DataTableS.EnumDatabaseStatus.操作成功) this.OrderNew();
+            }
+        }
+
+        void OrderSave()
+        {
+            // Value.Value throws if a date picker has been cleared, so both dates must be set
+            // before saving.
+            this.order.OrderDateTime = this.dateTimeUpDownKaiDan.Value.Value;
+            this.order.ArrivalDateTime = this.dateTimeUpDownDaoHuo.Value.Value;
+            this.order.OperatorerSId = this.userSelect1.SelectedObjectId;
+            this.order.StoreSId = this.uCStoreS1.SelectedObjectId;
+            this.order.Address = this.textBoxStoreAddress.Text;
+            this.order.Note = this.textBoxNote.Text;
+            // Same for the advance: a cleared box throws here.
+            this.order.Advance = this.doubleUpDownAdvance.Value.Value;
+            this.order.InvoiceType = this.uCUniqueSInvoice.SelectedObjectId;
+
+            DataTableS.EnumDatabaseStatus state;
+
+            // Id -1 selects insert; any other id updates the stored record.
+            if (this.order.Id == -1)
+            {
+                state = this.order.Insert();
+            }
+            else
+            {
+                state = this.order.Update();
+            }
+
+            // Reloading after success picks up the order number and state the save assigned, which
+            // locks the list read-only.
+            if (state == DataTableS.EnumDatabaseStatus.操作成功)
+                this.InitOrder();
+            else
+                MessageWindow.Show(state.ToString());
+
+            //保存后再调用这个方法，列表控件属性才更新
+            this.productSListInfoObject.CalcQuantityAndMoneyOnBottom();
+        }
+
+        void OrderShenHe()
+        {
+            if (order.Id == -1)
+            {
+                MessageWindow.Show("请先保存单据");
+                return;
+            }
+            // The logged-in user is recorded as auditor before the audit call.
+            this.order.AuditorUserSId = UserS.LoginUser.Id;
+            DataTableS.EnumDatabaseStatus state = this.order.ShenHe();
+            if (state == DataTableS.EnumDatabaseStatus.操作成功)
+                this.InitOrder();
+            else
+                MessageWindow.Show(state.ToString());
+        }
+
+        bool DataSaveOrCancel()
+        {
+            // Only asks when the order has no number yet (unsaved) and has product lines; an empty
+            // new order closes silently.
+            if (string.IsNullOrEmpty(this.label1OrderNo.Content.ToString()) && this.productSListInfoObject.HasItems)
+            {
+                switch (MessageBox.Show("是否保存单据?", "",
+                    MessageBoxButton.YesNoCancel))
+                {
+                    case MessageBoxResult.Yes:
+                        // A failed save still returns true, so the window closes or moves on after
+                        // showing the error.
+                        this.OrderSave();
+                        break;
+                    case MessageBoxResult.No:
+                        break;
+                    case MessageBoxResult.Cancel:
+                        return false;
+                    default:
+                        break;
+                }
+            }
+            return true;
+        }
+
+        void OrderCopy()
+        {
+            // Called before resetting the order so the title and type-dependent controls match the
+            // cloned type.
+            this.InitVar();
+            // Marked as new with Id -1 so the next save inserts a separate record instead of
+            // updating the source.
+            this.order.Enable = PurchaseOrderS.EnumEnable.新增;
+            this.order.Id = -1;
+            this.InitOrder();
+            // Cleared after InitOrder, which would otherwise show the source order's number; an
+            // empty number is what DataSaveOrCancel treats as unsaved.
+            this.label1OrderNo.Content = "";
+            // The copy gets today's dates rather than the source order's dates.
+            this.dateTimeUpDownKaiDan.Value = DateTime.Now;
+            this.dateTimeUpDownDaoHuo.Value = DateTime.Now;
+            this.expanderNew.IsExpanded = false;
+        }
+        #endregion
+
+    }
+}

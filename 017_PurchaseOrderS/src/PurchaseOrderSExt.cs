@@ -1,0 +1,70 @@
+using System.Diagnostics;
+
+using DrateNo.Plugins;
+using DrateNo.Utility;
+using ELLADOR.Data.Table;
+
+namespace PurchaseOrderS
+{
+    internal class PurchaseOrderSExt : Plugin
+    {
+        /// <summary>
+        /// The auto-replenishment window opens modally, so Initialize returns only after it closes.
+        /// The other tables open MainWindow modeless, owned by the host's work area.
+        /// </summary>
+        public override bool Initialize(IPluginHost host)
+        {
+            Debug.Assert(host != null);
+
+            if (host == null)
+                return false;
+
+            this.ihost = host;
+            // Order is the default flag; any table text not matched below keeps it.
+            ELLADOR.Data.Table.PurchaseOrderS.EnumFlag flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Order;
+
+            if (base.TableText == DataTableText.AutoPurchaseOrder)
+            {
+                letPO = new AutoPurchaseOrderS();
+                letPO.Init(host);
+                letPO.ShowDialog();
+            }
+            else
+            {
+                window = new MainWindow();
+
+                switch (base.TableText)
+                {
+                    case DataTableText.NormalPurchaseOrder:
+                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Normal;
+                        break;
+                    case DataTableText.ReturnPurchaseOrder:
+                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Return;
+                        break;
+                }
+
+                window.Init(flag, base.DataTable as ELLADOR.Data.Table.PurchaseOrderS);
+                window.Owner = host.WorkAreaWindow;
+                window.Show();
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Closes whichever window this plugin opened.
+        /// </summary>
+        public override void Terminate()
+        {
+            if (this.window != null)
+                this.window.Close();
+
+            if (this.letPO != null)
+                this.letPO.Close();
+        }
+
+        private DrateNo.Plugins.IPluginHost ihost = null;
+        private MainWindow window = null;
+        private AutoPurchaseOrderS letPO = null;
+    }
+}

@@ -1,0 +1,190 @@
+using DrateNo.Utility;
+using DrateNo.Utility.UC;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using ProductS.GetProductS;
+using ReportS.UC;
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace ReportS
+{
+	public class 商品质保期查询 : Window, IComponentConnector
+	{
+		private long[] productS = null;
+
+		internal UCDateTime uCDateTime1;
+
+		internal UCdataGrid uCdataGrid1;
+
+		internal Button buttonSearch;
+
+		internal Label label2;
+
+		internal Xceed.Wpf.Toolkit.CheckComboBox checkComboBoxCorS;
+
+		internal Button buttonProductS;
+
+		private bool _contentLoaded;
+
+		public 商品质保期查询()
+		{
+			InitializeComponent();
+			InitVar();
+			InitEvent();
+		}
+
+		public void InitVar()
+		{
+			this.checkComboBoxCorS.DisplayMemberPath = "Name";
+			this.checkComboBoxCorS.ValueMemberPath = "Id";
+			this.checkComboBoxCorS.ItemsSource = MainWindow.allCorS;
+		}
+
+		private void InitEvent()
+		{
+			this.buttonProductS.Click += delegate(object ss, RoutedEventArgs ee)
+			{
+				this.productS = MainWindow.GetProductSId(EnumProductS.销售商品);
+			};
+			this.buttonSearch.Click += delegate(object ss, RoutedEventArgs ee)
+			{
+				this.FillData();
+			};
+		}
+
+		private void FillData()
+		{
+			DateTime? startTime = new DateTime?(uCDateTime1.StartDateTime);
+			DateTime? endTime = new DateTime?(uCDateTime1.EndDateTime);
+			IEnumerable<SalesOrderS> enumerable = from SalesOrderS f
+				in SalesOrderS.GetList(startTime, endTime, new SalesOrderS.EnumFlag[]
+				{
+					SalesOrderS.EnumFlag.禁用,
+					SalesOrderS.EnumFlag.已销售
+				}, new SalesOrderS.EnumEnable[]
+				{
+					SalesOrderS.EnumEnable.销售
+				})
+			where f.BaoXiu > 0
+			select f;
+			List<TempClass> list = new List<TempClass>();
+			foreach (SalesOrderS item in enumerable)
+			{
+				int p = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
+				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList)
+				{
+					TempClass TempClass = new TempClass();
+					TempClass._ProductSName = productS.Name;
+					TempClass._CorSName = item._CorSName;
+					TempClass._CorSTel = item._CorSTel;
+					TempClass._OrderDateTime = item.OrderDateTime;
+					TempClass._OrderNO = item.OrderNO;
+					TempClass._OperatorerSName = item._OperatorerSName;
+					TempClass._UserSName = item._UserSName;
+					TempClass._Quantity = productS._TempQuantity;
+					TempClass._TempPrice = productS._TempPrice;
+					TempClass._BaoXiu = item.BaoXiu;
+					if (p < 0)
+					{
+						TempClass._BaoXiuBe = (double)(-(double)p);
+						TempClass._BaoXiuOver = 0;
+						list.Add(TempClass);
+					}
+					else
+					{
+						TempClass._BaoXiuBe = 0;
+						TempClass._BaoXiuOver = (double)p;
+						list.Add(TempClass);
+					}
+				}
+			}
+			uCdataGrid1.Init(DataTableText.商品质保期查询, list, false, new CharProperty[0]);
+		}
+
+		[DebuggerNonUserCode]
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		public void InitializeComponent()
+		{
+			if (this._contentLoaded)
+			{
+				return;
+			}
+			this._contentLoaded = true;
+			Uri resourceLocator = new Uri("/ReportS;component/售后/商品质保期查询.xaml", UriKind.Relative);
+			System.Windows.Application.LoadComponent(this, resourceLocator);
+		}
+
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		[DebuggerNonUserCode]
+		internal Delegate _CreateDelegate(Type delegateType, string handler)
+		{
+			return Delegate.CreateDelegate(delegateType, this, handler);
+		}
+
+		[DebuggerNonUserCode]
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		void IComponentConnector.Connect(int connectionId, object target)
+		{
+			switch (connectionId)
+			{
+			case 1:
+				this.uCDateTime1 = (UCDateTime)target;
+				break;
+			case 2:
+				this.uCdataGrid1 = (UCdataGrid)target;
+				break;
+			case 3:
+				this.buttonSearch = (Button)target;
+				break;
+			case 4:
+				this.label2 = (Label)target;
+				break;
+			case 5:
+				this.checkComboBoxCorS = (Xceed.Wpf.Toolkit.CheckComboBox)target;
+				break;
+			case 6:
+				this.buttonProductS = (Button)target;
+				break;
+			default:
+				this._contentLoaded = true;
+				break;
+			}
+		}
+
+		private class TempClass
+		{
+			public string _ProductSName { get; set; }
+
+			public string _CorSName { get; set; }
+
+			public string _CorSTel { get; set; }
+
+			public DateTime _OrderDateTime { get; set; }
+
+			public string _OrderNO { get; set; }
+
+			public string _OperatorerSName { get; set; }
+
+			public string _UserSName { get; set; }
+
+			public double _Quantity { get; set; }
+
+			public double _TempPrice { get; set; }
+
+			public double _BaoXiu { get; set; }
+
+			public double _BaoXiuBe { get; set; }
+
+			public double _BaoXiuOver { get; set; }
+		}
+	}
+}

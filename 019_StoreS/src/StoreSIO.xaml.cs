@@ -1,0 +1,262 @@
+using System.Windows; //Window
+using System.Windows.Controls;//Label, Button, TextBox, ComboBox
+
+using System.Configuration;
+using System.Diagnostics;
+using System;
+using DrateNo.Utility;
+
+using DrateNo.Utility.Configuration;//UserConfig
+using ProductS.UC;
+using ELLADOR.Data.Table;
+using ELLADOR.Data.Interface;
+using StoreS.UC;
+using DrateNo.Utility.UC;
+using CorS;
+
+namespace StoreS
+{
+    public partial class StoreSIO : Window
+    {
+        DataTableText tableText;
+        StoreOrderS order = null;
+        public StoreSIO(DrateNo.Plugins.IPluginHost host)
+        {
+            InitializeComponent();
+            System.Diagnostics.Debug.Assert(host!=null);          
+        }
+
+
+        //整体初始化
+        public void Init(StoreOrderS obj, DataTableText tableText)
+        {
+            order = obj;
+            // Set before InitOrder, which branches on tableText.
+            this.tableText = tableText;//必须放于此
+
+            labelTitle.Content = Title = tableText.ToString();   
+
+            // The user picker lists only users with the 开启 flag.
+            userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.开启 });
+            productSListInfoObject.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.销售单UI));
+
+            InitOrder();
+            InitEvent();
+            // Users below 删除 authority do not see the delete button.
+            if (UserS.LoginUser.GetAuthority(tableText) < UserS.EnumAuthority.删除)
+                buttonDelete.Visibility = System.Windows.Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// 加载数据
+        /// </summary>
+        private void InitOrder()
+        {
+            switch (tableText)
+            {
+                case DataTableText.采购单:
+                    // A missing order is replaced by a new one of the matching flag, so the code
+                    // below never sees null.
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购单);
+                    InitOrder2();
+                    break;
+                case DataTableText.采购退货单:
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
+                    InitOrder2();
+                    break;
+                case DataTableText.销售单:
+                case DataTableText.销售退货单:
+                case DataTableText.物流单:
+                case DataTableText.加工单:
+                    // Sales, logistics and processing orders fall back to a new 采购退货单-flagged
+                    // order when none is given.
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
+                    InitOrder1();
+                    break;              
+                default: break;
+            }
+            textBoxStoreAddress.Text = order.Address;
+            // Only Normal orders can be saved or deleted; printing is allowed only once save is
+            // disabled.
+            buttonSave.IsEnabled = (order.Enable == StoreOrderS.EnumEnable.Normal);
+            buttonDelete.IsEnabled = buttonSave.IsEnabled;
+        }
+
+        private void InitOrder2()
+        {
+            // A deleted order is shown read-only.
+            if (order.Enable == StoreOrderS.EnumEnable.Deleted)
+            { 
+                productSListInfoObject.ShowBodyContexMenu = false;
+                productSListInfoObject.ShowSumMoney = false;
+                productSListInfoObject.IsReadOnly = true;
+                corSelect1.IsEnabled = false;
+                textBoxNoteNO.IsEnabled = false;
+                dateTimeUpDownDaoHuo.IsEnabled = false;
+            }
+            //判断是否采购单
+            if (tableText == DataTableText.采购单)
+            {
+                // Purchase orders list purchasable products and do not require a warehouse per
+                // line; returns list sellable products and do.
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.采购;
+                productSListInfoObject.MustHasStoreS = false;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.采购;
+                corSelect1.Init(false);
+            }
+            else
+            {
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.ALL;
+                productSListInfoObject.MustHasStoreS = true;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.销售;
+                labelDaoHuo.Content = "发货日期:";
+                corSelect1.Init(true);
+            }
+            // Set after corSelect1.Init so the picker has its list before the Id is selected.
+            corSelect1.SelectedObjectId = order.CorSId;
+            label1OrderNo.Content = order.OrderNO;
+            dateTimeUpDownKaiDan.Value = order.OrderDateTime;
+            textBoxNote.Text = order.Note;
+            uCStoreS1.SelectedObjectId = order.StoreSId;
+
+            productSListInfoObject.ItemsSource = order.ProductSList;
+        }
+
+        /// <summary>
+        /// These orders only get posted here, so every field except the note number is locked.
+        /// </summary>
+        private void InitOrder1()
+        {
+            
+            if (order.Flag != StoreOrderS.EnumFlag.采购单)
+            {
+                labelDaoHuo.Content = "发货日期:";
+            }
+            label1OrderNo.Content = order.OrderNO;
+            dateTimeUpDownKaiDan.Value = order.OrderDateTime;
+            dateTimeUpDownDaoHuo.Value = DateTime.Now;
+            textBoxNoteNO.Text = order.NoteNO;
+            textBoxNote.Text = order.Note;
+            if (order.Flag != StoreOrderS.EnumFlag.采购单)
+                corSelect1.Init(false);
+            else
+                corSelect1.Init(false);
+
+            corSelect1.SelectedObjectId = order.CorSId;
+            uCStoreS1.SelectedObjectId = order.StoreSId;
+
+            productSListInfoObject.ItemsSource = order.ProductSList;
+            productSListInfoObject.ShowBodyContexMenu = false;
+            productSListInfoObject.ShowSumMoney = false;
+            productSListInfoObject.IsReadOnly = true;
+
+            corSelect1.IsEnabled = false;
+            dateTimeUpDownDaoHuo.IsEnabled = false;
+            dateTimeUpDownKaiDan.IsEnabled = false;
+            userSelect1.IsEnabled = false;
+        }
+
+
+
+        //加载事件
+        private void InitEvent()
+        {
+            buttonPre.Click += (ss, ee) => OrderPre();
+            buttonNext.Click += (ss, ee) => OrderNext();
+            buttonDelete.Click += (ss, ee) => OrderDelete();
+            buttonSave.Click += (ss, ee) => Save();
+            buttonPrint.Click += (ss, ee) => {
+                // A disabled save button means the order is already posted, which printing
+                // requires.
+                if (buttonSave.IsEnabled)
+                    MessageWindow.Show("单据入账后才可以打印");
+                else
+                    DrateNo.Utility.Print.PrintForm.ShowPrint(order, tableText, @"仓库\仓库出入单.frx");
+            };
+            // Keeps the product list bound to the chosen warehouse.
+            uCStoreS1.SelectedObjectEvent += (ELLADOR.Data.Table.StoreS ss) => productSListInfoObject.StoreS = ss;
+        }
+
+        //保存
+        private void Save()
+        {
+            order.StoreSId = uCStoreS1.SelectedObjectId;
+
+            DataTableS.EnumDatabaseStatus eds;
+            // Orders other than purchases and purchase returns already exist and are only posted;
+            // purchases are inserted first and posted only if the insert succeeded.
+            if (tableText != DataTableText.采购单  && tableText != DataTableText.采购退货单)
+            {
+                order.NoteNO=textBoxNoteNO.Text;
+                eds = order.ShenHe();
+            }
+            else
+            {
+                // Value is nullable; an empty date picker throws here.
+                order.OrderDateTime = dateTimeUpDownKaiDan.Value.Value;
+                order.CorSId = corSelect1.SelectedObjectId;
+
+                //保存 StoreOrderS
+                eds = order.Insert();
+                
+                //入帐
+                if (eds == DataTableS.EnumDatabaseStatus.Success)
+                    eds = order.ShenHe();
+            }
+            MessageBox.Show(eds.ToString ());
+            if (eds != DataTableS.EnumDatabaseStatus.Success) return;
+            buttonSave.IsEnabled = false;
+        }
+
+        /// <summary>
+        /// 显示上一条
+        /// </summary>
+        private void OrderPre()
+        {
+
+            // Paging stays within orders of the same flag; InitOrder reloads every control for the
+            // new order.
+            StoreOrderS ss = StoreOrderS.GetPreObject(order.Id, order.Flag);
+            if (ss == null)
+                MessageWindow.Show("没有上一条记录了");
+            else
+            {
+                order = ss;
+                InitOrder();
+            }
+        }
+
+        /// <summary>
+        /// 显示下一条
+        /// </summary>
+        private void OrderNext()
+        {
+            StoreOrderS ss = StoreOrderS.GetNextObject(order.Id, order.Flag);
+            if (ss == null)
+                MessageWindow.Show("没有下一条记录了");
+            else
+            {
+                order = ss;
+                InitOrder();
+            }
+        }
+
+        /// <summary>
+        /// 删除
+        /// </summary>
+        private void OrderDelete()
+        {
+            var mbr = MessageWindow.Show("", "确定要删除此单据吗", MessageBoxButton.YesNo);
+            if (mbr == MessageBoxResult.Yes)
+            {
+                // 删除 voids the order instead of removing it, and the window closes only on
+                // success.
+                DataTableS.EnumDatabaseStatus eds = order.ZuoFei();
+                if (eds == DataTableS.EnumDatabaseStatus.Success)
+                    this.Close();
+                else
+                    MessageWindow.Show(eds.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,681 @@
+using DrateNo.Plugins;
+using DrateNo.Utility;
+using DrateNo.Utility.Configuration;
+using DrateNo.Utility.IO;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using System;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace SysConfig
+{
+    public partial class MainWindow
+    {
+        private ELLADOR.Data.Table.SysConfig sysConfig = ELLADOR.Data.Table.SysConfig.SysConfigParams;
+
+        /// <summary> 用户组
+        /// </summary>
+        private System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS> groupS
+             = new System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS>(ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, ELLADOR.Data.Table.GroupS.EnumEnable.Normal));
+
+        /// <summary> 当前选择的用户组索引
+        /// </summary>
+        private long selectedGroupIndex = -1;
+
+        public MainWindow()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// 初始化
+        /// </summary>
+        public void Init(System.Collections.IEnumerable plugins)
+        {
+            this.dataGridExtExtension.ItemsSource = plugins;
+
+            var user = UserS.LoginUser;
+            if (user.GetAuthority("数据库配置") < Authority.ReadOnly)
+            {
+                this.tabItemDatabase.Visibility = System.Windows.Visibility.Collapsed;
+                this.tabItemModel.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            else
+            {
+                InitDatabase(true);
+                InitModel(true);
+            }
+
+            if (user.GetAuthority(DataTableText.AppConfig) < Authority.ReadOnly)
+            {
+                this.tabItemSys.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            else
+            {
+                InitAppConfig(true);
+            }
+
+            if (user.GetAuthority("用户配置") < Authority.ReadOnly)
+            {
+                this.tabItemUser.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            else
+            {
+                InitOperatorVar();
+            }
+
+            InitUserVar();
+            InitUserEvent();
+            InitUserConfig(true);
+
+            //用户配置
+            this.tabControlAll.SelectedItem = this.tabItemUI;
+        }
+
+        /// <summary>
+        /// 初始化数据库参数
+        /// </summary>
+        /// <param name="init"></param>
+        private void InitDatabase(bool init)
+        {
+            if (init)
+            {
+                this.integerUpDownDecimalPlaces.Value = sysConfig.DecimalPlaces;
+                this.doubleUpDownScore.Value = sysConfig.ScoreValue;
+                this.integerUpDownSearchDataByUserConfig.Value = (int)sysConfig.GroupDataCount;
+                this.checkBoxAutoAuditor.IsChecked = sysConfig.AutoAuditor;
+                this.checkBoxAutoPost.IsChecked = sysConfig.AutoPost;
+                this.checkBoxAutoMoney.IsChecked = sysConfig.AutoMoney;
+                this.checkBoxProductRow.IsChecked = sysConfig.ProductRow;
+                this.checkBoxPrintAfterSaveOrder.IsChecked = sysConfig.PrintAfterSaveOrder;
+                this.checkBoxCanNotDeleteStoreOrderS.IsChecked = sysConfig.CanNotDeleteStoreOrderS;
+                this.comboBox1OfflineSale.SelectedIndex = (int)sysConfig.PosOfflineMode;
+                this.checkBoxCoupons.IsChecked = sysConfig.MoreCoupons;
+                this.textBoxCompanyAddress.Text = sysConfig.CompanyAddress;
+                this.textBoxCompanyEmail.Text = sysConfig.CompanyEmail;
+                this.textBoxCompanyFax.Text = sysConfig.CompanyFax;
+                this.textBoxCompanyName.Text = sysConfig.CompanyName;
+                this.textBoxCompanyTel.Text = sysConfig.CompanyTel;
+                this.textBoxCompanyWebSite.Text = sysConfig.CompanyWebSite;
+
+                this.comboBoxEditMode.Items.Add(ELLADOR.Data.Table.SysConfig.EnumEditMode.Entry);
+                this.comboBoxEditMode.Items.Add(ELLADOR.Data.Table.SysConfig.EnumEditMode.Model);
+                this.comboBoxEditMode.Items.Add(ELLADOR.Data.Table.SysConfig.EnumEditMode.Power);
+                this.comboBoxEditMode.SelectedIndex = (int)sysConfig.EditMode;
+
+                this.comboBoxJieZhuan.SelectedIndex = (int)sysConfig.JieZhuanMode;
+                this.integerUpDownJieZhuan.Value = (int)sysConfig.JieZhuanRi;
+            }
+            else
+            {
+                sysConfig.DecimalPlaces = this.integerUpDownDecimalPlaces.Value.Value;
+                sysConfig.ScoreValue = this.doubleUpDownScore.Value.Value;
+                sysConfig.GroupDataCount = (uint)this.integerUpDownSearchDataByUserConfig.Value.Value;
+                sysConfig.PosOfflineMode = this.comboBox1OfflineSale.SelectedIndex;
+                sysConfig.AutoAuditor = this.checkBoxAutoAuditor.IsChecked.Value;
+                sysConfig.AutoPost = this.checkBoxAutoPost.IsChecked.Value;
+                sysConfig.AutoMoney = this.checkBoxAutoMoney.IsChecked.Value;
+                sysConfig.ProductRow = this.checkBoxProductRow.IsChecked.Value;
+                sysConfig.PrintAfterSaveOrder = this.checkBoxPrintAfterSaveOrder.IsChecked.Value;
+                sysConfig.CanNotDeleteStoreOrderS = this.checkBoxCanNotDeleteStoreOrderS.IsChecked.Value;
+                sysConfig.MoreCoupons = this.checkBoxCoupons.IsChecked.Value;
+                sysConfig.EditMode = this.comboBoxEditMode.SelectedIndex;
+                sysConfig.CompanyAddress = this.textBoxCompanyAddress.Text;
+                sysConfig.CompanyFax = this.textBoxCompanyFax.Text;
+                sysConfig.CompanyName = this.textBoxCompanyName.Text;
+                sysConfig.CompanyTel = this.textBoxCompanyTel.Text;
+                sysConfig.CompanyWebSite = this.textBoxCompanyWebSite.Text;
+                sysConfig.JieZhuanMode = this.comboBoxJieZhuan.SelectedIndex;
+                sysConfig.JieZhuanRi = this.integerUpDownJieZhuan.Value.Value;
+            }
+        }
+
+        private void InitModel(bool init)
+        {
+            if (init)
+            {
+                this.checkListBoxModel.DisplayMemberPath = "ModelText";
+                this.checkListBoxModel.SelectedMemberPath = "Used";
+                var list = ELLADOR.Data.Table.SysConfig.SysConfigParams.AllModel();
+                this.checkListBoxModel.ItemsSource = list;
+                foreach (ELLADOR.Data.Table.SysConfig.Model item in list)
+                {
+                    SetModel(item, item.Used);
+                }
+
+                this.checkBoxCarS.IsChecked = sysConfig.CarUsePaySShenHe;
+                this.checkBoxLastPurchasePrice.IsChecked = this.sysConfig.LastPurchasePrice;
+                this.checkBoxNegativeSales.IsChecked = this.sysConfig.NegativeSales;
+                this.checkBoxPosShenHe.IsChecked = this.sysConfig.PosShenHe;
+                this.checkBoxLockQuantityWherePandian.IsChecked = this.sysConfig.LockQuantityWherePanDian;
+                this.checkBoxCheckBarcode.IsChecked = this.sysConfig.CheckBarcode;
+
+                this.integerUpDownRequestTime.Value = (int)this.sysConfig.RequestTime;
+                this.doubleUpDownKaoHeFenShu.Value = this.sysConfig.DefaultKaoHeFenShu;
+                this.integerUpDownWeiBaoAlertDay.Value = (int)this.sysConfig.WeiBaoAlertDay;
+                this.checkBoxBaoXiuHasSale.IsChecked = this.sysConfig.FanXiuHasSale;
+
+                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.Normal);
+                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.Return);
+                this.comboBoxMoneyAfterSales.SelectedItem = this.sysConfig.CalcMoneyAfterSaleServiceS;
+
+                this.integerUpDownMoneyAlertDayFu.Value = (int)this.sysConfig.FuKuanAlertDay;
+                this.integerUpDownMoneyAlertDayShou.Value = (int)this.sysConfig.ShouKuanAlertDay;
+
+                this.timePickerStart.Value = DateTime.ParseExact(DrateNoConfig.UserConfig.WorkStart, "HHmmss", null);
+                this.timePickerEnd.Value = DateTime.ParseExact(DrateNoConfig.UserConfig.WorkEnd, "HHmmss", null);
+
+                InitDatabaseParamEvent();
+            }
+            else
+            {
+                this.sysConfig.CarUsePaySShenHe = this.checkBoxCarS.IsChecked.Value;
+                this.sysConfig.LastPurchasePrice = this.checkBoxLastPurchasePrice.IsChecked.Value;
+                this.sysConfig.NegativeSales = this.checkBoxNegativeSales.IsChecked.Value;
+                this.sysConfig.PosShenHe = this.checkBoxPosShenHe.IsChecked.Value;
+                this.sysConfig.LockQuantityWherePanDian = this.checkBoxLockQuantityWherePandian.IsChecked.Value;
+                this.sysConfig.CheckBarcode = this.checkBoxCheckBarcode.IsChecked.Value;
+                this.sysConfig.RequestTime = this.integerUpDownRequestTime.Value.Value;
+
+                this.sysConfig.DefaultKaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value.Value;
+                this.sysConfig.WeiBaoAlertDay = this.integerUpDownWeiBaoAlertDay.Value.Value;
+                this.sysConfig.FanXiuHasSale = this.checkBoxBaoXiuHasSale.IsChecked.Value;
+                this.sysConfig.CalcMoneyAfterSaleServiceS = (ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable)this.comboBoxMoneyAfterSales.SelectedItem;
+
+                this.sysConfig.FuKuanAlertDay = this.integerUpDownMoneyAlertDayFu.Value.Value;
+                this.sysConfig.ShouKuanAlertDay = this.integerUpDownMoneyAlertDayShou.Value.Value;
+
+                DrateNoConfig.UserConfig.WorkStart = this.timePickerStart.Value.Value.ToString("HHmmss");
+                DrateNoConfig.UserConfig.WorkEnd = this.timePickerEnd.Value.Value.ToString("HHmmss");
+            }
+        }
+
+        private void InitDatabaseParamEvent()
+        {
+            this.checkListBoxModel.ItemSelectionChanged += (ss, ee) => SetModel(ee.Item as ELLADOR.Data.Table.SysConfig.Model, ee.IsSelected);
+            this.tabControlAll.SelectionChanged += (ss, e) => this.buttonAuthority.IsEnabled = this.tabControlAll.SelectedItem == this.tabItemUser;
+        }
+
+        private void SetModel(ELLADOR.Data.Table.SysConfig.Model model, bool used)
+        {
+            System.Diagnostics.Debug.Assert(model != null);
+            switch (model.ModelText)
+            {
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Purchase:
+                    this.groupBoxPurchase.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Store:
+                    this.groupBoxStore.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Sales:
+                    this.groupBoxSales.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Pos:
+                    this.groupBoxPos.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.AfterSales:
+                    this.groupBoxAfterSaleService.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.CarS:
+                    this.groupBoxCarS.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Pay:
+                    this.groupBoxPayS.IsEnabled = used;
+                    break;
+                case ELLADOR.Data.Table.SysConfig.EnumModel.WuLiu:
+                    this.groupBoxWuLiu.IsEnabled = used;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 初始化系统参数
+        /// </summary>
+        /// <param name="init"></param>
+        private void InitAppConfig(bool init)
+        {
+            if (init)
+            {
+                var hostEntry = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName());
+                foreach (var item in hostEntry)
+                {
+                    if (item.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                        this.comboBoxIP.Items.Add(item.ToString());
+                }
+                this.comboBoxIP.Text = DrateNoConfig.AppConfig.LocalIP;
+                this.groupBoxDhServer.IsEnabled = UserS.LoginUser.UserNO == "root";
+                this.integerUpDownServerPort.Value = DrateNoConfig.AppConfig.ServerPort;
+                this.integerUpDownReLoadTime.Value = DrateNoConfig.AppConfig.ReloadDataTime;
+                this.checkBoxAutoUpdate.IsChecked = DrateNoConfig.AppConfig.CheckUpdate;
+                this.checkBoxTabTip.IsChecked = DrateNoConfig.AppConfig.AutoLoadTabTip;
+                this.checkBoxAutoRunServer.IsChecked = DrateNoConfig.AppConfig.AutoRunServer;
+                this.integerUpDownDelayTime.Value = DrateNoConfig.AppConfig.DelayTime;
+                this.integerUpDownSearchThreshold.Value = DrateNoConfig.AppConfig.SearchThreshold;
+            }
+            else
+            {
+                DrateNoConfig.AppConfig.LocalIP = this.comboBoxIP.Text;
+                DrateNoConfig.AppConfig.ServerPort = this.integerUpDownServerPort.Value.Value;
+                DrateNoConfig.AppConfig.ReloadDataTime = this.integerUpDownReLoadTime.Value.Value;
+                DrateNoConfig.AppConfig.CheckUpdate = this.checkBoxAutoUpdate.IsChecked.Value;
+                DrateNoConfig.AppConfig.AutoLoadTabTip = this.checkBoxTabTip.IsChecked.Value;
+                DrateNoConfig.AppConfig.AutoRunServer = this.checkBoxAutoRunServer.IsChecked.Value;
+                DrateNoConfig.AppConfig.DelayTime = this.integerUpDownDelayTime.Value.Value;
+                DrateNoConfig.AppConfig.SearchThreshold = this.integerUpDownSearchThreshold.Value.Value;
+            }
+        }
+
+        /// <summary>
+        /// 扩展
+        /// </summary>
+        private void InitExtension()
+        {
+            this.dataGridExtExtension.SelectionChanged += (ss, ee) =>
+                {
+                    if (this.dataGridExtExtension.SelectedItem == null) return;
+                    var item = this.dataGridExtExtension.SelectedItem as PluginInfo;
+                    this.textBlockExtension.Text = item.Description;
+                };
+
+            this.labelExtension.MouseDown += (ss, ee) => System.Diagnostics.Process.Start("http://www.vendor.example/extension/default.html");
+        }
+
+        #region 初始化 用户配置
+        private void InitUserVar()
+        {
+            this.comboBoxScheduleSFlag.ItemsSource = System.Enum.GetNames(typeof(ELLADOR.Data.Table.ScheduleS.EnumFlag));
+            this.comboBoxLanguage.Items.Add("简体中文");
+            var langFiles = System.IO.Directory.GetFiles(DbDefine.langDir, "*.lng", System.IO.SearchOption.TopDirectoryOnly);
+            foreach (var item in langFiles)
+            {
+                this.comboBoxLanguage.Items.Add(System.IO.Path.GetFileName(item));//取文件名
+            }
+        }
+
+        private void InitUserConfig(bool init)
+        {
+            if (init)
+            {
+                this.checkBoxScheduleS.IsChecked = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag;
+                this.checkBoxMessage.IsChecked = DrateNoConfig.UserConfig.ShowMessageWindow;
+                this.integerUpDownAlertTimeByUserConfig.Value = DrateNoConfig.UserConfig.AlertTime;
+                this.checkBoxSynchronousData.IsChecked = DrateNoConfig.UserConfig.SynchronousData;
+                this.textBoxSmtpAddress.Text = DrateNoConfig.UserConfig.EmailSmtp;
+                this.textBoxEmailName.Text = DrateNoConfig.UserConfig.EmailName;
+                this.passwordBoxEmailPwd.Password = DrateNoConfig.UserConfig.EmailPwd;
+                this.checkBoxEmailSsl.IsChecked = DrateNoConfig.UserConfig.EmailSsl;
+                this.integerUpDownPort.Value = DrateNoConfig.UserConfig.EmailPort;
+                this.comboBoxUserProductPrice.SelectedIndex = DrateNoConfig.UserConfig.ProductPrice;
+                this.comboBoxLanguage.SelectedItem = DrateNoConfig.UserConfig.Language;//登录系统语言
+
+                this.colorPickerAlternatingRowBackground.SelectedColor = (Color)ColorConverter.ConvertFromString(DrateNoConfig.AppConfig.BrushString);
+
+                InitExtension();
+            }
+            else
+            {
+                DrateNoConfig.UserConfig.ScheduleSUseImageForFlag = this.checkBoxScheduleS.IsChecked.Value;
+                DrateNoConfig.UserConfig.ShowMessageWindow = this.checkBoxMessage.IsChecked.Value;
+                DrateNoConfig.UserConfig.AlertTime = this.integerUpDownAlertTimeByUserConfig.Value.Value;
+                DrateNoConfig.UserConfig.SynchronousData = this.checkBoxSynchronousData.IsChecked.Value;
+                DrateNoConfig.UserConfig.EmailSmtp = this.textBoxSmtpAddress.Text;
+                DrateNoConfig.UserConfig.EmailName = this.textBoxEmailName.Text;
+                DrateNoConfig.UserConfig.EmailPwd = this.passwordBoxEmailPwd.Password;
+                DrateNoConfig.UserConfig.EmailSsl = this.checkBoxEmailSsl.IsChecked.Value;
+                DrateNoConfig.UserConfig.EmailPort = this.integerUpDownPort.Value.Value;
+                DrateNoConfig.UserConfig.ProductPrice = this.comboBoxUserProductPrice.SelectedIndex;
+
+                if (this.comboBoxLanguage.SelectedItem != null)
+                    DrateNoConfig.UserConfig.Language = this.comboBoxLanguage.SelectedItem.ToString();
+
+                DrateNoConfig.AppConfig.BrushString = this.colorPickerAlternatingRowBackground.SelectedColorText;
+            }
+        }
+
+        private void InitUserEvent()
+        {
+            this.comboBoxScheduleSFlag.SelectionChanged += (ss, ee) => ScheduleSFlagChanged();
+            this.buttonScheduleSImage.Click += (ss, ee) => ScheduleSImageClick();
+            this.buttonSave.Click += (ss, ee) => Save();
+        }
+
+        /// <summary>
+        /// ScheduleS标志更改
+        /// </summary>
+        private void ScheduleSFlagChanged()
+        {
+            switch (this.comboBoxScheduleSFlag.SelectedIndex)
+            {
+                case 0:
+                    this.buttonScheduleSImage.Content = string.IsNullOrEmpty(DrateNoConfig.UserConfig.ScheduleImage0) ? "选择图片" : DrateNoConfig.UserConfig.ScheduleImage0;
+                    break;
+                case 1:
+                    this.buttonScheduleSImage.Content = string.IsNullOrEmpty(DrateNoConfig.UserConfig.ScheduleImage1) ? "选择图片" : DrateNoConfig.UserConfig.ScheduleImage1;
+                    break;
+                case 2:
+                    this.buttonScheduleSImage.Content = string.IsNullOrEmpty(DrateNoConfig.UserConfig.ScheduleImage2) ? "选择图片" : DrateNoConfig.UserConfig.ScheduleImage2;
+                    break;
+                case 3:
+                    this.buttonScheduleSImage.Content = string.IsNullOrEmpty(DrateNoConfig.UserConfig.ScheduleImage3) ? "选择图片" : DrateNoConfig.UserConfig.ScheduleImage3;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// ScheduleS图片按钮
+        /// </summary>
+        private void ScheduleSImageClick()
+        {
+            this.buttonScheduleSImage.Content = FileTools.GetFile(true, ".jpg", ".bmp", ".gif", ".png");
+            switch (this.comboBoxScheduleSFlag.SelectedIndex)
+            {
+                case 0:
+                    DrateNoConfig.UserConfig.ScheduleImage0 = this.buttonScheduleSImage.Content.ToString();
+                    break;
+                case 1:
+                    DrateNoConfig.UserConfig.ScheduleImage1 = this.buttonScheduleSImage.Content.ToString();
+                    break;
+                case 2:
+                    DrateNoConfig.UserConfig.ScheduleImage2 = this.buttonScheduleSImage.Content.ToString();
+                    break;
+                case 3:
+                    DrateNoConfig.UserConfig.ScheduleImage3 = this.buttonScheduleSImage.Content.ToString();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 保存
+        /// </summary>
+        private void Save()
+        {
+            if (UserS.LoginUser.GetAuthority("数据库配置") >= Authority.ReadOnly && (string.IsNullOrEmpty(this.textBoxCompanyEmail.Text) || !this.textBoxCompanyEmail.Text.Contains("@") || !this.textBoxCompanyEmail.Text.Contains(".")))
+            {
+                MessageWindow.Show("电子邮箱不能为空");
+            }
+            else
+            {
+                if (this.textBoxCompanyEmail.Text != this.sysConfig.CompanyEmail || this.textBoxEmailName.Text != DrateNoConfig.UserConfig.EmailName)//用户电子邮箱被更改
+                {
+                    this.sysConfig.CompanyEmail = this.textBoxCompanyEmail.Text;
+                    this.textBoxCompanyEmail.Clear();//清空电子邮箱
+                }
+
+                var login = UserS.LoginUser;
+                if (login.GetAuthority("数据库配置") >= Authority.ReadOnly)
+                {
+                    InitDatabase(false);
+                    InitModel(false);
+
+                    if (ELLADOR.Data.Table.SysConfig.SysConfigParams.PosOfflineMode > 0)
+                        ELLADOR.Data.Table.SysConfig.SysConfigParams.NegativeSales = true;
+
+                    this.sysConfig.Update();
+                }
+
+                if (login.GetAuthority(DataTableText.AppConfig) >= Authority.ReadOnly)
+                {
+                    InitAppConfig(false);
+                    ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, DbDefine.appConfigFile, true);
+                }
+
+                InitUserConfig(false);
+
+                if (string.IsNullOrEmpty(this.textBoxCompanyEmail.Text))
+                {
+                    var util = new ELLADOR.Data.Utility();
+                    Action<string> action = util.SendMail;
+                    action.BeginInvoke(this.textBoxEmailName.Text, null, null);//发送邮件
+                }
+
+                this.Close();
+            }
+        }
+        #endregion
+
+        #region 初始化 用户
+        /* 
+         * 用户组
+         */
+        /// <summary>
+        /// 初始化 菜单
+        /// </summary>
+        private void InitContextMenu()
+        {
+            var cmAdd = new ContextMenu();
+            var miAdd = new MenuItem();
+            miAdd.Header = "新增用户组";
+            miAdd.Click += (ss, ee) => { NewOperatorGroup(); };
+            cmAdd.Items.Add(miAdd);
+            var miEdit = new MenuItem();
+            miEdit.Header = "编辑用户组";
+            miEdit.Click += (ss, ee) => { EditOperatorGroup(); };
+            cmAdd.Items.Add(miEdit);
+            var miDel = new MenuItem();
+            miDel.Header = "删除用户组";
+            miDel.Click += (ss, ee) => { DeleteOperatorGroup(); };
+            cmAdd.Items.Add(miDel);
+            this.listBoxGroup.ContextMenu = cmAdd;
+
+            var cmUser = new ContextMenu();
+            var miAddUser = new MenuItem();
+            miAddUser.Header = "新增用户";
+            miAddUser.Click += (ss, ee) => { NewOperator(); };
+            cmUser.Items.Add(miAddUser);
+            var miEditUser = new MenuItem();
+            miEditUser.Header = "编辑用户";
+            miEditUser.Click += (ss, ee) => { EditOperator(); };
+            cmUser.Items.Add(miEditUser);
+            this.listViewUser.ContextMenu = cmUser;
+        }
+
+        private void InitOperatorVar()
+        {
+            this.listViewUser.DisplayMemberPath = "Name";
+            this.listViewUser.SelectedValuePath = "Id";
+
+            this.listBoxGroup.DisplayMemberPath = "Name";
+            this.listBoxGroup.SelectedValuePath = "Id";
+            this.listBoxGroup.ItemsSource = this.groupS;
+
+            InitContextMenu();
+            InitOperatorEvent();
+        }
+
+        private void InitOperatorEvent()
+        {
+            this.listBoxGroup.SelectionChanged += (ss, ee) => ChangeOperatorGroup();
+            this.listBoxGroup.MouseDoubleClick += (ss, ee) => EditOperatorGroup();
+            this.listViewUser.MouseDoubleClick += (ss, ee) => EditOperator();
+            this.listViewUser.SelectionChanged += (ss, ee) => InitOperatorAuthority();
+            this.buttonAuthority.Click += (ss, ee) => SaveOperatorAuthority();
+        }
+
+        /// <summary>
+        /// 更改选择的用户组
+        /// </summary>
+        private void ChangeOperatorGroup()
+        {
+            if (this.listBoxGroup.SelectedItem != null)
+            {
+                this.selectedGroupIndex = (long)this.listBoxGroup.SelectedValue;
+                this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+            }
+        }
+
+        private void NewOperatorGroup()
+        {
+            var wgroup = new GroupS.MainWindow();
+            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, null);
+            wgroup.ShowDialog();
+            this.groupS.Add(wgroup.NewGroupS);
+        }
+
+        private void EditOperatorGroup()
+        {
+            if (this.listBoxGroup.SelectedItem == null) return;
+            var wgroup = new GroupS.MainWindow();
+            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, this.listBoxGroup.SelectedItem as ELLADOR.Data.Table.GroupS);
+            wgroup.ShowDialog();
+        }
+
+        private void DeleteOperatorGroup()
+        {
+            if (this.listBoxGroup.SelectedItem == null) return;
+            ELLADOR.Data.Table.GroupS group = (ELLADOR.Data.Table.GroupS)this.listBoxGroup.SelectedItem;
+            MessageWindow.Show(group.ZuoFei().ToString());
+        }
+        /* 
+         * 用户组 End
+         *
+         * 用户
+         */
+        private void NewOperator()
+        {
+            var wuser = new WindowUser();
+            wuser.Init(null);
+            wuser.ShowDialog();
+            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+        }
+
+        private void EditOperator()
+        {
+            if (this.listViewUser.SelectedItem == null) return;
+            var wuser = new WindowUser();
+            wuser.Init(this.listViewUser.SelectedItem as ELLADOR.Data.Table.UserS);
+            wuser.ShowDialog();
+            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+        }
+
+        private void DeleteOperator()
+        {
+            if (this.listViewUser.SelectedItem == null) return;
+            MessageWindow.Show(((ELLADOR.Data.Table.UserS)this.listViewUser.SelectedItem).ZuoFei().ToString());
+        }
+
+        /// <summary>
+        /// 用户切换
+        /// </summary>
+        private void InitOperatorAuthority()
+        {
+            if (this.listViewUser.SelectedItem == null) return;
+            ELLADOR.Data.Table.UserS row = this.listViewUser.SelectedItem as ELLADOR.Data.Table.UserS;
+
+            this.uCauthoritySystem.Items.Clear();
+            this.uCauthorityPos.Items.Clear();
+            this.uCauthorityReport.Items.Clear();
+
+            if (row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.RootUser)//supervisor
+            {
+                this.buttonAuthority.IsEnabled = false;
+            }
+            else
+            {
+                this.buttonAuthority.IsEnabled = true;
+
+                System.Collections.Generic.List<DataTableText> listSystem = new System.Collections.Generic.List<DataTableText>();
+                System.Collections.Generic.List<DataTableText> listReport = new System.Collections.Generic.List<DataTableText>();
+                SearchAuthority(DataTableText.AppConfig, DataTableText.Backup, listSystem);//程序设置~数据备份
+                SearchAuthority(DataTableText.Remuneration_Parameter, DataTableText.Total123, listReport);//提成参数~全部统计
+
+                if (this.sysConfig.UsePurchaseOrderS)
+                {
+                    SearchAuthority(DataTableText.PurchaseOrder, DataTableText.PurchaseOrder_Print, listSystem);//采购单~采购打印
+                    SearchAuthority(DataTableText.Purchase, DataTableText.PurchaseB, listReport);//~真实毛利
+                }
+
+                if (this.sysConfig.UseStoreS)
+                {
+                    SearchAuthority(DataTableText.Store, DataTableText.StoreOrder_Print, listSystem);//门店~出入库打印
+                }
+
+                if (this.sysConfig.UseSalesOrderS)
+                {
+                    SearchAuthority(DataTableText.SalesOrder, DataTableText.SalesOrder_Print, listSystem);//销售单~销售退货打印
+                    SearchAuthority(DataTableText.Sales, DataTableText.SalesB, listReport);//销售毛利
+                }
+
+                if (this.sysConfig.UsePos)
+                {
+                    SearchAuthority(DataTableText.Pos, DataTableText.Pos_Return, listSystem);//POS销售~POS退货
+                    SearchAuthority(DataTableText.PosSales, DataTableText.PosReport, listReport);//销售~报表
+                    this.uCauthorityPos.Init(row, true, System.Enum.GetNames(typeof(ELLADOR.Data.Table.PosS.EnumAuthority)));
+                }
+
+                if (this.sysConfig.UseAfterSaleServiceS)
+                {
+                    SearchAuthority(DataTableText.AfterSaleService_Accept, DataTableText.AfterSaleService_Feedback_Have, listSystem);//接修~已修客户反馈情况
+                    SearchAuthority(DataTableText.AfterSaleService, DataTableText.AfterSaleServiceFinanceB, listReport);//保修~财务毛利
+                }
+
+                if (this.sysConfig.UsePayS)
+                {
+                    SearchAuthority(DataTableText.Pay, DataTableText.Pay_Other2, listSystem);//付账~收账
+                    SearchAuthority(DataTableText.PayS, DataTableText.PayFinanceS, listReport);//收付账~财务毛利
+                }
+
+                if (this.sysConfig.UseItDbS)
+                    SearchAuthority(DataTableText.AccountDb, DataTableText.AccountDb_Problem, listSystem);//帐套~问题
+
+                if (this.sysConfig.UseProjectS)
+                    SearchAuthority(DataTableText.Project, DataTableText.Project_Access, listSystem);//项目~项目统计
+
+                if (this.sysConfig.UseCarS)
+                {
+                    SearchAuthority(DataTableText.Car, DataTableText.Warnning, listSystem);//商业车~系统警告
+                    SearchAuthority(DataTableText.CarReport, DataTableText.CarReport, listReport);//商业车运营
+                }
+
+                if (this.sysConfig.UseWuLiuS)
+                    SearchAuthority(DataTableText.WuLiu, DataTableText.WuLiu_Have, listSystem);//物流~快递完成
+
+                this.uCauthoritySystem.Init(row, false, listSystem.ToArray());//系统
+                this.uCauthorityReport.Init(row, true, listReport.ToArray());//报表
+                this.uCauthorityReport.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.Administrator;//报表管理用户
+                this.uCauthoritySystem.IsEnabled = this.uCauthorityReport.IsEnabled;//系统
+                this.uCauthorityPos.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.Terminal;//终端为POS功能用户
+            }
+        }
+
+        /// <summary>
+        /// 保存权限
+        /// </summary>
+        private void SaveOperatorAuthority()
+        {
+            if (this.listViewUser.SelectedItem == null) return;
+            ELLADOR.Data.Table.UserS row = (ELLADOR.Data.Table.UserS)this.listViewUser.SelectedItem;
+            row.Authority.Clear();
+            foreach (UC.UCauthority.Authority item in this.uCauthoritySystem.Items)
+            {
+                var ii = item;
+                row.Authority.Add(ii.DataTableText, ii.EA);
+            }
+            foreach (UC.UCauthority.Authority item in this.uCauthorityReport.Items)
+            {
+                var ii = item;
+                row.Authority.Add(ii.DataTableText, ii.EA);
+            }
+            foreach (UC.UCauthority.Authority item in this.uCauthorityPos.Items)
+            {
+                var ii = item;
+                row.Authority.Add(ii.DataTableText, ii.EA);
+            }
+
+            MessageWindow.Show(row.UpdateAuthority().ToString());
+        }
+
+        /// <summary>
+        /// 查找权限
+        /// </summary>
+        /// <param name="start"></param>
+        /// <param name="end"></param>
+        /// <param name="dtt"></param>
+        private void SearchAuthority(DataTableText start, DataTableText end, System.Collections.Generic.List<DataTableText> dtt)
+        {
+            for (var dt = start; dt <= end; dt++)
+                dtt.Add(dt);
+        }
+        #endregion
+    }
+}
