@@ -384,6 +384,95 @@ namespace ELLADOR.Data
 
         }
 
+        /// <summary>
+        /// 执行带参数的 sql，values 依次绑定到 @p0, @p1, ...
+        /// </summary>
+        public static int ExecuteNonQuery(string sqlString, object[] values)
+        {
+            try
+            {
+                var cmd = ParamCommand(sqlString, values);
+                if (cmd == null) return -1;
+                try { return cmd.ExecuteNonQuery(); } finally { cmd.Parameters.Clear(); }
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(sqlString + "\r\nExecuteNonQuery\r\n" + e.Message);
+                throw new Exception("ExecuteNonQuery", e);
+            }
+        }
+        /// <summary>
+        /// 执行带参数的 sql，返回第一行第一列。
+        /// </summary>
+        public static object ExecuteScalar(string sqlString, object[] values)
+        {
+            try
+            {
+                var cmd = ParamCommand(sqlString, values);
+                if (cmd == null) return null;
+                try { return cmd.ExecuteScalar(); } finally { cmd.Parameters.Clear(); }
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(sqlString + "\r\nExecuteScalar\r\n" + e.Message);
+                return null;
+            }
+        }
+        public static DataRow GetDataRow(string sqlString, object[] values)
+        {
+            var dataRows = GetDataRows(sqlString, values);
+            if (dataRows.Count == 0) return null;
+            return dataRows[0];
+        }
+        public static DataRowCollection GetDataRows(string sqlString, object[] values)
+        {
+            return GetDataTable(sqlString, values).Rows;
+        }
+        public static DataTable GetDataTable(string sqlString, object[] values)
+        {
+            DataTable dt = new DataTable();
+            try
+            {
+                var cmd = ParamCommand(sqlString, values);
+                if (cmd == null) return dt;
+                try
+                {
+                    using (DbDataAdapter da = cmd is SqlCommand ? (DbDataAdapter)new SqlDataAdapter((SqlCommand)cmd) : new SQLiteDataAdapter((SQLiteCommand)cmd))
+                        da.Fill(dt);
+                }
+                finally { cmd.Parameters.Clear(); }
+            }
+            catch (Exception e)
+            {
+                ErrorS.WriteLogFile(sqlString + "\r\nGetDataTable\r\n" + e.Message);
+            }
+            return dt;
+        }
+        /// <summary>
+        /// 取共用的命令对象，写入 sql 并把 values 绑定到 @p0, @p1, ...；无法打开数据库时返回 null。
+        /// </summary>
+        private static DbCommand ParamCommand(string sqlString, object[] values)
+        {
+            DbCommand cmd;
+            if (sql.DataType == DataType.MSSQL)
+            {
+                if (!SqlOpen()) return null;
+                cmd = cmdMssql;
+            }
+            else cmd = cmdSqlite;
+            cmd.Parameters.Clear();
+            cmd.CommandText = sqlString;
+            if (values != null)
+                for (int i = 0; i < values.Length; i++)
+                {
+                    var p = cmd.CreateParameter();
+                    p.ParameterName = "@p" + i;
+                    p.Value = values[i] ?? DBNull.Value;
+                    cmd.Parameters.Add(p);
+                }
+            return cmd;
+        }
+
 
         #endregion
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using DrateNo.Utility.Configuration;
 using System.Linq;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 using System.Diagnostics;
 using System.Text;
 using System.IO;

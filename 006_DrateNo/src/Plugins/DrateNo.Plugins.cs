@@ -12,7 +12,6 @@ namespace DrateNo.Plugins
     using DrateNo.Utility;
     using DrateNo.Utility.IO;
     using ELLADOR.Data;
-    using ELLADOR.Data.Entity;
     using ELLADOR.Data.Table;
     using FSLib.IPMessager.Entity;
     using Image = System.Windows.Controls.Image;

@@ -370,6 +370,16 @@ namespace DrateNo.Utility.Configuration
             set { printerCount = value; }
         }
 
+        private int dataExchangeTime = 10;
+        /// <summary>
+        /// 数据交换间隔（分钟）
+        /// </summary>
+        public int DataExchangeTime
+        {
+            get { return dataExchangeTime; }
+            set { dataExchangeTime = value; }
+        }
+
         #region Window属性
         /// <summary>
         /// 是否单一模式（true）还是多窗口

@@ -94,5 +94,13 @@ namespace DrateNo.Utility.Configuration
 			get{ return ln; }
 			set{ ln = value.Trim(); }
 		}
+
+		//POS离线数据已交换到的位置，"表名:Id;"
+		private string posOffLineDataIndex = "";
+		public string PosOffLineDataIndex
+		{
+			get { return posOffLineDataIndex; }
+			set { posOffLineDataIndex = value; }
+		}
     }
 }

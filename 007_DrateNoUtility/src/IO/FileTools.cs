@@ -197,7 +197,7 @@ namespace DrateNo.Utility.IO
         /// A null or empty grid, or no usable file, ends the method without a message. An empty
         /// fileName opens a save dialog.
         /// </summary>
-        public void ExportDataGridToFile(DataGridExt grid, string fileName)
+        public void ExportDataGridToFile(DataGridExt grid, string fileName = null)
         {
             if (grid == null)
                 return;
@@ -215,7 +215,7 @@ namespace DrateNo.Utility.IO
         /// The table instance only decides whether import is allowed; the rows come from the file
         /// tool alone.
         /// </summary>
-        public DataTable ImportFileToDataTable(string tableName, string fileName)
+        public DataTable ImportFileToDataTable(string tableName, string fileName = null)
         {
             IFileIO iFile = GetFileFormat(true, fileName);
             if (iFile == null)

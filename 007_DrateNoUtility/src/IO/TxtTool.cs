@@ -71,6 +71,13 @@ namespace DrateNo.Utility.IO
 
         public void ExportData(DataTable dataTable)
         {
+            StringBuilder sb = new StringBuilder();
+            foreach (DataColumn c in dataTable.Columns)
+                sb.Append(c.ColumnName + ",");
+            sb.Remove(sb.Length - 1, 1).Append("\r\n");
+            foreach (DataRow r in dataTable.Rows)
+                sb.Append(string.Join(",", r.ItemArray) + "\r\n");
+            File.WriteAllText(fileName, sb.ToString(), Encoding.UTF8);
         }
 
         public void ExportDataGridToFile(DataGridExt grid)

@@ -8,10 +8,9 @@ using System.Net;
 using System.Text;
 using DrateNo.Utility.Configuration;
 using FSLib.IPMessager;
-using FSLib.IPMessager.Command;
 using FSLib.IPMessager.Define;
 using FSLib.IPMessager.Entity;
-using FSLib.IPMessager.Entity.OnlineHost;
+using HostEventArgs = FSLib.IPMessager.Entity.OnlineHost.HostEventArgs;
 
 namespace DrateNo.Utility.Net
 {
@@ -273,9 +272,9 @@ namespace DrateNo.Utility.Net
             // not delivered by this method. Every other type reads the local directory.
             switch (ELLADOR.Data.SQLdata.SqlConfig.DataType)
             {
-                case ELLADOR.Data.DataType.mysql:
+                case ELLADOR.Data.DataType.MySql:
                     break;
-                case ELLADOR.Data.DataType.mssql:
+                case ELLADOR.Data.DataType.MSSQL:
                     GetFilesOnServer(fullDicName);
                     return null;
             }
@@ -292,9 +291,9 @@ namespace DrateNo.Utility.Net
         {
             switch (ELLADOR.Data.SQLdata.SqlConfig.DataType)
             {
-                case ELLADOR.Data.DataType.mysql:
+                case ELLADOR.Data.DataType.MySql:
                     break;
-                case ELLADOR.Data.DataType.mssql:
+                case ELLADOR.Data.DataType.MSSQL:
                     return RemoveFileOnServer(remoteFullFileName);
             }
 
@@ -312,9 +311,9 @@ namespace DrateNo.Utility.Net
         {
             switch (ELLADOR.Data.SQLdata.SqlConfig.DataType)
             {
-                case ELLADOR.Data.DataType.mysql:
+                case ELLADOR.Data.DataType.MySql:
                     break;
-                case ELLADOR.Data.DataType.mssql:
+                case ELLADOR.Data.DataType.MSSQL:
                     return SaveFileToServer(fullFileName, remoteDirectoryName, remoteFileName);
             }
 

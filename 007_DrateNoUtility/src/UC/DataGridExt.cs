@@ -139,6 +139,20 @@ namespace DrateNo.Utility.UC
             get { return showHeaderMenu; }
             set { showHeaderMenu = value; }
         }
+        /// <summary>
+        /// 是否可通过表头菜单设置列的可见性（即表头菜单）
+        /// </summary>
+        public bool EnableColumnVisibility {
+            get { return showHeaderMenu; }
+            set { showHeaderMenu = value; }
+        }
+        /// <summary>
+        /// 是否显示表格内容上的右键菜单
+        /// </summary>
+        public bool EnableDataGridContextMenu {
+            get { return showBodyMenu; }
+            set { showBodyMenu = value; }
+        }
         public ContextMenu BodyMenu {
             get { return contextMenuOnBody; }
         }

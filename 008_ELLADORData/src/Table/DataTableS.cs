@@ -64,6 +64,14 @@ namespace ELLADOR.Data.Table
             可采购的物料清单不能包含免库存商品 = 45,
             连锁门店标识为空或已存在 = 46,
         }
+        /// <summary>
+        /// 只更新部分字段时选择要写的字段。
+        /// </summary>
+        public enum EnumUpdate
+        {
+            /// <summary>里程与结束日期</summary>
+            Mileage_DateEnd,
+        }
 
         /// <summary>
         /// Stays -1 until the row is loaded or inserted.
@@ -101,7 +109,7 @@ namespace ELLADOR.Data.Table
         {
             System.Diagnostics.Debug.Assert(!string.IsNullOrEmpty(tableName));
             if (!string.IsNullOrEmpty(uploadFileName))
-                return DbDefine.MediaFileDirForClient + tableName + ((SQLdata.SqlConfig.DataType == Enum_DatabaseType.Access) ? "\\" : "/") + uploadFileName;
+                return DbDefine.MediaFileDirForClient + tableName + ((SQLdata.SqlConfig.DataType == DataType.Access) ? "\\" : "/") + uploadFileName;
             else
                 return string.Empty;
         }

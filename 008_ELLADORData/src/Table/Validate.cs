@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
-using ELLADOR.Data.Access;
 using ELLADOR.Data.Table;
-using ELLADOR.Manage;
 namespace ELLADOR.Data.Table
 {
     /// <summary>

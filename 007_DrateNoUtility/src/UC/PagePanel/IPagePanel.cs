@@ -7,7 +7,6 @@ using System.Windows.Media;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
 using DrateNo.Utility.Configuration;
-using ELLADOR.Data.UC;
 using DrateNo.Utility.UC.PagePanel;
 using DrateNo.Utility.UC;
 namespace DrateNo.Utility.UC.PagePanel

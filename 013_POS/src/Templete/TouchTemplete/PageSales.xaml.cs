@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using ELLADOR.Data.Cache;
 using ELLADOR.Data.Table;
 using DrateNo.Utility;
 using DrateNo.Utility.Configuration;

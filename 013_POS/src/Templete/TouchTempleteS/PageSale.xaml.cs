@@ -12,7 +12,6 @@ using DrateNo.Utility;
 using DrateNo.Utility.UC;
 using DrateNo.Utility.Configuration;
 
-using ELLADOR.Data.Grammar;
 using ELLADOR.Data.Table;
 using ProductS.GetProductS;
 
