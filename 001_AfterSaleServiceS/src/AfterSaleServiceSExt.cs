@@ -22,16 +22,16 @@ namespace AfterSaleServiceS
         {
             switch (base.TableText)
             {
-                case DataTableText.供应商返修:
-                case DataTableText.供应商维修:
-                case DataTableText.收到的维护:
-                case DataTableText.发出的维修:
+                case DataTableText.客户坏件取回:
+                case DataTableText.供应商坏件返回:
+                case DataTableText.客户坏件送修:
+                case DataTableText.供应商坏件送修:
                     customer = new RepairCorS();
                     customer.Init(base.TableText, this.DataTable as ELLADOR.Data.Table.RepairS);
                     customer.Owner = host.WorkAreaWindow;
                     customer.Show();
                     break;
-                case DataTableText.维修点维护:
+                case DataTableText.外包合同:
                     weiBao = new ITweiBao();
                     weiBao.Init(this.DataTable as ELLADOR.Data.Table.WeiBaoS);
                     weiBao.Owner = host.WorkAreaWindow;
@@ -39,7 +39,7 @@ namespace AfterSaleServiceS
                     break;
                 // Any unlisted table kind is handled as a service record; a DataTable that is not
                 // one opens an empty registration form.
-                case DataTableText.售后服务登记:
+                case DataTableText.客户报修:
                 default:
                     var Services = this.DataTable as ELLADOR.Data.Table.AfterSaleServiceS;
                     if (Services == null)

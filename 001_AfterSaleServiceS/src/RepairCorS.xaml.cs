@@ -39,15 +39,15 @@ namespace AfterSaleServiceS
             this.Title = tableText.ToString();
             switch (tableText)
             {
-                case DataTableText.供应商返修:
-                case DataTableText.收到的维护:
+                case DataTableText.客户坏件取回:
+                case DataTableText.客户坏件送修:
                     // A null obj means a new order; the constructor flag matches the flag passed
                     // to corSinfo1.Init on the next line.
                     this.order = obj ?? new ELLADOR.Data.Table.RepairS(true);
                     this.corSinfo1.Init(true);
                     break;
-                case DataTableText.供应商维修:
-                case DataTableText.发出的维修:
+                case DataTableText.供应商坏件返回:
+                case DataTableText.供应商坏件送修:
                     this.order = obj ?? new ELLADOR.Data.Table.RepairS(false);
                     this.corSinfo1.Init(false);
                     // Only the two outgoing kinds relabel the completion group box; the incoming

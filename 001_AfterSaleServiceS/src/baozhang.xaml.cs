@@ -156,7 +156,7 @@ namespace AfterSaleServiceS
             // always reflects a stored order.
             if (!SaveOrder()) return;
 
-            PrintForm.ShowPrint(order, DataTableText.售后维修派单, "售后\\售后派单.frx");
+            PrintForm.ShowPrint(order, DataTableText.售后派单, "售后\\售后派单.frx");
             this.Close();
         }
 

@@ -30,24 +30,24 @@ namespace CorS
 
             m_host = host;
 
-            // TableText picks the window. Distributors and members share MainWindow, and only 会员管理
-            // passes true as the first argument.
+            // TableText picks the window. Logistics companies and customers share MainWindow, and only
+            // 客户 passes true as the first argument.
             switch (this.TableText)
             { 
-                case DataTableText.分销商:
-                case DataTableText.会员管理:
+                case DataTableText.物流公司:
+                case DataTableText.客户:
                     window = new MainWindow();
-                    window.Init(TableText == DataTableText.会员管理  , DataTable as CorS);
+                    window.Init(TableText == DataTableText.客户  , DataTable as CorS);
                     // ShowDialog blocks until the user closes the window, so Terminate below runs
                     // afterwards.
                     window.ShowDialog();
                     break;
-                case DataTableText.供货商管理:
+                case DataTableText.供应商:
                     window = new MainWindow();
                     window.Init(false, DataTable as CorS,true);
                     window.ShowDialog();
                     break;
-                case DataTableText.促销模块:
+                case DataTableText.会员资料:
                     vip = new WindowVip();
                     vip.Init(DataTable as CorS);
                     vip.ShowDialog();

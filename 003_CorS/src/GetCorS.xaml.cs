@@ -42,7 +42,7 @@ namespace CorS
 
 			// A null isCustomerS is checked against the customer rights, the same default
 			// AddNewCorS uses.
-			var table = (isCustomerS ?? true) ? DrateNo.Utility.DataTableText.Customer : DrateNo.Utility.DataTableText.Supplier;
+			var table = (isCustomerS ?? true) ? DrateNo.Utility.DataTableText.客户 : DrateNo.Utility.DataTableText.供应商;
 			// New is enabled only for rights above Detail.
 			buttonNew.IsEnabled = (ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(table) > ELLADOR.Data.Table.UserS.EnumAuthority.Detail);
 		}

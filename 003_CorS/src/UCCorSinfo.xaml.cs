@@ -116,7 +116,7 @@ namespace CorS
             checkComboBoxKeHuXingZhi.ValueMemberPath = "Id";
             // This runs from the constructor, before Init can set isCustomer, so the check always
             // reads the field's default of false.
-            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.会员管理 : DataTableText.分销商) > Authority.只读;
+            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > Authority.只读;
         }
         private void InitEvent()
         {

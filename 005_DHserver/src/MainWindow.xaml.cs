@@ -15,7 +15,7 @@ using DrateNo.Utility.Login;
 using DrateNo.Utility.Net;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
-using ELLADOR.Data.Table.SysConfig;
+using static ELLADOR.Data.Table.SysConfig;
 using FSLib.IPMessager;
 using FSLib.IPMessager.Core;
 using FSLib.IPMessager.Define;
@@ -436,7 +436,7 @@ namespace DHserver
         {
         }
 
-        private void OnlineHost(OnlineHost.HostEventArgs e)
+        private void OnlineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
         {
             if (e.Host == lanClient.Host) return;
             StationStruct ss = new StationStruct();
@@ -449,7 +449,7 @@ namespace DHserver
             allStation.Add(ss);
         }
 
-        private void OfflineHost(OnlineHost.HostEventArgs e)
+        private void OfflineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
         {
             StationStruct ss = allStation.FirstOrDefault(f => f.Host == e.Host);
             if (ss != null)

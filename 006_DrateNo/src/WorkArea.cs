@@ -278,7 +278,7 @@ namespace DrateNo
 
         void LoadUserUIparams()
         {
-            var x = DrateNoConfig.UserConfig.DataGridBinding.Find(f => f.TableText == DataTableText.Schedule);
+            var x = DrateNoConfig.UserConfig.DataGridBinding.Find(f => f.TableText == DataTableText.待办事项);
             if (x != null)
             {
                 var x1 = x.Items.Find(f => f.BindingName.Contains("Flag"));
@@ -337,8 +337,8 @@ namespace DrateNo
         /// </summary>
         private void WuLiu(StoreOrderS order)
         {
-            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && (int)ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.WuLiu_Storage) > 1)
-                pluginManager.LoadPlugin("WuLiuS.dll", null, DataTableText.WuLiu_Storage, null, order.OrderNO);
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && (int)ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.仓库物流跟踪) > 1)
+                pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "WuLiuS.dll", null, DataTableText.仓库物流跟踪, null, order.OrderNO);
         }
 
         #region 关闭及消息窗口
@@ -453,28 +453,28 @@ namespace DrateNo
                 case SysConfig.EnumModel.Purchase:
                     items.Add(AddPurchaseMenu());
                     items.Add(AddSupplierSMenu());
-                    items.Add(AddProductSMenu(DataTableText.ProductSBySupplier));
-                    items.Add(AddWuLiu(DataTableText.WuLiu_Purchase));
+                    items.Add(AddProductSMenu(DataTableText.可采购商品));
+                    items.Add(AddWuLiu(DataTableText.采购物流跟踪));
                     break;
                 case SysConfig.EnumModel.Store:
                     items.Add(AddStoreSMenu1());
                     items.Add(AddStoreSMenu2());
                     items.Add(AddStore());
-                    items.Add(AddProductSMenu(DataTableText.ProductS));
-                    items.Add(AddWuLiu(DataTableText.WuLiu_Storage));
+                    items.Add(AddProductSMenu(DataTableText.仓库商品));
+                    items.Add(AddWuLiu(DataTableText.仓库物流跟踪));
                     break;
                 case SysConfig.EnumModel.Sales:
                     items.Add(AddSalesMenu());
                     items.Add(AddCustomerSMenu());
-                    items.Add(AddProductSMenu(DataTableText.ProductSByCustomer));
+                    items.Add(AddProductSMenu(DataTableText.可销售商品));
                     items.Add(AddVipMenu());
-                    items.Add(AddWuLiu(DataTableText.WuLiu_Sales));
+                    items.Add(AddWuLiu(DataTableText.批发物流跟踪));
                     break;
                 case SysConfig.EnumModel.POS:
                     items.Add(AddPosMenu());
                     items.Add(AddLianSuoMenu());
                     items.Add(AddCustomerSMenu());
-                    items.Add(AddProductSMenu(DataTableText.ProductSByCustomer));
+                    items.Add(AddProductSMenu(DataTableText.可销售商品));
                     items.Add(AddVipMenu());
                     items.Add(AddCouponsMenu());
                     break;
@@ -533,13 +533,13 @@ namespace DrateNo
             MenuItemBinding root = new MenuItemBinding() { Name = "房屋管理", DllFile = "HouseS.dll", MustRefreshSubItem = true };
             foreach (var house in ELLADOR.Data.Table.HouseS.GetList(ELLADOR.Data.Table.HouseS.EnumEnable.未删除))
             {
-                var item1 = AddMenuItem(root, "HouseS.dll", DataTableText.HouseS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+                var item1 = AddMenuItem(root, "HouseS.dll", DataTableText.公寓, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
                 item1.Name = house.Name;
                 item1.CanNew = false;
                 item1.Tag = house.Id;
                 for (int i = 1; i <= house.Floor; i++)
                 {
-                    var item2 = AddMenuItem(item1, "HouseS.dll", DataTableText.RoomS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+                    var item2 = AddMenuItem(item1, "HouseS.dll", DataTableText.楼层, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
                     item2.Name = "第" + i + "层";
                     item2.CanNew = false;
                     item2.Tag = house.Id + "." + i;
@@ -567,24 +567,24 @@ namespace DrateNo
         private MenuItemBinding AddITdbGroup()
         {
             MenuItemBinding item = new MenuItemBinding() { Name = "设备资料" };
-            var item1 = AddMenuItem(item, "ItDbS.dll", DataTableText.IT, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            var item1 = AddMenuItem(item, "ItDbS.dll", DataTableText.硬件, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
             if (item1 != null)
             {
                 item1.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
                 var mi = new MenuItem() { Header = "网络设备搜索" };
-                mi.Click += (ss, ee) => pluginManager.LoadPlugin("ItDbS.dll", string.Empty, DataTableText.None);
+                mi.Click += (ss, ee) => pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "ItDbS.dll", string.Empty, DataTableText.Null);
                 item1.ContextMenuItems.Add(mi);
             }
-            AddMenuItem(item, "ItDbS.dll", DataTableText.Monitor, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            AddMenuItem(item, "ItDbS.dll", DataTableText.软件, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
 
-            AddMenuItem(item, "GroupS.dll", DataTableText.ITGroup, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.ITName, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            AddMenuItem(item, "GroupS.dll", DataTableText.设备分类, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.标记, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
             return item;
         }
         private MenuItemBinding AddITdbOther()
         {
             MenuItemBinding item = new MenuItemBinding() { Name = "其它" };
-            AddMenuItem(item, "ITdbS.dll", DataTableText.ITdbSchedule, false);
+            AddMenuItem(item, "ItDbS.dll", DataTableText.ITdbSchedule, false);
             return item;
         }
         private MenuItemBinding AddMessageS()
@@ -593,8 +593,8 @@ namespace DrateNo
             {
                 Name = "消息中心"
             };
-            AddMenuItem(item, "MessageS.dll", DataTableText.MessageS, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, false);
-            AddMenuItem(item, "MessageS.dll", DataTableText.Schedule, "ScheduleS", ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
+            AddMenuItem(item, "MessageS.dll", DataTableText.我的消息, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, false);
+            AddMenuItem(item, "MessageS.dll", DataTableText.待办事项, "ScheduleS", ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
             return item;
         }
         private MenuItemBinding AddProjectSMenu()
@@ -603,9 +603,9 @@ namespace DrateNo
             {
                 Name = "项目管理"
             };
-            AddMenuItem(item, "ProjectS.dll", DataTableText.ProjectS, true);
-            AddMenuItem(item, "ProjectS.dll", DataTableText.ScheduleInProjectS, "ScheduleInProjectS", true);
-            AddMenuItem(item, "ProjectS.dll", DataTableText.FeedbackInProjectS, "FeedbackInProjectS", true);
+            AddMenuItem(item, "ProjectS.dll", DataTableText.项目列表, true);
+            AddMenuItem(item, "ProjectS.dll", DataTableText.任务跟踪, "ScheduleInProjectS", true);
+            AddMenuItem(item, "ProjectS.dll", DataTableText.问题反馈, "FeedbackInProjectS", true);
             return item;
         }
         private MenuItemBinding AddSchedule()
@@ -614,7 +614,7 @@ namespace DrateNo
             {
                 Name = "项目计划"
             };
-            AddMenuItem(item, "UniqueS.dll", DataTableText.Schedule_ProjectS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.任务阶段名称, true);
             return item;
         }
         private MenuItemBinding AddPurchaseMenu()
@@ -623,10 +623,10 @@ namespace DrateNo
             {
                 Name = "采购单据",
             };
-            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderListS, true);
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.采购订单, true);
             AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderSFromOrderS, true);
             AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderS, true);
-            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.PurchaseOrderSForCreate, true);
+            AddMenuItem(item, "PurchaseOrderS.dll", DataTableText.自动补货, true);
             return item;
         }
         private MenuItemBinding AddSalesMenu()
@@ -636,7 +636,7 @@ namespace DrateNo
                 Name = "批发单据",
             };
             AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderListS, true);
-            AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderSFromOrderS, true);
+            AddMenuItem(item, "SalesOrderS.dll", DataTableText.销售订单, true);
             AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderS, true);
             AddMenuItem(item, "SalesOrderS.dll", DataTableText.SalesOrderSForCreate, true);
             return item;
@@ -648,14 +648,14 @@ namespace DrateNo
             {
                 Name = "零售终端"
             };
-            var mib = AddMenuItem(item, "PosUtility.dll", DataTableText.PosS, false);
+            var mib = AddMenuItem(item, "PosUtility.dll", DataTableText.POS机器号, false);
             if (mib != null)
             {
                 mib.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
                 编辑收银员列表(mib);
             }
 
-            AddMenuItem(item, "PosUtility.dll", DataTableText.POSBanUseS, false);
+            AddMenuItem(item, "PosUtility.dll", DataTableText.POS禁售商品, false);
             return item;
         }
 
@@ -665,9 +665,9 @@ namespace DrateNo
             {
                 Name = "连锁门店"
             };
-            AddMenuItem(item, "StoreS.dll", DataTableText.LianSuo_Store, true);
-            AddMenuItem(item, "PosUtility.dll", DataTableText.LianSuo_Request_Store, false);
-            AddMenuItem(item, "PosUtility.dll", DataTableText.LianSuo_Back_Store, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.连锁门店, true);
+            AddMenuItem(item, "PosUtility.dll", DataTableText.POS请货单, false);
+            AddMenuItem(item, "PosUtility.dll", DataTableText.POS配送单, true);
             return item;
         }
         private MenuItemBinding AddSupplierSMenu()
@@ -676,8 +676,8 @@ namespace DrateNo
             {
                 Name = "供应商资料"
             };
-            AddMenuItem(menu, "CorS.dll", DataTableText.SupplierS, true);
-            AddMenuItem(menu, "GroupS.dll", DataTableText.CorSGroupS, true);
+            AddMenuItem(menu, "CorS.dll", DataTableText.供应商, true);
+            AddMenuItem(menu, "GroupS.dll", DataTableText.客商分类, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.LinkManS, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.CaiWuS, true);
             return menu;
@@ -688,13 +688,13 @@ namespace DrateNo
             {
                 Name = "客户资料"
             };
-            var mi1 = AddMenuItem(menu, "CorS.dll", DataTableText.CustomerS, true);
+            var mi1 = AddMenuItem(menu, "CorS.dll", DataTableText.客户, true);
             if (mi1 != null)
             {
                 mi1.ContextMenuItems = new List<System.Windows.Controls.MenuItem>();
                 合并已选项目(mi1);
             }
-            AddMenuItem(menu, "GroupS.dll", DataTableText.CorSGroupS, true);
+            AddMenuItem(menu, "GroupS.dll", DataTableText.客商分类, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.LinkManS, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.CaiWuS, true);
             return menu;
@@ -705,8 +705,8 @@ namespace DrateNo
             {
                 Name = "会员信息"
             };
-            AddMenuItem(menu, "CorS.dll", DataTableText.VipS, true);
-            AddMenuItem(menu, "UniqueS.dll", DataTableText.VipGroupS, true);
+            AddMenuItem(menu, "CorS.dll", DataTableText.会员资料, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.会员分类, true);
             return menu;
         }
 
@@ -716,8 +716,8 @@ namespace DrateNo
             {
                 Name = "促销管理"
             };
-            AddMenuItem(item, "PromotionS.dll", DataTableText.CouponsS, true);
-            AddMenuItem(item, "PromotionS.dll", DataTableText.PromotionS, true);
+            AddMenuItem(item, "PromotionS.dll", DataTableText.优惠券, true);
+            AddMenuItem(item, "PromotionS.dll", DataTableText.促销方案, true);
             return item;
         }
         private MenuItemBinding AddProductSMenu(DataTableText tableText)
@@ -728,15 +728,15 @@ namespace DrateNo
             };
             switch (tableText)
             {
-                case DataTableText.ProductSBySupplier:
+                case DataTableText.可采购商品:
                     {
-                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSOnlyQCOrder, true);
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.可采购物料清单, true);
                         AddMenuItem(menu, "ProductS.dll", tableText, true);
                         break;
                     }
-                case DataTableText.ProductSByCustomer:
+                case DataTableText.可销售商品:
                     {
-                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSSetmeal, true);
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.可销售物料清单, true);
                         var mi2 = AddMenuItem(menu, "ProductS.dll", tableText, true);
                         if (mi2 != null)
                         {
@@ -750,16 +750,16 @@ namespace DrateNo
                 default:
                     {
                         AddMenuItem(menu, "ProductS.dll", tableText, true);
-                        AddMenuItem(menu, "ProductS.dll", DataTableText.ProductSForOrderS, true);
+                        AddMenuItem(menu, "ProductS.dll", DataTableText.物料清单, true);
                         break;
                     }
             }
-            AddMenuItem(menu, "GroupS.dll", DataTableText.ProductGroupS, true);
-            AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductBrandS, true);
+            AddMenuItem(menu, "GroupS.dll", DataTableText.商品分类, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.品牌, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductTypeS, true);
-            AddMenuItem(menu, "UniqueS.dll", DataTableText.InspectionStandardS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.商品校验, true);
             AddMenuItem(menu, "UniqueS.dll", DataTableText.CheckResultS, true);
-            AddMenuItem(menu, "UniqueS.dll", DataTableText.ProductUnitS, true);
+            AddMenuItem(menu, "UniqueS.dll", DataTableText.计量单位, true);
             AddMenuItem(menu, "ProductS.dll", DataTableText.SetmealS, true);
             return menu;
         }
@@ -769,10 +769,10 @@ namespace DrateNo
             {
                 Name = "单据出入库"
             };
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSsZuoFei, "StoreOrderS", false);
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSeZuoFei, "StoreOrderS", false);
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSsNotAudit, "StoreOrderS", true);
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSeNotAudit, "StoreOrderS", true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.仓库单据出库单, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.仓库单据入库单, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.非销售出库单, "StoreOrderS", true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.非采购入库单, "StoreOrderS", true);
             return item;
         }
         private MenuItemBinding AddStoreSMenu2()
@@ -781,8 +781,8 @@ namespace DrateNo
             {
                 Name = "商品出入库"
             };
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSHbk, "StoreOrderS", false);
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreOrderSypk, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.仓库商品入库单, "StoreOrderS", false);
+            AddMenuItem(item, "StoreS.dll", DataTableText.仓库商品出库单, "StoreOrderS", false);
             return item;
         }
 
@@ -792,10 +792,10 @@ namespace DrateNo
             {
                 Name = "仓库资料"
             };
-            AddMenuItem(item, "StoreS.dll", DataTableText.AllocationS, true);
-            AddMenuItem(item, "StoreS.dll", DataTableText.AdjustAveragePriceS, true);
-            AddMenuItem(item, "StoreS.dll", DataTableText.CheckStoreS, true);
-            AddMenuItem(item, "StoreS.dll", DataTableText.StoreS, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.调拨单, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.库存调价单, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.盘点单, true);
+            AddMenuItem(item, "StoreS.dll", DataTableText.仓库, true);
             return item;
         }
         private MenuItemBinding AddAfterSaleServiceS()
@@ -804,10 +804,10 @@ namespace DrateNo
             {
                 Name = "客服中心"
             };
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSUnCheckd, true);
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSChecking, true);
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSWaitSend, true);
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.ServiceSCheckeding, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.客户报修, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.售后派单, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.维护完工, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.回访反馈, true);
             return item;
         }
         private MenuItemBinding AddIT()
@@ -816,8 +816,8 @@ namespace DrateNo
             {
                 Name = "外包服务"
             };
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.WeiBaoS, "WeiBaoS", true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.WeiBaoName, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.外包合同, "WeiBaoS", true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.服务级别定义, true);
             return item;
         }
         private MenuItemBinding AddRepairS()
@@ -826,8 +826,8 @@ namespace DrateNo
             {
                 Name = "坏件保修"
             };
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.RepairS, true);
-            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.RepairSs, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.客户坏件送修, true);
+            AddMenuItem(item, "AfterSaleServiceS.dll", DataTableText.供应商坏件送修, true);
             return item;
         }
         private MenuItemBinding AddServiceSandRepairS()
@@ -836,10 +836,10 @@ namespace DrateNo
             {
                 Name = "维护资料"
             };
-            AddMenuItem(item, "UniqueS.dll", DataTableText.CityS, true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.LowServiceS, true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.MiddleServiceS, true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.HightServiceS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.区域, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.维修对象, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.维修类型, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.客户提供资料, true);
             return item;
         }
         private MenuItemBinding AddMoney3()
@@ -848,8 +848,8 @@ namespace DrateNo
             {
                 Name = "账务资料"
             };
-            AddMenuItem(item, "UniqueS.dll", DataTableText.BankS, true);
-            AddMenuItem(item, "UniqueS.dll", DataTableText.AccountS, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.支付方式, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.会计科目, true);
             AddMenuItem(item, "UniqueS.dll", DataTableText.PayItemS, true);
             return item;
         }
@@ -859,7 +859,7 @@ namespace DrateNo
             {
                 Name = "凭证"
             };
-            AddMenuItem(item, "PayS.dll", DataTableText.PingZhengS, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.录入凭证, true);
             return item;
         }
         private MenuItemBinding AddMoney1()
@@ -868,13 +868,13 @@ namespace DrateNo
             {
                 Name = "结算单"
             };
-            AddMenuItem(item, "PayS.dll", DataTableText.PayOutS, true);
-            AddMenuItem(item, "PayS.dll", DataTableText.PayInS, true);
-            AddMenuItem(item, "PayS.dll", DataTableText.PayOverOutS, true);
-            AddMenuItem(item, "PayS.dll", DataTableText.PayOverInS, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.付款单, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.收款单, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.其它费用支出单, true);
+            AddMenuItem(item, "PayS.dll", DataTableText.其它费用收入单, true);
             if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UsePos)
-                AddMenuItem(item, "PayS.dll", DataTableText.PosOrderS, "PosOrderS", false);
-            AddMenuItem(item, "PayS.dll", DataTableText.BankMoneyS, "BankMoneyS", true);
+                AddMenuItem(item, "PayS.dll", DataTableText.POS账单, "PosOrderS", false);
+            AddMenuItem(item, "PayS.dll", DataTableText.银行存取款, "BankMoneyS", true);
             return item;
         }
         private MenuItemBinding AddInvoice()
@@ -883,8 +883,8 @@ namespace DrateNo
             {
                 Name = "发票管理"
             };
-            AddMenuItem(item, "PayS.dll", DataTableText.PayInInvoiceS, false);
-            AddMenuItem(item, "PayS.dll", DataTableText.PayOutInvoiceS, false);
+            AddMenuItem(item, "PayS.dll", DataTableText.未开具发票, false);
+            AddMenuItem(item, "PayS.dll", DataTableText.未收取发票, false);
             return item;
         }
         /// <summary>
@@ -897,10 +897,10 @@ namespace DrateNo
             {
                 Name = "车辆管理"
             };
-            AddMenuItem(item, "CarS.dll", DataTableText.CarS, true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarQianDaoS, "CarDriveS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarFaCheS, "CarDriveS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarOilS, "CarOilS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.车辆档案, true);
+            AddMenuItem(item, "CarS.dll", DataTableText.预订车辆, "CarDriveS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.行车记录, "CarDriveS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.油票记录, "CarOilS", true);
             return item;
         }
         private MenuItemBinding AddCar2()
@@ -909,11 +909,11 @@ namespace DrateNo
             {
                 Name = "车辆维护"
             };
-            AddMenuItem(item, "CarS.dll", DataTableText.CarJiaShiS, "CarHealthS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarJiuYouS, "CarHealthS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarBaoYangS, "CarHealthS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarBaoXianS, "CarHealthS", true);
-            AddMenuItem(item, "CarS.dll", DataTableText.CarYearS, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.违章处罚, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.事故赔偿, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.维修保养, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.投保记录, "CarHealthS", true);
+            AddMenuItem(item, "CarS.dll", DataTableText.年审记录, "CarHealthS", true);
             return item;
         }
         private MenuItemBinding AddWuLiu(DataTableText tableText)
@@ -926,19 +926,19 @@ namespace DrateNo
             };
             switch (tableText)
             {
-                case DataTableText.WuLiu_Purchase:
-                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Purchase, true);
+                case DataTableText.采购物流跟踪:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.采购物流跟踪, true);
                     break;
-                case DataTableText.WuLiu_Storage:
-                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Storage, true);
+                case DataTableText.仓库物流跟踪:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.仓库物流跟踪, true);
                     break;
-                case DataTableText.WuLiu_Sales:
-                    AddMenuItem(item, "WuLiuS.dll", DataTableText.WuLiu_Sales, true);
+                case DataTableText.批发物流跟踪:
+                    AddMenuItem(item, "WuLiuS.dll", DataTableText.批发物流跟踪, true);
                     break;
                 default:
                     break;
             }
-            AddMenuItem(item, "CorS.dll", DataTableText.WuLiuS, true);
+            AddMenuItem(item, "CorS.dll", DataTableText.物流公司, true);
             return item;
         }
         #endregion
@@ -984,7 +984,7 @@ namespace DrateNo
             {
                 if (uCPagePanel1.SelectedItem == null) return;
 
-                PluginManager.LoadPlugin("PosUtility.dll", null, DataTableText.POSBanUseS, uCPagePanel1.SelectedItem as ProductS);
+                PluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "PosUtility.dll", null, DataTableText.POS禁售商品, uCPagePanel1.SelectedItem as ProductS);
             };
             mib.ContextMenuItems.Add(mi);
         }
@@ -1007,7 +1007,7 @@ namespace DrateNo
                 ELLADOR.Data.Utility utility = new ELLADOR.Data.Utility();
                 utility.MergeProperty(table.TableName + "Id", table.Id, table1.Id);
                 SQLdata.ExecuteNonQuery("delete from " + table.TableName + " where Id=" + table.Id);
-                MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.Success.ToString());
+                MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功.ToString());
             };
             mib.ContextMenuItems.Add(mi);
         }
@@ -1019,7 +1019,7 @@ namespace DrateNo
             {
                 if (uCPagePanel1.SelectedItem == null) return;
 
-                PluginManager.LoadPlugin("PosUtility.dll", null, DataTableText.POSCashierListS, uCPagePanel1.SelectedItem as PosS);
+                PluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "PosUtility.dll", null, DataTableText.POS操作员, uCPagePanel1.SelectedItem as PosS);
             };
             mib.ContextMenuItems.Add(mi);
         }
@@ -1126,7 +1126,7 @@ namespace DrateNo
                     { }
                 }
                 DataTableS.EnumDatabaseStatus res = obj.Insert();
-                if (res == DataTableS.EnumDatabaseStatus.Success)
+                if (res == DataTableS.EnumDatabaseStatus.操作成功)
                     ok++;
                 else
                     err++;
@@ -1158,7 +1158,7 @@ namespace DrateNo
             var tab = selectedMenu.TableText;
             switch (tab)
             {
-                case DataTableText.POSBanUseS:
+                case DataTableText.POS禁售商品:
                     var obj = uCPagePanel1.SelectedItem as ProductS;
                     if (obj != null)
                     {
@@ -1189,7 +1189,7 @@ namespace DrateNo
 
         private void OpenSysconfig()
         {
-            this.pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "SysConfig.dll", null, DataTableText.SysConfig);
+            this.pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "SysConfig.dll", null, DataTableText.系统配置);
         }
         /// <summary>
         /// 工具栏 退出
@@ -1255,7 +1255,7 @@ namespace DrateNo
         /// </summary>
         private void PrintList()
         {
-            this.uCPagePanel1.Mode = DrateNo.Utility.UC.UCPagePanel.EnumMode.DataGrid;
+            this.uCPagePanel1.Mode = DrateNo.Utility.UC.UCPagePanel.EnumMode.列表;
             DrateNo.Utility.Print.PrintForm.ShowPrintList(this.uCPagePanel1.DataGridObj);
         }
         #endregion
@@ -1264,14 +1264,14 @@ namespace DrateNo
         {
             switch (selectedMenu.TableText)
             {
-                case DataTableText.WuLiu_Purchase:
-                case DataTableText.WuLiu_Storage:
-                case DataTableText.WuLiu_Sales:
+                case DataTableText.采购物流跟踪:
+                case DataTableText.仓库物流跟踪:
+                case DataTableText.批发物流跟踪:
                     var x = item as WuLiuS;
                     if (x != null)
                         System.Diagnostics.Process.Start(x._Http);
                     break;
-                case DataTableText.ProjectS:
+                case DataTableText.项目列表:
                     var y = item as ProjectS;
                     if (y != null)
                         System.Diagnostics.Process.Start(y.Url);
@@ -1284,7 +1284,7 @@ namespace DrateNo
         {
             switch (selectedMenu.TableText)
             {
-                case DataTableText.PosS:
+                case DataTableText.POS机器号:
                     PosS ps = uCPagePanel1.SelectedItem as PosS;
                     switch (ps.Enable)
                     {
@@ -1359,13 +1359,13 @@ namespace DrateNo
             #region load
             switch (selectedMenu.TableText)
             {
-                case DataTableText.CouponsS:
+                case DataTableText.优惠券:
                     objItems = CouponsS.GetList(null, null, CouponsS.EnumEnable.可用);
                     break;
-                case DataTableText.PromotionS:
+                case DataTableText.促销方案:
                     objItems = PromotionS.GetList(null, null, PromotionS.EnumEnable.普通);
                     break;
-                case DataTableText.Schedule:
+                case DataTableText.待办事项:
                     var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
                     foreach (var x in schedule)
                     {
@@ -1387,184 +1387,184 @@ namespace DrateNo
                     }
                     objItems = schedule;
                     break;
-                case DataTableText.HouseS:
+                case DataTableText.公寓:
                     objItems = RoomS.GetList((long)selectedMenu.Tag, null, RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
-                case DataTableText.RoomS:
+                case DataTableText.楼层:
                     var x1 = selectedMenu.Tag.ToString().Split('.');
                     objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
-                case DataTableText.IT:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.电脑, ItDbS.EnumEnable.未删除, ItDbS.EnumEnable.自用);
+                case DataTableText.硬件:
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.电脑, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
-                case DataTableText.Monitor:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.显示器, ItDbS.EnumEnable.未删除, ItDbS.EnumEnable.自用);
+                case DataTableText.软件:
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.显示器, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
-                case DataTableText.PosS:
+                case DataTableText.POS机器号:
                     objItems = PosS.GetList();
                     break;
-                case DataTableText.POSBanUseS:
+                case DataTableText.POS禁售商品:
                     objItems = ProductS.GetListWherePosCanNotUsed();
                     break;
-                case DataTableText.LianSuo_Store:
+                case DataTableText.连锁门店:
                     objItems = StoreS.GetList(true, StoreS.EnumEnable.未删除);
                     break;
-                case DataTableText.LianSuo_Request_Store:
+                case DataTableText.POS请货单:
                     objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Request, null, PosRequestS.EnumEnable.已审核);
                     break;
-                case DataTableText.LianSuo_Back_Store:
+                case DataTableText.POS配送单:
                     objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Back, null, PosRequestS.EnumEnable.未审核, PosRequestS.EnumEnable.已审核);
                     break;
-                case DataTableText.ProjectS:
+                case DataTableText.项目列表:
                     objItems = ProjectS.GetList(ProjectS.EnumEnable.未开始, ProjectS.EnumEnable.进行中, ProjectS.EnumEnable.沟通中);
                     break;
-                case DataTableText.ScheduleInProjectS:
+                case DataTableText.任务跟踪:
                     objItems = ScheduleInProjectS.GetList();
                     break;
-                case DataTableText.FeedbackInProjectS:
+                case DataTableText.问题反馈:
                     objItems = FeedbackInProjectS.GetList();
                     break;
-                case DataTableText.WuLiu_Purchase:
-                case DataTableText.WuLiu_Storage:
-                case DataTableText.WuLiu_Sales:
+                case DataTableText.采购物流跟踪:
+                case DataTableText.仓库物流跟踪:
+                case DataTableText.批发物流跟踪:
                     objItems = WuLiuS.GetList((WuLiuS._EnumFlag)Enum.Parse(typeof(WuLiuS._EnumFlag), selectedMenu.TableText.ToString()));
                     break;
-                case DataTableText.WuLiuS:
+                case DataTableText.物流公司:
                     objItems = CorS.GetWuLiuList();
                     break;
-                case DataTableText.BankMoneyS:
+                case DataTableText.银行存取款:
                     objItems = BankMoneyS.GetList(DateTime.Now.AddMonths(-1), null);
                     break;
-                case DataTableText.PayOutS:
-                case DataTableText.PayInS:
+                case DataTableText.付款单:
+                case DataTableText.收款单:
                     objItems = PayS.GetList(null, null, (PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), selectedMenu.TableText.ToString()), new int[] { 0 });
                     break;
-                case DataTableText.PayOverOutS:
-                case DataTableText.PayOverInS:
+                case DataTableText.其它费用支出单:
+                case DataTableText.其它费用收入单:
                     objItems = PayS.GetList(DateTime.Now.AddMonths(-1), null, (PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), selectedMenu.TableText.ToString()), null);
                     break;
-                case DataTableText.PayOutInvoiceS:
-                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.付款, false);
+                case DataTableText.未收取发票:
+                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.付款单, false);
                     break;
-                case DataTableText.PayInInvoiceS:
-                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款, false);
+                case DataTableText.未开具发票:
+                    objItems = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, false);
                     break;
-                case DataTableText.PosOrderS:
+                case DataTableText.POS账单:
                     objItems = PosOrderS.GetListForNoPay(null, null, null, null);
                     break;
-                case DataTableText.CarS:
+                case DataTableText.车辆档案:
                     objItems = CarS.GetList();
                     break;
-                case DataTableText.CarQianDaoS:
+                case DataTableText.预订车辆:
                     objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.正常);
                     break;
-                case DataTableText.CarFaCheS:
+                case DataTableText.行车记录:
                     objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.发车, CarDriveS.EnumEnable.结束);
                     break;
-                case DataTableText.CarOilS:
+                case DataTableText.油票记录:
                     objItems = CarOilS.GetList(DateTime.Now.AddMonths(-1), null);
                     break;
-                case DataTableText.CarJiaShiS:
+                case DataTableText.违章处罚:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.驾驶证);
                     break;
-                case DataTableText.CarJiuYouS:
+                case DataTableText.事故赔偿:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.久游);
                     break;
-                case DataTableText.CarBaoYangS:
+                case DataTableText.维修保养:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保养);
                     break;
-                case DataTableText.CarBaoXianS:
+                case DataTableText.投保记录:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保险);
                     break;
-                case DataTableText.CarYearS:
+                case DataTableText.年审记录:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.年检);
                     break;
-                case DataTableText.AllocationS:
+                case DataTableText.调拨单:
                     objItems = AllocationS.GetList(null, null, AllocationS.EnumEnable.普通);
                     break;
-                case DataTableText.AdjustAveragePriceS:
+                case DataTableText.库存调价单:
                     objItems = AdjustAveragePriceS.GetList(null, null, null);
                     break;
-                case DataTableText.CheckStoreS:
+                case DataTableText.盘点单:
                     objItems = CheckStoreS.GetList(null, null, new int[] { 0 });
                     break;
-                case DataTableText.StoreOrderSsZuoFei:
+                case DataTableText.仓库单据出库单:
                     objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.普通);
                     break;
-                case DataTableText.StoreOrderSeZuoFei:
+                case DataTableText.仓库单据入库单:
                     objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.普通);
                     break;
-                case DataTableText.StoreOrderSsNotAudit:
+                case DataTableText.非销售出库单:
                     objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.未审核);
                     break;
-                case DataTableText.StoreOrderSeNotAudit:
+                case DataTableText.非采购入库单:
                     objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.未审核);
                     break;
-                case DataTableText.StoreOrderSHbk:
+                case DataTableText.仓库商品入库单:
                     objItems = ProductSIO.GetList(false, ProductSIO.EnumEnable.普通);
                     break;
-                case DataTableText.StoreOrderSypk:
+                case DataTableText.仓库商品出库单:
                     objItems = ProductSIO.GetList(true, ProductSIO.EnumEnable.普通);
                     break;
-                case DataTableText.StoreS:
+                case DataTableText.仓库:
                     objItems = StoreS.GetList(false, StoreS.EnumEnable.未删除);
                     break;
-                case DataTableText.ProductS:
+                case DataTableText.仓库商品:
                     objItems = ProductS.GetList(null, new int[] { 0, 1, 2 }, null, false);
                     break;
-                case DataTableText.ProductSForOrderS:
+                case DataTableText.物料清单:
                     objItems = ProductS.GetWuLiaoList(null, null);
                     break;
-                case DataTableText.ProductSByCustomer:
+                case DataTableText.可销售商品:
                     objItems = ProductS.GetList(null, new int[] { 0, 1, 3, 4 }, null, false);
                     break;
-                case DataTableText.ProductSSetmeal:
+                case DataTableText.可销售物料清单:
                     objItems = ProductS.GetWuLiaoList(null, true);
                     break;
-                case DataTableText.ProductSBySupplier:
+                case DataTableText.可采购商品:
                     objItems = ProductS.GetList(null, new int[] { 0, 2 }, null, false);
                     break;
-                case DataTableText.ProductSOnlyQCOrder:
+                case DataTableText.可采购物料清单:
                     objItems = ProductS.GetWuLiaoList(null, false);
                     break;
-                case DataTableText.SupplierS:
+                case DataTableText.供应商:
                     objItems = CorS.GetList(null, new int[] { 0 }, new Int32[] { 1, 2 });
                     break;
-                case DataTableText.CustomerS:
+                case DataTableText.客户:
                     objItems = CorS.GetList(null, new int[] { 0 }, new Int32[] { 0, 2 });
                     break;
-                case DataTableText.VipS:
+                case DataTableText.会员资料:
                     objItems = CorS.GetVipList();
                     break;
-                case DataTableText.CorSGroupS:
-                case DataTableText.ProductGroupS:
-                case DataTableText.ITGroup:
+                case DataTableText.客商分类:
+                case DataTableText.商品分类:
+                case DataTableText.设备分类:
                     objItems = GroupS.GetList((GroupS.EnumFlag)Enum.Parse(typeof(GroupS.EnumFlag), selectedMenu.TableText.ToString()), GroupS.EnumEnable.普通);
                     break;
-                case DataTableText.VipGroupS:
+                case DataTableText.会员分类:
                 case DataTableText.LinkManS:
                 case DataTableText.ProductTypeS:
-                case DataTableText.InspectionStandardS:
+                case DataTableText.商品校验:
                 case DataTableText.CheckResultS:
-                case DataTableText.ProductUnitS:
-                case DataTableText.ProductBrandS:
+                case DataTableText.计量单位:
+                case DataTableText.品牌:
                 case DataTableText.MeiYeMoney:
                 case DataTableText.DiaoDianMoney:
                 case DataTableText.PCMoney:
-                case DataTableText.ITName:
-                case DataTableText.Schedule_ProjectS:
-                case DataTableText.WeiBaoName:
+                case DataTableText.标记:
+                case DataTableText.任务阶段名称:
+                case DataTableText.服务级别定义:
                 case DataTableText.CaiWuS:
-                case DataTableText.CityS:
-                case DataTableText.LowServiceS:
-                case DataTableText.MiddleServiceS:
-                case DataTableText.HightServiceS:
-                case DataTableText.BankS:
+                case DataTableText.区域:
+                case DataTableText.维修对象:
+                case DataTableText.维修类型:
+                case DataTableText.客户提供资料:
+                case DataTableText.支付方式:
                 case DataTableText.PayItemS:
-                case DataTableText.AccountS:
+                case DataTableText.会计科目:
                     objItems = UniqueS.GetList((UniqueS.EnumFlag)Enum.Parse(typeof(UniqueS.EnumFlag), selectedMenu.TableText.ToString()), UniqueS.EnumEnable.普通);
                     break;
-                case DataTableText.PurchaseOrderListS:
+                case DataTableText.采购订单:
                     objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.有效 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已审核, PurchaseOrderS.EnumEnable.已复核 });
                     break;
                 case DataTableText.PurchaseOrderSFromOrderS:
@@ -1573,7 +1573,7 @@ namespace DrateNo
                 case DataTableText.PurchaseOrderS:
                     objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.进货中 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已复核 });
                     break;
-                case DataTableText.SalesOrderSFromOrderS:
+                case DataTableText.销售订单:
                     objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.有效 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已审核, SalesOrderS.EnumEnable.已复核 });
                     break;
                 case DataTableText.SalesOrderListS:
@@ -1585,25 +1585,25 @@ namespace DrateNo
                 case DataTableText.SalesOrderSForCreate:
                     objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.已出库 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已复核 });
                     break;
-                case DataTableText.ServiceSUnCheckd:
+                case DataTableText.客户报修:
                     objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
                     break;
-                case DataTableText.ServiceSChecking:
+                case DataTableText.售后派单:
                     objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
                     break;
-                case DataTableText.ServiceSWaitSend:
+                case DataTableText.维护完工:
                     objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
                     break;
-                case DataTableText.ServiceSCheckeding:
+                case DataTableText.回访反馈:
                     objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
                     break;
-                case DataTableText.WeiBaoS:
+                case DataTableText.外包合同:
                     objItems = WeiBaoS.GetList(WeiBaoS.EnumFlag.维护中);
                     break;
-                case DataTableText.RepairS:
-                case DataTableText.RepairSs:
-                case DataTableText.RepairSw:
-                case DataTableText.RepairSb:
+                case DataTableText.客户坏件送修:
+                case DataTableText.供应商坏件送修:
+                case DataTableText.客户坏件取回:
+                case DataTableText.供应商坏件返回:
                     objItems = RepairS.GetList(null, null, new RepairS.EnumEnable[] { (RepairS.EnumEnable)Enum.Parse(typeof(RepairS.EnumEnable), selectedMenu.TableText.ToString()) });
                     break;
                 default:
@@ -1627,24 +1627,24 @@ namespace DrateNo
             IList<ELLADOR.Data.Table.GroupS> group = null;
             switch (selectedMenu.TableText)
             {
-                case DataTableText.CorSGroupS:
-                case DataTableText.SupplierS:
-                case DataTableText.CustomerS:
-                case DataTableText.VipS:
+                case DataTableText.客商分类:
+                case DataTableText.供应商:
+                case DataTableText.客户:
+                case DataTableText.会员资料:
                     group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.客户, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
-                case DataTableText.ProductGroupS:
+                case DataTableText.商品分类:
                     group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
-                case DataTableText.ITGroup:
+                case DataTableText.设备分类:
                     group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.设备, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
-                case DataTableText.ProductS:
-                case DataTableText.ProductSForOrderS:
-                case DataTableText.ProductSBySupplier:
-                case DataTableText.ProductSOnlyQCOrder:
-                case DataTableText.ProductSByCustomer:
-                case DataTableText.ProductSSetmeal:
+                case DataTableText.仓库商品:
+                case DataTableText.物料清单:
+                case DataTableText.可采购商品:
+                case DataTableText.可采购物料清单:
+                case DataTableText.可销售商品:
+                case DataTableText.可销售物料清单:
                     group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 default:
@@ -1655,13 +1655,13 @@ namespace DrateNo
 
         IList GetMessageS()
         {
-            if (selectedMenu == null || selectedMenu.TableText != DataTableText.MessageS)
+            if (selectedMenu == null || selectedMenu.TableText != DataTableText.我的消息)
                 return null;
             ObservableCollection<MessageS> allMessageS = ELLADOR.Data.Table.MessageS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);  // 读取系统消息表
 
             if (sysConfig.UseAfterSaleServiceS)
             {
-                var y = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.完成 });
+                var y = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
                 double d;
                 foreach (var x in y)
                 {

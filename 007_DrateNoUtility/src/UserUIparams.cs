@@ -24,6 +24,7 @@ namespace DrateNo.Utility
         /// <summary>
         /// 当前主界面的视图方式
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public UC.UCPagePanel.EnumMode Mode
         {
             // Mode holds no field of its own and reads and writes ViewMode, so both properties

@@ -25,7 +25,7 @@ namespace ItDbS
 			// anything else opens the search window.
 			switch (this.TableText)
 			{
-				case DataTableText.GALTATEC资产:
+				case DataTableText.硬件:
 					hardware = new Hardware();
 					// If DataTable is not an ItDbS, the cast gives null and the editor starts a
 					// new record.
@@ -33,7 +33,7 @@ namespace ItDbS
 					hardware.Owner = (Window)host.WorkAreaWindow;
 					hardware.Show();
 					break;
-				case DataTableText.GALTATEC软件:
+				case DataTableText.软件:
 					software = new Software();
 					software.Init(this.DataTable as ItDbS);
 					software.Owner = (Window)host.WorkAreaWindow;

@@ -37,7 +37,7 @@ namespace PayS
                         pos.Update();
                     break;
 
-                case DataTableText.银行现金账单:
+                case DataTableText.银行存取款:
                     bm = new BankMoney();
                     bm.Init(base.DataTable as BankMoneyS);
                     // The bank and other-bill windows are modeless and owned by the work area. The
@@ -46,14 +46,14 @@ namespace PayS
                     bm.Owner = host.WorkAreaWindow;
                     bm.Show();
                     break;
-                case DataTableText.应收单:
-                case DataTableText.应付单:
+                case DataTableText.收款单:
+                case DataTableText.付款单:
                     sk = new ShouKuan();
                     sk.Init(base.TableText, base.DataTable as ELLADOR.Data.Table.PayS);
                     sk.ShowDialog();
                     break;
-                case DataTableText.其他应付单:
-                case DataTableText.其他应收单:
+                case DataTableText.其它费用支出单:
+                case DataTableText.其它费用收入单:
 
                     other = new OtherBill();
                     other.Init(base.TableText, base.DataTable as ELLADOR.Data.Table.PayS);
@@ -61,8 +61,8 @@ namespace PayS
                     other.Show();
                     break;
 
-                case DataTableText.管理发票:
-                case DataTableText.发票登记:
+                case DataTableText.未开具发票:
+                case DataTableText.未收取发票:
                     invoice = new WindowInvoice();
                     invoice.Init(base.DataTable as ELLADOR.Data.Table.PayS);
                     invoice.ShowDialog();

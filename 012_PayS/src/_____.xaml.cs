@@ -24,11 +24,11 @@ namespace PayS
         {
             // With no existing voucher, a new one is created whose flag follows the table: 其它收入
             // gives an income voucher, anything else an expense voucher.
-            this.order = obj ?? new ELLADOR.Data.Table.PayS(tableText == DataTableText.其它收入 ? ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入 : ELLADOR.Data.Table.PayS.EnumFlag.其它费用支出);
+            this.order = obj ?? new ELLADOR.Data.Table.PayS(tableText == DataTableText.其它费用收入单 ? ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入 : ELLADOR.Data.Table.PayS.EnumFlag.其它费用支出);
 
             // Subjects are limited to the income or expense kind matching the table, and each
             // row's KeMu stores the subject's StringValue.
-            this.kuaiJiKeMu.ItemsSource = ELLADOR.Data.Table.UniqueS.GetListForKeMu(false, tableText == DataTableText.其它收入 ? ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它收入 : ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它费用);
+            this.kuaiJiKeMu.ItemsSource = ELLADOR.Data.Table.UniqueS.GetListForKeMu(false, tableText == DataTableText.其它费用收入单 ? ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它收入 : ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它费用);
             this.kuaiJiKeMu.SelectedValuePath = "StringValue";
             this.kuaiJiKeMu.SelectedValueBinding = new System.Windows.Data.Binding("KeMu");
             this.kuaiJiKeMu.DisplayMemberPath = "_Name";
@@ -73,9 +73,9 @@ namespace PayS
             // The print template follows the voucher's own flag rather than the table it was
             // opened from.
             if (this.order.Flag == ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入)
-                PrintForm.ShowPrint(this.order, DataTableText.其它收入, "财务\\其它费用收入单.frx");
+                PrintForm.ShowPrint(this.order, DataTableText.其它费用收入单, "财务\\其它费用收入单.frx");
             else
-                PrintForm.ShowPrint(this.order, DataTableText.其它支出, "财务\\其它费用支出单.frx");
+                PrintForm.ShowPrint(this.order, DataTableText.其它费用支出单, "财务\\其它费用支出单.frx");
         }
         /// <summary>
         /// 验证输入值

@@ -42,7 +42,7 @@ namespace PayS
         void GetBill()
         {
             // Receivable bills are fetched with the flag 借款, and payable bills with 正常预付.
-            payS = ELLADOR.Data.Table.PayS.GetBill(CorSId: customerSinfo1.SelectedObjectId, Flags: TableText == DataTableText.应收单 ? ELLADOR.Data.Table.PayS.EnumFlag.借款 : ELLADOR.Data.Table.PayS.EnumFlag.正常预付);
+            payS = ELLADOR.Data.Table.PayS.GetBill(CorSId: customerSinfo1.SelectedObjectId, Flags: TableText == DataTableText.收款单 ? ELLADOR.Data.Table.PayS.EnumFlag.借款 : ELLADOR.Data.Table.PayS.EnumFlag.正常预付);
             dataGridObject.ItemsSource = payS;
             double total = 0;
             foreach (ELLADOR.Data.Table.PayS item in payS)
@@ -64,7 +64,7 @@ namespace PayS
                 labelCorSMoney.Content = s;
                 // The advance balance option is shown only when the balance's sign matches the
                 // bill direction: positive for receivables, negative for payables.
-                if ((s < 0 && TableText == DataTableText.应付单) || (s > 0 && TableText == DataTableText.应收单))
+                if ((s < 0 && TableText == DataTableText.付款单) || (s > 0 && TableText == DataTableText.收款单))
                     checkBoxCorSMoney.Visibility = Visibility.Visible;
             }
         }

@@ -114,7 +114,7 @@ namespace PayS
                 dt.Rows.Add(ndr);
             }
 
-            PrintForm.ShowPrint(myds, DataTableText.银行现金账单, "财务\\银行存取款.frx");
+            PrintForm.ShowPrint(myds, DataTableText.银行存取款, "财务\\银行存取款.frx");
         }
 
         #endregion 初始化

@@ -22,13 +22,13 @@ namespace PromotionS {
             // 打折 opens the coupon window and 折扣 opens the promotion window. Any other table opens
             // nothing but still returns true.
             switch (this.TableText) {
-                case DataTableText.打折:
+                case DataTableText.优惠券:
                     coupons = new WindowCoupons();
                     coupons.Init(this.DataTable as CouponsS);
                     coupons.Owner = (Window)host.WorkAreaWindow;
                     coupons.Show();
                     break;
-                case DataTableText.折扣:
+                case DataTableText.促销方案:
                     promotion = new WindowPromotion();
                     promotion.Init(this.DataTable as ELLADOR.Data.Table.PromotionS);
                     promotion.Owner = (Window)host.WorkAreaWindow;

@@ -33,7 +33,7 @@ namespace PurchaseOrderS
         /// Key under which the product list's column layout is stored per user; InitVar switches it
         /// for 采退订单, so InitVar must run before the list is initialised with it.
         /// </summary>
-        private DataTableText tableText = DataTableText.采购订单商品; //用于保存表格控件的名字
+        private DataTableText tableText = DataTableText.采购单据商品编辑; //用于保存表格控件的名字
         #endregion
 
         #region 对外方法Init

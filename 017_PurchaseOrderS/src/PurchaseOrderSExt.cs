@@ -23,7 +23,7 @@ namespace PurchaseOrderS
             // Order is the default flag; any table text not matched below keeps it.
             ELLADOR.Data.Table.PurchaseOrderS.EnumFlag flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Order;
 
-            if (base.TableText == DataTableText.AutoPurchaseOrder)
+            if (base.TableText == DataTableText.自动补货)
             {
                 letPO = new AutoPurchaseOrderS();
                 letPO.Init(host);
@@ -35,10 +35,10 @@ namespace PurchaseOrderS
 
                 switch (base.TableText)
                 {
-                    case DataTableText.NormalPurchaseOrder:
+                    case DataTableText.采购订单:
                         flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Normal;
                         break;
-                    case DataTableText.ReturnPurchaseOrder:
+                    case DataTableText.采购退货单:
                         flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Return;
                         break;
                 }

@@ -30,7 +30,7 @@ namespace StoreS
                     
             productSListInfo1.ShowBottom = false;
             productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.销售;
-            productSListInfo1.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.销售退货单UI));
+            productSListInfo1.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.库存调价单商品编辑));
 
             // Negative quantities are allowed in the adjustment list.
             productSListInfo1.CanNegativeSales = true;

@@ -29,10 +29,10 @@ namespace StoreS
             // price adjustment and store forms are shown modally instead.
             switch (base.TableText)
             {
-                case DataTableText.采购单:
-                case DataTableText.采购退货单:
-                case DataTableText.销售单:
-                case DataTableText.销售退货单:
+                case DataTableText.非采购入库单:
+                case DataTableText.非销售出库单:
+                case DataTableText.仓库单据出库单:
+                case DataTableText.仓库单据入库单:
                     ioWin = new StoreSIO(host);
                     // For purchase and sales orders DataTable is the order itself; it may be null,
                     // which StoreSIO treats as a new order.
@@ -43,7 +43,7 @@ namespace StoreS
                     break;
 
 
-                case DataTableText.仓库盘点单:
+                case DataTableText.盘点单:
                     panDian = new PanDian();
                     panDian.Init(base.DataTable as CheckStoreS);
                     panDian.Owner = (Window)host.WorkAreaWindow;
@@ -67,8 +67,8 @@ namespace StoreS
                     mainWin.Init(base.DataTable as ELLADOR.Data.Table.StoreS,base.TableText);
                     mainWin.ShowDialog();
                     break;
-                case DataTableText.物流单:
-                case DataTableText.加工单:
+                case DataTableText.仓库商品入库单:
+                case DataTableText.仓库商品出库单:
                     ioWin = new StoreSIO(host);
                     // Logistics and processing orders carry a related order number, and the stock
                     // order is loaded from it.

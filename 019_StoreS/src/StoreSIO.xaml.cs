@@ -38,7 +38,7 @@ namespace StoreS
 
             // The user picker lists only users with the 开启 flag.
             userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.开启 });
-            productSListInfoObject.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.销售单UI));
+            productSListInfoObject.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.仓库单据商品编辑));
 
             InitOrder();
             InitEvent();
@@ -54,20 +54,20 @@ namespace StoreS
         {
             switch (tableText)
             {
-                case DataTableText.采购单:
+                case DataTableText.非采购入库单:
                     // A missing order is replaced by a new one of the matching flag, so the code
                     // below never sees null.
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购单);
                     InitOrder2();
                     break;
-                case DataTableText.采购退货单:
+                case DataTableText.非销售出库单:
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
                     InitOrder2();
                     break;
-                case DataTableText.销售单:
-                case DataTableText.销售退货单:
-                case DataTableText.物流单:
-                case DataTableText.加工单:
+                case DataTableText.仓库单据出库单:
+                case DataTableText.仓库单据入库单:
+                case DataTableText.仓库商品入库单:
+                case DataTableText.仓库商品出库单:
                     // Sales, logistics and processing orders fall back to a new 采购退货单-flagged
                     // order when none is given.
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
@@ -95,7 +95,7 @@ namespace StoreS
                 dateTimeUpDownDaoHuo.IsEnabled = false;
             }
             //判断是否采购单
-            if (tableText == DataTableText.采购单)
+            if (tableText == DataTableText.非采购入库单)
             {
                 // Purchase orders list purchasable products and do not require a warehouse per
                 // line; returns list sellable products and do.
@@ -185,7 +185,7 @@ namespace StoreS
             DataTableS.EnumDatabaseStatus eds;
             // Orders other than purchases and purchase returns already exist and are only posted;
             // purchases are inserted first and posted only if the insert succeeded.
-            if (tableText != DataTableText.采购单  && tableText != DataTableText.采购退货单)
+            if (tableText != DataTableText.非采购入库单  && tableText != DataTableText.非销售出库单)
             {
                 order.NoteNO=textBoxNoteNO.Text;
                 eds = order.ShenHe();

@@ -7,6 +7,7 @@ using ELLADOR.Data.Table;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Authority = ELLADOR.Data.Table.UserS.EnumAuthority;
 
 namespace SysConfig
 {
@@ -47,7 +48,7 @@ namespace SysConfig
                 InitModel(true);
             }
 
-            if (user.GetAuthority(DataTableText.AppConfig) < Authority.ReadOnly)
+            if (user.GetAuthority(DataTableText.系统配置) < Authority.ReadOnly)
             {
                 this.tabItemSys.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -194,7 +195,7 @@ namespace SysConfig
         private void InitDatabaseParamEvent()
         {
             this.checkListBoxModel.ItemSelectionChanged += (ss, ee) => SetModel(ee.Item as ELLADOR.Data.Table.SysConfig.Model, ee.IsSelected);
-            this.tabControlAll.SelectionChanged += (ss, e) => this.buttonAuthority.IsEnabled = this.tabControlAll.SelectedItem == this.tabItemUser;
+            this.tabControlAll.SelectionChanged += (ss, e) => { if (e.OriginalSource == this.tabControlAll) this.buttonAuthority.IsEnabled = this.tabControlAll.SelectedItem == this.tabItemUser; };
         }
 
         private void SetModel(ELLADOR.Data.Table.SysConfig.Model model, bool used)
@@ -303,6 +304,7 @@ namespace SysConfig
                 this.checkBoxSynchronousData.IsChecked = DrateNoConfig.UserConfig.SynchronousData;
                 this.textBoxSmtpAddress.Text = DrateNoConfig.UserConfig.EmailSmtp;
                 this.textBoxEmailName.Text = DrateNoConfig.UserConfig.EmailName;
+                this.textBoxCompanyEmail.Text = sysConfig.CompanyEmail;
                 this.passwordBoxEmailPwd.Password = DrateNoConfig.UserConfig.EmailPwd;
                 this.checkBoxEmailSsl.IsChecked = DrateNoConfig.UserConfig.EmailSsl;
                 this.integerUpDownPort.Value = DrateNoConfig.UserConfig.EmailPort;
@@ -414,7 +416,7 @@ namespace SysConfig
                     this.sysConfig.Update();
                 }
 
-                if (login.GetAuthority(DataTableText.AppConfig) >= Authority.ReadOnly)
+                if (login.GetAuthority(DataTableText.系统配置) >= Authority.ReadOnly)
                 {
                     InitAppConfig(false);
                     ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, DbDefine.appConfigFile, true);
@@ -509,7 +511,7 @@ namespace SysConfig
             var wgroup = new GroupS.MainWindow();
             wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, null);
             wgroup.ShowDialog();
-            this.groupS.Add(wgroup.NewGroupS);
+            if (wgroup.NewGroupS != null) this.groupS.Add(wgroup.NewGroupS);
         }
 
         private void EditOperatorGroup()
@@ -576,59 +578,59 @@ namespace SysConfig
 
                 System.Collections.Generic.List<DataTableText> listSystem = new System.Collections.Generic.List<DataTableText>();
                 System.Collections.Generic.List<DataTableText> listReport = new System.Collections.Generic.List<DataTableText>();
-                SearchAuthority(DataTableText.AppConfig, DataTableText.Backup, listSystem);//程序设置~数据备份
-                SearchAuthority(DataTableText.Remuneration_Parameter, DataTableText.Total123, listReport);//提成参数~全部统计
+                SearchAuthority(DataTableText.系统配置, DataTableText.房间类型, listSystem);//程序设置~数据备份
+                SearchAuthority(DataTableText.会员积分排行表, DataTableText.维修记录表, listReport);//提成参数~全部统计
 
                 if (this.sysConfig.UsePurchaseOrderS)
                 {
-                    SearchAuthority(DataTableText.PurchaseOrder, DataTableText.PurchaseOrder_Print, listSystem);//采购单~采购打印
-                    SearchAuthority(DataTableText.Purchase, DataTableText.PurchaseB, listReport);//~真实毛利
+                    SearchAuthority(DataTableText.可采购商品, DataTableText.自动补货, listSystem);//采购单~采购打印
+                    SearchAuthority(DataTableText.采购统计表, DataTableText.采购价格变动情况表, listReport);//~真实毛利
                 }
 
                 if (this.sysConfig.UseStoreS)
                 {
-                    SearchAuthority(DataTableText.Store, DataTableText.StoreOrder_Print, listSystem);//门店~出入库打印
+                    SearchAuthority(DataTableText.仓库商品, DataTableText.盘点单, listSystem);//门店~出入库打印
                 }
 
                 if (this.sysConfig.UseSalesOrderS)
                 {
-                    SearchAuthority(DataTableText.SalesOrder, DataTableText.SalesOrder_Print, listSystem);//销售单~销售退货打印
-                    SearchAuthority(DataTableText.Sales, DataTableText.SalesB, listReport);//销售毛利
+                    SearchAuthority(DataTableText.可销售商品, DataTableText.赠品出库单, listSystem);//销售单~销售退货打印
+                    SearchAuthority(DataTableText.销售统计表, DataTableText.销售价格变动情况表, listReport);//销售毛利
                 }
 
                 if (this.sysConfig.UsePos)
                 {
-                    SearchAuthority(DataTableText.Pos, DataTableText.Pos_Return, listSystem);//POS销售~POS退货
-                    SearchAuthority(DataTableText.PosSales, DataTableText.PosReport, listReport);//销售~报表
+                    SearchAuthority(DataTableText.POS机器号, DataTableText.连锁门店, listSystem);//POS销售~POS退货
+                    SearchAuthority(DataTableText.交班明细表, DataTableText.零售明细表, listReport);//销售~报表
                     this.uCauthorityPos.Init(row, true, System.Enum.GetNames(typeof(ELLADOR.Data.Table.PosS.EnumAuthority)));
                 }
 
                 if (this.sysConfig.UseAfterSaleServiceS)
                 {
-                    SearchAuthority(DataTableText.AfterSaleService_Accept, DataTableText.AfterSaleService_Feedback_Have, listSystem);//接修~已修客户反馈情况
-                    SearchAuthority(DataTableText.AfterSaleService, DataTableText.AfterSaleServiceFinanceB, listReport);//保修~财务毛利
+                    SearchAuthority(DataTableText.客户报修, DataTableText.服务评价, listSystem);//接修~已修客户反馈情况
+                    SearchAuthority(DataTableText.售后统计表, DataTableText.故障库, listReport);//保修~财务毛利
                 }
 
                 if (this.sysConfig.UsePayS)
                 {
-                    SearchAuthority(DataTableText.Pay, DataTableText.Pay_Other2, listSystem);//付账~收账
-                    SearchAuthority(DataTableText.PayS, DataTableText.PayFinanceS, listReport);//收付账~财务毛利
+                    SearchAuthority(DataTableText.支付方式, DataTableText.可收支单据, listSystem);//付账~收账
+                    SearchAuthority(DataTableText.账户余额表, DataTableText.发票明细表, listReport);//收付账~财务毛利
                 }
 
                 if (this.sysConfig.UseItDbS)
-                    SearchAuthority(DataTableText.AccountDb, DataTableText.AccountDb_Problem, listSystem);//帐套~问题
+                    SearchAuthority(DataTableText.浏览数据, DataTableText.标记, listSystem);//帐套~问题
 
                 if (this.sysConfig.UseProjectS)
-                    SearchAuthority(DataTableText.Project, DataTableText.Project_Access, listSystem);//项目~项目统计
+                    SearchAuthority(DataTableText.项目列表, DataTableText.任务类型, listSystem);//项目~项目统计
 
                 if (this.sysConfig.UseCarS)
                 {
-                    SearchAuthority(DataTableText.Car, DataTableText.Warnning, listSystem);//商业车~系统警告
-                    SearchAuthority(DataTableText.CarReport, DataTableText.CarReport, listReport);//商业车运营
+                    SearchAuthority(DataTableText.车辆档案, DataTableText.投保记录, listSystem);//商业车~系统警告
+                    SearchAuthority(DataTableText.车辆成本, DataTableText.车辆成本, listReport);//商业车运营
                 }
 
                 if (this.sysConfig.UseWuLiuS)
-                    SearchAuthority(DataTableText.WuLiu, DataTableText.WuLiu_Have, listSystem);//物流~快递完成
+                    SearchAuthority(DataTableText.物流公司, DataTableText.批发物流跟踪, listSystem);//物流~快递完成
 
                 this.uCauthoritySystem.Init(row, false, listSystem.ToArray());//系统
                 this.uCauthorityReport.Init(row, true, listReport.ToArray());//报表

@@ -103,7 +103,7 @@ namespace SysConfig
 
             // On failure the dialog stays open with the entered values, and the status name is
             // shown.
-            if (s == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.数据库操作成功)
+            if (s == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 DrateNo.Utility.MessageWindow.Show(s.ToString());

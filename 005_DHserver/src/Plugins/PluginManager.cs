@@ -55,7 +55,7 @@ namespace DHserver.Plugins
                 var dirInfo = new DirectoryInfo(DbDefine.extensionDir);
                 var fileName = dirInfo.GetFiles("*.dll", SearchOption.AllDirectories);
                 foreach (var fileInfo in fileName)
-                    LoadDllFile("ExtensionForDHserver", fileInfo.FullName, null, DataTableText.ReadAndWrite, null,
+                    LoadDllFile("ExtensionForDHserver", fileInfo.FullName, null, DataTableText.Null, null,
                         null);
             }
             catch (Exception ex)

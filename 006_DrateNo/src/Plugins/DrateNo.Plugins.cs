@@ -111,7 +111,7 @@ namespace DrateNo.Plugins
                 }
             } m_vPlugins.Clear();
         }
-        public bool LoadPlugin(string file, string strTypeName, DataTableText tableText, DataTableS dataTable, Object tag)
+        public bool LoadPlugin(string file, string strTypeName, DataTableText tableText, DataTableS dataTable = null, Object tag = null)
         {
             bool succ = LoadDllFile("PluginForDrateNo", file, strTypeName, tableText, dataTable, tag);
             // The event fires only after a successful load and passes the table that was handed to

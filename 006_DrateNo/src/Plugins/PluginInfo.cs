@@ -11,9 +11,11 @@ namespace DrateNo.Plugins
         {
             FilePath = file;
             Version = info.FileVersion;
+            Description = info.FileDescription;
         }
         public string FilePath { get; private set; }
         public string Version { get; private set; }
+        public string Description { get; private set; }
         public Plugin Interface { get; set; }
     }
 }

@@ -6,6 +6,8 @@ using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Net;
 using System.Text;
+using System.Threading;
+using System.Windows.Threading;
 using DrateNo.Utility.Configuration;
 using FSLib.IPMessager;
 using FSLib.IPMessager.Define;
@@ -268,15 +270,14 @@ namespace DrateNo.Utility.Net
         /// <param name="fullDicName">远程完整目录名</param>
         public static string[] GetFiles(string fullDicName)
         {
-            // For mssql the request is only sent to the server and null is returned; the list is
-            // not delivered by this method. Every other type reads the local directory.
+            // For mssql the server answers with the file names (null when it does not answer).
+            // Every other type reads the local directory.
             switch (ELLADOR.Data.SQLdata.SqlConfig.DataType)
             {
                 case ELLADOR.Data.DataType.MySql:
                     break;
                 case ELLADOR.Data.DataType.MSSQL:
-                    GetFilesOnServer(fullDicName);
-                    return null;
+                    return GetFilesOnServer(fullDicName);
             }
 
             return GetFilesOnLocal(fullDicName);
@@ -325,12 +326,33 @@ namespace DrateNo.Utility.Net
         /// 获取服务器文件列表
         /// </summary>
         /// <param name="fullDicName">远程完整目录名</param>
-        public static void GetFilesOnServer(string fullDicName)
+        public static string[] GetFilesOnServer(string fullDicName)
         {
             if (serverHost == null || !lanClient.IsInitialized == true)
-                return;
+                return null;
 
-            lanClient.Commander.SendCommand(serverHost, Consts.Commands.GET_FILES, 0, fullDicName, string.Empty);
+            // 服务器以同名命令回复 "文件名;文件名;"
+            string[] files = null;
+            var replied = new ManualResetEvent(false);
+            EventHandler<MessageEventArgs> reply = (s, e) =>
+            {
+                if (e.Message.Command != Consts.Commands.GETDIRFILES || e.Host != serverHost) return;
+                files = e.Message.NormalMsg.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                replied.Set();
+            };
+            lanClient.Commander.MessageProcessed += reply;
+            lanClient.Commander.SendCommand(serverHost, Consts.Commands.GETDIRFILES, 0, fullDicName, string.Empty);
+            if (SynchronizationContext.Current is DispatcherSynchronizationContext)
+            {
+                // 回复经界面线程送达：等待时界面线程继续处理消息
+                var frame = new DispatcherFrame();
+                ThreadPool.RegisterWaitForSingleObject(replied, (o, t) => frame.Continue = false, null, 5000, true);
+                Dispatcher.PushFrame(frame);
+            }
+            else
+                replied.WaitOne(5000);
+            lanClient.Commander.MessageProcessed -= reply;
+            return files;
         }
 
         /// <summary>
@@ -343,7 +365,7 @@ namespace DrateNo.Utility.Net
                 return false;
 
             // True means the command was sent, not that the server deleted the file.
-            lanClient.Commander.SendCommand(serverHost, Consts.Commands.RemoveFile, 0, remoteFullFileName, string.Empty);
+            lanClient.Commander.SendCommand(serverHost, Consts.Commands.DELMSG, 0, remoteFullFileName, string.Empty);
             return true;
         }
 

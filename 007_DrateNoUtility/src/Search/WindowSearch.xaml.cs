@@ -178,7 +178,7 @@ namespace DrateNo.Utility.Search
 
         void Search()
         {
-            Assembly asm = Assembly.LoadFile(DbDefine.baseDir + "ELLADOR.Data.dll");
+            Assembly asm = typeof(ISearch).Assembly;
             ISearch searchObj = null;
             try
             {

@@ -232,7 +232,7 @@ namespace DrateNo.Utility.UC
             search.Click += (ss, ee) =>
             {
                 DataGridColumnHeaderBinding ColumnBinding = GetColumnBinding();
-                if (ColumnBinding != null) search.IsChecked = !ColumnBinding.CanSearch;
+                if (ColumnBinding != null) search.IsChecked = ColumnBinding.CanSearch = !ColumnBinding.CanSearch;
             };
             // The first three header items (search, separator, alignment) are fixed; InitColumns
             // keeps exactly three and removes the rest.
@@ -319,6 +319,8 @@ namespace DrateNo.Utility.UC
                 this.contexMenuOnHeader.Items.RemoveAt(3);
             Debug.Assert(columns != null);
             this.columns = columns;
+            // 有列设置时只显示这些列，没有时按数据自动生成
+            this.AutoGenerateColumns = columns.Count == 0;
             if (compare == null)
                 compare = delegate (DataGridColumnHeaderBinding l, DataGridColumnHeaderBinding r)
                 {

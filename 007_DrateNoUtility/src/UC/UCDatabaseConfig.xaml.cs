@@ -29,7 +29,7 @@ namespace DrateNo.Utility.UC
             // New and Delete change this same collection directly.
             listBoxFlag.ItemsSource = DrateNoConfig.AppConfig.DataConfigItems;
             listBoxFlag.DisplayMemberPath = "Flag";
-            listBoxFlag.SelectedItem = DrateNoConfig.AppConfig.DataFlag;
+            listBoxFlag.SelectedItem = System.Linq.Enumerable.FirstOrDefault(DrateNoConfig.AppConfig.DataConfigItems, f => f.Flag == DrateNoConfig.AppConfig.DataFlag);
         }
 
         private void InitEvent()

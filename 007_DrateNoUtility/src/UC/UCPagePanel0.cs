@@ -403,6 +403,7 @@ namespace DrateNo.Utility.UC
             Mode = newMode;
             if(changedMode!=null)
             changedMode(userUIparams.Mode, newMode);
+            userUIparams.Mode = newMode;
 
 
 

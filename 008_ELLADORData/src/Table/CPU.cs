@@ -17,6 +17,11 @@ namespace ELLADOR.Data.Table
         public static event TableObject ZuoFEiTableObject;
         public static event TableObject ReloadTableList;
 
+        /// <summary>
+        /// Checks a writer's result in debug builds; the writer itself runs in every build.
+        /// </summary>
+        static void Checked(bool succeeded) { Debug.Assert(succeeded); }
+
         internal static void ReloadTableListNow(IDataTable table)
         {
             // Each event is raised only when something has subscribed.
@@ -153,7 +158,7 @@ namespace ELLADOR.Data.Table
             foreach (ProductSInProjectS item in order.ProductSList)
             {
                 item.ProjectSId = order.Id;
-                Debug.Assert(item.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(item.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             }
             if (InsertTableObject != null)
                 InsertTableObject(order);
@@ -168,9 +173,10 @@ namespace ELLADOR.Data.Table
 
         internal static void ZuoFei(ProjectS order)
         {
-            // Voiding a project closes all of its schedule rows (Enable=3) except those already at
-            // Enable=2.
+            // Voiding a project closes all of its tasks and feedback (Enable=3) except those already
+            // at Enable=2.
             SQLdata.ExecuteNonQuery("update ScheduleInProjectS set Enable=3 where ProjectSId=" + order.Id +" and Enable<>2");
+            SQLdata.ExecuteNonQuery("update FeedbackInProjectS set Enable=3 where ProjectSId=@p0 and Enable<>2", new object[] { order.Id });
         }
 
         internal static void RuZhang(ProjectS order) {
@@ -346,7 +352,7 @@ namespace ELLADOR.Data.Table
         #region CheckStoreS
         internal static void Insert(CheckStoreS order)
         {
-            order.ProductSList.ToList().ForEach(p =>{p.OrderNO = order.OrderNO;Debug.Assert(p.Insert() == DataTableS.EnumDatabaseStatus.操作成功);});
+            order.ProductSList.ToList().ForEach(p =>{p.OrderNO = order.OrderNO;Checked(p.Insert() == DataTableS.EnumDatabaseStatus.操作成功);});
             if (InsertTableObject != null)
                 InsertTableObject(order);
         }
@@ -461,7 +467,7 @@ namespace ELLADOR.Data.Table
 
         internal static void Update(WuLiuS order)
         {
-            order.Delete(order.TableName);
+            ZuoFei(order);
             Insert(order);
         }
 
@@ -470,7 +476,8 @@ namespace ELLADOR.Data.Table
             // A logistics charge still in the draft state is deleted. An approved one is offset by
             // a new receipt for the same amount.
             PayS po = PayS.GetObjectByRelatedOrderNO(order._FullOrderNO);
-            if(po.Enable == PayS.EnumEnable.评估)
+            if (po == null) { }
+            else if(po.Enable == PayS.EnumEnable.评估)
                 po.Delete(po.TableName);
             else if (po.Enable == PayS.EnumEnable.审核)
                 NewPayS(order.CorSId, order.Money, order._FullOrderNO, order.OrderDateTime, PayS.EnumFlag.收款单, -1, false, "物流费用(退款)", "4003");
@@ -508,7 +515,7 @@ namespace ELLADOR.Data.Table
                 f =>
                 {
                     f.OrderNO = order.OrderNO;
-                    Debug.Assert(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                    Checked(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
                 });
             if (InsertTableObject != null)
                 InsertTableObject(order);
@@ -521,7 +528,7 @@ namespace ELLADOR.Data.Table
             f =>
             {
                 f.OrderNO = order.OrderNO;
-                Debug.Assert(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             });
         }
 
@@ -576,7 +583,7 @@ namespace ELLADOR.Data.Table
             f =>
             {
                 f.OrderNO = order.OrderNO;
-                Debug.Assert(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(f.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             });
             if (InsertTableObject != null)
                 InsertTableObject(order);
@@ -631,7 +638,7 @@ namespace ELLADOR.Data.Table
         {
             InsertProductSInOrderS(order.ProductSList, ProductSInOrderS.EnumFlag.采购单, order.OrderNO);
             if (SysConfig.SysConfigParams.AutoAuditor)
-                Debug.Assert(order.ShenHe() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(order.ShenHe() == DataTableS.EnumDatabaseStatus.操作成功);
             if (InsertTableObject != null)
                 InsertTableObject(order);
         }
@@ -1041,7 +1048,7 @@ namespace ELLADOR.Data.Table
 
         private static void InsertStoreOrderS(SalesOrderS order, StoreOrderS.EnumEnable enable)
         {
-            Debug.Assert(order.Enable == SalesOrderS.EnumEnable.审核);
+            Debug.Assert(order.Enable == SalesOrderS.EnumEnable.审核 || order.Enable == SalesOrderS.EnumEnable.预付款);
             Debug.Assert(new StoreOrderS
             {
                 Enable = enable,
@@ -1074,13 +1081,13 @@ namespace ELLADOR.Data.Table
                 var obj = SQLdata.ExecuteScalar("select Id from StoreS where ShopFlag like '" + EscapeSql(order.ShopFlag) + "'");
                 Debug.Assert(obj != null);
                 storeOrder.StoreSId = (long)obj;
-                Debug.Assert(storeOrder.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
-                Debug.Assert(storeOrder.ShenHe() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(storeOrder.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(storeOrder.ShenHe() == DataTableS.EnumDatabaseStatus.操作成功);
             }
             else
             {
                 storeOrder.Flag = StoreOrderS.EnumFlag.出库单;
-                Debug.Assert(storeOrder.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(storeOrder.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             }            
         }
 
@@ -1127,7 +1134,7 @@ namespace ELLADOR.Data.Table
             po.StoreSId = storeSId;
             po.OrderDateTime = dateTime;
             po.SerialNumber = serialNumber;
-            Debug.Assert(po.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+            Checked(po.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             return po;
         }
 
@@ -1164,7 +1171,7 @@ namespace ELLADOR.Data.Table
                     productInStoreS.StoreSId = storeSInId;
                     productInStoreS.Quantity = p._TempQuantity;
                     productInStoreS.AveragePrice = p._TempPrice;
-                    Debug.Assert(productInStoreS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                    Checked(productInStoreS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
                 }
                 else
                 {
@@ -1181,11 +1188,11 @@ namespace ELLADOR.Data.Table
                     productInStoreS.Update();                    
                 }
                 list.Add("update ProductSIO set OrderDateTime='" + DateTime.Now.ToString("yyyyMMddHHmmss") + "',Enable=1,AveragePrice="
-                + productInStoreS.AveragePrice + " where StoreSId=" + storeSInId + " and OrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
+                + productInStoreS.AveragePrice + " where StoreSId=" + storeSInId + " and RelatedOrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
                 // The outgoing store's movement row keeps the product's own average price. Its
                 // store average is not recalculated.
                 list.Add("update ProductSIO set OrderDateTime='" + DateTime.Now.ToString("yyyyMMddHHmmss") + "',Enable=1,AveragePrice="
-                    + p._AveragePrice + " where StoreSId=" + storeSOutId + " and OrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
+                    + p._AveragePrice + " where StoreSId=" + storeSOutId + " and RelatedOrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
 
                 // The outgoing quantity is reduced inside SQL, using a subquery on the current
                 // value. All statements are sent together after the loop.
@@ -1225,7 +1232,7 @@ namespace ELLADOR.Data.Table
                 productInStoreS.AveragePrice = p._TempPrice;
                 if(!ruku)
                     productInStoreS.AveragePrice = -productInStoreS.AveragePrice;
-                Debug.Assert(productInStoreS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(productInStoreS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             }
             else
             {
@@ -1250,7 +1257,7 @@ namespace ELLADOR.Data.Table
                         productInStoreS.AveragePrice = p._TempPrice;
                 }
                 productInStoreS.Quantity = newQuantity;
-                Debug.Assert(productInStoreS.Update() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(productInStoreS.Update() == DataTableS.EnumDatabaseStatus.操作成功);
             }
             return productInStoreS;
         }
@@ -1314,9 +1321,11 @@ namespace ELLADOR.Data.Table
                 sum = (double)dataRow["VipRemainIntegral"] - sum;
             else
                 sum = (double)dataRow["VipRemainIntegral"] + sum;
-            // The VipIO row records the negated new total, not the points earned by this order.
-            CreateVip(corSId, orderDateTime, orderNO, enable, -sum);
-            SQLdata.ExecuteNonQuery("update CorS set  VipRemainIntegral=" + sum + " where Id=" + corSId);
+            // The VipIO row records the points this order earns. Pending (评估) points reach the
+            // customer's total only when CalcVipByPay confirms them.
+            CreateVip(corSId, orderDateTime, orderNO, enable, sum - (double)dataRow["VipRemainIntegral"]);
+            if (enable == VipIO.EnumEnable.入账)
+                SQLdata.ExecuteNonQuery("update CorS set  VipRemainIntegral=" + sum + " where Id=" + corSId);
         }
 
         private static void CalcVipByPay(PayS order)
@@ -1402,7 +1411,7 @@ namespace ELLADOR.Data.Table
             payS.AccountingSubjects = accountingSubjects;
             // Every generated payment is booked against the cash account.
             payS.BankId = DbDefine.cashBankId;
-            Debug.Assert(payS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+            Checked(payS.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             // Approves the payment at once when the caller asks to skip review (useShenHe false)
             // or when automatic money posting is on. The whole amount is taken as paid, and the
             // customer balance is not used.
@@ -1410,7 +1419,7 @@ namespace ELLADOR.Data.Table
             {
                 payS.OrderDateTime = DateTime.Now;
                 payS.RealMoney = money;
-                Debug.Assert(payS.ShenHe(false) == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(payS.ShenHe(false) == DataTableS.EnumDatabaseStatus.操作成功);
             }
         }
 
@@ -1420,7 +1429,7 @@ namespace ELLADOR.Data.Table
             {         
                 p.RelatedOrderNO = order.OrderNO;
                 p.UserSId = order.ZengSongUserSId;
-                Debug.Assert(p.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
+                Checked(p.Insert() == DataTableS.EnumDatabaseStatus.操作成功);
             }
         }
 

@@ -233,7 +233,7 @@ namespace POS.Templete.StoreTemplete
 
         public void Init()
         {
-            productSListInfo1.Init(DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.销售程序_销售单));
+            productSListInfo1.Init(DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.Pos零售商品编辑));
             labelCashboxMoney.Content = DrateNoConfig.AppConfig.PosCashboxMoney;
         }
 

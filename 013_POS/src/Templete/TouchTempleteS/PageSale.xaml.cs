@@ -308,7 +308,7 @@ namespace POS.Templete.TouchTempleteS
         {
             this.labelCashboxMoney.Content = DrateNoConfig.AppConfig.PosCashboxMoney;
 
-            UserUIparams uiParams = DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.POS视图);
+            UserUIparams uiParams = DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.Pos零售商品编辑触摸屏简版);
             // The shared parameters are switched to Appearance mode before both the list and the
             // panel are initialised with them.
             uiParams.Mode = UCPagePanel.EnumMode.Appearance;

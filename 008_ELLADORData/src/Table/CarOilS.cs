@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
+using ELLADOR.Data.Interface;
+
+namespace ELLADOR.Data.Table
+{
+    /// <summary>
+    /// 加油记录；OrderNO 为发票号码。
+    /// </summary>
+    public sealed class CarOilS : DataTableS, IDataTable
+    {
+        private const string tableName = "CarOilS";
+        private const string dateFormat = "yyyyMMddHHmmss";
+        public string TableName { get { return tableName; } }
+        private long enable = 0;
+
+        public EnumDatabaseStatus Insert()
+        {
+            var status = Validate.VerificationRequiredFields(this, enable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            SQLdata.ExecuteNonQuery("insert into CarOilS(CarSId,CorSId,Money,OrderNO,OrderDateTime,Enable,Note) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6)",
+                new object[] { carSId, corSId, money, orderNO, orderDateTime.ToString(dateFormat), enable, Note });
+            this.Id = SQLdata.GetLastInsertId(tableName);
+            CPU.Insert(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        public EnumDatabaseStatus ZuoFei()
+        {
+            return EnumDatabaseStatus.当前项目不支持此功能;
+        }
+        /// <summary>
+        /// 日期在 from 与 to 之间（null 不限）的记录，新的在前。
+        /// </summary>
+        public static ObservableCollection<CarOilS> GetList(DateTime? from, DateTime? to)
+        {
+            var where = new List<string>();
+            if (from.HasValue) where.Add("CarOilS.OrderDateTime>='" + from.Value.ToString(dateFormat) + "'");
+            if (to.HasValue) where.Add("CarOilS.OrderDateTime<='" + to.Value.ToString(dateFormat) + "'");
+            var coll = new ObservableCollection<CarOilS>();
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from CarOilS",
+                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarOilS.Id desc"))
+                coll.Add(new CarOilS()
+                {
+                    Id = (long)row["Id"],
+                    carSId = (long)row["CarSId"],
+                    corSId = (long)row["CorSId"],
+                    money = (double)row["Money"],
+                    orderNO = row["OrderNO"] as string,
+                    orderDateTime = DateTime.ParseExact((string)row["OrderDateTime"], dateFormat, null),
+                    Note = row["Note"] as string,
+                });
+            return coll;
+        }
+        private long carSId = -1;
+        public long CarSId { get { return carSId; } set { carSId = value; } }
+        private long corSId = -1;
+        public long CorSId { get { return corSId; } set { corSId = value; } }
+        private double money = 0;
+        public double Money { get { return money; } set { money = value; } }
+        private string orderNO = string.Empty;
+        public string OrderNO { get { return orderNO; } set { orderNO = value; } }
+        private DateTime orderDateTime = DateTime.Now;
+        public DateTime OrderDateTime { get { return orderDateTime; } set { orderDateTime = value; } }
+    }
+}

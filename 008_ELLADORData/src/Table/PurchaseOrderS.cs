@@ -1,0 +1,214 @@
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Data;
+using ELLADOR.Data.Interface;
+
+namespace ELLADOR.Data.Table
+{
+    /// <summary>
+    /// 采购单据（询价、订单、赠品入库、退货）。单号 CG + yyMMdd + DD/TH/ZP/XJ + 4 位流水；
+    /// 商品行存于 ProductSInOrderS（Flag=采购单）。审核后生成出入库单，出入库单审核时本单入账。
+    /// </summary>
+    public sealed class PurchaseOrderS : DataTableS, IDataTable, IOrder, ISearch
+    {
+        /// <summary>同一种单据的几个名称取同一个值。</summary>
+        public enum EnumFlag
+        {
+            采购订单 = 0,
+            采购退货单 = 1,
+            赠品入库单 = 2,
+            采购询价单 = 3,
+            采退订单 = 4,
+            销售订单 = 5,
+            Order = 采购订单,
+            Normal = 采购订单,
+            Return = 采购退货单,
+            有效 = 采购订单,
+            未进货 = 采购订单,
+            进货中 = 采购订单,
+        }
+        /// <summary>0 草稿；1 审核（预付款付清后 PayS 写 1）；3 作废（出入库单作废且有预付款时写 3）。</summary>
+        public enum EnumEnable
+        {
+            未审核 = 0,
+            审核 = 1,
+            预付款 = 2,
+            作废 = 3,
+            入账 = 4,
+            新增 = 未审核,
+            已新建 = 未审核,
+            审核过 = 审核,
+            已审核 = 审核,
+            作废单 = 作废,
+            读取 = 入账,
+            已复核 = 入账,
+        }
+        private const string tableName = "PurchaseOrderS";
+        private const string header = "t.*,c.Name as CorSName,o.Name as OperatorerSName,u.Name as UserSName from PurchaseOrderS t" +
+            " left join CorS c on c.Id=t.CorSId left join UserS o on o.Id=t.OperatorerSId left join UserS u on u.Id=t.UserSId";
+        private const string columns = "OrderNO,Flag,Enable,Advance,Money,CorSId,StoreSId,OrderDateTime,ArrivalDateTime,AuditorUserSId,OperatorerSId,Address,InvoiceType,Note,UserSId";
+        public string TableName { get { return tableName; } }
+
+        public PurchaseOrderS() { }
+        public PurchaseOrderS(EnumFlag flag) { this.flag = flag; }
+        public object CloneObject(EnumFlag flag) { return CloneObject(new object[] { flag }); }
+
+        public EnumDatabaseStatus Insert()
+        {
+            var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            string type = flag == EnumFlag.采购退货单 || flag == EnumFlag.采退订单 ? "TH" : flag == EnumFlag.赠品入库单 ? "ZP" : flag == EnumFlag.采购询价单 ? "XJ" : "DD";
+            orderNO = GetNextOrderNO(tableName, "CG" + DateTime.Now.ToString("yyMMdd") + type);
+            if (UserSId == -1 && UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
+            this.Id = OrderStockSql.Insert(tableName, columns, Values());
+            loadedEnable = enable;
+            CPU.Insert(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        public EnumDatabaseStatus Update()
+        {
+            var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            OrderStockSql.Update(tableName, Id, columns, Values());
+            CPU.Update(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>
+        /// 有预付款的采购订单进入预付款状态，其它进入审核状态，再由 CPU 生成出入库单（询价单不生成）。
+        /// </summary>
+        public EnumDatabaseStatus ShenHe()
+        {
+            var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            enable = flag == EnumFlag.采购订单 && advance != 0 ? EnumEnable.预付款 : EnumEnable.审核;
+            OrderStockSql.Update(tableName, Id, "Enable,AuditorUserSId", new object[] { (long)enable, auditorUserSId });
+            loadedEnable = enable;
+            CPU.ShenHe(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>CPU 先撤销未审核的预付款（仅预付款状态），再置作废。</summary>
+        public EnumDatabaseStatus ZuoFei()
+        {
+            if (Validate.EnableIsChanged(tableName, Id, (long)loadedEnable)) return EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
+            CPU.ZuoFei(this);
+            UpdateEnable(EnumEnable.作废);
+            return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>只写状态，不验证也不经 CPU（出入库单审核时由 CPU 置入账）。</summary>
+        public EnumDatabaseStatus UpdateEnable(EnumEnable enable)
+        {
+            this.enable = loadedEnable = enable;
+            OrderStockSql.Update(tableName, Id, "Enable", new object[] { (long)enable });
+            return EnumDatabaseStatus.操作成功;
+        }
+        private object[] Values()
+        {
+            money = 0;
+            foreach (ProductS p in ProductSList) if (p.Id != -1) money += p._TempQuantity * p._TempPrice;
+            return new object[] { orderNO, (long)flag, (long)enable, advance, money, corSId, storeSId, OrderStockSql.Text(orderDateTime),
+                OrderStockSql.Text(arrivalDateTime), auditorUserSId, operatorerSId, address, invoiceType, Note, UserSId };
+        }
+
+        public static PurchaseOrderS GetObject(string orderNO)
+        {
+            return RowToClass(SQLdata.GetDataRow("select " + header + " where t.OrderNO=@p0", new object[] { orderNO }));
+        }
+        public static PurchaseOrderS GetPreObject(long id, EnumFlag flag)
+        {
+            return RowToClass(OrderStockSql.Neighbour(header, tableName, id, (long)flag, false));
+        }
+        public static PurchaseOrderS GetNextObject(long id, EnumFlag flag)
+        {
+            return RowToClass(OrderStockSql.Neighbour(header, tableName, id, (long)flag, true));
+        }
+        public static ObservableCollection<PurchaseOrderS> GetList(DateTime? start, DateTime? end, EnumFlag[] flags, EnumEnable[] enables)
+        {
+            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables)));
+        }
+        public static ObservableCollection<PurchaseOrderS> GetList(DateTime start, DateTime end, int[] flags, int[] enables, int[] storeSIds, int[] corSIds)
+        {
+            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables),
+                FormatArrayToIntIncludeOr("t", "StoreSId", storeSIds), FormatArrayToIntIncludeOr("t", "CorSId", corSIds)));
+        }
+        public IList GetListByWhere(string where)
+        {
+            return ToList(SQLdata.GetDataRows(FormatSelectSqlString(header, where)));
+        }
+        private static ObservableCollection<PurchaseOrderS> ToList(DataRowCollection rows)
+        {
+            var coll = new ObservableCollection<PurchaseOrderS>();
+            foreach (DataRow row in rows) coll.Add(RowToClass(row));
+            return coll;
+        }
+        private static PurchaseOrderS RowToClass(DataRow row)
+        {
+            if (row == null) return null;
+            var o = new PurchaseOrderS((EnumFlag)(long)row["Flag"])
+            {
+                Id = (long)row["Id"],
+                UserSId = (long)row["UserSId"],
+                orderNO = row["OrderNO"] as string,
+                enable = (EnumEnable)(long)row["Enable"],
+                advance = (double)row["Advance"],
+                money = (double)row["Money"],
+                corSId = (long)row["CorSId"],
+                storeSId = (long)row["StoreSId"],
+                orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
+                arrivalDateTime = OrderStockSql.Date(row["ArrivalDateTime"]),
+                auditorUserSId = (long)row["AuditorUserSId"],
+                operatorerSId = (long)row["OperatorerSId"],
+                address = row["Address"] as string,
+                invoiceType = (long)row["InvoiceType"],
+                Note = row["Note"] as string,
+                _UserSName = row["UserSName"] as string,
+                corSName = row["CorSName"] as string,
+                operatorerSName = row["OperatorerSName"] as string,
+            };
+            o.loadedEnable = o.enable;
+            return o;
+        }
+
+        private EnumEnable loadedEnable = EnumEnable.未审核;
+        private string orderNO = string.Empty;
+        public string OrderNO { get { return orderNO; } }
+        private readonly EnumFlag flag;
+        public EnumFlag Flag { get { return flag; } }
+        public string _FlagText { get { return flag.ToString(); } }
+        private EnumEnable enable = EnumEnable.未审核;
+        public EnumEnable Enable { get { return enable; } set { enable = value; } }
+        private ObservableCollection<ProductS> productSList;
+        /// <summary>已保存的单据在首次读取时载入商品行。</summary>
+        public ObservableCollection<ProductS> ProductSList
+        {
+            get { return productSList ?? (productSList = Id == -1 ? new ObservableCollection<ProductS>() : ProductSInOrderS.GetProductS(orderNO, storeSId)); }
+            set { productSList = value; }
+        }
+        private double advance = 0;
+        public double Advance { get { return advance; } set { advance = value; } }
+        private double money = 0;
+        /// <summary>保存时按商品行 数量×单价 合计。</summary>
+        public double Money { get { return money; } }
+        private long corSId = -1;
+        public long CorSId { get { return corSId; } set { corSId = value; } }
+        private long storeSId = -1;
+        public long StoreSId { get { return storeSId; } set { storeSId = value; } }
+        private DateTime orderDateTime = DateTime.Now;
+        public DateTime OrderDateTime { get { return orderDateTime; } set { orderDateTime = value; } }
+        private DateTime arrivalDateTime = DateTime.Now;
+        public DateTime ArrivalDateTime { get { return arrivalDateTime; } set { arrivalDateTime = value; } }
+        private long auditorUserSId = -1;
+        public long AuditorUserSId { get { return auditorUserSId; } set { auditorUserSId = value; } }
+        private long operatorerSId = -1;
+        public long OperatorerSId { get { return operatorerSId; } set { operatorerSId = value; } }
+        private string address = string.Empty;
+        public string Address { get { return address; } set { address = value; } }
+        private long invoiceType = -1;
+        /// <summary>-1 为不开发票。</summary>
+        public long InvoiceType { get { return invoiceType; } set { invoiceType = value; } }
+        private string corSName;
+        public string _CorSName { get { return corSName; } }
+        private string operatorerSName;
+        public string _OperatorerSName { get { return operatorerSName; } }
+    }
+}

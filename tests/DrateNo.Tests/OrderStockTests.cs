@@ -1,0 +1,140 @@
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    public class OrderStockTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+        private const DataTableS.EnumDatabaseStatus Locked = DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
+
+        private static long store;
+        private static long[] products;
+
+        /// <summary>新库：一个仓库和两个商品。</summary>
+        private static void Open()
+        {
+            TestDb.Open();
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var group = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First();
+            products = new long[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var p = new ProductS { Name = "商品" + i, GroupSId = group.Id, UnitId = unit.Id };
+                Assert.Equal(OK, p.Insert());
+                products[i] = p.Id;
+            }
+            var s = new StoreS { Name = "总仓" };
+            Assert.Equal(OK, s.Insert());
+            store = s.Id;
+        }
+
+        private static ProductS Line(long id, double quantity, double price)
+        {
+            var p = ProductS.GetObject(null, id);
+            p._TempQuantity = quantity;
+            p._TempPrice = price;
+            return p;
+        }
+
+        private static PurchaseOrderS NewPurchase(double advance = 0)
+        {
+            var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store, Advance = advance };
+            order.ProductSList.Add(Line(products[0], 2, 10));
+            order.ProductSList.Add(Line(products[1], 3, 4));
+            Assert.Equal(OK, order.Insert());
+            return order;
+        }
+
+        [Fact]
+        public void PurchaseOrderIsSavedAndReadBackWithItsLines()
+        {
+            Open();
+            var order = NewPurchase();
+            Assert.Matches("^CG\\d{6}DD0001$", order.OrderNO);
+
+            var saved = PurchaseOrderS.GetObject(order.OrderNO);
+            Assert.Equal(32, saved.Money);
+            Assert.Equal(PurchaseOrderS.EnumEnable.未审核, saved.Enable);
+            Assert.Equal(new[] { products[0], products[1] }, saved.ProductSList.Select(p => p.Id));
+            Assert.Equal(new[] { 2.0, 3.0 }, saved.ProductSList.Select(p => p._TempQuantity));
+            Assert.Equal(new[] { 10.0, 4.0 }, saved.ProductSList.Select(p => p._TempPrice));
+        }
+
+        [Fact]
+        public void PostedStockOrderMovesStockAtAveragePrice()
+        {
+            Open();
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
+            receipt.ProductSList.Add(Line(products[0], 10, 5));
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(0, ProductSInStoreS.GetQuantity(products[0], new[] { store }));
+            Assert.Equal(OK, receipt.ShenHe());
+
+            var issue = new StoreOrderS(StoreOrderS.EnumFlag.出库单) { StoreSId = store };
+            issue.ProductSList.Add(Line(products[0], 4, 9));
+            Assert.Equal(OK, issue.Insert());
+            Assert.Equal(OK, StoreOrderS.GetObject(issue.OrderNO).ShenHe());
+
+            var stock = ProductSInStoreS.GetList(new[] { store }, new[] { products[0] }).Single();
+            Assert.Equal(6, stock.Quantity);
+            Assert.Equal(5, stock.AveragePrice);
+        }
+
+        [Fact]
+        public void AuditedStockOrderCannotBeEditedOrVoided()
+        {
+            Open();
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
+            receipt.ProductSList.Add(Line(products[0], 1, 1));
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(OK, receipt.ShenHe());
+
+            var saved = StoreOrderS.GetObject(receipt.OrderNO);
+            Assert.Equal(Locked, saved.ShenHe());
+            Assert.Equal(Locked, saved.ZuoFei());
+            Assert.Equal(1, ProductSInStoreS.GetQuantity(products[0], new[] { store }));
+        }
+
+        [Fact]
+        public void PurchaseOrderThatIsAuditedPrepaidOrPostedIsRefused()
+        {
+            Open();
+            var audited = NewPurchase();
+            Assert.Equal(OK, audited.ShenHe());
+            Assert.Equal(PurchaseOrderS.EnumEnable.审核, audited.Enable);
+            Assert.Equal(Locked, audited.Update());
+
+            var prepaid = NewPurchase(5);
+            Assert.Equal(OK, prepaid.ShenHe());
+            Assert.Equal(PurchaseOrderS.EnumEnable.预付款, prepaid.Enable);
+            Assert.Equal(Locked, prepaid.Update());
+
+            // 审核生成入库单（来源单号 + 流水）；入库单审核后采购单入账，库存增加。
+            var stockOrder = StoreOrderS.GetObject(audited.OrderNO + "0001");
+            Assert.Equal(StoreOrderS.EnumFlag.入库单, stockOrder.Flag);
+            Assert.Equal(OK, stockOrder.ShenHe());
+            var posted = PurchaseOrderS.GetObject(audited.OrderNO);
+            Assert.Equal(PurchaseOrderS.EnumEnable.入账, posted.Enable);
+            Assert.Equal(Locked, posted.Update());
+            Assert.Equal(3, ProductSInStoreS.GetQuantity(products[1], new[] { store }));
+        }
+
+        [Fact]
+        public void PurchaseOrderNeedsLinesStoreAndSupplier()
+        {
+            Open();
+            var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
+            order.ProductSList.Add(Line(products[0], 1, 1));
+            order.StoreSId = -1;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.仓库验证失败, order.Insert());
+            order.StoreSId = store;
+            order.CorSId = -1;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.客商验证失败, order.Insert());
+        }
+    }
+}
