@@ -226,9 +226,8 @@ namespace CarS
                 DrateNo.Utility.MessageWindow.Show("经办人不能为空\r\n车牌不能为空");
                 result = false;
             }
-            // The check reads orderS.Flag, the flag stored on the order, not the rent type now
-            // selected in the combo box.
-            if (ELLADOR.Data.Table.CarDriveS.EnumFlag.None != orderS.Flag)
+            // The check reads the rent type now selected in the combo box.
+            if (ELLADOR.Data.Table.CarDriveS.EnumFlag.None != (ELLADOR.Data.Table.CarDriveS.EnumFlag)comboBoxZuLinType.SelectedItem)
             {
                 if (string.IsNullOrEmpty(textBoxCustomerSCode.Text))
                 {
@@ -243,7 +242,7 @@ namespace CarS
         private void Save()
         {
             if (!Verify()) return;
-            ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus iRet = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.Success;
+            ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus iRet = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
             // Value.Value throws if a numeric or date box was cleared; Verify checks only the car,
             // operator and customer.
             if (!ELLADOR.Data.Table.SysConfig.SysConfigParams.UseCarRentS) orderS.Money = doubleUpDownDeposit.Value.Value;
@@ -264,8 +263,8 @@ namespace CarS
                 iRet = orderS.Insert();
             else
             {
-                // Only Init orders are updated in full; any other saved order is treated as a
-                // return and goes through RuZhang.
+                // Init orders are updated; any other saved order is a return: its edits are
+                // updated and then RuZhang closes it.
                 if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Init == orderS.Enable)
                     iRet = orderS.Update();
                 else
@@ -276,12 +275,13 @@ namespace CarS
                         DrateNo.Utility.MessageWindow.Show("还车里程数_必须大于_出车里程数");
                         return;
                     }
-                    iRet = RuZhang();
+                    iRet = orderS.Update();
+                    if (ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功 == iRet) iRet = RuZhang();
                 }
             }
-            // The window closes only on Success; any other status is shown by name and the edits
+            // The window closes only on 操作成功; any other status is shown by name and the edits
             // stay open for another try.
-            if (ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.Success != iRet) DrateNo.Utility.MessageWindow.Show(iRet.ToString());
+            if (ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功 != iRet) DrateNo.Utility.MessageWindow.Show(iRet.ToString());
             else Close();
         }
         /// <summary>

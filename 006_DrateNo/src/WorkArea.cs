@@ -285,7 +285,7 @@ namespace DrateNo
                 if (x1 != null)
                 {
                     x1.BindingName = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "_Flag" : "Flag";
-                    x1.ColumnType = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "image" : "";
+                    x1.ColumnType = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "Image" : "";
                 }
             }
         }
@@ -972,7 +972,7 @@ namespace DrateNo
                 TableName = tableName,
                 CanNew = ((int)haveAuthority > 1),
             };
-            subsubMenu.CanNew = canNew;
+            subsubMenu.CanNew &= canNew;
             items.SubItems.Add(subsubMenu);
             return subsubMenu;
         }
