@@ -94,7 +94,7 @@ namespace CorS
 		{
 			var win = new MainWindow();
 
-			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, (ELLADOR.Data.Table.CorS)null);
+			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, (ELLADOR.Data.Table.CorS)null, isCustomerS == false);
 			win.ShowDialog();
 		}
 

@@ -113,9 +113,13 @@ namespace CorS
         private void TextBoxExtTextLostFocus()
         {
             // On leaving, free text with no selection is discarded, and an emptied box clears the
-            // selection. Neither case raises CorSChanged.
+            // selection and raises CorSChanged with null.
             if (this.CorS == null) textBoxExtText.Text = string.Empty;
-            else if (string.IsNullOrEmpty(textBoxExtText.Text)) this.CorS = null;
+            else if (string.IsNullOrEmpty(textBoxExtText.Text))
+            {
+                this.CorS = null;
+                if (CorSChanged != null) CorSChanged(null);
+            }
         }
         #endregion
 

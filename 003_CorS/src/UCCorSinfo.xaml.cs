@@ -18,7 +18,7 @@ namespace CorS
     {
         #region 变量
         /// <summary>
-        /// Stays false until Init runs, but InitVar reads it earlier from the constructor.
+        /// Stays false until Init runs.
         /// </summary>
         private bool isCustomer = false;
         private CorS CorS = null;
@@ -103,6 +103,7 @@ namespace CorS
         {
             this.isCustomer = isCustomer;
             corSelect1.Init(isCustomer);
+            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.Detail;
         }
         #endregion
 
@@ -114,9 +115,8 @@ namespace CorS
             checkComboBoxKeHuXingZhi.DisplayMemberPath = "Name";
             checkComboBoxKeHuXingZhi.SelectedMemberPath = "Id";
             checkComboBoxKeHuXingZhi.ValueMemberPath = "Id";
-            // This runs from the constructor, before Init can set isCustomer, so the check always
-            // reads the field's default of false.
-            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > Authority.只读;
+            // Runs from the constructor with the default kind; Init checks again once the kind is known.
+            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.Detail;
         }
         private void InitEvent()
         {

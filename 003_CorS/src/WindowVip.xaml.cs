@@ -48,8 +48,8 @@ namespace CorS
 
 			textBlockRemainIntegral.Text = order.VipRemainIntegral.ToString();
 
-			// Save is enabled only when the entry's Id is -1.
-			buttonSave.IsEnabled = (order.Id == -1);
+			// Save updates the entry, so it needs a saved one.
+			buttonSave.IsEnabled = (order.Id != -1);
 		}
 
 		private void InitEvent()
@@ -75,7 +75,7 @@ namespace CorS
 
 			var result = order.Update();
 			// The window stays open on failure and shows the status name.
-			if (result == DataTableS.EnumDatabaseStatus.Success) Close();
+			if (result == DataTableS.EnumDatabaseStatus.操作成功) Close();
 			else MessageWindow.Show(result.ToString());
 		}
 	}

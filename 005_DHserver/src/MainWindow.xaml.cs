@@ -312,8 +312,7 @@ namespace DHserver
 
         private void ExtensionConfig(object sender, RoutedEventArgs e)
         {
-            if (dataGridExtExtension.SelectedCells.Count == 0) return;
-            PluginInfo pd = dataGridExtExtension.SelectedCells[0].Item as PluginInfo;
+            PluginInfo pd = ((FrameworkElement)sender).DataContext as PluginInfo;
             pd?.Interface.ShowConfigWindow();
         }
 
@@ -467,8 +466,8 @@ namespace DHserver
 
         public void SendMessageToLan(string text, params Host[] host)
         {
-            foreach (StationStruct ss in allStation)
-                lanClient.Commander.SendTextMessage(ss.Host, text, false, false, false, false);
+            foreach (Host h in host)
+                lanClient.Commander.SendTextMessage(h, text, false, false, false, false);
         }
 
         #endregion 网络部分

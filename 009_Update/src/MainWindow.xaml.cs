@@ -39,10 +39,10 @@ namespace Update
         {
             if (ver == "50.2")
             {
-                // Column types differ per engine; with any other data type no columns are added,
-                // yet ver still advances to "50.3".
+                // Column types differ per engine: SQL Server and MySql take the same types.
                 switch (SQLdata.SqlConfig.DataType)
                 {
+                    case DataType.MSSQL:
                     case DataType.MySql:
                         sqlString.Add("ALTER TABLE ProductS ADD RackId bigint");
                         sqlString.Add("ALTER TABLE ProductS ADD RowId bigint");

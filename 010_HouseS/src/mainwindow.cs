@@ -28,6 +28,18 @@ namespace HouseS
             InitHouse();
         }
         /// <summary>
+        /// 初始化并在房间页编辑 room（菜单选中的房间，或按菜单的楼、层新建的房间）
+        /// </summary>
+        public void Init(RoomS room)
+        {
+            Init();
+            tabControl1.SelectedItem = tabItemRoom;
+            allRoomS = RoomS.GetList(room.HouseSId, room.FloorId, RoomS.EnumEnable.Enable);
+            dataGridRoom.ItemsSource = allRoomS;
+            orderRoomS = room;
+            InitRoom();
+        }
+        /// <summary>
         /// 初始化
         /// </summary>
         private void InitVar()
@@ -61,7 +73,9 @@ namespace HouseS
             this.buttonHouseSave.Click += (ss, ee) => SaveHouse();
             this.buttonHouseZuoFei.Click += (ss, ee) => ZuoFeiHouse();
             this.dataGridHouse.MouseDoubleClick += (ss, ee) => EditHouse();
-            this.tabControl1.SelectionChanged += (ss, ee) => ChangedTabItem();
+            // SelectionChanged of the combo boxes and grids inside bubbles up here; only the tab
+            // control's own change rebuilds the tree.
+            this.tabControl1.SelectionChanged += (ss, ee) => { if (ee.OriginalSource == tabControl1) ChangedTabItem(); };
             // Selection is read on mouse button release. By then SelectedItems reflects the click.
             this.treeViewLeftMenu.MouseLeftButtonUp += (ss, ee) => ChangedFloor();
             this.comboBoxHouse.SelectionChanged += (ss, ee) => ChangedHouse();
@@ -113,7 +127,7 @@ namespace HouseS
         {
             // This initial value is always replaced by the result of Insert or Update before it is
             // shown.
-            var status = DataTableS.EnumDatabaseStatus.RelationDenied;
+            var status = DataTableS.EnumDatabaseStatus.存在关联的引用;
             if (this.orderHouseS == null)
                 return;
             this.orderHouseS.Name = this.textBoxHouseName.Text;
@@ -132,7 +146,7 @@ namespace HouseS
                 status = this.orderHouseS.Insert();
                 // A new building is added to allHouseS only after a successful insert. The grid
                 // and the room-tab combo share that collection, so both show it.
-                if (status == DataTableS.EnumDatabaseStatus.OK)
+                if (status == DataTableS.EnumDatabaseStatus.操作成功)
                     this.allHouseS.Add(this.orderHouseS);
             }
             else
@@ -144,7 +158,10 @@ namespace HouseS
         /// </summary>
         private void ZuoFeiHouse()
         {
-            DrateNo.Utility.MessageWindow.Show(this.orderHouseS.ZuoFei().ToString());
+            var status = this.orderHouseS.ZuoFei();
+            DrateNo.Utility.MessageWindow.Show(status.ToString());
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
+                this.allHouseS.Remove(this.orderHouseS);
             // After voiding, the form switches to a fresh unsaved building, so a later save
             // inserts it rather than touching the voided record.
             this.orderHouseS = new HouseS();
@@ -269,7 +286,7 @@ namespace HouseS
         /// </summary>
         private void SaveRoom()
         {
-            var status = DataTableS.EnumDatabaseStatus.RelationDenied;
+            var status = DataTableS.EnumDatabaseStatus.存在关联的引用;
             if (this.orderRoomS == null)
                 return;
             if (comboBoxHouse.SelectedItem != null)
@@ -291,7 +308,7 @@ namespace HouseS
             {
                 status = this.orderRoomS.Insert();
                 // A new room is added to the shown list only when the insert succeeds.
-                if (status == DataTableS.EnumDatabaseStatus.OK)
+                if (status == DataTableS.EnumDatabaseStatus.操作成功)
                     this.allRoomS.Add(this.orderRoomS);
             }
             else
@@ -303,7 +320,10 @@ namespace HouseS
         /// </summary>
         private void ZuoFeiRoom()
         {
-            DrateNo.Utility.MessageWindow.Show(this.orderRoomS.ZuoFei().ToString());
+            var status = this.orderRoomS.ZuoFei();
+            DrateNo.Utility.MessageWindow.Show(status.ToString());
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
+                this.allRoomS.Remove(this.orderRoomS);
             // After voiding, the form switches to a fresh unsaved room.
             this.orderRoomS = new RoomS();
             InitRoom();

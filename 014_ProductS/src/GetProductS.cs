@@ -60,6 +60,14 @@ namespace ProductS
             /// 询价单的商品
             /// </summary>
             询价单商品 = 4,
+            /// <summary>
+            /// 全部正常的商品
+            /// </summary>
+            全部 = 5,
+            /// <summary>
+            /// 全部正常的商品，双击选定一个即关闭
+            /// </summary>
+            单选 = 6,
         }
         private double thisWidth = 0;
         private double thisHeight = 0;
@@ -183,6 +191,10 @@ namespace ProductS
                     // No store and no search text are passed, so typed text has no effect for
                     // inquiries.
                     searchRows = ProductS.GetListInStoreSBySearch(null, null);
+                    break;
+                case EnumProductS.全部:
+                case EnumProductS.单选:
+                    searchRows = ProductS.GetListInStoreSBySearch(storeS == null ? (long?)null : storeS.Id, searchText);
                     break;
             }
             //按组查找
@@ -345,9 +357,9 @@ namespace ProductS
         {
             if (this.dataGridObject.SelectedItem == null) return;
             ProductS productS = dataGridObject.SelectedItem as ProductS;
-            // In mini mode one double-click returns the product and closes. It skips the duplicate
+            // In mini mode and for 单选 one double-click returns the product and closes. It skips the duplicate
             // check and the _TempQuantity assignment.
-            if (IsMini)
+            if (IsMini || productType == EnumProductS.单选)
             {
                 Selected.Add(productS);
                 this.Close();

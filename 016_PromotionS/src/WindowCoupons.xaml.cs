@@ -64,7 +64,7 @@ namespace PromotionS {
         /// </summary>
         void SelectProductS() {
             ProductS.GetProductS getProductS = new ProductS.GetProductS();
-            getProductS.Init(ProductS.GetProductS.EnumProductS.商品, null);
+            getProductS.Init(ProductS.GetProductS.EnumProductS.可销售商品, null);
             getProductS.ShowDialog();
             this.listBoxProductSIdList.ItemsSource = getProductS.Selected;
         }

@@ -103,7 +103,7 @@ namespace PromotionS {
         /// 选择赠送商品
         void SelectZengSong() {
             ProductS.GetProductS getProductS = new ProductS.GetProductS();
-            getProductS.Init(ProductS.GetProductS.EnumProductS.商品, null);
+            getProductS.Init(ProductS.GetProductS.EnumProductS.可销售商品, null);
             getProductS.ShowDialog();
             // The new selection replaces the previous list rather than adding to it.
             this.listBoxZengSong.ItemsSource = getProductS.Selected;
@@ -113,7 +113,7 @@ namespace PromotionS {
         /// </summary>
         void SelectProductS() {
             ProductS.GetProductS getProductS = new ProductS.GetProductS();
-            getProductS.Init(ProductS.GetProductS.EnumProductS.商品, null);
+            getProductS.Init(ProductS.GetProductS.EnumProductS.可销售商品, null);
             getProductS.ShowDialog();
             this.listBoxProductSIdList.ItemsSource = getProductS.Selected;
         }

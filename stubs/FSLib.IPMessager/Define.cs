@@ -8,7 +8,7 @@ namespace FSLib.IPMessager.Define
             // presence, used by IPMClient.Online/OffLine
             BR_ENTRY = 1, BR_EXIT = 2, ANSENTRY = 3,
             // messages and file commands
-            SENDMSG = 0x20, DELMSG = 0x21, GETDIRFILES = 0x22, GET_FILES = 0x23, RemoveFile = 0x24
+            SENDMSG = 0x20, DELMSG = 0x21, GETDIRFILES = 0x22
         }
 
         /// <summary>Options bit set when a SENDMSG carries a file offer.</summary>

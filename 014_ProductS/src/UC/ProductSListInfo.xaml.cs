@@ -184,6 +184,7 @@ namespace ProductS.UC
                 this.SumQuantity.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
                 this.SumQuantityText.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 
+                if (value) return;
                 while (this.gridAll.RowDefinitions.Count > 0) this.gridAll.RowDefinitions.RemoveAt(0);
                 while (this.gridAll.ColumnDefinitions.Count > 0) this.gridAll.ColumnDefinitions.RemoveAt(0);
             }
@@ -490,7 +491,7 @@ namespace ProductS.UC
                         }
                         if (!this.ShowGetProductS(true)) return;
 
-                        this.getProductSWindow.SearchText(this.editTextBox.Text);
+                        this.getProductSWindow.SearchText(this.editTextBox.Text, null);
                         // Focus is taken back from the search window so the user keeps typing in
                         // the cell.
                         this.editTextBox.Focus();
@@ -599,7 +600,7 @@ namespace ProductS.UC
             // tells the typing handler to stop.
             if (this.mustHasStoreS && this.storeS is null)
             {
-                MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.NotHave_StoreS).ToString());
+                MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
                 return false;
             }
 
@@ -697,14 +698,10 @@ namespace ProductS.UC
             var ids = ELLADOR.Data.Table.ProductSInStoreS.CheckQuantity(obj.Id, this.productSinObject.ToArray());
             if (!(ids is null))
             {
-                foreach (var item in ids)
-                {
-                    // For each id returned by the stock check, one row that is not flagged deleted
-                    // and whose Id is not in the returned set is removed, so the number of
-                    // removals equals the number of returned ids.
-                    var i = this.productSinObject.Where(f => f.Flag != ELLADOR.Data.Table.ProductS.EnumFlag.Del && !ids.Contains(f.Id)).FirstOrDefault();
-                    if (!(i is null)) this.productSinObject.Remove(i);
-                }
+                // The stock check returns the ids with enough stock; every row not flagged deleted
+                // whose Id is not among them is removed.
+                foreach (var i in this.productSinObject.Where(f => f.Flag != ELLADOR.Data.Table.ProductS.EnumFlag.Del && !ids.Contains(f.Id)).ToList())
+                    this.productSinObject.Remove(i);
             }
 
             // The source is reassigned before quantities are reloaded for the chosen warehouse.
@@ -781,7 +778,7 @@ namespace ProductS.UC
                 // requirement as the picker applies.
                 if (this.mustHasStoreS && this.storeS is null)
                 {
-                    MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.NotHave_StoreS).ToString());
+                    MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
                     return;
                 }
 

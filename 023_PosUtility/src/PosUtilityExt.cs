@@ -1,0 +1,38 @@
+using DrateNo.Plugins;
+using DrateNo.Utility;
+using ELLADOR.Data.Table;
+
+namespace PosUtility
+{
+    /// <summary>
+    /// PosUtility外挂：POS禁售商品（商品行）与POS操作员（POS机器行）
+    /// </summary>
+    public class PosUtilityExt : Plugin
+    {
+        public override bool Initialize(IPluginHost host)
+        {
+            if (host == null) return false;
+            switch (this.TableText)
+            {
+                case DataTableText.POS禁售商品:
+                    var product = DataTable as ProductS;
+                    if (product == null) return false;
+                    // 禁售标记为一段说明文字；空文字即移出禁售列表
+                    var w = new TextInputWindow { Owner = host.WorkAreaWindow };
+                    w.Init("POS禁售 " + product.Name + "（清空即移出禁售列表）", "禁售");
+                    w.ShowDialog();
+                    if (w.GetText != null)
+                        MessageWindow.Show(product.UpdatePosCanNotUseList(w.GetText).ToString());
+                    break;
+                case DataTableText.POS操作员:
+                    var pos = DataTable as PosS;
+                    if (pos == null) return false;
+                    var c = new ShouYinYuan { Owner = host.WorkAreaWindow };
+                    c.Init(pos);
+                    c.ShowDialog();
+                    break;
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System.Linq;
+using DrateNo.Utility;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    /// <summary>
+    /// The data-layer calls of the settings plug-in (020 SysConfig), made as its windows make them.
+    /// </summary>
+    public class SysConfigTests
+    {
+        /// <summary>Opens the same database file again, as the next start of the program does.</summary>
+        private static void Reopen()
+        {
+            SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, "", DbDefine.dbFile, 0, "", "", 0, 0);
+        }
+
+        [Fact]
+        public void SettingsSavedAndReadBack()
+        {
+            TestDb.Open();
+            // MainWindow.InitDatabase(false) / InitModel(false), then Save's sysConfig.Update()
+            var c = SysConfig.SysConfigParams;
+            c.DecimalPlaces = 3;
+            c.PosOfflineMode = 1;
+            c.EditMode = (int)SysConfig.EnumEditMode.Power;
+            c.CompanyEmail = "shop@example.com";
+            c.CalcMoneyAfterSaleServiceS = AfterSaleServiceS.EnumEnable.Return;
+            c.AllModel().First(m => m.ModelText == SysConfig.EnumModel.Pos).Used = false;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, c.Update());
+
+            Reopen();
+            var r = SysConfig.SysConfigParams;
+            Assert.NotSame(c, r);
+            Assert.Equal(3, r.DecimalPlaces);
+            Assert.Equal(1, r.PosOfflineMode);
+            Assert.Equal((long)SysConfig.EnumEditMode.Power, r.EditMode);
+            Assert.Equal("shop@example.com", r.CompanyEmail);
+            Assert.Equal(AfterSaleServiceS.EnumEnable.回访反馈, r.CalcMoneyAfterSaleServiceS);
+            Assert.False(r.UsePos);
+            Assert.True(r.UseStoreS);
+        }
+
+        [Fact]
+        public void UserAddedWithRightsAndReadBack()
+        {
+            TestDb.Open();
+            // MainWindow lists the operator groups; WindowUser picks one of them (UCGroupS, Operator groups)
+            var group = GroupS.GetList(GroupS.EnumFlag.Operator, GroupS.EnumEnable.Normal).First();
+            Assert.Equal(group.Id, GroupS.GetList(GroupS.EnumFlag.卡口客户, GroupS.EnumEnable.Normal).First().Id);
+
+            // WindowUser.Save
+            var user = new UserS();
+            user.GroupSId = group.Id;
+            user.UserNO = "u01";
+            user.Password = "pw";
+            user.Name = "张三";
+            user.Flag = UserS.EnumFlag.操作员用户;
+            user.Enable = UserS.EnumEnable.是;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, user.Id == -1 ? user.Insert() : user.Update());
+
+            // MainWindow.ChangeOperatorGroup, then SaveOperatorAuthority with the keys UCauthority holds
+            var row = UserS.GetList(group.Id).Single(u => u.UserNO == "u01");
+            Assert.Equal(UserS.EnumFlag.Administrator, row.Flag); // InitOperatorAuthority makes its rights editable
+            row.Authority.Clear();
+            row.Authority.Add(DataTableText.系统配置.ToString(), UserS.EnumAuthority.Edit);
+            row.Authority.Add(System.Enum.GetNames(typeof(PosS.EnumAuthority))[0], UserS.EnumAuthority.None);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, row.UpdateAuthority());
+
+            var back = UserS.GetObject("u01", "pw");
+            Assert.Equal("张三", back.Name);
+            Assert.Equal(UserS.EnumAuthority.Edit, back.GetAuthority(DataTableText.系统配置));
+            Assert.True(back.GetAuthority(DataTableText.系统配置) >= UserS.EnumAuthority.ReadOnly); // the 程序设置 tab shows
+            Assert.True(back.GetAuthority("数据库配置") < UserS.EnumAuthority.ReadOnly); // tabs hidden without the right
+        }
+
+        [Fact]
+        public void UserRulesOfWindowUser()
+        {
+            TestDb.Open();
+            var group = GroupS.GetList(GroupS.EnumFlag.Operator, GroupS.EnumEnable.Normal).First();
+            // the failure status is what WindowUser shows
+            Assert.Equal(DataTableS.EnumDatabaseStatus.名称不能为空, new UserS { GroupSId = group.Id, UserNO = "x" }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.类别不能为空, new UserS { Name = "n", UserNO = "x" }.Insert());
+            // the root user has every right, so SysConfig locks its authority button
+            var root = UserS.GetList(group.Id).Single(u => u.UserNO == "root");
+            Assert.Equal(UserS.EnumFlag.RootUser, root.Flag);
+            Assert.Equal(UserS.EnumAuthority.删除, root.GetAuthority(DataTableText.系统配置));
+        }
+    }
+}
