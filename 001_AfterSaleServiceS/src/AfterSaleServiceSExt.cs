@@ -48,7 +48,7 @@ namespace AfterSaleServiceS
                     {
                         switch (Services.Enable)
                         {
-                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已登记:
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.客户报修:
                                 // A registered record opens for editing only when Tag is "Edit";
                                 // otherwise it goes to the next step.
                                 if (this.Tag != null && this.Tag.ToString() == "Edit")
@@ -56,13 +56,13 @@ namespace AfterSaleServiceS
                                 else
                                     form = new XiaDan(Services);
                                 break;
-                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已完工:
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.售后派单:
                                 form = new WanGong(Services);
                                 break;
-                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已回访:
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.维护完工:
                                 form = new FanKui(Services);
                                 break;
-                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.已评价:
+                            case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.回访反馈:
                                 form = new PingJia(Services);
                                 break;
                             default:

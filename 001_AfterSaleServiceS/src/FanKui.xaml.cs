@@ -31,7 +31,7 @@ namespace AfterSaleServiceS
 
                 // Update(3) stores the follow-up fields; the window closes only on success.
                 var result = this.order.Update(3);
-                if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.更新成功) Close();
+                if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
                 else DrateNo.Utility.MessageWindow.Show(result.ToString());
             };
         }

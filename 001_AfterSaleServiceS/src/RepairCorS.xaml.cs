@@ -70,7 +70,7 @@ namespace AfterSaleServiceS
         {
             // Orders already stocked in, whole or in batches, are read-only: saving and completing
             // are disabled and the stored end date is shown.
-            if (this.order.Enable == ELLADOR.Data.Table.RepairS.EnumEnable.已分批入库 || this.order.Enable == ELLADOR.Data.Table.RepairS.EnumEnable.已入库)
+            if (this.order.Enable == ELLADOR.Data.Table.RepairS.EnumEnable.客户坏件取回 || this.order.Enable == ELLADOR.Data.Table.RepairS.EnumEnable.供应商坏件返回)
             {
                 this.groupBoxShenHe.IsEnabled = false;
                 this.buttonSave.IsEnabled = false;
@@ -172,11 +172,11 @@ namespace AfterSaleServiceS
             this.order.Note = this.textBoxNote.Text;
             this.order.ProductInRepairSList = this.pList.ToList();
 
-            var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.更新成功;
+            var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
             // Id -1 marks an unsaved order, which is inserted; any other Id is updated.
             if (this.order.Id == -1) result = this.order.Insert();
             else result = this.order.Update();
-            if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.更新成功) Close();
+            if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
             else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
 
@@ -187,9 +187,9 @@ namespace AfterSaleServiceS
             this.order.EndDateTime = this.dateTimePickerQuHui.Value;
             // Throws if the fee box is empty, because Value is a nullable double.
             this.order.Money = this.doubleUpDownKeHuFeiYong.Value.Value;
-            var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.更新成功;
+            var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
             result = this.order.ShenHe();
-            if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.更新成功) Close();
+            if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
             else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
     }

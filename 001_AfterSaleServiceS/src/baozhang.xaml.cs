@@ -186,14 +186,14 @@ namespace AfterSaleServiceS
 
             order.XiaDanUserSId = this.uCuserSelect1.SelectedObjectId;
 
-            var result = DataTableS.EnumDatabaseStatus.Successful;
+            var result = DataTableS.EnumDatabaseStatus.操作成功;
             // Id -1 marks an unsaved order; any other Id updates the existing row.
             if (order.Id == -1)
                 result = order.Insert();
             else
                 result = order.Update();
             // On failure the window stays open and no message is shown here.
-            return result == DataTableS.EnumDatabaseStatus.Successful;
+            return result == DataTableS.EnumDatabaseStatus.操作成功;
         }
 
         void ClickSave()

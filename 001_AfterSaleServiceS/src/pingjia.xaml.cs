@@ -38,7 +38,7 @@ namespace AfterSaleServiceS
                  ass.KaoHeFenShu = (double)this.doubleUpDownKaoHeFenShu.Value.Value;
                  ass.KaoHeYiJian = this.textBoxKaoHeYiJian.Text;
 
-                 var result = DataTableS.EnumDatabaseStatus.Successful;
+                 var result = DataTableS.EnumDatabaseStatus.操作成功;
                  // Update(5) is used when voiding and Update(4) when scoring; the window closes
                  // only on success.
                  if (this.checkBoxZuoFei.IsChecked == true)
@@ -46,7 +46,7 @@ namespace AfterSaleServiceS
                  else
                      result = ass.Update(4);
 
-                 if (result == DataTableS.EnumDatabaseStatus.Successful)
+                 if (result == DataTableS.EnumDatabaseStatus.操作成功)
                      this.Close();
                  else
                      MessageWindow.Show(result.ToString());

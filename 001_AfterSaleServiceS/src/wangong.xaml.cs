@@ -79,7 +79,7 @@ namespace AfterSaleServiceS
             // Update(2) is used for recording completion, unlike the plain Update used when the
             // report is saved.
             DataTableS.EnumDatabaseStatus result = order.Update(2);
-            if (result == DataTableS.EnumDatabaseStatus.Successful)
+            if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(result.ToString());

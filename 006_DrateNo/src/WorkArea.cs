@@ -1398,7 +1398,7 @@ namespace DrateNo
                     objItems = ItDbS.GetList(ItDbS.EnumFlag.电脑, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
                 case DataTableText.软件:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.显示器, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
                 case DataTableText.POS机器号:
                     objItems = PosS.GetList();

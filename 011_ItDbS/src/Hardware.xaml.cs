@@ -86,7 +86,7 @@ namespace ItDbS
 				// An Id of -1 marks an unsaved record, so it is inserted; any other Id is updated.
 				DataTableS.EnumDatabaseStatus result = order.Id == -1 ? order.Insert() : order.Update();
 
-				if (result == DataTableS.EnumDatabaseStatus._成功)
+				if (result == DataTableS.EnumDatabaseStatus.操作成功)
 				{
 					// The image is uploaded only after a successful save. On failure the window
 					// stays open and shows the status name.

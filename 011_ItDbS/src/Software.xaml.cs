@@ -17,8 +17,8 @@ namespace ItDbS
 	{
 		private ItDbS order = null;
 		/// <summary>
-		/// Holds the file content chosen with the upload button. It stays null until the button is
-		/// clicked and is written to order.File on save.
+		/// Holds the record's file, replaced by the one chosen with the upload button, and is
+		/// written to order.File on save.
 		/// </summary>
 		private byte[] BinaryData = null;
 		public Software()
@@ -80,7 +80,7 @@ namespace ItDbS
 				// An Id of -1 inserts a new record; any other Id updates.
 				DataTableS.EnumDatabaseStatus result = order.Id == -1 ? order.Insert() : order.Update();
 
-				if (result == DataTableS.EnumDatabaseStatus._成功)
+				if (result == DataTableS.EnumDatabaseStatus.操作成功)
 				{
 					// The image is uploaded only after a successful save. On failure the status
 					// name is shown and the window stays open.
@@ -93,7 +93,8 @@ namespace ItDbS
 
 			this.buttonUpload.Click += (ss, ee) =>
 			{
-				this.BinaryData = DrateNo.Utility.File.DataConversion.ReadFile();
+				string fileName = DrateNo.Utility.IO.FileTools.GetFile(true);
+				if (fileName.Length > 0) this.BinaryData = System.IO.File.ReadAllBytes(fileName);
 			};
 		}
 
@@ -109,6 +110,7 @@ namespace ItDbS
 			this.textBoxParams.Text = order.Standard;
 			this.checkComboBoxSoftware.SelectedValue = order.RelatedSoftware;
 			this.textBoxLicense.Text = order.License;
+			this.BinaryData = order.File;
 			this.doubleUpDownMoney.Value = order.PurchasePrice;
 			this.datePicker1.SelectedDate = order.PurchaseDate;
 			this.integerUpDownBaoxiu.Value = (int)order.Quantity;

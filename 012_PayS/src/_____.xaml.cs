@@ -22,15 +22,15 @@ namespace PayS
         /// </summary>
         public void Init(DataTableText tableText, ELLADOR.Data.Table.PayS obj)
         {
-            // With no existing voucher, a new one is created whose flag follows the table: 其它收入
+            // With no existing voucher, a new one is created whose flag follows the table: 其它费用收入单
             // gives an income voucher, anything else an expense voucher.
-            this.order = obj ?? new ELLADOR.Data.Table.PayS(tableText == DataTableText.其它费用收入单 ? ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入 : ELLADOR.Data.Table.PayS.EnumFlag.其它费用支出);
+            this.order = obj ?? new ELLADOR.Data.Table.PayS(tableText == DataTableText.其它费用收入单 ? ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入单 : ELLADOR.Data.Table.PayS.EnumFlag.其它费用支出单);
 
             // Subjects are limited to the income or expense kind matching the table, and each
-            // row's KeMu stores the subject's StringValue.
+            // row's Name stores the subject's StringValue.
             this.kuaiJiKeMu.ItemsSource = ELLADOR.Data.Table.UniqueS.GetListForKeMu(false, tableText == DataTableText.其它费用收入单 ? ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它收入 : ELLADOR.Data.Table.UniqueS.EnumKeMuType.其它费用);
             this.kuaiJiKeMu.SelectedValuePath = "StringValue";
-            this.kuaiJiKeMu.SelectedValueBinding = new System.Windows.Data.Binding("KeMu");
+            this.kuaiJiKeMu.SelectedValueBinding = new System.Windows.Data.Binding("Name");
             this.kuaiJiKeMu.DisplayMemberPath = "_Name";
 
             this.uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.银行);
@@ -50,7 +50,7 @@ namespace PayS
             this.uCUniqueSBank.SelectedObjectId = this.order.BankId;
             // Approved vouchers are shown read-only: saving is disabled and the detail grid cannot
             // be edited, though printing stays available.
-            if (this.order.Enable == ELLADOR.Data.Table.PayS.EnumEnable.已审核)
+            if (this.order.Enable == ELLADOR.Data.Table.PayS.EnumEnable.审核)
             {
                 this.buttonOK.IsEnabled = false;
                 this.dataGridObject.IsReadOnly = true;
@@ -72,7 +72,7 @@ namespace PayS
         {
             // The print template follows the voucher's own flag rather than the table it was
             // opened from.
-            if (this.order.Flag == ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入)
+            if (this.order.Flag == ELLADOR.Data.Table.PayS.EnumFlag.其它费用收入单)
                 PrintForm.ShowPrint(this.order, DataTableText.其它费用收入单, "财务\\其它费用收入单.frx");
             else
                 PrintForm.ShowPrint(this.order, DataTableText.其它费用支出单, "财务\\其它费用支出单.frx");
@@ -116,7 +116,7 @@ namespace PayS
             ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus result = this.order.Insert();
             // The window closes only when the insert succeeds; any other status is shown and the
             // window stays open for another try.
-            if(result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.执行成功) this.Close();
+            if(result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) this.Close();
             else MessageWindow.Show(result.ToString());
         }
     }

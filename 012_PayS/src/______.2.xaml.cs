@@ -67,7 +67,7 @@ namespace PayS
             // picker.
             order.InvoiceDateTime = datePicker1.SelectedDate.Value;
             DataTableS.EnumDatabaseStatus status= order.UpdateInvoice();
-            if (status != DataTableS.EnumDatabaseStatus.OK)
+            if (status != DataTableS.EnumDatabaseStatus.操作成功)
                 MessageWindow.Show(status.ToString());
             else
                 Close();

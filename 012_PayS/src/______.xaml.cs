@@ -41,8 +41,8 @@ namespace PayS
 
         void GetBill()
         {
-            // Receivable bills are fetched with the flag 借款, and payable bills with 正常预付.
-            payS = ELLADOR.Data.Table.PayS.GetBill(CorSId: customerSinfo1.SelectedObjectId, Flags: TableText == DataTableText.收款单 ? ELLADOR.Data.Table.PayS.EnumFlag.借款 : ELLADOR.Data.Table.PayS.EnumFlag.正常预付);
+            // Receivable bills are fetched with the flag 收款单, and payable bills with 付款单.
+            payS = ELLADOR.Data.Table.PayS.GetBill(CorSId: customerSinfo1.SelectedObjectId, Flags: TableText == DataTableText.收款单 ? ELLADOR.Data.Table.PayS.EnumFlag.收款单 : ELLADOR.Data.Table.PayS.EnumFlag.付款单);
             dataGridObject.ItemsSource = payS;
             double total = 0;
             foreach (ELLADOR.Data.Table.PayS item in payS)
@@ -74,6 +74,7 @@ namespace PayS
             dataGridObject.ShowHeaderMenu = false;
             TableText = tableText;
             uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.银行账户);
+            customerSinfo1.Init(tableText == DataTableText.收款单);
 
             if (obj != null)
             {
@@ -132,7 +133,7 @@ namespace PayS
                 item.Voucher = textBoxVoucher.Text;
                 // IsChecked is a nullable bool, so this cast needs it to hold a value.
                 var status = item.ShenHe((bool)checkBoxCorSMoney.IsChecked);
-                if (status != DataTableS.EnumDatabaseStatus.OK)
+                if (status != DataTableS.EnumDatabaseStatus.操作成功)
                     MessageWindow.Show(status.ToString());
             }
             this.Close();

@@ -152,7 +152,7 @@ namespace PayS
 
             // On failure the window stays open, so the user can correct the order and save again.
             var status = order.Insert();
-            if (status == DataTableS.EnumDatabaseStatus.OK)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(status.ToString());

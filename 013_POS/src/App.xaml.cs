@@ -17,6 +17,7 @@ using ELLADOR.Data;
 using ELLADOR.Data.Table;
 
 namespace POS {
+	using ProductS = ELLADOR.Data.Table.ProductS;
 	public class TempleteDefine {
 		string text;
 		public string Text {
@@ -88,7 +89,7 @@ namespace POS {
 			set { App.curShift = value; }
 		}
 
-		static PosOrderS order = new PosOrderS(PosOrderS.EnumFlag.零售);
+		static PosOrderS order = new PosOrderS(PosOrderS.EnumFlag.POS销售单);
 		public static PosOrderS Order {
 			get { return App.order; }
 			set { App.order = value; }
@@ -154,7 +155,7 @@ namespace POS {
 			else {
 				var list = onlyVip ?
 					CorS.GetVipList(searchText, false) :
-					CorS.GetList(searchText, 0, CorS.EnumFlag.客户, CorS.EnumFlag.会员);
+					CorS.GetList(searchText, null, CorS.EnumEnable.作用中, CorS.EnumFlag.客户, CorS.EnumFlag.会员);
 
 				if (list != null && list.Count > 0) {
 					if (list.Count == 1)

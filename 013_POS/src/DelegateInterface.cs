@@ -2,6 +2,7 @@ using ELLADOR.Data.Table;
 
 namespace POS
 {
+    using ProductS = ELLADOR.Data.Table.ProductS;
     #region 登陆模块
 
     /// <summary>

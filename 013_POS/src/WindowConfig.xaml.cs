@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ELLADOR.Data.Table.PosS;
+using static ELLADOR.Data.Table.PosS;
 using DrateNo.Utility.Configuration;
 using System.IO.Ports;
 using System.Drawing.Printing;

@@ -43,14 +43,16 @@ namespace ProjectS
         private void InitOrder()
         {
             // Id -1 marks an unsaved project; it keeps the defaults from InitVar (today's date,
-            // empty fields, no goods bound to the grid).
-            if (order.Id == -1) return;
-            textBoxName.Text = order.Name;
-            corSelect1.SelectedObjectId = order.CorSId;
-            doubleUpDownMoney.Value = order.Money;
-            textBoxOrderNO.Text = order.OrderNO;
-            datePickerOrderDate.SelectedDate = order.OrderDateTime;
+            // empty fields, an empty goods list bound to the grid); the buttons below are set for it too.
             dataGridExt1.ItemsSource = order.ProductSList;
+            if (order.Id != -1)
+            {
+                textBoxName.Text = order.Name;
+                corSelect1.SelectedObjectId = order.CorSId;
+                doubleUpDownMoney.Value = order.Money;
+                textBoxOrderNO.Text = order.OrderNO;
+                datePickerOrderDate.SelectedDate = order.OrderDateTime;
+            }
             buttonDelete.Visibility = Visibility.Hidden;
             switch (order.Enable)
             {
@@ -117,7 +119,7 @@ namespace ProjectS
         private void SelectProductS()
         {
             ProductS.GetProductS f = new ProductS.GetProductS();
-            f.Init(GetProductS.EnumProductS.项目, null);
+            f.Init(GetProductS.EnumProductS.可销售商品, null);
             f.ShowDialog();
 
             ProductSInProjectS obj;
@@ -156,10 +158,10 @@ namespace ProjectS
             order.OrderNO = textBoxOrderNO.Text;
             order.OrderDateTime = datePickerOrderDate.SelectedDate.Value;
 
-            // New projects are inserted and existing ones updated; the window closes only on 保存成功
+            // New projects are inserted and existing ones updated; the window closes only on 操作成功
             // and otherwise shows the status name.
             DataTableS.EnumDatabaseStatus status = order.Id == -1 ? order.Insert() : order.Update();
-            if (status == DataTableS.EnumDatabaseStatus.保存成功)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 Close();
             else
                 MessageBox.Show(status.ToString());
@@ -181,7 +183,7 @@ namespace ProjectS
             }
 
             DataTableS.EnumDatabaseStatus status = order.UpdateTo(enable);
-            if (status == DataTableS.EnumDatabaseStatus.保存成功)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 Close();
             else
                 MessageBox.Show(status.ToString());

@@ -19,7 +19,7 @@ namespace PromotionS {
             if (host == null)
                 return false;
             this.m_host = host;
-            // 打折 opens the coupon window and 折扣 opens the promotion window. Any other table opens
+            // 优惠券 opens the coupon window and 促销方案 opens the promotion window. Any other table opens
             // nothing but still returns true.
             switch (this.TableText) {
                 case DataTableText.优惠券:

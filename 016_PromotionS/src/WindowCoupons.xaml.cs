@@ -92,7 +92,7 @@ namespace PromotionS {
             // The number range goes to Insert as typed in the two boxes. On failure the status is
             // shown and the window stays open.
             DataTableS.EnumDatabaseStatus status = order.Insert(this.textBoxNOStart.Text, this.textBoxNOEnd.Text);
-            if (status == DataTableS.EnumDatabaseStatus.OK)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(status.ToString());
@@ -105,7 +105,7 @@ namespace PromotionS {
             // The range to cancel is read from the boxes at click time, so edits made after
             // loading change what is cancelled.
             var status = order.ZuoFei(this.textBoxNOStart.Text, this.textBoxNOEnd.Text);
-            if (status == DataTableS.EnumDatabaseStatus.OK)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(status.ToString());

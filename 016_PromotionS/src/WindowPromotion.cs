@@ -155,7 +155,7 @@ namespace PromotionS {
             // On success the window closes. Otherwise the status name is shown and the window
             // stays open, keeping the entered data.
             DataTableS.EnumDatabaseStatus status = order.Insert();
-            if (status == DataTableS.EnumDatabaseStatus.OK)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(status.ToString());
@@ -166,7 +166,7 @@ namespace PromotionS {
         void ZuoFeiOrder() {
             Debug.Assert(this.order != null);
             var status = order.ZuoFei();
-            if (status == DataTableS.EnumDatabaseStatus.OK)
+            if (status == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
                 MessageWindow.Show(status.ToString());

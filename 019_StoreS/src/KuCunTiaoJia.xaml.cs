@@ -29,7 +29,7 @@ namespace StoreS
             order = obj??new AdjustAveragePriceS();
                     
             productSListInfo1.ShowBottom = false;
-            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.销售;
+            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.库存调价单商品;
             productSListInfo1.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.库存调价单商品编辑));
 
             // Negative quantities are allowed in the adjustment list.
@@ -66,8 +66,9 @@ namespace StoreS
 
         private void ChangeStoreSId(ELLADOR.Data.Table.StoreS ss)
         {
-            // Lines belong to one store, so switching store empties the list.
-            order.ProductSList.Clear();
+            // Lines belong to one store, so switching store empties a new order's list; a stored
+            // order only gets its own store selected.
+            if (order.Id == -1) order.ProductSList.Clear();
             productSListInfo1.StoreS = ss;
         }
         private void Save()
@@ -80,7 +81,7 @@ namespace StoreS
             order.StoreSId = uCStoreS1.SelectedObjectId;
             var flag = order.Insert();
 
-            if (flag == DataTableS.EnumDatabaseStatus.Success)
+            if (flag == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
 
             else MessageWindow.Show(flag.ToString());

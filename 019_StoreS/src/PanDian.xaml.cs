@@ -140,10 +140,9 @@ namespace StoreS
 				});
 			}
 
-			// The insert counts as successful only when it reports exactly one affected row. Any
-			// other status is shown, and the window stays in preparation mode.
+			// Any status other than 操作成功 is shown, and the window stays in preparation mode.
 			DataTableS.EnumDatabaseStatus _result = this.order.Insert();
-			if (_result != DataTableS.EnumDatabaseStatus.影响1条数据)
+			if (_result != DataTableS.EnumDatabaseStatus.操作成功)
 			{
 				MessageWindow.Show(_result.ToString());
 			}
@@ -238,13 +237,13 @@ namespace StoreS
 						IEnumerable<TempClass> _t = from f in this.productInList select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxBrand.SelectedValue))
-							_t = from f in _t where this.checkComboBoxBrand.SelectedValue.Contains(f._BrandId.ToString()) select f;
+							_t = from f in _t where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f._BrandId.ToString()) select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxGroupS.SelectedValue))
-							_t = from f in _t where this.checkComboBoxGroupS.SelectedValue.Contains(f._GroupSId.ToString()) select f;
+							_t = from f in _t where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f._GroupSId.ToString()) select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxPlace.SelectedValue))
-							_t = from f in _t where this.checkComboBoxPlace.SelectedValue.Contains(f._PlaceId.ToString()) select f;
+							_t = from f in _t where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f._PlaceId.ToString()) select f;
 
 						this.productSListInfo1.ItemsSourceNoCalc = _t;
 					}
@@ -284,13 +283,13 @@ namespace StoreS
 
 			IEnumerable<ELLADOR.Data.Table.ProductS> _f = from f in productS select f;
 			if (!string.IsNullOrEmpty(this.checkComboBoxBrand.SelectedValue))
-				_f = from f in _f where this.checkComboBoxBrand.SelectedValue.Contains(f.BrandId.ToString()) select f;
+				_f = from f in _f where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f.BrandId.ToString()) select f;
 
 			if (!string.IsNullOrEmpty(this.checkComboBoxGroupS.SelectedValue))
-				_f = from f in _f where this.checkComboBoxGroupS.SelectedValue.Contains(f.GroupSId.ToString()) select f;
+				_f = from f in _f where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f.GroupSId.ToString()) select f;
 
 			if (!string.IsNullOrEmpty(this.checkComboBoxPlace.SelectedValue))
-				_f = from f in _f where this.checkComboBoxPlace.SelectedValue.Contains(f.PlaceId.ToString()) select f;
+				_f = from f in _f where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f.PlaceId.ToString()) select f;
 
 			List<TempClass> _result = new List<TempClass> { };
 			foreach (ELLADOR.Data.Table.ProductS p in _f)

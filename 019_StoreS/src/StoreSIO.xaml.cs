@@ -99,16 +99,16 @@ namespace StoreS
             {
                 // Purchase orders list purchasable products and do not require a warehouse per
                 // line; returns list sellable products and do.
-                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.采购;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可采购商品;
                 productSListInfoObject.MustHasStoreS = false;
-                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.采购;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可采购商品;
                 corSelect1.Init(false);
             }
             else
             {
-                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.ALL;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.全部;
                 productSListInfoObject.MustHasStoreS = true;
-                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.销售;
+                productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可销售商品;
                 labelDaoHuo.Content = "发货日期:";
                 corSelect1.Init(true);
             }
@@ -138,7 +138,7 @@ namespace StoreS
             textBoxNoteNO.Text = order.NoteNO;
             textBoxNote.Text = order.Note;
             if (order.Flag != StoreOrderS.EnumFlag.采购单)
-                corSelect1.Init(false);
+                corSelect1.Init(true);
             else
                 corSelect1.Init(false);
 
@@ -200,11 +200,11 @@ namespace StoreS
                 eds = order.Insert();
                 
                 //入帐
-                if (eds == DataTableS.EnumDatabaseStatus.Success)
+                if (eds == DataTableS.EnumDatabaseStatus.操作成功)
                     eds = order.ShenHe();
             }
             MessageBox.Show(eds.ToString ());
-            if (eds != DataTableS.EnumDatabaseStatus.Success) return;
+            if (eds != DataTableS.EnumDatabaseStatus.操作成功) return;
             buttonSave.IsEnabled = false;
         }
 
@@ -252,7 +252,7 @@ namespace StoreS
                 // 删除 voids the order instead of removing it, and the window closes only on
                 // success.
                 DataTableS.EnumDatabaseStatus eds = order.ZuoFei();
-                if (eds == DataTableS.EnumDatabaseStatus.Success)
+                if (eds == DataTableS.EnumDatabaseStatus.操作成功)
                     this.Close();
                 else
                     MessageWindow.Show(eds.ToString());

@@ -23,8 +23,8 @@ namespace ELLADOR.Data.Table
         {
             var s = Validate.VerificationRequiredFields(this);
             if (s != EnumDatabaseStatus.操作成功) return s;
-            SQLdata.ExecuteNonQuery("insert into StoreS(Name,Flag,Enable,ShopFlag,IsDefault,Note) values(@p0,@p1,@p2,@p3,@p4,@p5)",
-                new object[] { name, (long)flag, (long)enable, shopFlag, isDefault ? 1L : 0L, Note });
+            SQLdata.ExecuteNonQuery("insert into StoreS(Name,Flag,Enable,ShopFlag,IsDefault,Note,Address) values(@p0,@p1,@p2,@p3,@p4,@p5,@p6)",
+                new object[] { name, (long)flag, (long)enable, shopFlag, isDefault ? 1L : 0L, Note, address });
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;
@@ -33,8 +33,8 @@ namespace ELLADOR.Data.Table
         {
             var s = Validate.VerificationRequiredFields(this);
             if (s != EnumDatabaseStatus.操作成功) return s;
-            SQLdata.ExecuteNonQuery("update StoreS set Name=@p0,Flag=@p1,Enable=@p2,ShopFlag=@p3,IsDefault=@p4,Note=@p5 where Id=@p6",
-                new object[] { name, (long)flag, (long)enable, shopFlag, isDefault ? 1L : 0L, Note, Id });
+            SQLdata.ExecuteNonQuery("update StoreS set Name=@p0,Flag=@p1,Enable=@p2,ShopFlag=@p3,IsDefault=@p4,Note=@p5,Address=@p7 where Id=@p6",
+                new object[] { name, (long)flag, (long)enable, shopFlag, isDefault ? 1L : 0L, Note, Id, address });
             CPU.ReloadTableListNow(this);
             return EnumDatabaseStatus.操作成功;
         }
@@ -77,6 +77,7 @@ namespace ELLADOR.Data.Table
                 shopFlag = row["ShopFlag"] as string,
                 isDefault = RowValue.B(row, "IsDefault"),
                 Note = row["Note"] as string,
+                address = row["Address"] as string,
             };
         }
 
@@ -91,5 +92,7 @@ namespace ELLADOR.Data.Table
         public string ShopFlag { get { return shopFlag; } set { shopFlag = value; } }
         private bool isDefault = false;
         public bool IsDefault { get { return isDefault; } set { isDefault = value; } }
+        private string address = string.Empty;
+        public string Address { get { return address; } set { address = value; } }
     }
 }

@@ -70,7 +70,7 @@ namespace POS.Templete.StoreTemplete
             productSListInfo1.CanSelectProduct = false;
             productSListInfo1.SelectionUnit = DataGridSelectionUnit.FullRow;
 
-            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.出库;
+            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.可销售商品;
             textBoxInput.Focus();
         }
 

@@ -16,6 +16,7 @@ using Xceed.Wpf.Toolkit;
 
 namespace POS.Templete.TouchTemplete
 {
+    using GroupS = ELLADOR.Data.Table.GroupS;
     /// <summary>
     /// 销售界面[触摸屏版]
     /// </summary>
@@ -71,8 +72,8 @@ namespace POS.Templete.TouchTemplete
             //商品列表初始化
             //商品列表配置
             UserUIparams uiparams = DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.POS_商品选择列表);
-            // The product list is filled by hand from the order rather than paging itself.
-            uiparams.Mode = UCPagePanel.EnumMode.手动加载;
+            // The product panel shows grouped thumbnails.
+            uiparams.Mode = UCPagePanel.EnumMode.缩略图;
             productSListInfo1.Init(uiparams);
 
             //商品分组配置
@@ -163,7 +164,7 @@ namespace POS.Templete.TouchTemplete
             productSListInfo1.CanUserAddRows = false;
             productSListInfo1.CanSelectProduct = false;
             productSListInfo1.SelectionUnit = DataGridSelectionUnit.FullRow;
-            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.销售;
+            productSListInfo1.SetProductSType = ProductS.GetProductS.EnumProductS.可销售商品;
 
             //商品分组
             uCPagePanel1.HideLieBiao = true;
@@ -407,7 +408,7 @@ namespace POS.Templete.TouchTemplete
         {
             // A new retail order replaces the current one, and rebinding shows its empty list and
             // member.
-            App.Order = new PosOrderS(PosOrderS.EnumFlag.零售);
+            App.Order = new PosOrderS(PosOrderS.EnumFlag.POS销售单);
             InitOrder();
         }
         private void GetCorS(string searchText, bool searchInGuaDan)

@@ -13,10 +13,11 @@ using DrateNo.Utility.UC;
 using DrateNo.Utility.Configuration;
 
 using ELLADOR.Data.Table;
-using ProductS.GetProductS;
+using static ProductS.GetProductS;
 
 namespace POS.Templete.TouchTempleteS
 {
+    using GroupS = ELLADOR.Data.Table.GroupS;
     /// <summary>
     /// PageSale.xaml 的交互逻辑
     /// </summary>
@@ -65,7 +66,7 @@ namespace POS.Templete.TouchTempleteS
             productSListInfo1.CanUserAddRows = false;
             productSListInfo1.CanSelectProduct = false;
             productSListInfo1.SelectionUnit = DataGridSelectionUnit.FullRow;
-            productSListInfo1.SetProductSType = EnumProductS.非服务类型;
+            productSListInfo1.SetProductSType = EnumProductS.可销售商品;
 
             uCPagePanel1.HideLieBiao = true;
             uCPagePanel1.Background = this.Background;
@@ -278,7 +279,7 @@ namespace POS.Templete.TouchTempleteS
 
         private void NewOrder()
         {
-            App.Order = new PosOrderS(PosOrderS.EnumFlag.POS);
+            App.Order = new PosOrderS(PosOrderS.EnumFlag.POS销售单);
             InitOrder();
         }
 
@@ -309,9 +310,9 @@ namespace POS.Templete.TouchTempleteS
             this.labelCashboxMoney.Content = DrateNoConfig.AppConfig.PosCashboxMoney;
 
             UserUIparams uiParams = DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.Pos零售商品编辑触摸屏简版);
-            // The shared parameters are switched to Appearance mode before both the list and the
+            // The shared parameters are switched to thumbnail mode before both the list and the
             // panel are initialised with them.
-            uiParams.Mode = UCPagePanel.EnumMode.Appearance;
+            uiParams.Mode = UCPagePanel.EnumMode.缩略图;
             this.productSListInfo1.Init(uiParams);
 
             // Show mode 1 and 2 select single-column templates; any other value falls back to the
@@ -331,7 +332,7 @@ namespace POS.Templete.TouchTempleteS
 
             // Settings stay available unless the login user has no authority for parameter
             // settings.
-            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.参数设置) != UserS.EnumAuthority.没有任何权限;
+            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.没有任何权限;
 
             // Product data is loaded last, after both controls have been initialised.
             InitData();

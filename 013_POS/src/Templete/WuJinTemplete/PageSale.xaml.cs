@@ -12,7 +12,7 @@ using ELLADOR.Data.Table;
 using ProductS.UC;
 using DrateNo.Utility.UC;
 using DrateNo.Utility.UC.PagePanel;
-using ELLADOR.Data.Table.SysConfig;
+using static ELLADOR.Data.Table.SysConfig;
 using System.Collections.ObjectModel;
 using DrateNo.Utility;
 using System.Diagnostics;
@@ -21,6 +21,7 @@ namespace POS.Templete.WuJinTemplete
 {
     using ProductS = ELLADOR.Data.Table.ProductS;
     using StoreS = ELLADOR.Data.Table.StoreS;
+    using GroupS = ELLADOR.Data.Table.GroupS;
 
     /// <summary>
     /// PageSales.xaml 的交互逻辑
@@ -79,7 +80,7 @@ namespace POS.Templete.WuJinTemplete
             this.productSListInfo1.CanSelectProduct = false;
             this.productSListInfo1.SelectionUnit = DataGridSelectionUnit.FullRow;
 
-            this.productSListInfo1.SetProductSType = global::ProductS.GetProductS.EnumProductS.本店所有商品;
+            this.productSListInfo1.SetProductSType = global::ProductS.GetProductS.EnumProductS.全部;
 
             this.uCPagePanel1.HideLieBiao = true;
             this.uCPagePanel1.Background = Background;
@@ -298,7 +299,7 @@ namespace POS.Templete.WuJinTemplete
         }
         private void NewOrder()
         {
-            App.Order = new PosOrderS(PosOrderS.EnumFlag.NULL);
+            App.Order = new PosOrderS(PosOrderS.EnumFlag.POS销售单);
             InitOrder();
         }
 
@@ -359,7 +360,7 @@ namespace POS.Templete.WuJinTemplete
         {
             this.labelCashboxMoney.Content = DrateNoConfig.AppConfig.PosCashboxMoney;
             UserUIparams uip = DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.TABLE_PosOrderS_NAME);
-            uip.Mode = UCPagePanel.EnumMode.TreeMode;
+            uip.Mode = UCPagePanel.EnumMode.缩略图;
 
             this.productSListInfo1.Init(uip);
             // Config value 1 selects 模式3 and 2 selects 模式2; any other value falls back to 模式1.
@@ -386,8 +387,7 @@ namespace POS.Templete.WuJinTemplete
         public StoreS StoreS { set { this.productSListInfo1.StoreS = value; } }
         public void OrderFinish(PosOrderS order)
         {
-            this.labelCashboxMoney.Content = this.labelCashboxMoney.Content.ToString().Remove(5) +
-                DrateNoConfig.AppConfig.PosCashboxMoney;
+            this.labelCashboxMoney.Content = DrateNoConfig.AppConfig.PosCashboxMoney;
         }
         public void GuaDanFinish(System.Collections.IList guaDanList)
         {

@@ -1,0 +1,74 @@
+using System.Data;
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    /// <summary>
+    /// The data-layer paths DataExchange (offline POS orders) and PosUtility's 请货单 rest on.
+    /// </summary>
+    public class DataExchangeTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+
+        private static ProductS NewProduct(out StoreS store)
+        {
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
+            Assert.Equal(OK, product.Insert());
+            store = new StoreS { Name = "门店仓", ShopFlag = "MD01" };
+            Assert.Equal(OK, store.Insert());
+            return product;
+        }
+
+        [Fact]
+        public void OfflineOrderRowIsBookedFromUploadedProductSIOAndFoundByItsGuid()
+        {
+            TestDb.Open();
+            StoreS store;
+            var product = NewProduct(out store);
+            var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01" };
+            var line = ProductS.GetObject(null, product.Id);
+            line._TempQuantity = 2;
+            line._TempPrice = 5;
+            order.ProductSList.Add(line);
+            Assert.Equal(OK, order.Insert());
+            // The offline row as DataExchange reads it; its ProductSIO rows are already on the server.
+            DataRow row = SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single();
+            var guid = row["GuidString"] as string;
+            SQLdata.ExecuteNonQuery("delete from PosOrderS", new object[0]);
+            var cash = (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
+
+            Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
+
+            Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
+            Assert.Equal(cash + 10, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
+            Assert.NotNull(SQLdata.ExecuteScalar("select Id from PosOrderS where  cast(GuidString as varchar(50)) in ('" + guid + "')"));
+        }
+
+        [Fact]
+        public void ShopStockRequestNeedsLinesAndShopAndIsApproved()
+        {
+            TestDb.Open();
+            StoreS store;
+            var product = NewProduct(out store);
+            var request = new PosRequestS(PosRequestS.EnumFlag.请货单) { ShopFlag = store.ShopFlag };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, request.Insert());
+            var line = ProductS.GetListForPos(store.Id, "扳手").Single();
+            line._TempQuantity = 3;
+            request.ProductSList.Add(line);
+            request.ShopFlag = string.Empty;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.连锁门店标识为空或已存在, request.Insert());
+            request.ShopFlag = store.ShopFlag;
+            Assert.Equal(OK, request.Insert());
+            Assert.StartsWith("LS", request.OrderNO);
+            Assert.Equal(OK, request.ShenHe());
+
+            var saved = PosRequestS.GetList(PosRequestS.EnumFlag.Request, null, PosRequestS.EnumEnable.已审核).Single();
+            Assert.Equal(3, saved.ProductSList.Single()._TempQuantity);
+        }
+    }
+}
