@@ -70,6 +70,7 @@ namespace AfterSaleServiceS
                 return;
 
             this.corSinfo1.SelectedObjectId = order.CorSId;
+            SelectedCorS(this.corSinfo1.SelectedObject);
             this.textBoxNote.Text = order.Note;
 
             this.dateTimePickerBaoXiuDateTime.Value = order.BaoXiuDateTime;
@@ -192,7 +193,8 @@ namespace AfterSaleServiceS
                 result = order.Insert();
             else
                 result = order.Update();
-            // On failure the window stays open and no message is shown here.
+            // On failure the window stays open and shows why.
+            if (result != DataTableS.EnumDatabaseStatus.操作成功) MessageWindow.Show(result.ToString());
             return result == DataTableS.EnumDatabaseStatus.操作成功;
         }
 

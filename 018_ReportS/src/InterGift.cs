@@ -1,7 +1,7 @@
 using DrateNo.Utility;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
-using ProductS.GetProductS;
+using static ProductS.GetProductS;
 using ReportS.UC;
 using System;
 using System.CodeDom.Compiler;
@@ -48,7 +48,7 @@ namespace ReportS
 		{
 			this.buttonProductS.Click += delegate(object ss, RoutedEventArgs ee)
 			{
-				this.productS = MainWindow.GetProductSId(EnumProductS.禁用);
+				this.productS = MainWindow.GetProductSId(EnumProductS.全部);
 			};
 			this.buttonOK.Click += delegate(object ss, RoutedEventArgs ee)
 			{

@@ -2,7 +2,7 @@ using DrateNo.Utility;
 using DrateNo.Utility.UC;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
-using ProductS.GetProductS;
+using static ProductS.GetProductS;
 using ReportS.UC;
 using System;
 using System.CodeDom.Compiler;
@@ -52,7 +52,7 @@ namespace ReportS
 		{
 			this.buttonProductS.Click += delegate(object ss, RoutedEventArgs ee)
 			{
-				this.productS = MainWindow.GetProductSId(EnumProductS.销售商品);
+				this.productS = MainWindow.GetProductSId(EnumProductS.可销售商品);
 			};
 			this.buttonSearch.Click += delegate(object ss, RoutedEventArgs ee)
 			{

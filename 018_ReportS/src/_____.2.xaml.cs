@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using DrateNo.Utility;
 using ELLADOR.Data.Table;
-using ELLADOR.Data.Table.SysConfig;
+using static ELLADOR.Data.Table.SysConfig;
 using ReportS.UC;
 
 namespace ReportS
@@ -53,7 +53,7 @@ namespace ReportS
             // The list is rebuilt on every click, so old rows and totals never carry over.
             List<TempClass> list = new List<TempClass>();
 
-            foreach (var item in ProductSIO.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, true,checkComboBoxStoreS.SelectedValue.FormatStringToInt64(), productS, ProductSIO.EnumEnable.启用))
+            foreach (var item in ProductSIO.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, true,NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), productS, ProductSIO.EnumEnable.启用))
             {
 
                 TempClass tc = new TempClass();

@@ -37,7 +37,7 @@ namespace ReportS
         {
             // Tills are listed whether enabled or disabled, so sales from tills that are now
             // disabled can still be picked.
-            this.checkComboBoxPosNO.ItemsSource = PosS.GetList(PosS.EnumEnable.Disable, PosS.EnumEnable.Enable);
+            this.checkComboBoxPosNO.ItemsSource = PosS.GetList(PosS.EnumEnable.停用, PosS.EnumEnable.普通);
             this.checkComboBoxPosNO.DisplayMemberPath = "PosNO";
             this.checkComboBoxPosNO.ValueMemberPath = "PosNO";
 

@@ -2,7 +2,7 @@ using DrateNo.Utility;
 using DrateNo.Utility.UC;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
-using ProductS.GetProductS;
+using static ProductS.GetProductS;
 using ReportS.UC;
 using System;
 using System.CodeDom.Compiler;
@@ -74,7 +74,7 @@ namespace ReportS
 						flags.Add((PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), item));
 					}
 				}
-				IList plist = PayS.GetList(PayS.EnumEnable.禁用, new DateTime?(this.uCDateTime1.StartDateTime), new DateTime?(this.uCDateTime1.EndDateTime), NormalUtility.FormatStringToInt64(this.checkComboBoxBank.SelectedValue), NormalUtility.FormatStringToInt64(this.checkComboBoxCorS.SelectedValue), flags.ToArray());
+				IList plist = PayS.GetList(PayS.EnumEnable.作废, new DateTime?(this.uCDateTime1.StartDateTime), new DateTime?(this.uCDateTime1.EndDateTime), NormalUtility.FormatStringToInt64(this.checkComboBoxBank.SelectedValue), NormalUtility.FormatStringToInt64(this.checkComboBoxCorS.SelectedValue), flags.ToArray());
 				IList posS = PosOrderS.GetListForNoPay(new DateTime?(this.uCDateTime1.StartDateTime), new DateTime?(this.uCDateTime1.EndDateTime), null, null);
 				List<TempFunction> list = new List<TempFunction>();
 				this.PayOrderData(list, plist);
@@ -104,7 +104,7 @@ namespace ReportS
 				tempFunction.Note = item.Note;
 				tempFunction._CorSName = item._CorSName;
 				tempFunction._BankName = item._BankName;
-				if (item.Flag == PayS.EnumFlag.销售支出 || item.Flag == PayS.EnumFlag.采购支出)
+				if (item.Flag == PayS.EnumFlag.付款单 || item.Flag == PayS.EnumFlag.其它费用支出单)
 				{
 					tempFunction.MoneyOut = -item.Money;
 				}

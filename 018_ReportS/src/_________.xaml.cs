@@ -1,7 +1,6 @@
-using Automation;
 using DrateNo.Utility;
 using ELLADOR.Data.Table;
-using ProductS.GetProductS;
+using static ProductS.GetProductS;
 using ProductS.OtherWindow;
 using System;
 using System.Collections.Generic;
@@ -47,7 +46,7 @@ namespace ReportS
         private void InitEvent()
         {
             // Each press replaces the whole product selection instead of adding to it.
-            this.buttonProductS.Click += (ss, ee) => this.productS = MainWindow.GetProductSId(EnumProductS.销售);
+            this.buttonProductS.Click += (ss, ee) => this.productS = MainWindow.GetProductSId(EnumProductS.可销售商品);
             this.buttonSearch.Click += (ss, ee) => this.FillData();
         }
 
@@ -68,7 +67,7 @@ namespace ReportS
             List<TempClass> listAS = new List<TempClass>();
             // Only examined sales orders are read, and empty store or customer arrays are passed
             // through when nothing is checked.
-            foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)EnumOrderType.销售订单}, new int[] { (int)UserS.EnumExamined.已审核 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
+            foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
             {
                 foreach(var ttt in tt.ProductSList  )
                 {

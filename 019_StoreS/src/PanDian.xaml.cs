@@ -53,15 +53,15 @@ namespace StoreS
 		/// </summary>
 		private void InitVar()
 		{
-			this.checkComboBoxBrand.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.品牌, UniqueS.EnumEnable.正常);
+			this.checkComboBoxBrand.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.品牌, ELLADOR.Data.Table.UniqueS.EnumEnable.正常);
 			this.checkComboBoxBrand.DisplayMemberPath = "Name";
 			this.checkComboBoxBrand.ValueMemberPath = "Id";
 			
-			this.checkComboBoxPlace.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.产地, UniqueS.EnumEnable.正常);
+			this.checkComboBoxPlace.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.产地, ELLADOR.Data.Table.UniqueS.EnumEnable.正常);
 			this.checkComboBoxPlace.DisplayMemberPath = "Name";
 			this.checkComboBoxPlace.ValueMemberPath = "Id";
 			
-			this.checkComboBoxGroupS.ItemsSource = GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.正常);
+			this.checkComboBoxGroupS.ItemsSource = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.正常);
 			this.checkComboBoxGroupS.DisplayMemberPath = "Name";
 			this.checkComboBoxGroupS.ValueMemberPath = "Id";
 		}
@@ -113,6 +113,12 @@ namespace StoreS
 			if (this.productInList.Count == 0)
 			{
 				MessageWindow.Show("请查询需要盘点的商品.");
+				return;
+			}
+			// A stored count is already started; starting again would insert it a second time.
+			if (this.order.Id != -1)
+			{
+				MessageWindow.Show("盘点已开始");
 				return;
 			}
 

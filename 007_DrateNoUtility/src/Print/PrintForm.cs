@@ -94,7 +94,7 @@ namespace DrateNo.Utility.Print
         /// <summary>
         /// 表格的可见列（按显示顺序）与各行的值
         /// </summary>
-        private static DataTable GridTable(DataGridExt grid)
+        public static DataTable GridTable(DataGridExt grid)
         {
             DataTable dt = new DataTable("TableList");
             List<string> paths = new List<string>();

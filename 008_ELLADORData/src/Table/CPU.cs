@@ -948,14 +948,14 @@ namespace ELLADOR.Data.Table
                 {
                     // Receipt example: amount 100 with balance 150 gives 50, which is 0 or more,
                     // so the balance drops by 100. With a balance of 30 the result is -70. The
-                    // balance is cleared by -30 and -70 is passed to the bank update.
+                    // balance is cleared by -30 and the bank rises by the other 70.
                     if (oldCorsMoney < 0) oldCorsMoney = 0;
                     toBankMoney = oldCorsMoney - toBankMoney;
                     if (toBankMoney >= 0)
                         UpdateCorSMoneyMoneyForPayS(order.CorSId, -realMoney);
                     else
                     {
-                        UpdateBalanceMoneyForPayS(order.BankId, toBankMoney);
+                        UpdateBalanceMoneyForPayS(order.BankId, -toBankMoney);
                         UpdateCorSMoneyMoneyForPayS(order.CorSId, -oldCorsMoney);
                     }
                 }

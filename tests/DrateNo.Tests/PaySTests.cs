@@ -1,0 +1,64 @@
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    public class PaySTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+
+        private static double Cash()
+        {
+            return (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
+        }
+
+        private static PayS Receivable(double money)
+        {
+            var bill = new PayS(PayS.EnumFlag.收款单) { CorSId = DbDefine.posUserId, Money = money, BankId = DbDefine.cashBankId };
+            Assert.Equal(OK, bill.Insert());
+            return bill;
+        }
+
+        [Fact]
+        public void SettlingReceivablesUsesTheAdvanceBalanceFirst()
+        {
+            TestDb.Open();
+            Receivable(100);
+            Receivable(40);
+            SQLdata.ExecuteNonQuery("update CorS set Money=@p0 where Id=@p1", new object[] { 30.0, DbDefine.posUserId });
+
+            var open = PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.收款单);
+            Assert.Equal(2, open.Count);
+            Assert.Empty(PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.付款单));
+
+            var first = open.Single(p => p.Money == 100);
+            first.RealMoney = first.Money;
+            Assert.Equal(OK, first.ShenHe(true));
+            Assert.Equal(70, Cash());
+            Assert.Equal(0, CorS.GetMoney(DbDefine.posUserId));
+
+            var second = PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.收款单).Single();
+            second.RealMoney = 35;
+            Assert.Equal(OK, second.ShenHe(false));
+            Assert.Equal(105, Cash());
+            Assert.Empty(PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.收款单));
+        }
+
+        [Fact]
+        public void RegisteredInvoiceLeavesTheOpenInvoiceList()
+        {
+            TestDb.Open();
+            var bill = new PayS(PayS.EnumFlag.收款单) { CorSId = DbDefine.posUserId, Money = 10, UseInvoice = true };
+            Assert.Equal(OK, bill.Insert());
+            var open = PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, false).Cast<PayS>().Single();
+
+            open.UseInvoice = true;
+            open.Invoice = "FP-001";
+            Assert.Equal(OK, open.UpdateInvoice());
+            Assert.Empty(PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, false));
+            Assert.Equal("FP-001", PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, true).Cast<PayS>().Single().Invoice);
+        }
+    }
+}
