@@ -141,6 +141,7 @@ namespace POS
             // 3. On load, only 1 or 2 checks a box, so a stored 3 checks neither.
             DrateNoConfig.AppConfig.PosProductShowMode = val;
             DrateNoConfig.AppConfig.PosJiaoBan = checkBoxJiaoBan.IsChecked.Value ? timePickerJiaoBan.Value.Value.ToString("HHmm") : string.Empty;
+            ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, ELLADOR.Data.DbDefine.appConfigFile, true);
             Close();
         }
     }

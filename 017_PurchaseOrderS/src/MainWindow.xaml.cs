@@ -66,12 +66,14 @@ namespace PurchaseOrderS
         //先于InitOrder调用，初始化跟订单类型有关的变量
         void InitVar()
         {
-            // Only adjusts controls for the type; it never resets the ones it changes, so copying
-            // into another type can leave a previous type's settings in place.
+            // 采购订单 resets the date label and list colour that a 采购退货单 sets, so a copy into
+            // another type does not keep them.
             switch (order.Flag)
             {
                 case PurchaseOrderS.EnumFlag.采购订单:
                     this.buttonNew.Content = "采购单（新）";
+                    this.labelDate.Content = "到货日期";
+                    this.productSListInfoObject.ClearValue(Control.ForegroundProperty);
                     break;
                 case PurchaseOrderS.EnumFlag.采购退货单:
                     this.labelDate.Content = "退货日期";
@@ -88,7 +90,7 @@ namespace PurchaseOrderS
                     break;
             }
 
-            string str = order.Flag.ToString();
+            string str = MainName(order.Flag);
             this.Title = str;
             this.labelTitle.Content = str;
         }
@@ -138,7 +140,7 @@ namespace PurchaseOrderS
             else
                 this.productSListInfoObject.MustHasStoreS = false;
 
-            this.productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.有库存的商品;
+            this.productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.全部;
             // Id -1 marks an order not yet in the database; it shows no status text and stays
             // editable.
             if (order.Id == -1)
@@ -152,11 +154,11 @@ namespace PurchaseOrderS
                     case PurchaseOrderS.EnumEnable.审核过:
                     case PurchaseOrderS.EnumEnable.作废单:
                     case PurchaseOrderS.EnumEnable.读取:
-                        this.productSListInfoObject.EnableText = order.Enable.ToString();
+                        this.productSListInfoObject.EnableText = MainName(order.Enable);
                         this.productSListInfoObject.IsReadOnly = true;
                         break;
                     default:
-                        this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : order.Enable.ToString();
+                        this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : MainName(order.Enable);
                         break;
                 }
         }
@@ -367,9 +369,9 @@ namespace PurchaseOrderS
                     MessageBoxButton.YesNoCancel))
                 {
                     case MessageBoxResult.Yes:
-                        // A failed save still returns true, so the window closes or moves on after
-                        // showing the error.
+                        // A failed save leaves the order unstored (Id -1) and keeps the window open.
                         this.OrderSave();
+                        if (this.order.Id == -1) return false;
                         break;
                     case MessageBoxResult.No:
                         break;
@@ -399,6 +401,15 @@ namespace PurchaseOrderS
             this.dateTimeUpDownKaiDan.Value = DateTime.Now;
             this.dateTimeUpDownDaoHuo.Value = DateTime.Now;
             this.expanderNew.IsExpanded = false;
+        }
+        /// <summary>
+        /// 同一值有几个名称时取首个声明的（中文）名称
+        /// </summary>
+        static string MainName(Enum value)
+        {
+            foreach (var f in value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                if (f.GetValue(null).Equals(value)) return f.Name;
+            return value.ToString();
         }
         #endregion
 

@@ -46,5 +46,15 @@ namespace ReportS
         }
 
         #endregion
+
+        /// <summary>
+        /// 一个客商的余额：MoneyZ 己方欠款，MoneyF 客商欠款
+        /// </summary>
+        class Money
+        {
+            public string Name { get; set; }
+            public double MoneyZ { get; set; }
+            public double MoneyF { get; set; }
+        }
     }
 }

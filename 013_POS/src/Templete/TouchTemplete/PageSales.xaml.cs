@@ -80,10 +80,10 @@ namespace POS.Templete.TouchTemplete
             switch (DrateNoConfig.AppConfig.PosProductShowMode)
             {
                 case 1:
-                    uCPagePanel1.Init(uiparams, PageListView.EnumModeTemplete.按钮模版);
+                    uCPagePanel1.Init(uiparams, PageListView.EnumModeTemplete.图片模版);
                     break;
                 case 2:
-                    uCPagePanel1.Init(uiparams, PageListView.EnumModeTemplete.图片模版);
+                    uCPagePanel1.Init(uiparams, PageListView.EnumModeTemplete.按钮模版);
                     break;
                 default:
                     uCPagePanel1.Init(uiparams, PageListView.EnumModeTemplete.文字模版);

@@ -233,7 +233,7 @@ namespace POS.Templete.WuJinTemplete
                     {
                         // The found product goes to the top row and is selected, so a following
                         // quantity or price edit applies to it.
-                        this.productSListInfo1.InsertItem(0, p);
+                        this.EditProduct(EnumEditProduct.添加, p, 1, 0);
                         this.productSListInfo1.SelectedIndex = 0;
                     }
                     if (this.productSListInfo1.Count > 0)
@@ -260,10 +260,13 @@ namespace POS.Templete.WuJinTemplete
             Debug.Assert(this.EditProduct != null, "商品编辑事件不能为空");
             ProductS p = ee as ProductS;
             Debug.Assert(p != null);
-            // The panel product is reset to its price with a quantity of 1 before it is added, so
-            // repeated double-clicks add one unit each.
-            p.InitPrice(null);
-            p._TempQuantity = 1;
+            // A panel product new to the order is reset to its price with a quantity of 1 before it
+            // is added, so repeated double-clicks add one unit each.
+            if (!this.productSListInfo1.ItemsSource.Contains(p))
+            {
+                p.InitPrice(null);
+                p._TempQuantity = 1;
+            }
 
             this.EditProduct(EnumEditProduct.添加, p, 1, 0);
             this.productSListInfo1.SelectedIndex = 0;
