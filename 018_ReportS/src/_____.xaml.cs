@@ -64,6 +64,7 @@ namespace ReportS
             this.radioButtonUserS.Checked += (ss, ee) => this.uCDateTime1.CanFilterByDate = this.radioButtonDate.IsChecked.Value;
             this.radioButtonPosNO.Checked += (ss, ee) => this.uCDateTime1.CanFilterByDate = this.radioButtonDate.IsChecked.Value;
             this.radioButtonDate.Checked += (ss, ee) => this.uCDateTime1.CanFilterByDate = this.radioButtonDate.IsChecked.Value;
+            this.radioButtonDate.IsChecked = true;
 
             this.buttonOK.Click += (ss, ee) => Search();
         }

@@ -67,7 +67,7 @@ namespace ReportS
             List<TempClass> listAS = new List<TempClass>();
             // Only examined purchase orders are read, and empty store or supplier arrays are
             // passed through when nothing is checked.
-            foreach (var tt in PurchaseOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)PurchaseOrderS.EnumFlag.采购订单 }, new int[] { (int)UserS.EnumExamined.已审核 }, storeIdAs.ToArray(), corIdAs.ToArray()))
+            foreach (var tt in PurchaseOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)PurchaseOrderS.EnumFlag.采购订单 }, new int[] { (int)UserS.EnumExamined.已审核, (int)PurchaseOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray()))
             {
                 foreach (var ttt in tt.ProductSList)
                 {
@@ -90,14 +90,13 @@ namespace ReportS
             List<TempClass> listBS = new List<TempClass>();
             if (listAS.Count > 0)
             {
-                // Sorts by product id, descending. List.Sort is not stable, so rows of one product
-                // need not stay in date order.
+                // Sorts by product id, descending, and the rows of one product by date.
                 listAS.Sort((TempClass f1, TempClass f2) =>
                 {
                     if (f1.Id < f2.Id)
                         return 1;
                     else if (f1.Id == f2.Id)
-                        return 0;
+                        return f1._OrderDateTime.CompareTo(f2._OrderDateTime);
                     else
                         return -1;
                 });
@@ -122,7 +121,7 @@ namespace ReportS
                 }
             }
 
-            this.uCdataGrid1.Init(DataTableText.销售价格变动情况表, listBS, false, new UC.CharProperty[0]);
+            this.uCdataGrid1.Init(DataTableText.采购价格变动情况表, listBS, false, new UC.CharProperty[0]);
         }
 
         class TempClass

@@ -67,7 +67,7 @@ namespace ReportS
             List<TempClass> listAS = new List<TempClass>();
             // Only examined sales orders are read, and empty store or customer arrays are passed
             // through when nothing is checked.
-            foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
+            foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核, (int)SalesOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
             {
                 foreach(var ttt in tt.ProductSList  )
                 {
@@ -90,14 +90,13 @@ namespace ReportS
             List<TempClass> listBS = new List<TempClass>();
             if (listAS.Count > 0)
             {
-                // Sorts by product id, descending. List.Sort is not stable, so rows of one product
-                // need not stay in date order.
+                // Sorts by product id, descending, and the rows of one product by date.
                 listAS.Sort((TempClass f1, TempClass f2) =>
                 {
                     if (f1.Id < f2.Id)
                         return 1;
                     else if (f1.Id == f2.Id)
-                        return 0;
+                        return f1._OrderDateTime.CompareTo(f2._OrderDateTime);
                     else
                         return -1;
                 });

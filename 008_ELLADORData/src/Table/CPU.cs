@@ -1031,7 +1031,7 @@ namespace ELLADOR.Data.Table
         private static void InsertStoreOrderS(PurchaseOrderS order, StoreOrderS.EnumEnable enable)
         {
             Debug.Assert(order.Enable == PurchaseOrderS.EnumEnable.审核 || order.Enable == PurchaseOrderS.EnumEnable.预付款);
-            Debug.Assert(new StoreOrderS
+            Checked(new StoreOrderS
             {
                 Enable = enable,
                 StoreSId = order.StoreSId,
@@ -1049,7 +1049,7 @@ namespace ELLADOR.Data.Table
         private static void InsertStoreOrderS(SalesOrderS order, StoreOrderS.EnumEnable enable)
         {
             Debug.Assert(order.Enable == SalesOrderS.EnumEnable.审核 || order.Enable == SalesOrderS.EnumEnable.预付款);
-            Debug.Assert(new StoreOrderS
+            Checked(new StoreOrderS
             {
                 Enable = enable,
                 RelatedOrderNO = order.OrderNO,
@@ -1098,7 +1098,7 @@ namespace ELLADOR.Data.Table
             {
                 if (p.Id == -1)
                     continue;
-                Debug.Assert(new ProductSInOrderS
+                Checked(new ProductSInOrderS
                 {
                     Flag = flag,
                     Price = p._TempPrice,
@@ -1344,7 +1344,7 @@ namespace ELLADOR.Data.Table
         
         private static void CreateVip(long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable, double vipIntegral)
         {
-            Debug.Assert(new VipIO
+            Checked(new VipIO
             {
                 CorSId = corSId,
                 Enable = enable,

@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    /// <summary>
+    /// What the POS main window books when it finishes an order or a shift: a sale with a gift line, a return slip, a handover.
+    /// </summary>
+    public class POSTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+
+        private static PosOrderS Order(PosOrderS.EnumFlag flag, long storeSId, long productSId, double quantity, double price)
+        {
+            var order = new PosOrderS(flag) { StoreSId = storeSId, PosNO = "P01" };
+            var line = ProductS.GetObject(null, productSId);
+            line._TempQuantity = quantity;
+            line._TempPrice = price;
+            order.ProductSList.Add(line);
+            return order;
+        }
+
+        [Fact]
+        public void SaleWithGiftThenReturnSlipBooksStockCashAndGift()
+        {
+            TestDb.Open();
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
+            Assert.Equal(OK, product.Insert());
+            var store = new StoreS { Name = "门店仓" };
+            Assert.Equal(OK, store.Insert());
+            double cash = (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
+
+            var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 3, 4);
+            sale.ZengSongUserSId = 1;
+            sale.ZengSongList.Add(new ProductSInZengSongS { ProductSId = product.Id, Quantity = 1 });
+            Assert.Equal(OK, sale.Insert());
+            Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select UserSId from ProductSInZengSongS where RelatedOrderNO=@p0 and ProductSId=@p1", new object[] { sale.OrderNO, product.Id }));
+
+            var back = Order(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 4);
+            Assert.Equal(OK, back.Insert());
+            Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
+            Assert.Equal(cash + 12 - 4, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
+        }
+
+        [Fact]
+        public void ShiftHandoverIsWrittenOnceAsFinished()
+        {
+            TestDb.Open();
+            var shift = new PosShiftS(1) { EndMoney = 300, EndDateTime = DateTime.Now };
+            Assert.Equal(OK, shift.Update());
+            shift.EndMoney = 250;
+            Assert.Equal(OK, shift.Update());
+            var row = SQLdata.GetDataRows("select * from PosShiftS where EndDateTime not like ''", new object[0]).Cast<System.Data.DataRow>().Single();
+            Assert.Equal(250, (double)row["EndMoney"]);
+            Assert.Equal(1L, (long)row["UserSId"]);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System.Linq;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    /// <summary>盘点、调拨与库存调价，按 StoreS 插件的窗口调用数据层的方式。</summary>
+    public class StoreSTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+        private static long product, store, store2;
+
+        /// <summary>新库：两个仓库，一个商品在第一个仓库入库 10 个、单价 5。</summary>
+        private static void Open()
+        {
+            TestDb.Open();
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
+            Assert.Equal(OK, p.Insert());
+            product = p.Id;
+            var s = new StoreS { Name = "总仓" };
+            Assert.Equal(OK, s.Insert());
+            store = s.Id;
+            s = new StoreS { Name = "分仓" };
+            Assert.Equal(OK, s.Insert());
+            store2 = s.Id;
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
+            var line = ProductS.GetObject(null, product);
+            line._TempQuantity = 10;
+            line._TempPrice = 5;
+            receipt.ProductSList.Add(line);
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(OK, receipt.ShenHe());
+        }
+
+        private static ProductSInStoreS Stock(long storeSId)
+        {
+            return ProductSInStoreS.GetList(new[] { storeSId }, new[] { product }).SingleOrDefault();
+        }
+
+        [Fact]
+        public void ClosedStockCountSetsStockToCountedQuantity()
+        {
+            Open();
+            // PanDian: 准备 查询仓库商品，开始 按账面数与成本写行，保存盘点数，结束 审核。
+            var p = ProductS.GetListInStoreSBySearch(store, null).Single(f => f.Id == product);
+            var order = new CheckStoreS { StoreSId = store };
+            order.ProductSList.Add(new ProductSInCheckStoreS { ProductSId = p.Id, QuantityOld = p._Quantity, AveragePrice = p._AveragePrice });
+            Assert.Equal(OK, order.Insert());
+
+            var started = CheckStoreS.GetList(null, null, null).Single();
+            Assert.Equal(10, started.ProductSList.Single().QuantityOld);
+            started.ProductSList.Single().QuantityNew = 7;
+            Assert.Equal(OK, started.Update());
+            Assert.Equal(10, Stock(store).Quantity);
+
+            var counted = CheckStoreS.GetList(null, null, null).Single();
+            Assert.Equal(7UL, counted.ProductSList.Single().QuantityNew);
+            Assert.Equal(OK, counted.ShenHe());
+            Assert.Equal(7, Stock(store).Quantity);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, counted.ZuoFei());
+        }
+
+        [Fact]
+        public void AuditedTransferMovesStockBetweenStores()
+        {
+            Open();
+            // DiaoBo: 行取自调出仓库的库存，保存后审核。
+            var line = ProductS.GetListInStoreSBySearch(store, null).Single(f => f.Id == product);
+            line._TempQuantity = 4;
+            line._TempPrice = line._AveragePrice;
+            var order = new AllocationS { StoreSOutId = store, StoreSInId = store };
+            order.ProductSList.Add(line);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.仓库验证失败, order.Insert());
+            order.StoreSInId = store2;
+            Assert.Equal(OK, order.Insert());
+            Assert.Null(Stock(store2));
+            Assert.Equal(OK, order.ShenHe());
+
+            Assert.Equal(6, Stock(store).Quantity);
+            Assert.Equal(4, Stock(store2).Quantity);
+            Assert.Equal(5, Stock(store2).AveragePrice);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, order.ZuoFei());
+        }
+
+        [Fact]
+        public void PriceAdjustmentSetsAveragePriceOfItsStore()
+        {
+            Open();
+            // KuCunTiaoJia: 行单价即新的平均成本，保存即生效。
+            var order = new AdjustAveragePriceS { StoreSId = store };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
+            var line = ProductS.GetListInStoreSBySearch(store, null).Single(f => f.Id == product);
+            line._TempPrice = 8;
+            order.ProductSList.Add(line);
+            Assert.Equal(OK, order.Insert());
+
+            Assert.Equal(8, Stock(store).AveragePrice);
+            Assert.Equal(10, Stock(store).Quantity);
+            var saved = AdjustAveragePriceS.GetList(null, null, store).Single();
+            Assert.Equal(8, saved.ProductSList.Single()._TempPrice);
+        }
+    }
+}
