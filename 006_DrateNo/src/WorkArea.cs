@@ -1209,7 +1209,8 @@ namespace DrateNo
                 return;
             }
             ShowMessageForm();
-            NetUtility.StartNet();       // 启动IPMessage通道
+            InitNet();       // 启动IPMessage通道
+            LoadMessage();
             this.Show();
         }
 
