@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using DrateNo.Plugins;
 using DrateNo.Utility;
@@ -6,8 +7,7 @@ using ELLADOR.Data.Table;
 namespace CarS
 {
     /// <summary>
-    /// 车辆管理插件：预订车辆与行车记录打开出车单。
-    /// 车辆档案、油票记录及车辆记录（违章、事故、维修、投保、年审）本插件没有窗口。
+    /// 车辆管理插件：预订车辆与行车记录打开出车单；车辆档案、油票记录及车辆记录（违章、事故、维修、投保、年审）打开各自的登记窗口。
     /// </summary>
     public class CarSExt : Plugin
     {
@@ -30,6 +30,27 @@ namespace CarS
                     drivePlan.Init(order);
                     drivePlan.Owner = host.WorkAreaWindow;
                     drivePlan.Show();
+                    return true;
+                case DataTableText.车辆档案:
+                    var car = new CarWindow { Owner = host.WorkAreaWindow };
+                    car.Init(this.DataTable as ELLADOR.Data.Table.CarS ?? new ELLADOR.Data.Table.CarS());
+                    car.ShowDialog();
+                    return true;
+                case DataTableText.油票记录:
+                    var oil = new CarRecord { Owner = host.WorkAreaWindow };
+                    oil.Init(this.DataTable as CarOilS ?? new CarOilS());
+                    oil.ShowDialog();
+                    return true;
+                case DataTableText.违章处罚:
+                case DataTableText.事故赔偿:
+                case DataTableText.维修保养:
+                case DataTableText.投保记录:
+                case DataTableText.年审记录:
+                    // 菜单次序即 CarHealthS.EnumFlag 的值：驾驶证、久游（事故）、保养、保险、年检，与 WorkArea 列出各菜单记录所用的类别一致
+                    var flag = (CarHealthS.EnumFlag)Array.IndexOf(new[] { DataTableText.违章处罚, DataTableText.事故赔偿, DataTableText.维修保养, DataTableText.投保记录, DataTableText.年审记录 }, this.TableText);
+                    var health = new CarRecord { Owner = host.WorkAreaWindow };
+                    health.Init(this.DataTable as CarHealthS ?? new CarHealthS() { Flag = flag }, this.TableText.ToString());
+                    health.ShowDialog();
                     return true;
                 default:
                     return false;

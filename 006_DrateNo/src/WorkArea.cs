@@ -1366,6 +1366,9 @@ namespace DrateNo
                 case DataTableText.促销方案:
                     objItems = PromotionS.GetList(null, null, PromotionS.EnumEnable.普通);
                     break;
+                case DataTableText.我的消息:
+                    objItems = GetMessageS();
+                    break;
                 case DataTableText.待办事项:
                     var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
                     foreach (var x in schedule)

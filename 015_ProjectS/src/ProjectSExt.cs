@@ -5,7 +5,7 @@ using DrateNo.Utility;
 namespace ProjectS
 {
     /// <summary>
-    /// ProjectS外挂：项目
+    /// ProjectS外挂：项目、任务跟踪、问题反馈
     /// </summary>
     public class ProjectSExt : Plugin
     {
@@ -21,6 +21,15 @@ namespace ProjectS
                     window.Init(DataTable as ELLADOR.Data.Table.ProjectS);
                     window.Owner = (Window)host.WorkAreaWindow;
                     window.ShowDialog();
+                    break;
+                case DataTableText.任务跟踪:
+                case DataTableText.问题反馈:
+                    var w = new TaskWindow { Owner = (Window)host.WorkAreaWindow };
+                    if (TableText == DataTableText.任务跟踪)
+                        w.Init(DataTable as ELLADOR.Data.Table.ScheduleInProjectS ?? new ELLADOR.Data.Table.ScheduleInProjectS());
+                    else
+                        w.Init(DataTable as ELLADOR.Data.Table.FeedbackInProjectS ?? new ELLADOR.Data.Table.FeedbackInProjectS());
+                    w.ShowDialog();
                     break;
             }
             Terminate();

@@ -157,8 +157,8 @@ namespace SysConfig
                 this.integerUpDownWeiBaoAlertDay.Value = (int)this.sysConfig.WeiBaoAlertDay;
                 this.checkBoxBaoXiuHasSale.IsChecked = this.sysConfig.FanXiuHasSale;
 
-                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.Normal);
-                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.Return);
+                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.维护完工);
+                this.comboBoxMoneyAfterSales.Items.Add(ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.回访反馈);
                 this.comboBoxMoneyAfterSales.SelectedItem = this.sysConfig.CalcMoneyAfterSaleServiceS;
 
                 this.integerUpDownMoneyAlertDayFu.Value = (int)this.sysConfig.FuKuanAlertDay;

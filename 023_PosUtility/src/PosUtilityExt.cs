@@ -5,7 +5,7 @@ using ELLADOR.Data.Table;
 namespace PosUtility
 {
     /// <summary>
-    /// PosUtility外挂：POS禁售商品（商品行）与POS操作员（POS机器行）
+    /// PosUtility外挂：POS禁售商品（商品行）、POS操作员（POS机器行）、POS请货单与POS配送单
     /// </summary>
     public class PosUtilityExt : Plugin
     {
@@ -30,6 +30,12 @@ namespace PosUtility
                     var c = new ShouYinYuan { Owner = host.WorkAreaWindow };
                     c.Init(pos);
                     c.ShowDialog();
+                    break;
+                case DataTableText.POS请货单:
+                case DataTableText.POS配送单:
+                    var q = new QingHuoDan { Owner = host.WorkAreaWindow };
+                    q.Init(DataTable as PosRequestS ?? new PosRequestS(PosRequestS.EnumFlag.配送单));
+                    q.ShowDialog();
                     break;
             }
             return true;

@@ -27,7 +27,7 @@ namespace DrateNo.Tests
             c.PosOfflineMode = 1;
             c.EditMode = (int)SysConfig.EnumEditMode.Power;
             c.CompanyEmail = "shop@example.com";
-            c.CalcMoneyAfterSaleServiceS = AfterSaleServiceS.EnumEnable.Return;
+            c.CalcMoneyAfterSaleServiceS = AfterSaleServiceS.EnumEnable.回访反馈;
             c.AllModel().First(m => m.ModelText == SysConfig.EnumModel.Pos).Used = false;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, c.Update());
 

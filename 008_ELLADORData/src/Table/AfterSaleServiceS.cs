@@ -13,7 +13,7 @@ namespace ELLADOR.Data.Table
     public sealed class AfterSaleServiceS : DataTableS, IDataTable, IOrder
     {
         /// <summary>值即 Update(step) 的步骤号。</summary>
-        public enum EnumEnable { 客户报修 = 0, 售后派单 = 1, 维护完工 = 2, Normal = 2, 回访反馈 = 3, Return = 3, 员工评价 = 4, 作废 = 5 }
+        public enum EnumEnable { 客户报修 = 0, 售后派单 = 1, 维护完工 = 2, 回访反馈 = 3, 员工评价 = 4, 作废 = 5 }
 
         private const string tableName = "AfterSaleServiceS";
         public string TableName { get { return tableName; } }

@@ -1,0 +1,79 @@
+using System;
+using System.Windows;
+using ELLADOR.Data.Table;
+
+namespace CarS
+{
+    /// <summary>
+    /// 油票记录（CarOilS）与车辆记录（CarHealthS：违章、事故、维修、投保、年审）的登记；
+    /// 两者只有新增，已存的记录只读显示。
+    /// </summary>
+    public partial class CarRecord : Window
+    {
+        private CarOilS oil;
+        private CarHealthS health;
+
+        public CarRecord()
+        {
+            InitializeComponent();
+            comboBoxCar.DisplayMemberPath = "Name";
+            comboBoxCar.SelectedValuePath = "Id";
+            comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList();
+            corSelect1.Init(false);
+            buttonOK.Click += (ss, ee) => Save();
+        }
+
+        public void Init(CarOilS oil)
+        {
+            this.oil = oil;
+            Fill(oil.Id, oil.CarSId, oil.CorSId, oil.Money, oil.OrderNO, oil.OrderDateTime, oil.Note);
+        }
+
+        public void Init(CarHealthS health, string kind)
+        {
+            this.health = health;
+            Title = kind;
+            labelDate.Content = "到  期  日:";
+            Fill(health.Id, health.CarSId, health.CorSId, health.Money, health.OrderNO, health.DateEnd, health.Note);
+        }
+
+        private void Fill(long id, long carSId, long corSId, double money, string orderNO, DateTime? date, string note)
+        {
+            comboBoxCar.SelectedValue = carSId;
+            corSelect1.SelectedObjectId = corSId;
+            doubleUpDownMoney.Value = money;
+            textBoxOrderNO.Text = orderNO;
+            datePicker1.SelectedDate = date;
+            textBoxNote.Text = note;
+            buttonOK.IsEnabled = id == -1;
+        }
+
+        private void Save()
+        {
+            long carSId = comboBoxCar.SelectedValue is long ? (long)comboBoxCar.SelectedValue : -1;
+            DataTableS.EnumDatabaseStatus r;
+            if (oil != null)
+            {
+                oil.CarSId = carSId;
+                oil.CorSId = corSelect1.SelectedObjectId;
+                oil.Money = doubleUpDownMoney.Value ?? 0;
+                oil.OrderNO = textBoxOrderNO.Text.Trim();
+                oil.OrderDateTime = datePicker1.SelectedDate ?? DateTime.Now;
+                oil.Note = textBoxNote.Text;
+                r = oil.Insert();
+            }
+            else
+            {
+                health.CarSId = carSId;
+                health.CorSId = corSelect1.SelectedObjectId;
+                health.Money = doubleUpDownMoney.Value ?? 0;
+                health.OrderNO = textBoxOrderNO.Text.Trim();
+                health.DateEnd = datePicker1.SelectedDate;
+                health.Note = textBoxNote.Text;
+                r = health.Insert();
+            }
+            if (r == DataTableS.EnumDatabaseStatus.操作成功) Close();
+            else DrateNo.Utility.MessageWindow.Show(r.ToString());
+        }
+    }
+}

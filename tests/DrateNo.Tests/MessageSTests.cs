@@ -1,0 +1,39 @@
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    public class MessageSTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+
+        /// <summary>作废采购审核生成的入库单：采购单退回草稿，审核人在消息中心收到一条消息。</summary>
+        [Fact]
+        public void VoidedStockOrderSendsMessageToAuditor()
+        {
+            TestDb.Open();
+            UserS.LoginUser = UserS.GetLoginUserForDrateNo().First(f => f.UserNO == "root");
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var product = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
+            Assert.Equal(OK, product.Insert());
+            var store = new StoreS { Name = "总仓" };
+            Assert.Equal(OK, store.Insert());
+            var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store.Id, AuditorUserSId = UserS.LoginUser.Id };
+            var line = ProductS.GetObject(null, product.Id);
+            line._TempQuantity = 1;
+            line._TempPrice = 2;
+            order.ProductSList.Add(line);
+            Assert.Equal(OK, order.Insert());
+            Assert.Equal(OK, order.ShenHe());
+
+            Assert.Equal(OK, StoreOrderS.GetObject(order.OrderNO + "0001").ZuoFei());
+
+            var message = MessageS.GetList(UserS.LoginUser.Id).Single();
+            Assert.Equal(UserS.LoginUser.Id, message.Sender);
+            Assert.Contains(order.OrderNO, message.Name);
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Linq;
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    public class SalesOrderSTests
+    {
+        private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+
+        /// <summary>
+        /// 销售订单保存（PF 单号）、审核生成出库单；出库单选仓库审核后销售单入账、库存减少、生成整单金额的收款单。
+        /// </summary>
+        [Fact]
+        public void AuditedSalesOrderIsPostedByItsIssueOrder()
+        {
+            TestDb.Open();
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
+            Assert.Equal(OK, p.Insert());
+            var s = new StoreS { Name = "总仓" };
+            Assert.Equal(OK, s.Insert());
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = s.Id };
+            var line = ProductS.GetObject(null, p.Id); line._TempQuantity = 10; line._TempPrice = 5;
+            receipt.ProductSList.Add(line);
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(OK, receipt.ShenHe());
+
+            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
+            line = ProductS.GetObject(null, p.Id); line._TempQuantity = 4; line._TempPrice = 8;
+            order.ProductSList.Add(line);
+            Assert.Equal(OK, order.Insert());
+            Assert.Matches("^PF\\d{6}DD0001$", order.OrderNO);
+            Assert.Equal(OK, order.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, order.Update());
+
+            var issue = StoreOrderS.GetObject(order.OrderNO + "0001");
+            Assert.Equal(StoreOrderS.EnumFlag.出库单, issue.Flag);
+            issue.StoreSId = s.Id;
+            Assert.Equal(OK, issue.ShenHe());
+
+            Assert.Equal(SalesOrderS.EnumEnable.入账, SalesOrderS.GetObject(order.OrderNO).Enable);
+            Assert.Equal(6, ProductSInStoreS.GetQuantity(p.Id, new[] { s.Id }));
+            var pay = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
+            Assert.Equal(PayS.EnumFlag.收款单, pay.Flag);
+            Assert.Equal(32, pay.Money);
+        }
+    }
+}

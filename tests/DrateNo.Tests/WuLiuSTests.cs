@@ -1,0 +1,24 @@
+using ELLADOR.Data;
+using ELLADOR.Data.Table;
+using Xunit;
+
+namespace DrateNo.Tests
+{
+    public class WuLiuSTests
+    {
+        [Fact]
+        public void FreightBooksItsPaymentAndRebooksItOnUpdate()
+        {
+            TestDb.Open();
+            var w = new WuLiuS { Flag = WuLiuS._EnumFlag.仓库物流跟踪, CorSId = DbDefine.posUserId, OrderNO = "SF001", RelatedOrderNO = "PF1", Money = 50 };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Insert());
+            Assert.Equal(50, PayS.GetObjectByRelatedOrderNO(w._FullOrderNO).Money);
+
+            w.Money = 80;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Update());
+            Assert.Equal(80, WuLiuS.GetObjectByRelatedOrderNO("PF1").Money);
+            Assert.Single(PayS.GetList(null, null, PayS.EnumFlag.付款单, null));
+            Assert.Equal(80, PayS.GetObjectByRelatedOrderNO(w._FullOrderNO).Money);
+        }
+    }
+}
