@@ -44,13 +44,13 @@ namespace AfterSaleServiceS
             this.labelJiaoTongFei.Content = this.order.JiaoTongFei;
             this.labelKeHuPingJia.Content = this.order._FuWuPingJiaName;
 
-            this.uCuserSelect1.Init(ELLADOR.Data.Table.UserS.EnumFlag.启用);
+            this.uCuserSelect1.Init(ELLADOR.Data.Table.UserS.EnumFlag.操作员用户);
             this.uCuserSelect1.Text = ELLADOR.Data.Table.UserS.LoginUser.Name;
             // Amount collected defaults to travel fee plus service fee, for example 30 + 120 =
             // 150.
             this.doubleUpDownShiShouJinE.Value = this.order.JiaoTongFei + this.order.FuWuFei;
 
-            this.comboBoxKeHuPingJiaHeShi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.售后咨询, ELLADOR.Data.Table.UniqueS.EnumEnable.合适);
+            this.comboBoxKeHuPingJiaHeShi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.回访反馈, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
             this.comboBoxKeHuPingJiaHeShi.DisplayMemberPath = "Name";
             this.comboBoxKeHuPingJiaHeShi.SelectedValuePath = "Id";
             // Preselects the rating by display text, so it matches only when the stored name

@@ -51,11 +51,11 @@ namespace AfterSaleServiceS
             this.dateTimePickerArrivalDateTime.Value = DateTime.Now;
             this.dateTimePickerBaoXiuDateTime.Value = DateTime.Now;
 
-            this.uCUniqueSWeiXiuDuiXiang.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.SXDBX);
-            this.uCUniqueSWeiXiuLeiXing.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.SXWX);
-            this.uCUniqueSKeHuTiGongZiLiao.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.SXTS);
+            this.uCUniqueSWeiXiuDuiXiang.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.维修对象);
+            this.uCUniqueSWeiXiuLeiXing.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.维修类型);
+            this.uCUniqueSKeHuTiGongZiLiao.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.客户提供资料);
 
-            this.uCuserSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.XiaoShou });
+            this.uCuserSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.操作员用户 });
 
             this.textBoxGuZhangMiaoShu.Init("AfterSaleServiceS",
                 new string[] { "GuZhangMiaoShu" },

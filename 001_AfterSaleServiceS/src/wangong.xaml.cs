@@ -38,7 +38,7 @@ namespace AfterSaleServiceS
             this.dateTimePickerWanGongDateTime.Value = DateTime.Now;
             this.textBoxOtherBill.Text = order.RelatedBill;
 
-            this.uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.PJ);
+            this.uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.服务评价);
             this.corSinfo1.SelectedObjectId = order.CorSId;
             this.corSinfo1.Contact = order.CorSContactsName;
             this.corSinfo1.Phone = order.CorSContactsPhone;

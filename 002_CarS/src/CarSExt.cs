@@ -46,7 +46,7 @@ namespace CarS
                 case DataTableText.维修保养:
                 case DataTableText.投保记录:
                 case DataTableText.年审记录:
-                    // 菜单次序即 CarHealthS.EnumFlag 的值：驾驶证、久游（事故）、保养、保险、年检，与 WorkArea 列出各菜单记录所用的类别一致
+                    // 菜单次序即 CarHealthS.EnumFlag 的值：驾驶证、事故赔偿、维修保养、保险、年审记录，与 WorkArea 列出各菜单记录所用的类别一致
                     var flag = (CarHealthS.EnumFlag)Array.IndexOf(new[] { DataTableText.违章处罚, DataTableText.事故赔偿, DataTableText.维修保养, DataTableText.投保记录, DataTableText.年审记录 }, this.TableText);
                     var health = new CarRecord { Owner = host.WorkAreaWindow };
                     health.Init(this.DataTable as CarHealthS ?? new CarHealthS() { Flag = flag }, this.TableText.ToString());

@@ -29,16 +29,16 @@ namespace CarS
             comboBoxOperator.DisplayMemberPath = "Name";
             comboBoxOperator.SelectedValuePath = "Id";
 
-            // A new order in Init state may pick cars that are planned, idle, out or in repair;
+            // A new order in 登记受理 state may pick cars that are planned, idle, out or in repair;
             // any other new order offers only planned cars. Saved orders list only their own car
             // and operator.
             if (-1 == orderS.Id)
             {
-                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Init == orderS.Enable)
+                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.登记受理 == orderS.Enable)
                     comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList(ELLADOR.Data.Table.CarS.EnumEnable.Plan, ELLADOR.Data.Table.CarS.EnumEnable.Init, ELLADOR.Data.Table.CarS.EnumEnable.Drive, ELLADOR.Data.Table.CarS.EnumEnable.Repair);
                 else
                     comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList(ELLADOR.Data.Table.CarS.EnumEnable.Plan);
-                comboBoxOperator.ItemsSource = ELLADOR.Data.Table.UserS.GetList(ELLADOR.Data.Table.UserS.EnumEnable.Init, ELLADOR.Data.Table.UserS.EnumFlag.Manager, ELLADOR.Data.Table.UserS.EnumFlag.Worker);
+                comboBoxOperator.ItemsSource = ELLADOR.Data.Table.UserS.GetList(ELLADOR.Data.Table.UserS.EnumEnable.启用, ELLADOR.Data.Table.UserS.EnumFlag.操作员用户);
             }
             else
             {
@@ -67,9 +67,9 @@ namespace CarS
             // hidden; Save writes it back the same way.
             if (!ELLADOR.Data.Table.SysConfig.SysConfigParams.UseCarRentS) doubleUpDownDeposit.Value = orderS.Money;
             else doubleUpDownDeposit.Value = orderS.Deposit;
-            // Closed orders cannot be saved again, so OK is hidden; InitOrderIsZuLin hides it as
+            // 结束 orders cannot be saved again, so OK is hidden; InitOrderIsZuLin hides it as
             // well.
-            if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Close == orderS.Enable) buttonOK.Visibility = Visibility.Hidden;
+            if (ELLADOR.Data.Table.CarDriveS.EnumEnable.结束 == orderS.Enable) buttonOK.Visibility = Visibility.Hidden;
 
             #endregion
 
@@ -99,7 +99,7 @@ namespace CarS
             // according to its Enable state.
             if (-1 != orderS.Id)
             {
-                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Close == orderS.Enable)
+                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.结束 == orderS.Enable)
                 {
                     comboBoxCar.IsReadOnly = comboBoxOperator.IsReadOnly = true;
                     dateTimePickerStart.IsEnabled = false;
@@ -111,7 +111,7 @@ namespace CarS
 
                     dateTimePickerEnd.IsReadOnly = doubleUpDownDeposit.IsReadOnly = doubleUpDownMileageEnd.IsReadOnly = doubleUpDownMoney.IsReadOnly = comboBoxZuLinType.IsReadOnly = true;
                 }
-                else if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Drive == orderS.Enable)
+                else if (ELLADOR.Data.Table.CarDriveS.EnumEnable.发车 == orderS.Enable)
                 {
                     comboBoxCar.IsReadOnly = comboBoxOperator.IsReadOnly = true;
                     dateTimePickerStart.IsEnabled = false;
@@ -263,9 +263,9 @@ namespace CarS
                 iRet = orderS.Insert();
             else
             {
-                // Init orders are updated; any other saved order is a return: its edits are
+                // 登记受理 orders are updated; any other saved order is a return: its edits are
                 // updated and then RuZhang closes it.
-                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.Init == orderS.Enable)
+                if (ELLADOR.Data.Table.CarDriveS.EnumEnable.登记受理 == orderS.Enable)
                     iRet = orderS.Update();
                 else
                 {

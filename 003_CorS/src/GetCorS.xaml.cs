@@ -44,7 +44,7 @@ namespace CorS
 			// AddNewCorS uses.
 			var table = (isCustomerS ?? true) ? DrateNo.Utility.DataTableText.客户 : DrateNo.Utility.DataTableText.供应商;
 			// New is enabled only for rights above Detail.
-			buttonNew.IsEnabled = (ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(table) > ELLADOR.Data.Table.UserS.EnumAuthority.Detail);
+			buttonNew.IsEnabled = (ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(table) > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly);
 		}
 
 		private void InitEvent()
@@ -103,11 +103,11 @@ namespace CorS
 		private void InitGroup()
 		{
 			// By default only groups with the 正常 state are listed; a null state lists all of them.
-			Group.EnumEnable? enable = Group.EnumEnable.正常;
+			Group.EnumEnable? enable = Group.EnumEnable.普通;
 			if (checkBoxEnable.IsChecked.Value) enable = null;
 
 			var allMenu = new List<GroupUtil.GroupSBinding>();
-			var allGroup = Group.GetList(Group.EnumFlag.客戶類別與供應商類別, enable);
+			var allGroup = Group.GetList(Group.EnumFlag.客商分类, enable);
 
 			// Root groups carry a GroupSId of -1; each is expanded depth-first through FindGroup.
 			foreach (var home in allGroup.Where(f => f.GroupSId == -1))
@@ -157,12 +157,12 @@ namespace CorS
 		private void TextBoxSearch(string searchText, long? groupSId)
 		{
 			var typeList = new List<ELLADOR.Data.Table.CorS.EnumFlag>();
-			// A customer or supplier search also takes entries flagged 客戶與供應商; with no type given,
+			// A customer or supplier search also takes entries flagged 客户和供应商; with no type given,
 			// no flag is passed.
 			if (isCustomerS.HasValue == true)
 			{
-				if (isCustomerS.Value == true) typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.客戶); else typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.供應商);
-				typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.客戶與供應商);
+				if (isCustomerS.Value == true) typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.客户); else typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.供应商);
+				typeList.Add(ELLADOR.Data.Table.CorS.EnumFlag.客户和供应商);
 			}
 			dataGridObject.ItemsSource = ELLADOR.Data.Table.CorS.GetList(searchText, groupSId, ELLADOR.Data.Table.CorS.EnumEnable.作用中, typeList.ToArray());
 			// The box is cleared after every search, a group search included.

@@ -17,8 +17,8 @@ namespace CorS
         {
             InitializeComponent();
             uCGroupS1.Init(ELLADOR.Data.Table.GroupS.EnumFlag.客商分类);
-            uCUniqueSArea.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.单区域);
-            checkComboBoxKeHuXingZhi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.范围, ELLADOR.Data.Table.UniqueS.EnumEnable.是);
+            uCUniqueSArea.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.区域);
+            checkComboBoxKeHuXingZhi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.客户性质, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
             checkComboBoxKeHuXingZhi.DisplayMemberPath = "Name";
             checkComboBoxKeHuXingZhi.SelectedMemberPath = "Id";
             checkComboBoxKeHuXingZhi.ValueMemberPath = "Id";

@@ -103,20 +103,20 @@ namespace CorS
         {
             this.isCustomer = isCustomer;
             corSelect1.Init(isCustomer);
-            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.Detail;
+            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.ReadOnly;
         }
         #endregion
 
 		#region 初始化
         private void InitVar()
         {
-            uCUniqueSArea.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.单区域);
-            checkComboBoxKeHuXingZhi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.范围, ELLADOR.Data.Table.UniqueS.EnumEnable.是);
+            uCUniqueSArea.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.区域);
+            checkComboBoxKeHuXingZhi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.客户性质, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
             checkComboBoxKeHuXingZhi.DisplayMemberPath = "Name";
             checkComboBoxKeHuXingZhi.SelectedMemberPath = "Id";
             checkComboBoxKeHuXingZhi.ValueMemberPath = "Id";
             // Runs from the constructor with the default kind; Init checks again once the kind is known.
-            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.Detail;
+            buttonUpdateCorS.IsEnabled = UserS.LoginUser.GetAuthority(isCustomer ? DataTableText.客户 : DataTableText.供应商) > UserS.EnumAuthority.ReadOnly;
         }
         private void InitEvent()
         {

@@ -23,7 +23,7 @@ namespace CorS
 		public void Init(ELLADOR.Data.Table.CorS obj)
 		{
 			order = obj;
-			uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.客戶VIP編號);
+			uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.会员分类);
 
 			// New memberships default to starting today and lasting one year; InitOrder overwrites
 			// both for an existing entry.

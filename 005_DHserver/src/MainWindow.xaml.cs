@@ -182,7 +182,7 @@ namespace DHserver
 
         private void Login()
         {
-            if (!LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.店长及以上)) return;
+            if (!LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.操作员用户)) return;
             if (UserS.LoginUser.UserNO != "root") return;
 
             InitUI(true);

@@ -1399,7 +1399,7 @@ namespace DrateNo
                     objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.硬件:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.电脑, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
                 case DataTableText.软件:
                     objItems = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
@@ -1414,13 +1414,13 @@ namespace DrateNo
                     objItems = StoreS.GetList(true, StoreS.EnumEnable.未删除);
                     break;
                 case DataTableText.POS请货单:
-                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Request, null, PosRequestS.EnumEnable.已审核);
+                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.请货单, null, PosRequestS.EnumEnable.已审核);
                     break;
                 case DataTableText.POS配送单:
-                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.Back, null, PosRequestS.EnumEnable.未审核, PosRequestS.EnumEnable.已审核);
+                    objItems = PosRequestS.GetList(PosRequestS.EnumFlag.配送单, null, PosRequestS.EnumEnable.未审核, PosRequestS.EnumEnable.已审核);
                     break;
                 case DataTableText.项目列表:
-                    objItems = ProjectS.GetList(ProjectS.EnumEnable.未开始, ProjectS.EnumEnable.进行中, ProjectS.EnumEnable.沟通中);
+                    objItems = ProjectS.GetList(ProjectS.EnumEnable.正常开启, ProjectS.EnumEnable.已完工, ProjectS.EnumEnable.已验收);
                     break;
                 case DataTableText.任务跟踪:
                     objItems = ScheduleInProjectS.GetList();
@@ -1460,7 +1460,7 @@ namespace DrateNo
                     objItems = CarS.GetList();
                     break;
                 case DataTableText.预订车辆:
-                    objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.正常);
+                    objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.登记受理);
                     break;
                 case DataTableText.行车记录:
                     objItems = CarDriveS.GetList(DateTime.Now.AddMonths(-1), null, CarDriveS.EnumEnable.发车, CarDriveS.EnumEnable.结束);
@@ -1472,16 +1472,16 @@ namespace DrateNo
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.驾驶证);
                     break;
                 case DataTableText.事故赔偿:
-                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.久游);
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.事故赔偿);
                     break;
                 case DataTableText.维修保养:
-                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保养);
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.维修保养);
                     break;
                 case DataTableText.投保记录:
                     objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.保险);
                     break;
                 case DataTableText.年审记录:
-                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.年检);
+                    objItems = CarHealthS.GetList(DateTime.Now.AddMonths(-1), null, null, CarHealthS.EnumFlag.年审记录);
                     break;
                 case DataTableText.调拨单:
                     objItems = AllocationS.GetList(null, null, AllocationS.EnumEnable.普通);
@@ -1493,16 +1493,16 @@ namespace DrateNo
                     objItems = CheckStoreS.GetList(null, null, new int[] { 0 });
                     break;
                 case DataTableText.仓库单据出库单:
-                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.普通);
+                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.出库单, StoreOrderS.EnumEnable.评估);
                     break;
                 case DataTableText.仓库单据入库单:
-                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.普通);
+                    objItems = StoreOrderS.GetList(null, null, true, StoreOrderS.EnumFlag.入库单, StoreOrderS.EnumEnable.评估);
                     break;
                 case DataTableText.非销售出库单:
-                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.出库, StoreOrderS.EnumEnable.未审核);
+                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.出库单, StoreOrderS.EnumEnable.评估);
                     break;
                 case DataTableText.非采购入库单:
-                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.入库, StoreOrderS.EnumEnable.未审核);
+                    objItems = StoreOrderS.GetList(null, null, false, StoreOrderS.EnumFlag.入库单, StoreOrderS.EnumEnable.评估);
                     break;
                 case DataTableText.仓库商品入库单:
                     objItems = ProductSIO.GetList(false, ProductSIO.EnumEnable.普通);
@@ -1569,25 +1569,25 @@ namespace DrateNo
                     objItems = UniqueS.GetList((UniqueS.EnumFlag)Enum.Parse(typeof(UniqueS.EnumFlag), selectedMenu.TableText.ToString()), UniqueS.EnumEnable.普通);
                     break;
                 case DataTableText.采购订单:
-                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.有效 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已审核, PurchaseOrderS.EnumEnable.已复核 });
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.采购订单 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.未审核, PurchaseOrderS.EnumEnable.审核, PurchaseOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.PurchaseOrderSFromOrderS:
-                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.未进货 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已复核 });
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.采购订单 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.未审核, PurchaseOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.PurchaseOrderS:
-                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.进货中 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.已新建, PurchaseOrderS.EnumEnable.已复核 });
+                    objItems = PurchaseOrderS.GetList(null, null, new PurchaseOrderS.EnumFlag[] { PurchaseOrderS.EnumFlag.采购订单 }, new PurchaseOrderS.EnumEnable[] { PurchaseOrderS.EnumEnable.未审核, PurchaseOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.销售订单:
-                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.有效 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已审核, SalesOrderS.EnumEnable.已复核 });
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.销售订单 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.未审核, SalesOrderS.EnumEnable.审核, SalesOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.SalesOrderListS:
-                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.待提货 }, null);
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.销售订单 }, null);
                     break;
                 case DataTableText.SalesOrderS:
-                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.待出库 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已复核 });
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.销售订单 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.未审核, SalesOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.SalesOrderSForCreate:
-                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.已出库 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.已新建, SalesOrderS.EnumEnable.已复核 });
+                    objItems = SalesOrderS.GetList(null, null, new SalesOrderS.EnumFlag[] { SalesOrderS.EnumFlag.销售订单 }, new SalesOrderS.EnumEnable[] { SalesOrderS.EnumEnable.未审核, SalesOrderS.EnumEnable.入账 });
                     break;
                 case DataTableText.客户报修:
                     objItems = AfterSaleServiceS.GetList(null, new int[] { Convert.ToInt32(Enum.Parse(typeof(AfterSaleServiceS.EnumEnable), selectedMenu.TableText.ToString())) });
@@ -1635,13 +1635,13 @@ namespace DrateNo
                 case DataTableText.供应商:
                 case DataTableText.客户:
                 case DataTableText.会员资料:
-                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.客户, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.客商分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 case DataTableText.商品分类:
-                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 case DataTableText.设备分类:
-                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.设备, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.设备分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 case DataTableText.仓库商品:
                 case DataTableText.物料清单:
@@ -1649,7 +1649,7 @@ namespace DrateNo
                 case DataTableText.可采购物料清单:
                 case DataTableText.可销售商品:
                 case DataTableText.可销售物料清单:
-                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
+                    group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 default:
                     break;

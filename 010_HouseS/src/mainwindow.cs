@@ -34,7 +34,7 @@ namespace HouseS
         {
             Init();
             tabControl1.SelectedItem = tabItemRoom;
-            allRoomS = RoomS.GetList(room.HouseSId, room.FloorId, RoomS.EnumEnable.Enable);
+            allRoomS = RoomS.GetList(room.HouseSId, room.FloorId, RoomS.EnumEnable.未删除);
             dataGridRoom.ItemsSource = allRoomS;
             orderRoomS = room;
             InitRoom();
@@ -46,19 +46,19 @@ namespace HouseS
         {
             // One collection backs both dataGridHouse and comboBoxHouse, so changes to it reach
             // both controls.
-            allHouseS = HouseS.GetList(HouseS.EnumEnable.Enable);
+            allHouseS = HouseS.GetList(HouseS.EnumEnable.未删除);
             dataGridHouse.ItemsSource = allHouseS;
             comboBoxHouse.ItemsSource = allHouseS;
             comboBoxHouse.DisplayMemberPath = "Name";
             comboBoxHouse.SelectedValuePath = "Id";
-            this.uCUniqueSRoomType.Init(UniqueS.EnumFlag.RoomType);
-            this.checkListBoxRoomFixedCost.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.FixedCost, UniqueS.EnumEnable.Enable);
+            this.uCUniqueSRoomType.Init(UniqueS.EnumFlag.房间类型);
+            this.checkListBoxRoomFixedCost.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.公寓固定费用, UniqueS.EnumEnable.普通);
             this.checkListBoxRoomFixedCost.DisplayMemberPath = "Name";
             // Checked items are matched by Id, and SelectedValue carries the checked Ids. That
             // value is what InitRoom and SaveRoom copy to and from FixedCost.
             this.checkListBoxRoomFixedCost.SelectedMemberPath = "Id";
             this.checkListBoxRoomFixedCost.ValueMemberPath = "Id";
-            this.checkListBoxRoomOtherExpenses.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.OtherExpenses, UniqueS.EnumEnable.Enable);
+            this.checkListBoxRoomOtherExpenses.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.公寓仪表费用, UniqueS.EnumEnable.普通);
             this.checkListBoxRoomOtherExpenses.DisplayMemberPath = "Name";
             // The same Id mapping is used for OtherExpenses.
             this.checkListBoxRoomOtherExpenses.SelectedMemberPath = "Id";
@@ -210,7 +210,7 @@ namespace HouseS
             TempClass tempclass = treeViewLeftMenu.SelectedItems[0] as TempClass;
             // The first selected node may be a building or a floor. The pair HouseSId and RoomSId
             // selects which rooms are listed.
-            this.allRoomS = RoomS.GetList(tempclass.HouseSId, tempclass.RoomSId, RoomS.EnumEnable.Enable);
+            this.allRoomS = RoomS.GetList(tempclass.HouseSId, tempclass.RoomSId, RoomS.EnumEnable.未删除);
             // A null result is replaced with an empty collection. SaveRoom adds newly inserted
             // rooms to allRoomS, so the grid and that Add both need a live collection.
             if (allRoomS == null)

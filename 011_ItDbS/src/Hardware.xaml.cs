@@ -38,17 +38,17 @@ namespace ItDbS
 		//初始化各个变量
 		private void InitVar()
 		{
-			this.uCGroupS1.Init(GroupS.EnumFlag.信息机房资产);
-			this.uCUniqueS1.Init(UniqueS.EnumFlag.CB3);
+			this.uCGroupS1.Init(GroupS.EnumFlag.设备分类);
+			this.uCUniqueS1.Init(UniqueS.EnumFlag.任务类型);
 			this.checkComboBoxSoftware.ItemsSource = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用);
 			this.checkComboBoxSoftware.DisplayMemberPath = "Name";
 			this.checkComboBoxSoftware.SelectedMemberPath = "Id";
 			this.checkComboBoxSoftware.ValueMemberPath = "Id";
-			this.checkListBoxSign.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.信息机房资产标识, UniqueS.EnumEnable.None);
+			this.checkListBoxSign.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.标记, UniqueS.EnumEnable.普通);
 			this.checkListBoxSign.DisplayMemberPath = "Name";
 			this.checkListBoxSign.ValueMemberPath = "Id";
 			this.comboBoxEnable.ItemsSource = Enum.GetNames(typeof(ItDbS.EnumEnable));
-			this.uCUserSelect1.Init(UserS.EnumFlag.GALTATEC);
+			this.uCUserSelect1.Init(UserS.EnumFlag.操作员用户);
 		}
 
 		private void InitEvent()

@@ -42,8 +42,8 @@ namespace ItDbS
 		//初始化各个变量
 		private void InitVar()
 		{
-			this.uCGroupS1.Init(GroupS.EnumFlag.信息机房资产);
-			this.uCUniqueS1.Init(UniqueS.EnumFlag.CB3);
+			this.uCGroupS1.Init(GroupS.EnumFlag.设备分类);
+			this.uCUniqueS1.Init(UniqueS.EnumFlag.任务类型);
 			// Unlike the hardware window, this list holds enabled physical devices shown by
 			// NameCode2, so this field links a software record to devices.
 			this.checkComboBoxSoftware.ItemsSource = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用);
@@ -51,7 +51,7 @@ namespace ItDbS
 			this.checkComboBoxSoftware.SelectedMemberPath = "Id";
 			this.checkComboBoxSoftware.ValueMemberPath = "Id";
 			this.comboBoxEnable.ItemsSource = Enum.GetNames(typeof(ItDbS.EnumEnable));
-			this.uCUserSelect1.Init(UserS.EnumFlag.GALTATEC);
+			this.uCUserSelect1.Init(UserS.EnumFlag.操作员用户);
 		}
 
 		private void InitEvent()

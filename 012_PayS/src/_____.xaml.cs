@@ -33,7 +33,7 @@ namespace PayS
             this.kuaiJiKeMu.SelectedValueBinding = new System.Windows.Data.Binding("Name");
             this.kuaiJiKeMu.DisplayMemberPath = "_Name";
 
-            this.uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.银行);
+            this.uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.支付方式);
             this.label1.Content = this.Title = tableText.ToString();
             this.dataGridObject.SelectedValuePath = "Money";
             this.InitOrder();

@@ -36,7 +36,7 @@ namespace PayS
 
         void InitVar()
         {
-            uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票类型);
+            uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票定义);
             datePicker1.SelectedDate = DateTime.Now;
             textBox1.Focus();
             // A bill that already has an invoice number opens view-only, with both buttons

@@ -73,7 +73,7 @@ namespace PayS
         {
             dataGridObject.ShowHeaderMenu = false;
             TableText = tableText;
-            uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.银行账户);
+            uCUniqueSBank.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.支付方式);
             customerSinfo1.Init(tableText == DataTableText.收款单);
 
             if (obj != null)

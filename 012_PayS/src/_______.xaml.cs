@@ -45,7 +45,7 @@ namespace PayS
         {
             // Both account columns share this one list, so any bank account can be picked as the
             // source or the target of a row.
-            allBank = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.银行账户, default(ELLADOR.Data.Table.UniqueS.EnumEnable));
+            allBank = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.支付方式, default(ELLADOR.Data.Table.UniqueS.EnumEnable));
             
             bankIdOut.DisplayMemberPath = "Name";
             bankIdOut.SelectedValuePath = "Id";

@@ -155,7 +155,7 @@ namespace POS {
 			else {
 				var list = onlyVip ?
 					CorS.GetVipList(searchText, false) :
-					CorS.GetList(searchText, null, CorS.EnumEnable.作用中, CorS.EnumFlag.客户, CorS.EnumFlag.会员);
+					CorS.GetList(searchText, null, CorS.EnumEnable.作用中, CorS.EnumFlag.客户);
 
 				if (list != null && list.Count > 0) {
 					if (list.Count == 1)
@@ -264,7 +264,7 @@ namespace POS {
 			dataConfig = DrateNoConfig.AppConfig.DataConfigItems.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag);
 			if (dataConfig == null) {
 				// A successful login may add the missing settings, so they are looked up again.
-				if (LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.漫宇管理员)) {
+				if (LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.操作员用户)) {
 					dataConfig = DrateNoConfig.AppConfig.DataConfigItems.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag);
 				}
 				if (dataConfig == null) {

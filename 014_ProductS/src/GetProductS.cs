@@ -168,7 +168,7 @@ namespace ProductS
                         // filter.
                         searchRows = ProductS.GetListInStoreSBySearch(storeS.Id, searchText);
                         if (checkBoxZeroQuantity.IsChecked.Value) searchRows = searchRows.Where(f => f._Quantity > 0);
-                        searchRows = searchRows.Concat(ProductS.GetListBySearch(ProductS.EnumFlag.无库存, storeS.Id, null, true));
+                        searchRows = searchRows.Concat(ProductS.GetListBySearch(ProductS.EnumFlag.免库存, storeS.Id, null, true));
                     }
                     else
                         searchRows = ProductS.GetListBySearch(ProductS.EnumFlag.可销售, null, searchText, true);
@@ -295,7 +295,7 @@ namespace ProductS
         {
             ObservableCollection<GroupSBinding> groupSBindings = new ObservableCollection<GroupSBinding>();
             // Only enabled groups flagged 可销售商品 are loaded, whatever the picker type.
-            ObservableCollection<GroupS> groupS = new ObservableCollection<GroupS>(GroupS.GetList(GroupS.EnumFlag.可销售商品, GroupS.EnumEnable.启用));
+            ObservableCollection<GroupS> groupS = new ObservableCollection<GroupS>(GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.普通));
             //顶级组
             //获取顶级组成员，获取此组的下级组再获取下级组的下级组
             GroupSBinding groupU;

@@ -28,10 +28,10 @@ namespace ProductS
             this.productS = productS ?? new ProductS() { IsWuLiao = isWuLiao };
             this.Title = (this.productS.Id == -1 ? "新建" : "编辑") + (this.productS.IsWuLiao ? "物料清单" : "商品");
 
-            uCGroupS1.Init(GroupS.EnumFlag.商品);
-            comboBoxUnit.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.正常);
-            comboBoxBrand.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.品牌, UniqueS.EnumEnable.正常);
-            comboBoxPlace.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.产地, UniqueS.EnumEnable.正常);
+            uCGroupS1.Init(GroupS.EnumFlag.商品分类);
+            comboBoxUnit.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通);
+            comboBoxBrand.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.品牌, UniqueS.EnumEnable.普通);
+            comboBoxPlace.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.产地, UniqueS.EnumEnable.普通);
             comboBoxFlag.ItemsSource = new List<KeyValuePair<string, ProductS.EnumFlag>> {
                 new KeyValuePair<string, ProductS.EnumFlag>("可采购可销售", 0),
                 new KeyValuePair<string, ProductS.EnumFlag>("可销售", ProductS.EnumFlag.可销售),

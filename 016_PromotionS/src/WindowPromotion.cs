@@ -63,7 +63,7 @@ namespace PromotionS {
             this.checkListBoxVip.ValueMemberPath = "Id";
             // InitVar runs in the constructor, so the tier list and its Id value path are in place
             // before InitOrder sets SelectedValue.
-            this.checkListBoxVip.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.VIP等级, new UniqueS.EnumEnable[1]);
+            this.checkListBoxVip.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.会员分类, new UniqueS.EnumEnable[1]);
             this.listBoxZengSong.DisplayMemberPath = "Name";
             this.listBoxProductSIdList.DisplayMemberPath = "Name";
             // The items are the enum names, so the chosen Text must match a name exactly for

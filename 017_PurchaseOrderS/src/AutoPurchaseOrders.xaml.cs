@@ -85,7 +85,7 @@ namespace PurchaseOrderS
                 return;
             }
 
-            var order = new ELLADOR.Data.Table.PurchaseOrderS(ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Order);
+            var order = new ELLADOR.Data.Table.PurchaseOrderS(ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.采购订单);
             var ps_list = new ObservableCollection<ELLADOR.Data.Table.ProductS>();
 
             foreach (var item in items)
@@ -110,7 +110,7 @@ namespace PurchaseOrderS
             order.ProductSList = ps_list;
 
             var window = new MainWindow();
-            window.Init(ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Order, order);
+            window.Init(ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.采购订单, order);
 
             // This window closes first, so only the order window stays open while ShowDialog
             // blocks.
@@ -153,7 +153,7 @@ namespace PurchaseOrderS
                 true,
                 GetStoreSId(),
                 null
-                , ProductSIO.EnumEnable.Disable
+                , ProductSIO.EnumEnable.启用
                 );
 
             foreach (var ps in sio_list)

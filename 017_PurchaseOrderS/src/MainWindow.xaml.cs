@@ -54,8 +54,8 @@ namespace PurchaseOrderS
             this.productSListInfoObject.Init(DrateNoConfig.UserConfig.GetUserUIparams(this.tableText));//初始化商品列表控件
             this.productSListInfoObject.ShowAverage = false;//初始化在列表上是否显示平均成本的信息
             this.corSelect1.Init(false);//初始化供应商选择控件
-            this.userSelect1.Init(UserS.EnumFlag.销售员_采购员);//初始化员工选择控件
-            this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票);
+            this.userSelect1.Init(UserS.EnumFlag.操作员用户);//初始化员工选择控件
+            this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票定义);
             // Runs last because it assigns selected ids to the selector controls, which are
             // initialised in the lines above.
             this.InitOrder();
@@ -90,7 +90,7 @@ namespace PurchaseOrderS
                     break;
             }
 
-            string str = MainName(order.Flag);
+            string str = order.Flag.ToString();
             this.Title = str;
             this.labelTitle.Content = str;
         }
@@ -98,9 +98,9 @@ namespace PurchaseOrderS
         void InitOrder()
         {
             Debug.Assert(order != null);
-            // True means the order is locked: audited (审核过) or voided (作废单) orders can no longer
+            // True means the order is locked: audited (审核) or voided (作废) orders can no longer
             // be edited, saved, audited or voided.
-            bool enable = order.Enable == PurchaseOrderS.EnumEnable.审核过 || order.Enable == PurchaseOrderS.EnumEnable.作废单;
+            bool enable = order.Enable == PurchaseOrderS.EnumEnable.审核 || order.Enable == PurchaseOrderS.EnumEnable.作废;
             this.dateTimeUpDownKaiDan.IsReadOnly = enable;
             this.dateTimeUpDownDaoHuo.IsReadOnly = enable;
             this.corSelect1.IsEnabled = !enable;
@@ -151,14 +151,14 @@ namespace PurchaseOrderS
                     // Any stored order in one of these states makes the product lines read-only,
                     // even 未审核, while header fields still follow the audited/voided rule above.
                     case PurchaseOrderS.EnumEnable.未审核:
-                    case PurchaseOrderS.EnumEnable.审核过:
-                    case PurchaseOrderS.EnumEnable.作废单:
-                    case PurchaseOrderS.EnumEnable.读取:
-                        this.productSListInfoObject.EnableText = MainName(order.Enable);
+                    case PurchaseOrderS.EnumEnable.审核:
+                    case PurchaseOrderS.EnumEnable.作废:
+                    case PurchaseOrderS.EnumEnable.入账:
+                        this.productSListInfoObject.EnableText = order.Enable.ToString();
                         this.productSListInfoObject.IsReadOnly = true;
                         break;
                     default:
-                        this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : MainName(order.Enable);
+                        this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : order.Enable.ToString();
                         break;
                 }
         }
@@ -391,7 +391,7 @@ namespace PurchaseOrderS
             this.InitVar();
             // Marked as new with Id -1 so the next save inserts a separate record instead of
             // updating the source.
-            this.order.Enable = PurchaseOrderS.EnumEnable.新增;
+            this.order.Enable = PurchaseOrderS.EnumEnable.未审核;
             this.order.Id = -1;
             this.InitOrder();
             // Cleared after InitOrder, which would otherwise show the source order's number; an
@@ -401,15 +401,6 @@ namespace PurchaseOrderS
             this.dateTimeUpDownKaiDan.Value = DateTime.Now;
             this.dateTimeUpDownDaoHuo.Value = DateTime.Now;
             this.expanderNew.IsExpanded = false;
-        }
-        /// <summary>
-        /// 同一值有几个名称时取首个声明的（中文）名称
-        /// </summary>
-        static string MainName(Enum value)
-        {
-            foreach (var f in value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-                if (f.GetValue(null).Equals(value)) return f.Name;
-            return value.ToString();
         }
         #endregion
 

@@ -20,8 +20,8 @@ namespace PurchaseOrderS
                 return false;
 
             this.ihost = host;
-            // Order is the default flag; any table text not matched below keeps it.
-            ELLADOR.Data.Table.PurchaseOrderS.EnumFlag flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Order;
+            // 采购订单 is the default flag; any table text not matched below keeps it.
+            ELLADOR.Data.Table.PurchaseOrderS.EnumFlag flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.采购订单;
 
             if (base.TableText == DataTableText.自动补货)
             {
@@ -36,10 +36,10 @@ namespace PurchaseOrderS
                 switch (base.TableText)
                 {
                     case DataTableText.采购订单:
-                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Normal;
+                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.采购订单;
                         break;
                     case DataTableText.采购退货单:
-                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.Return;
+                        flag = ELLADOR.Data.Table.PurchaseOrderS.EnumFlag.采购退货单;
                         break;
                 }
 

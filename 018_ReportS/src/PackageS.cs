@@ -69,10 +69,10 @@ namespace ReportS
 				in SalesOrderS.GetList(startTime, endTime, new SalesOrderS.EnumFlag[]
 				{
 					SalesOrderS.EnumFlag.禁用,
-					SalesOrderS.EnumFlag.已销售
+					SalesOrderS.EnumFlag.销售订单
 				}, new SalesOrderS.EnumEnable[]
 				{
-					SalesOrderS.EnumEnable.销售
+					SalesOrderS.EnumEnable.入账
 				})
 			where f.BaoXiu > 0 && (corS.Length == 0 || corS.Contains(f.CorSId))
 			select f;

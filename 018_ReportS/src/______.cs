@@ -49,7 +49,7 @@ namespace ReportS
 		private void InitVar()
 		{
 			this.checkComboBoxFlag.ItemsSource = Enum.GetNames(typeof(PayS.EnumFlag));
-			this.checkComboBoxBank.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.银行);
+			this.checkComboBoxBank.ItemsSource = UniqueS.GetList(UniqueS.EnumFlag.支付方式);
 			this.checkComboBoxBank.DisplayMemberPath = "Name";
 			this.checkComboBoxBank.ValueMemberPath = "Id";
 			this.checkComboBoxCorS.ItemsSource = MainWindow.allCorS;

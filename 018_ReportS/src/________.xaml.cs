@@ -49,8 +49,8 @@ namespace ReportS
         private void FillData()
         {
             // The store selection is reduced to a single 64-bit id, and only records whose state
-            // is 可用 are listed.
-            var productSIOs = ELLADOR.Data.Table.ProductSIO.GetList(this.uCDateTime1.StartDateTime as DateTime?, this.uCDateTime1.EndDateTime as DateTime?, null, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), this.productS, ELLADOR.Data.Table.ProductSIO.EnumEnable.可用);
+            // is 启用 are listed.
+            var productSIOs = ELLADOR.Data.Table.ProductSIO.GetList(this.uCDateTime1.StartDateTime as DateTime?, this.uCDateTime1.EndDateTime as DateTime?, null, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), this.productS, ELLADOR.Data.Table.ProductSIO.EnumEnable.启用);
             uCdataGrid1.Init(DataTableText.商品出入库明细表, productSIOs);
         }
     }

@@ -53,15 +53,15 @@ namespace StoreS
 		/// </summary>
 		private void InitVar()
 		{
-			this.checkComboBoxBrand.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.品牌, ELLADOR.Data.Table.UniqueS.EnumEnable.正常);
+			this.checkComboBoxBrand.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.品牌, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
 			this.checkComboBoxBrand.DisplayMemberPath = "Name";
 			this.checkComboBoxBrand.ValueMemberPath = "Id";
 			
-			this.checkComboBoxPlace.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.产地, ELLADOR.Data.Table.UniqueS.EnumEnable.正常);
+			this.checkComboBoxPlace.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.产地, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
 			this.checkComboBoxPlace.DisplayMemberPath = "Name";
 			this.checkComboBoxPlace.ValueMemberPath = "Id";
 			
-			this.checkComboBoxGroupS.ItemsSource = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.正常);
+			this.checkComboBoxGroupS.ItemsSource = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
 			this.checkComboBoxGroupS.DisplayMemberPath = "Name";
 			this.checkComboBoxGroupS.ValueMemberPath = "Id";
 		}

@@ -36,8 +36,8 @@ namespace StoreS
 
             labelTitle.Content = Title = tableText.ToString();   
 
-            // The user picker lists only users with the 开启 flag.
-            userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.开启 });
+            // The user picker lists only the main program's operators.
+            userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.操作员用户 });
             productSListInfoObject.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.仓库单据商品编辑));
 
             InitOrder();
@@ -57,35 +57,35 @@ namespace StoreS
                 case DataTableText.非采购入库单:
                     // A missing order is replaced by a new one of the matching flag, so the code
                     // below never sees null.
-                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购单);
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.入库单);
                     InitOrder2();
                     break;
                 case DataTableText.非销售出库单:
-                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.出库单);
                     InitOrder2();
                     break;
                 case DataTableText.仓库单据出库单:
                 case DataTableText.仓库单据入库单:
                 case DataTableText.仓库商品入库单:
                 case DataTableText.仓库商品出库单:
-                    // Sales, logistics and processing orders fall back to a new 采购退货单-flagged
+                    // Sales, logistics and processing orders fall back to a new 出库单-flagged
                     // order when none is given.
-                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.采购退货单);
+                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.出库单);
                     InitOrder1();
                     break;              
                 default: break;
             }
             textBoxStoreAddress.Text = order.Address;
-            // Only Normal orders can be saved or deleted; printing is allowed only once save is
+            // Only 评估 orders can be saved or deleted; printing is allowed only once save is
             // disabled.
-            buttonSave.IsEnabled = (order.Enable == StoreOrderS.EnumEnable.Normal);
+            buttonSave.IsEnabled = (order.Enable == StoreOrderS.EnumEnable.评估);
             buttonDelete.IsEnabled = buttonSave.IsEnabled;
         }
 
         private void InitOrder2()
         {
-            // A deleted order is shown read-only.
-            if (order.Enable == StoreOrderS.EnumEnable.Deleted)
+            // An audited (posted) order is shown read-only.
+            if (order.Enable == StoreOrderS.EnumEnable.审核)
             { 
                 productSListInfoObject.ShowBodyContexMenu = false;
                 productSListInfoObject.ShowSumMoney = false;
@@ -128,7 +128,7 @@ namespace StoreS
         private void InitOrder1()
         {
             
-            if (order.Flag != StoreOrderS.EnumFlag.采购单)
+            if (order.Flag != StoreOrderS.EnumFlag.入库单)
             {
                 labelDaoHuo.Content = "发货日期:";
             }
@@ -137,7 +137,7 @@ namespace StoreS
             dateTimeUpDownDaoHuo.Value = DateTime.Now;
             textBoxNoteNO.Text = order.NoteNO;
             textBoxNote.Text = order.Note;
-            if (order.Flag != StoreOrderS.EnumFlag.采购单)
+            if (order.Flag != StoreOrderS.EnumFlag.入库单)
                 corSelect1.Init(true);
             else
                 corSelect1.Init(false);

@@ -18,7 +18,7 @@ namespace SysConfig
         /// <summary> 用户组
         /// </summary>
         private System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS> groupS
-             = new System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS>(ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, ELLADOR.Data.Table.GroupS.EnumEnable.Normal));
+             = new System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS>(ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.操作员分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通));
 
         /// <summary> 当前选择的用户组索引
         /// </summary>
@@ -212,16 +212,16 @@ namespace SysConfig
                 case ELLADOR.Data.Table.SysConfig.EnumModel.Sales:
                     this.groupBoxSales.IsEnabled = used;
                     break;
-                case ELLADOR.Data.Table.SysConfig.EnumModel.Pos:
+                case ELLADOR.Data.Table.SysConfig.EnumModel.POS:
                     this.groupBoxPos.IsEnabled = used;
                     break;
-                case ELLADOR.Data.Table.SysConfig.EnumModel.AfterSales:
+                case ELLADOR.Data.Table.SysConfig.EnumModel.AfterSaleService:
                     this.groupBoxAfterSaleService.IsEnabled = used;
                     break;
-                case ELLADOR.Data.Table.SysConfig.EnumModel.CarS:
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Car:
                     this.groupBoxCarS.IsEnabled = used;
                     break;
-                case ELLADOR.Data.Table.SysConfig.EnumModel.Pay:
+                case ELLADOR.Data.Table.SysConfig.EnumModel.Money:
                     this.groupBoxPayS.IsEnabled = used;
                     break;
                 case ELLADOR.Data.Table.SysConfig.EnumModel.WuLiu:
@@ -509,7 +509,7 @@ namespace SysConfig
         private void NewOperatorGroup()
         {
             var wgroup = new GroupS.MainWindow();
-            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, null);
+            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.操作员分类, null);
             wgroup.ShowDialog();
             if (wgroup.NewGroupS != null) this.groupS.Add(wgroup.NewGroupS);
         }
@@ -518,7 +518,7 @@ namespace SysConfig
         {
             if (this.listBoxGroup.SelectedItem == null) return;
             var wgroup = new GroupS.MainWindow();
-            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.Operator, this.listBoxGroup.SelectedItem as ELLADOR.Data.Table.GroupS);
+            wgroup.Init(ELLADOR.Data.Table.GroupS.EnumFlag.操作员分类, this.listBoxGroup.SelectedItem as ELLADOR.Data.Table.GroupS);
             wgroup.ShowDialog();
         }
 
@@ -568,7 +568,7 @@ namespace SysConfig
             this.uCauthorityPos.Items.Clear();
             this.uCauthorityReport.Items.Clear();
 
-            if (row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.RootUser)//supervisor
+            if (row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户)//supervisor
             {
                 this.buttonAuthority.IsEnabled = false;
             }
@@ -634,9 +634,9 @@ namespace SysConfig
 
                 this.uCauthoritySystem.Init(row, false, listSystem.ToArray());//系统
                 this.uCauthorityReport.Init(row, true, listReport.ToArray());//报表
-                this.uCauthorityReport.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.Administrator;//报表管理用户
+                this.uCauthorityReport.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.操作员用户;//报表管理用户
                 this.uCauthoritySystem.IsEnabled = this.uCauthorityReport.IsEnabled;//系统
-                this.uCauthorityPos.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.Terminal;//终端为POS功能用户
+                this.uCauthorityPos.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.POS操作员;//终端为POS功能用户
             }
         }
 

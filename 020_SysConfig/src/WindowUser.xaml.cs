@@ -30,7 +30,7 @@ namespace SysConfig
             // A null argument means a new account is being created.
             order = obj ?? new ELLADOR.Data.Table.UserS();
 
-            uCGroupS1.Init(ELLADOR.Data.Table.GroupS.EnumFlag.卡口客户);
+            uCGroupS1.Init(ELLADOR.Data.Table.GroupS.EnumFlag.操作员分类);
             uCGroupS1.SelectedObjectId = order.GroupSId;
 
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户);
@@ -45,7 +45,7 @@ namespace SysConfig
             this.textBoxAddress.Text = order.Address;
             this.textBoxNote.Text = order.Note;
             
-            this.checkBoxEnable.IsChecked = order.Enable == ELLADOR.Data.Table.UserS.EnumEnable.是 ? true : false;
+            this.checkBoxEnable.IsChecked = order.Enable == ELLADOR.Data.Table.UserS.EnumEnable.启用 ? true : false;
 
             // Must run after the role is selected and before the root lock below, because it sets
             // the number box's IsEnabled and would otherwise re-enable it for root.
@@ -96,7 +96,7 @@ namespace SysConfig
 
             order.Flag = (ELLADOR.Data.Table.UserS.EnumFlag)this.comboBoxOperatorer.SelectedItem;
             // A null (indeterminate) check state counts as enabled.
-            order.Enable = this.checkBoxEnable.IsChecked == false ? ELLADOR.Data.Table.UserS.EnumEnable.否 : ELLADOR.Data.Table.UserS.EnumEnable.是;
+            order.Enable = this.checkBoxEnable.IsChecked == false ? ELLADOR.Data.Table.UserS.EnumEnable.否 : ELLADOR.Data.Table.UserS.EnumEnable.启用;
             // An Id of -1 marks a record not yet stored, so it is inserted; any other Id is
             // updated.
             ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus s = order.Id == -1 ? order.Insert() : order.Update();

@@ -16,7 +16,7 @@ namespace GroupS
 
         public void Init(Group.EnumFlag flag)
         {
-            this.ItemsSource = Group.GetList(flag, Group.EnumEnable.Normal);
+            this.ItemsSource = Group.GetList(flag, Group.EnumEnable.普通);
         }
 
         /// <summary>

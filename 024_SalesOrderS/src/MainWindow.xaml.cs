@@ -37,8 +37,8 @@ namespace SalesOrderS
             this.productSListInfoObject.MustHasStoreS = false; //销售单不指定仓库
             this.productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可销售商品;
             this.corSelect1.Init(true);//客户
-            this.userSelect1.Init(UserS.EnumFlag.销售员);
-            this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票);
+            this.userSelect1.Init(UserS.EnumFlag.操作员用户);
+            this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票定义);
             this.InitVar();
             this.InitOrder();
         }
@@ -53,7 +53,7 @@ namespace SalesOrderS
             if (th) this.productSListInfoObject.Foreground = Brushes.Red;
             else this.productSListInfoObject.ClearValue(Control.ForegroundProperty);
             this.buttonNew.Content = th ? "退货单（新）" : "销售单（新）";
-            string str = MainName(order.Flag);
+            string str = order.Flag.ToString();
             this.Title = str;
             this.labelTitle.Content = str;
         }
@@ -90,7 +90,7 @@ namespace SalesOrderS
             this.doubleUpDownAdvance.Value = order.Advance;
             this.productSListInfoObject.ItemsSource = order.ProductSList;
             this.productSListInfoObject.IsReadOnly = locked;
-            this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : MainName(order.Enable);
+            this.productSListInfoObject.EnableText = order.Id == -1 ? string.Empty : order.Enable.ToString();
         }
         #endregion
 
@@ -214,15 +214,6 @@ namespace SalesOrderS
             this.expanderNew.IsExpanded = false;
         }
 
-        /// <summary>
-        /// 同一值有几个名称时取首个声明的（中文）名称
-        /// </summary>
-        static string MainName(Enum value)
-        {
-            foreach (var f in value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-                if (f.GetValue(null).Equals(value)) return f.Name;
-            return value.ToString();
-        }
         #endregion
     }
 }

@@ -42,7 +42,7 @@ namespace DrateNo.Tests
             Assert.Equal(250, back._MileageEnd);
             Assert.NotNull(back.DateEnd);
             Assert.Equal("粤A12345", back._CarName);
-            Assert.Equal(CarDriveS.EnumEnable.正常, CarDriveS.GetList(null, null, CarDriveS.EnumEnable.正常).Single().Enable);
+            Assert.Equal(CarDriveS.EnumEnable.登记受理, CarDriveS.GetList(null, null, CarDriveS.EnumEnable.登记受理).Single().Enable);
             Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
 
@@ -68,7 +68,7 @@ namespace DrateNo.Tests
             NewTask(project, "布线");
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new FeedbackInProjectS { ProjectSId = project.Id, OperatorerSId = "1", Name = "网络不通" }.Insert());
 
-            var back = ProjectS.GetList(ProjectS.EnumEnable.未开始, ProjectS.EnumEnable.进行中, ProjectS.EnumEnable.沟通中).Single();
+            var back = ProjectS.GetList(ProjectS.EnumEnable.正常开启, ProjectS.EnumEnable.已完工, ProjectS.EnumEnable.已验收).Single();
             Assert.Equal("机房布线", back.Name);
             Assert.Equal(120, back.ProductSList.Sum(p => p._Sum));
             Assert.Equal("布线", ScheduleInProjectS.GetList().Single(t => t.ProjectSId == project.Id).Name);
@@ -84,7 +84,7 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, project.UpdateTo(ProjectS.EnumEnable.已验收));
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, project.UpdateTo(ProjectS.EnumEnable.已结项));
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, project.Update());
-            Assert.Empty(ProjectS.GetList(ProjectS.EnumEnable.未开始, ProjectS.EnumEnable.进行中, ProjectS.EnumEnable.沟通中));
+            Assert.Empty(ProjectS.GetList(ProjectS.EnumEnable.正常开启, ProjectS.EnumEnable.已完工, ProjectS.EnumEnable.已验收));
         }
 
         [Fact]

@@ -69,9 +69,9 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id;
-            Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, UserNO = "root", Flag = UserS.EnumFlag.管理员 }.Insert());
+            Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, UserNO = "root", Flag = UserS.EnumFlag.操作员用户 }.Insert());
             Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, Flag = UserS.EnumFlag.POS操作员 }.Insert());
-            var user = new UserS { Name = "李四", GroupSId = group, UserNO = "002", Flag = UserS.EnumFlag.管理员 };
+            var user = new UserS { Name = "李四", GroupSId = group, UserNO = "002", Flag = UserS.EnumFlag.操作员用户 };
             Assert.Equal(S.操作成功, user.Insert());
             Assert.Equal(S.操作成功, user.Update()); // its own number does not count
         }
@@ -144,7 +144,7 @@ namespace DrateNo.Tests
             TestDb.Open();
             var cash = UniqueS.GetList(UniqueS.EnumFlag.支付方式).Single(f => f.Id == DbDefine.cashBankId);
             Assert.Equal(S.操作失败, cash.ZuoFei());
-            var bank = new UniqueS(UniqueS.EnumFlag.银行账户) { Name = "建设银行" };
+            var bank = new UniqueS(UniqueS.EnumFlag.支付方式) { Name = "建设银行" };
             bank.Insert();
             Assert.Equal(S.操作成功, bank.ZuoFei());
             Assert.Equal(new[] { cash.Id }, UniqueS.GetList(UniqueS.EnumFlag.支付方式, UniqueS.EnumEnable.普通).Select(f => f.Id));

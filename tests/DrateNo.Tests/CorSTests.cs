@@ -37,7 +37,7 @@ namespace DrateNo.Tests
             TestDb.Open();
             var brand = new UniqueS(UniqueS.EnumFlag.品牌) { Name = "甲" };
             Assert.Equal(S.操作成功, brand.Insert());
-            var edit = UniqueS.GetList(UniqueS.EnumFlag.ProductBrandS, UniqueS.EnumEnable.普通).Single();
+            var edit = UniqueS.GetList(UniqueS.EnumFlag.品牌, UniqueS.EnumEnable.普通).Single();
             edit.Name = "乙";
             Assert.Equal(S.操作成功, edit.Update());
             Assert.Equal("乙", UniqueS.GetList(UniqueS.EnumFlag.品牌).Single().Name);

@@ -67,7 +67,7 @@ namespace DrateNo.Tests
             Assert.StartsWith("LS", request.OrderNO);
             Assert.Equal(OK, request.ShenHe());
 
-            var saved = PosRequestS.GetList(PosRequestS.EnumFlag.Request, null, PosRequestS.EnumEnable.已审核).Single();
+            var saved = PosRequestS.GetList(PosRequestS.EnumFlag.请货单, null, PosRequestS.EnumEnable.已审核).Single();
             Assert.Equal(3, saved.ProductSList.Single()._TempQuantity);
         }
     }

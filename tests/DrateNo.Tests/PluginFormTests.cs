@@ -45,8 +45,8 @@ namespace DrateNo.Tests
             TestDb.Open();
             var car = new CarS { Name = "粤A12345" };
             Assert.Equal(OK, car.Insert());
-            Assert.Equal(DataTableS.EnumDatabaseStatus.发票号码验证失败, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.久游 }.Insert());
-            Assert.Equal(OK, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.久游, OrderNO = "FP1" }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.发票号码验证失败, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿 }.Insert());
+            Assert.Equal(OK, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿, OrderNO = "FP1" }.Insert());
             Assert.Equal(CarS.EnumEnable.Repair, CarS.GetObject(car.Id).Enable);
             Assert.Equal(OK, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.保险, OrderNO = "FP2" }.Insert());
             Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);

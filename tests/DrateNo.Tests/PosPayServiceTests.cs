@@ -161,7 +161,7 @@ namespace DrateNo.Tests
         public void BankTransferMovesBalancesAndRefusesSameAccount()
         {
             TestDb.Open();
-            var bank = new UniqueS(UniqueS.EnumFlag.银行账户) { Name = "工商银行" };
+            var bank = new UniqueS(UniqueS.EnumFlag.支付方式) { Name = "工商银行" };
             Assert.Equal(OK, bank.Insert());
             var same = new BankMoneyS();
             same._DetailText.Add(new BankMoneyS.DetailTextClass { BankIdIn = bank.Id, BankIdOut = bank.Id, Money = 1 });

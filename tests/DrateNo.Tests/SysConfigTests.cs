@@ -28,7 +28,7 @@ namespace DrateNo.Tests
             c.EditMode = (int)SysConfig.EnumEditMode.Power;
             c.CompanyEmail = "shop@example.com";
             c.CalcMoneyAfterSaleServiceS = AfterSaleServiceS.EnumEnable.回访反馈;
-            c.AllModel().First(m => m.ModelText == SysConfig.EnumModel.Pos).Used = false;
+            c.AllModel().First(m => m.ModelText == SysConfig.EnumModel.POS).Used = false;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, c.Update());
 
             Reopen();
@@ -48,8 +48,8 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             // MainWindow lists the operator groups; WindowUser picks one of them (UCGroupS, Operator groups)
-            var group = GroupS.GetList(GroupS.EnumFlag.Operator, GroupS.EnumEnable.Normal).First();
-            Assert.Equal(group.Id, GroupS.GetList(GroupS.EnumFlag.卡口客户, GroupS.EnumEnable.Normal).First().Id);
+            var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First();
+            Assert.Equal(group.Id, GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id);
 
             // WindowUser.Save
             var user = new UserS();
@@ -58,12 +58,12 @@ namespace DrateNo.Tests
             user.Password = "pw";
             user.Name = "张三";
             user.Flag = UserS.EnumFlag.操作员用户;
-            user.Enable = UserS.EnumEnable.是;
+            user.Enable = UserS.EnumEnable.启用;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, user.Id == -1 ? user.Insert() : user.Update());
 
             // MainWindow.ChangeOperatorGroup, then SaveOperatorAuthority with the keys UCauthority holds
             var row = UserS.GetList(group.Id).Single(u => u.UserNO == "u01");
-            Assert.Equal(UserS.EnumFlag.Administrator, row.Flag); // InitOperatorAuthority makes its rights editable
+            Assert.Equal(UserS.EnumFlag.操作员用户, row.Flag); // InitOperatorAuthority makes its rights editable
             row.Authority.Clear();
             row.Authority.Add(DataTableText.系统配置.ToString(), UserS.EnumAuthority.Edit);
             row.Authority.Add(System.Enum.GetNames(typeof(PosS.EnumAuthority))[0], UserS.EnumAuthority.None);
@@ -80,13 +80,13 @@ namespace DrateNo.Tests
         public void UserRulesOfWindowUser()
         {
             TestDb.Open();
-            var group = GroupS.GetList(GroupS.EnumFlag.Operator, GroupS.EnumEnable.Normal).First();
+            var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First();
             // the failure status is what WindowUser shows
             Assert.Equal(DataTableS.EnumDatabaseStatus.名称不能为空, new UserS { GroupSId = group.Id, UserNO = "x" }.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.类别不能为空, new UserS { Name = "n", UserNO = "x" }.Insert());
             // the root user has every right, so SysConfig locks its authority button
             var root = UserS.GetList(group.Id).Single(u => u.UserNO == "root");
-            Assert.Equal(UserS.EnumFlag.RootUser, root.Flag);
+            Assert.Equal(UserS.EnumFlag.系统管理用户, root.Flag);
             Assert.Equal(UserS.EnumAuthority.删除, root.GetAuthority(DataTableText.系统配置));
         }
     }

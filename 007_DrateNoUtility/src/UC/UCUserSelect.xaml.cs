@@ -30,7 +30,7 @@ namespace DrateNo.Utility.UC
         public void Init(params UserS.EnumFlag[] flag)
         {
             // Only enabled users whose flag is one of those given are listed.
-            ItemsSource = UserS.GetList(UserS.EnumEnable.Enable, flag);
+            ItemsSource = UserS.GetList(UserS.EnumEnable.启用, flag);
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace DrateNo.Utility.UC
         /// <param name="corSId"></param>
         public void Init(bool canNull, long corSId)
         {
-            var userS = UserS.GetList(UserS.EnumEnable.Enable, UserS.EnumFlag.Director);
+            var userS = UserS.GetList(UserS.EnumEnable.启用, UserS.EnumFlag.客商);
 
             // The "无" entry gets the same CorSId so the filter below keeps it at the top.
             if (canNull)

@@ -14,10 +14,7 @@ namespace ELLADOR.Data.Table
         private const string tableName = "CarDriveS";
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
-        /// <summary>
-        /// 同一状态的英文名与中文名取同一值。
-        /// </summary>
-        public enum EnumEnable { Init = 0, 登记受理 = 0, 正常 = 0, Drive = 1, 发车 = 1, Close = 2, 结束 = 2, 作废 = 3 }
+        public enum EnumEnable { 登记受理 = 0, 发车 = 1, 结束 = 2, 作废 = 3 }
         /// <summary>
         /// 租车方式：None 为简单模式，其余按日、时、月计租。
         /// </summary>
@@ -120,7 +117,7 @@ namespace ELLADOR.Data.Table
         public long CorSId { get { return corSId; } set { corSId = value; } }
         private EnumFlag flag = EnumFlag.None;
         public EnumFlag Flag { get { return flag; } set { flag = value; } }
-        private EnumEnable enable = EnumEnable.Init;
+        private EnumEnable enable = EnumEnable.登记受理;
         public EnumEnable Enable { get { return enable; } set { enable = value; } }
         private DateTime dateStart = DateTime.Now;
         public DateTime DateStart { get { return dateStart; } set { dateStart = value; } }

@@ -14,10 +14,7 @@ namespace ELLADOR.Data.Table
         private const string tableName = "CarHealthS";
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
-        /// <summary>
-        /// 菜单名与 CPU 的名字指同一类记录时取同一值。
-        /// </summary>
-        public enum EnumFlag { 驾驶证 = 0, 久游 = 1, 事故赔偿 = 1, 保养 = 2, 维修保养 = 2, 保险 = 3, 年检 = 4, 年审记录 = 4 }
+        public enum EnumFlag { 驾驶证 = 0, 事故赔偿 = 1, 维修保养 = 2, 保险 = 3, 年审记录 = 4 }
         public enum EnumEnable { 登记受理 = 0 }
 
         public EnumDatabaseStatus Insert()

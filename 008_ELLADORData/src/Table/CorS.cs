@@ -14,13 +14,13 @@ namespace ELLADOR.Data.Table
         public string TableName { get { return tableName; } }
 
         /// <summary>
-        /// 客商种类。同义的名称（简体、繁体）取同一个值。
+        /// 客商种类；会员是 VipUsed=1 的客户。
         /// </summary>
         public enum EnumFlag
         {
-            客户 = 0, 客戶 = 0, 会员 = 0,
-            供应商 = 1, 供應商 = 1,
-            客户和供应商 = 2, 客戶與供應商 = 2,
+            客户 = 0,
+            供应商 = 1,
+            客户和供应商 = 2,
             物流公司 = 3,
         }
         /// <summary>

@@ -14,19 +14,19 @@ namespace ELLADOR.Data.Table
         public string TableName { get { return tableName; } }
 
         /// <summary>
-        /// 分类的种类。同义的名称取同一个值；数据交换把 Flag=0 或 1 的分类带到 POS。
+        /// 分类的种类，名称与菜单的 DataTableText 名称相同（WorkArea 以 Enum.Parse 取得）；数据交换把 Flag=0 或 1 的分类带到 POS。
         /// </summary>
         public enum EnumFlag
         {
-            商品分类 = 0, 商品 = 0, 可销售商品 = 0, POS = 0, NULL = 0, ProductGroupS = 0,
-            客商分类 = 1, 客户 = 1, 客戶類別與供應商類別 = 1, CorSGroupS = 1,
-            操作员分类 = 2, Operator = 2, 卡口客户 = 2,
-            设备分类 = 3, 设备 = 3, 信息机房资产 = 3, ITGroup = 3,
+            商品分类 = 0,
+            客商分类 = 1,
+            操作员分类 = 2,
+            设备分类 = 3,
         }
         /// <summary>
-        /// 0 为正常；作废后为 1。
+        /// 0 为普通；作废后为 1。
         /// </summary>
-        public enum EnumEnable { 普通 = 0, 启用 = 0, 运行 = 0, Normal = 0, 正常 = 0 }
+        public enum EnumEnable { 普通 = 0 }
 
         private GroupS() { }
         public GroupS(EnumFlag flag) { this.flag = flag; }

@@ -13,7 +13,7 @@ namespace ELLADOR.Data.Table
         private const string tableName = "HouseS";
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
-        public enum EnumEnable { 未删除 = 0, Enable = 0, 删除 = 1 }
+        public enum EnumEnable { 未删除 = 0, 删除 = 1 }
 
         public EnumDatabaseStatus Insert()
         {

@@ -13,10 +13,7 @@ namespace ELLADOR.Data.Table
         private const string tableName = "ItDbS";
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
-        /// <summary>
-        /// 设备窗口登记的物理设备即电脑列表中的设备。
-        /// </summary>
-        public enum EnumFlag { 物理设备 = 0, 电脑 = 0, 软件 = 1, 显示器 = 2 }
+        public enum EnumFlag { 物理设备 = 0, 软件 = 1, 显示器 = 2 }
         public enum EnumEnable { None = 0, 启用 = 1, 自用 = 2, 删除 = 3 }
 
         public EnumDatabaseStatus Insert()

@@ -11,13 +11,10 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class PosRequestS : DataTableS, IDataTable
     {
-        /// <summary>同一种单据的几个名称取同一个值。</summary>
         public enum EnumFlag
         {
             请货单 = 0,
             配送单 = 1,
-            Request = 请货单,
-            Back = 配送单,
         }
         /// <summary>0 未审核；1 已审核（配送单作废时请货单退回 1）；2 已配送/出库（CPU 写）；门店收货后为门店入账。</summary>
         public enum EnumEnable

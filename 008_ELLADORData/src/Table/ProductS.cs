@@ -19,7 +19,7 @@ namespace ELLADOR.Data.Table
         /// 商品种类：0 可采购也可销售；1 只销售；2 只采购；3 免库存（不计库存，只销售）。
         /// Del 为已删除的单据行，不存入数据库。
         /// </summary>
-        public enum EnumFlag { Del = -1, 可销售 = 1, 可采购 = 2, 免库存 = 3, 无库存 = 3 }
+        public enum EnumFlag { Del = -1, 可销售 = 1, 可采购 = 2, 免库存 = 3 }
 
         #region 写入
         public EnumDatabaseStatus Insert()

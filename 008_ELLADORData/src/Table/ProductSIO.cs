@@ -13,7 +13,7 @@ namespace ELLADOR.Data.Table
     {
         private const string tableName = "ProductSIO";
 
-        public enum EnumEnable { 普通 = 0, 启用 = 1, 可用 = 1, Disable = 1 }
+        public enum EnumEnable { 普通 = 0, 启用 = 1 }
 
         public EnumDatabaseStatus Insert()
         {

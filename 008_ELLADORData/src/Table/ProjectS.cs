@@ -13,10 +13,7 @@ namespace ELLADOR.Data.Table
         private const string tableName = "ProjectS";
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
-        /// <summary>
-        /// 同一状态的几个名字取同一值。
-        /// </summary>
-        public enum EnumEnable { 正常开启 = 0, 未开始 = 0, 已完工 = 1, 进行中 = 1, 已验收 = 2, 沟通中 = 2, 已结项 = 3, 入账 = 3, 已作废 = 4, 作废 = 4 }
+        public enum EnumEnable { 正常开启 = 0, 已完工 = 1, 已验收 = 2, 已结项 = 3, 已作废 = 4 }
 
         public EnumDatabaseStatus Insert()
         {

@@ -12,7 +12,7 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class PurchaseOrderS : DataTableS, IDataTable, IOrder, ISearch
     {
-        /// <summary>同一种单据的几个名称取同一个值。</summary>
+        /// <summary>单据种类，名称与菜单的 DataTableText 名称相同。</summary>
         public enum EnumFlag
         {
             采购订单 = 0,
@@ -21,12 +21,6 @@ namespace ELLADOR.Data.Table
             采购询价单 = 3,
             采退订单 = 4,
             销售订单 = 5,
-            Order = 采购订单,
-            Normal = 采购订单,
-            Return = 采购退货单,
-            有效 = 采购订单,
-            未进货 = 采购订单,
-            进货中 = 采购订单,
         }
         /// <summary>0 草稿；1 审核（预付款付清后 PayS 写 1）；3 作废（出入库单作废且有预付款时写 3）。</summary>
         public enum EnumEnable
@@ -36,13 +30,6 @@ namespace ELLADOR.Data.Table
             预付款 = 2,
             作废 = 3,
             入账 = 4,
-            新增 = 未审核,
-            已新建 = 未审核,
-            审核过 = 审核,
-            已审核 = 审核,
-            作废单 = 作废,
-            读取 = 入账,
-            已复核 = 入账,
         }
         private const string tableName = "PurchaseOrderS";
         private const string header = "t.*,c.Name as CorSName,o.Name as OperatorerSName,u.Name as UserSName from PurchaseOrderS t" +

@@ -11,7 +11,7 @@ namespace ELLADOR.Data.Table
     {
         private const string tableName = "RoomS";
         public string TableName { get { return tableName; } }
-        public enum EnumEnable { 未删除 = 0, Enable = 0, 自用 = 1, 删除 = 2 }
+        public enum EnumEnable { 未删除 = 0, 自用 = 1, 删除 = 2 }
 
         public EnumDatabaseStatus Insert()
         {

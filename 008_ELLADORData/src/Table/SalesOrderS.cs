@@ -12,7 +12,7 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class SalesOrderS : DataTableS, IDataTable, IOrder, ISearch
     {
-        /// <summary>同一种单据的几个名称取同一个值。</summary>
+        /// <summary>单据种类，名称与菜单的 DataTableText 名称相同。</summary>
         public enum EnumFlag
         {
             销售订单 = 0,
@@ -20,11 +20,6 @@ namespace ELLADOR.Data.Table
             赠品出库单 = 2,
             销售询价单 = 3,
             禁用 = 4,
-            有效 = 销售订单,
-            待提货 = 销售订单,
-            待出库 = 销售订单,
-            已出库 = 销售订单,
-            已销售 = 销售订单,
         }
         /// <summary>0 草稿；1 审核（预付款收妥后 PayS 写 1）；3 作废（出入库单作废且有预付款时写 3）。</summary>
         public enum EnumEnable
@@ -34,10 +29,6 @@ namespace ELLADOR.Data.Table
             预付款 = 2,
             作废 = 3,
             入账 = 4,
-            已新建 = 未审核,
-            已审核 = 审核,
-            已复核 = 入账,
-            销售 = 入账,
         }
         private const string tableName = "SalesOrderS";
         private const string header = "t.*,c.Name as CorSName,c.Tel as CorSTel,o.Name as OperatorerSName,u.Name as UserSName from SalesOrderS t" +

@@ -13,15 +13,10 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class StoreOrderS : DataTableS, IDataTable, IOrder, ISearch
     {
-        /// <summary>同一种单据的几个名称取同一个值。</summary>
         public enum EnumFlag
         {
             入库单 = 0,
             出库单 = 1,
-            采购单 = 入库单,
-            入库 = 入库单,
-            采购退货单 = 出库单,
-            出库 = 出库单,
         }
         /// <summary>0 评估（待出入库，预付款付清后 PayS 写 0）；审核后已出入库。</summary>
         public enum EnumEnable
@@ -29,10 +24,6 @@ namespace ELLADOR.Data.Table
             评估 = 0,
             审核 = 1,
             预付款 = 2,
-            Normal = 评估,
-            普通 = 评估,
-            未审核 = 评估,
-            Deleted = 审核,
         }
         private const string tableName = "StoreOrderS";
         private const string header = "t.* from StoreOrderS t";

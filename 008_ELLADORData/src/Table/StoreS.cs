@@ -17,7 +17,7 @@ namespace ELLADOR.Data.Table
         /// <summary>
         /// 0 为正常；作废后为 1。
         /// </summary>
-        public enum EnumEnable { 未删除 = 0, Normal = 0 }
+        public enum EnumEnable { 未删除 = 0 }
 
         public EnumDatabaseStatus Insert()
         {

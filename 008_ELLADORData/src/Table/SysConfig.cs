@@ -13,12 +13,12 @@ namespace ELLADOR.Data.Table
         private const string tableName = "SysConfig";
 
         /// <summary>
-        /// 系统模块。同一模块的两个名称取同一个值。
+        /// 系统模块。
         /// </summary>
         public enum EnumModel
         {
-            Message = 0, Purchase = 1, Store = 2, Sales = 3, POS = 4, Pos = 4, AfterSaleService = 5, AfterSales = 5,
-            Money = 6, Pay = 6, Car = 7, CarS = 7, Home = 8, ITdb = 9, Project = 10, WuLiu = 11, Report = 12,
+            Message = 0, Purchase = 1, Store = 2, Sales = 3, POS = 4, AfterSaleService = 5,
+            Money = 6, Car = 7, Home = 8, ITdb = 9, Project = 10, WuLiu = 11, Report = 12,
         }
         /// <summary>
         /// 修改他人录入的数据：0 不限制，1 同部门，2 仅本人（见 DataTableS.HaveAuthority）。

@@ -15,41 +15,42 @@ namespace ELLADOR.Data.Table
         public string TableName { get { return tableName; } }
 
         /// <summary>
-        /// 资料种类。同义的名称取同一个值。5 为支付方式（现金行即其中之一），16 为会员类型；
+        /// 资料种类，名称与菜单的 DataTableText 名称相同（WorkArea 以 Enum.Parse 取得）；
+        /// 菜单 CaiWuS 与会计科目取同一个值。5 为支付方式（现金行即其中之一），16 为会员类型；
         /// 数据交换把 0、5、11、12、16、17 带到 POS。
         /// </summary>
         public enum EnumFlag
         {
-            计量单位 = 0, ProductUnitS = 0,
-            区域 = 1, 单区域 = 1, CityS = 1,
-            客户性质 = 2, 范围 = 2,
-            发票定义 = 3, 发票 = 3, 发票类型 = 3,
-            会计科目 = 4, AccountS = 4, CaiWuS = 4,
-            支付方式 = 5, 银行 = 5, 银行账户 = 5, BankS = 5,
-            维修对象 = 6, SXDBX = 6,
-            维修类型 = 7, SXWX = 7,
-            客户提供资料 = 8, SXTS = 8,
-            服务评价 = 9, PJ = 9,
-            回访反馈 = 10, 售后咨询 = 10,
+            计量单位 = 0,
+            区域 = 1,
+            客户性质 = 2,
+            发票定义 = 3,
+            会计科目 = 4, CaiWuS = 4,
+            支付方式 = 5,
+            维修对象 = 6,
+            维修类型 = 7,
+            客户提供资料 = 8,
+            服务评价 = 9,
+            回访反馈 = 10,
             产地 = 11,
-            品牌 = 12, ProductBrandS = 12,
-            服务级别定义 = 13, WeiBaoName = 13,
-            房间类型 = 14, RoomType = 14,
-            公寓固定费用 = 15, FixedCost = 15,
-            会员分类 = 16, VIP等级 = 16, 客戶VIP編號 = 16, VipGroupS = 16,
+            品牌 = 12,
+            服务级别定义 = 13,
+            房间类型 = 14,
+            公寓固定费用 = 15,
+            会员分类 = 16,
             货架 = 17,
             行 = 18,
-            公寓仪表费用 = 19, OtherExpenses = 19,
-            标记 = 20, 信息机房资产标识 = 20,
-            任务类型 = 21, CB3 = 21, ITName = 21,
-            任务阶段名称 = 22, Schedule_ProjectS = 22,
-            LinkManS = 23, ProductTypeS = 24, InspectionStandardS = 25, 商品校验 = 25, CheckResultS = 26, MeiYeMoney = 27, DiaoDianMoney = 28,
+            公寓仪表费用 = 19,
+            标记 = 20,
+            任务类型 = 21,
+            任务阶段名称 = 22,
+            LinkManS = 23, ProductTypeS = 24, 商品校验 = 25, CheckResultS = 26, MeiYeMoney = 27, DiaoDianMoney = 28,
             PCMoney = 29, LowServiceS = 30, MiddleServiceS = 31, HightServiceS = 32, PayItemS = 33,
         }
         /// <summary>
-        /// 0 为正常；作废后为 1。
+        /// 0 为普通；作废后为 1。
         /// </summary>
-        public enum EnumEnable { 普通 = 0, 是 = 0, 合适 = 0, Enable = 0, 正常 = 0, None = 0 }
+        public enum EnumEnable { 普通 = 0 }
         /// <summary>
         /// 会计科目的种类，值为科目编号的首位数字。
         /// </summary>

@@ -19,26 +19,25 @@ namespace ELLADOR.Data.Table
         /// <summary>
         /// 用户种类。0 为系统管理用户（root 所属，拥有全部权限）；1 为主程序的操作员；
         /// 2 为 POS 收银员（数据交换按 Flag=2 下载）；3 为客商的联系人；4 为不登录的系统配置用户。
-        /// 同义的名称取同一个值。None 只用作登录窗口的参数。
+        /// None 只用作登录窗口的参数。
         /// </summary>
         public enum EnumFlag
         {
             None = -1,
-            操作员 = 0, 系统管理用户 = 0, RootUser = 0,
-            管理员 = 1, 操作员用户 = 1, Administrator = 1, 店长及以上 = 1, 漫宇管理员 = 1, 销售员 = 1, XiaoShou = 1,
-            销售员_采购员 = 1, 开启 = 1, 启用 = 1, 在场 = 1, Manager = 1, Worker = 1, GALTATEC = 1,
-            POS操作员 = 2, Terminal = 2,
-            客商 = 3, Director = 3,
+            系统管理用户 = 0,
+            操作员用户 = 1,
+            POS操作员 = 2,
+            客商 = 3,
             系统配置用户 = 4,
         }
         /// <summary>
         /// 0 为启用，1 为停用；作废的用户为 2，不再列出。
         /// </summary>
-        public enum EnumEnable { 启用 = 0, 是 = 0, Enable = 0, Init = 0, 否 = 1 }
+        public enum EnumEnable { 启用 = 0, 否 = 1 }
         /// <summary>
         /// 权限由低到高。
         /// </summary>
-        public enum EnumAuthority { None = 0, 没有任何权限 = 0, 禁止 = 0, 禁用 = 0, Detail = 1, ReadOnly = 1, Edit = 2, Review = 3, 删除 = 4 }
+        public enum EnumAuthority { None = 0, ReadOnly = 1, Edit = 2, Review = 3, 删除 = 4 }
         /// <summary>
         /// 单据的审核状态值。
         /// </summary>
@@ -101,7 +100,7 @@ namespace ELLADOR.Data.Table
         public EnumAuthority GetAuthority(Enum item) { return GetAuthority(item.ToString()); }
         public EnumAuthority GetAuthority(string name)
         {
-            if (flag == EnumFlag.RootUser) return EnumAuthority.删除;
+            if (flag == EnumFlag.系统管理用户) return EnumAuthority.删除;
             EnumAuthority a;
             return name != null && authority.TryGetValue(name, out a) ? a : EnumAuthority.None;
         }

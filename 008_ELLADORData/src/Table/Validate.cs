@@ -249,7 +249,7 @@ namespace ELLADOR.Data.Table
             if (order.GroupSId == -1 && order.Flag != UserS.EnumFlag.客商) return DataTableS.EnumDatabaseStatus.类别不能为空;
             switch (order.Flag)
             {
-                case UserS.EnumFlag.管理员:
+                case UserS.EnumFlag.操作员用户:
                 case UserS.EnumFlag.POS操作员:
                     {
                         if (string.IsNullOrEmpty(order.UserNO)) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
@@ -344,8 +344,8 @@ namespace ELLADOR.Data.Table
         internal static DataTableS.EnumDatabaseStatus VerificationRequiredFields(ProjectS order, long oldEnableId)
         {
             if (EnableIsChanged(order.TableName, order.Id, oldEnableId)) return DataTableS.EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
-            if (order.Enable == ProjectS.EnumEnable.入账) return DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
-            if (order.Enable == ProjectS.EnumEnable.作废) return DataTableS.EnumDatabaseStatus.停用或作废单据禁止修改;
+            if (order.Enable == ProjectS.EnumEnable.已结项) return DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
+            if (order.Enable == ProjectS.EnumEnable.已作废) return DataTableS.EnumDatabaseStatus.停用或作废单据禁止修改;
             if (order.CorSId == -1) return DataTableS.EnumDatabaseStatus.客商验证失败;
             if (string.IsNullOrEmpty(order.Name)) return DataTableS.EnumDatabaseStatus.名称不能为空;
             if (string.IsNullOrEmpty(order.OrderNO)) return DataTableS.EnumDatabaseStatus.编号已存在或为空;

@@ -15,12 +15,9 @@ namespace ELLADOR.Data.Table
         /// <summary>名称与物流菜单的 DataTableText 名称相同，由 WorkArea 以 Enum.Parse 取得。</summary>
         public enum _EnumFlag
         {
-            WuLiu_Purchase = 0,
-            WuLiu_Storage = 1,
-            WuLiu_Sales = 2,
-            采购物流跟踪 = WuLiu_Purchase,
-            仓库物流跟踪 = WuLiu_Storage,
-            批发物流跟踪 = WuLiu_Sales,
+            采购物流跟踪 = 0,
+            仓库物流跟踪 = 1,
+            批发物流跟踪 = 2,
         }
         /// <summary>只有已发货的记录可以修改；关联的出入库单审核后 CPU 写 1。</summary>
         public enum EnumEnable
@@ -102,7 +99,7 @@ namespace ELLADOR.Data.Table
         public string RelatedOrderNO { get { return relatedOrderNO; } set { relatedOrderNO = value; } }
         /// <summary>运费付款单的关联单号。</summary>
         public string _FullOrderNO { get { return "WL" + orderNO; } }
-        private _EnumFlag flag = _EnumFlag.WuLiu_Purchase;
+        private _EnumFlag flag = _EnumFlag.采购物流跟踪;
         public _EnumFlag Flag { get { return flag; } set { flag = value; } }
         private EnumEnable enable = EnumEnable.已发货;
         public EnumEnable Enable { get { return enable; } }

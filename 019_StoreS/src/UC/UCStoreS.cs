@@ -106,7 +106,7 @@ namespace StoreS.UC
                 case EnumType.仓库: bf = false; break;
                 case EnumType.连锁门店: bf = true; break;
             }
-            ItemsSource = ELLADOR.Data.Table.StoreS.GetList(bf, new ELLADOR.Data.Table.StoreS.EnumEnable[] { ELLADOR.Data.Table.StoreS.EnumEnable.Normal });
+            ItemsSource = ELLADOR.Data.Table.StoreS.GetList(bf, new ELLADOR.Data.Table.StoreS.EnumEnable[] { ELLADOR.Data.Table.StoreS.EnumEnable.未删除 });
         }
     }
 }

@@ -92,9 +92,9 @@ namespace POS.Templete.TouchTemplete
 
             // Hold, settings and return are disabled only when the user's authority is explicitly
             // "禁止".
-            buttonGuaDan.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.禁止);
-            buttonConfig.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.禁止);
-            buttonTuiHuo.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.禁止);
+            buttonGuaDan.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.None);
+            buttonConfig.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None);
+            buttonTuiHuo.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.None);
 
             InitData();
         }
@@ -229,7 +229,7 @@ namespace POS.Templete.TouchTemplete
         private void InitData()
         {
             //加载商品分类列表
-            uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.商品, GroupS.EnumEnable.启用),
+            uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.普通),
                 ELLADOR.Data.Table.ProductS.GetListForPos(App.Pos.StoreSId, string.Empty));//加载所有商品
 
             //创建首页

@@ -121,7 +121,7 @@ namespace POS.Templete.TouchTempleteS
         private void InitData()
         {
             //商品
-            this.uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.POS,GroupS.EnumEnable.启用), ELLADOR.Data.Table.ProductS.GetListForPos(App.Pos.StoreSId, String.Empty));
+            this.uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.商品分类,GroupS.EnumEnable.普通), ELLADOR.Data.Table.ProductS.GetListForPos(App.Pos.StoreSId, String.Empty));
 
             // Mode 0 shows the configured product ids on the home page; any other value shows the
             // first PosProductSCount products for the store.
@@ -332,7 +332,7 @@ namespace POS.Templete.TouchTempleteS
 
             // Settings stay available unless the login user has no authority for parameter
             // settings.
-            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.没有任何权限;
+            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None;
 
             // Product data is loaded last, after both controls have been initialised.
             InitData();

@@ -139,7 +139,7 @@ namespace POS.Templete.WuJinTemplete
 
         private void InitData()
         {
-            this.uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.NULL, GroupS.EnumEnable.运行),
+            this.uCPagePanel1.LoadData(GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.普通),
                 ProductS.GetListForPos(App.Pos.StoreSId, string.Empty));
 
             // Mode 0 shows the configured product list on the home page. Any other mode shows
@@ -374,9 +374,9 @@ namespace POS.Templete.WuJinTemplete
                 default: this.uCPagePanel1.Init(uip, PageListView.EnumModeTemplete.模式1); break;
             }
             // Each restricted button stays enabled for every authority level except 禁用.
-            this.buttonGuaDan.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.禁用;
-            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.禁用;
-            this.buttonTuiHuo.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.禁用;
+            this.buttonGuaDan.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.None;
+            this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None;
+            this.buttonTuiHuo.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.None;
             InitData();
         }
         public void InitOrder()
