@@ -43,7 +43,7 @@ namespace CorS
 			// A null isCustomerS is checked against the customer rights, the same default
 			// AddNewCorS uses.
 			var table = (isCustomerS ?? true) ? DrateNo.Utility.DataTableText.客户 : DrateNo.Utility.DataTableText.供应商;
-			// New is enabled only for rights above Detail.
+			// New is enabled only for rights above ReadOnly.
 			buttonNew.IsEnabled = (ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(table) > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly);
 		}
 
@@ -102,7 +102,7 @@ namespace CorS
 
 		private void InitGroup()
 		{
-			// By default only groups with the 正常 state are listed; a null state lists all of them.
+			// By default only groups with the 普通 state are listed; a null state lists all of them.
 			Group.EnumEnable? enable = Group.EnumEnable.普通;
 			if (checkBoxEnable.IsChecked.Value) enable = null;
 

@@ -590,6 +590,17 @@ namespace ELLADOR.Data
             else
                 return GetDataRows(tableName, SqlHeader, whereSql, 0, 0);
         }
+        /// <summary>
+        /// 同上，values 依次绑定到 whereSql 中的 @p0, @p1, ...
+        /// </summary>
+        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql, object[] values)
+        {
+            if (SysConfig.SysConfigParams.GroupDataCount != 0)
+                return GetDataRows(tableName, SqlHeader, whereSql,
+                   SysConfig.SysConfigParams._Temp_uint + 0, SysConfig.SysConfigParams.GroupDataCount, values);
+            else
+                return GetDataRows(tableName, SqlHeader, whereSql, 0, 0, values);
+        }
 
 
         /// <summary>
@@ -598,7 +609,7 @@ namespace ELLADOR.Data
         /// <param name="tableName"></param>
         /// <param name="whereSql">条件，含order by</param>
         /// <returns></returns>
-        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql,uint index,uint count)
+        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql,uint index,uint count, object[] values = null)
         {
             Debug.Assert(!string.IsNullOrEmpty(tableName));
             Debug.Assert(!string.IsNullOrEmpty(SqlHeader));
@@ -652,7 +663,7 @@ namespace ELLADOR.Data
                         break;
                 }
             }
-            return GetDataRows(sb.ToString());
+            return values == null ? GetDataRows(sb.ToString()) : GetDataRows(sb.ToString(), values);
         }
 
 

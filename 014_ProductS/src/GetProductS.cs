@@ -294,7 +294,7 @@ namespace ProductS
         private void InitGroup()
         {
             ObservableCollection<GroupSBinding> groupSBindings = new ObservableCollection<GroupSBinding>();
-            // Only enabled groups flagged 可销售商品 are loaded, whatever the picker type.
+            // Only groups flagged 商品分类 in the 普通 state are loaded, whatever the picker type.
             ObservableCollection<GroupS> groupS = new ObservableCollection<GroupS>(GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.普通));
             //顶级组
             //获取顶级组成员，获取此组的下级组再获取下级组的下级组

@@ -578,59 +578,59 @@ namespace SysConfig
 
                 System.Collections.Generic.List<DataTableText> listSystem = new System.Collections.Generic.List<DataTableText>();
                 System.Collections.Generic.List<DataTableText> listReport = new System.Collections.Generic.List<DataTableText>();
-                SearchAuthority(DataTableText.系统配置, DataTableText.房间类型, listSystem);//程序设置~数据备份
-                SearchAuthority(DataTableText.会员积分排行表, DataTableText.维修记录表, listReport);//提成参数~全部统计
+                SearchAuthority(DataTableText.系统配置, DataTableText.房间类型, listSystem);//系统配置~房间类型
+                SearchAuthority(DataTableText.会员积分排行表, DataTableText.维修记录表, listReport);//会员积分排行表~维修记录表
 
                 if (this.sysConfig.UsePurchaseOrderS)
                 {
-                    SearchAuthority(DataTableText.可采购商品, DataTableText.自动补货, listSystem);//采购单~采购打印
-                    SearchAuthority(DataTableText.采购统计表, DataTableText.采购价格变动情况表, listReport);//~真实毛利
+                    SearchAuthority(DataTableText.可采购商品, DataTableText.自动补货, listSystem);//可采购商品~自动补货
+                    SearchAuthority(DataTableText.采购统计表, DataTableText.采购价格变动情况表, listReport);//采购统计表~采购价格变动情况表
                 }
 
                 if (this.sysConfig.UseStoreS)
                 {
-                    SearchAuthority(DataTableText.仓库商品, DataTableText.盘点单, listSystem);//门店~出入库打印
+                    SearchAuthority(DataTableText.仓库商品, DataTableText.盘点单, listSystem);//仓库商品~盘点单
                 }
 
                 if (this.sysConfig.UseSalesOrderS)
                 {
-                    SearchAuthority(DataTableText.可销售商品, DataTableText.赠品出库单, listSystem);//销售单~销售退货打印
-                    SearchAuthority(DataTableText.销售统计表, DataTableText.销售价格变动情况表, listReport);//销售毛利
+                    SearchAuthority(DataTableText.可销售商品, DataTableText.赠品出库单, listSystem);//可销售商品~赠品出库单
+                    SearchAuthority(DataTableText.销售统计表, DataTableText.销售价格变动情况表, listReport);//销售统计表~销售价格变动情况表
                 }
 
                 if (this.sysConfig.UsePos)
                 {
-                    SearchAuthority(DataTableText.POS机器号, DataTableText.连锁门店, listSystem);//POS销售~POS退货
-                    SearchAuthority(DataTableText.交班明细表, DataTableText.零售明细表, listReport);//销售~报表
+                    SearchAuthority(DataTableText.POS机器号, DataTableText.连锁门店, listSystem);//POS机器号~连锁门店
+                    SearchAuthority(DataTableText.交班明细表, DataTableText.零售明细表, listReport);//交班明细表~零售明细表
                     this.uCauthorityPos.Init(row, true, System.Enum.GetNames(typeof(ELLADOR.Data.Table.PosS.EnumAuthority)));
                 }
 
                 if (this.sysConfig.UseAfterSaleServiceS)
                 {
-                    SearchAuthority(DataTableText.客户报修, DataTableText.服务评价, listSystem);//接修~已修客户反馈情况
-                    SearchAuthority(DataTableText.售后统计表, DataTableText.故障库, listReport);//保修~财务毛利
+                    SearchAuthority(DataTableText.客户报修, DataTableText.服务评价, listSystem);//客户报修~服务评价
+                    SearchAuthority(DataTableText.售后统计表, DataTableText.故障库, listReport);//售后统计表~故障库
                 }
 
                 if (this.sysConfig.UsePayS)
                 {
-                    SearchAuthority(DataTableText.支付方式, DataTableText.可收支单据, listSystem);//付账~收账
-                    SearchAuthority(DataTableText.账户余额表, DataTableText.发票明细表, listReport);//收付账~财务毛利
+                    SearchAuthority(DataTableText.支付方式, DataTableText.可收支单据, listSystem);//支付方式~可收支单据
+                    SearchAuthority(DataTableText.账户余额表, DataTableText.发票明细表, listReport);//账户余额表~发票明细表
                 }
 
                 if (this.sysConfig.UseItDbS)
-                    SearchAuthority(DataTableText.浏览数据, DataTableText.标记, listSystem);//帐套~问题
+                    SearchAuthority(DataTableText.浏览数据, DataTableText.标记, listSystem);//浏览数据~标记
 
                 if (this.sysConfig.UseProjectS)
-                    SearchAuthority(DataTableText.项目列表, DataTableText.任务类型, listSystem);//项目~项目统计
+                    SearchAuthority(DataTableText.项目列表, DataTableText.任务类型, listSystem);//项目列表~任务类型
 
                 if (this.sysConfig.UseCarS)
                 {
-                    SearchAuthority(DataTableText.车辆档案, DataTableText.投保记录, listSystem);//商业车~系统警告
-                    SearchAuthority(DataTableText.车辆成本, DataTableText.车辆成本, listReport);//商业车运营
+                    SearchAuthority(DataTableText.车辆档案, DataTableText.投保记录, listSystem);//车辆档案~投保记录
+                    SearchAuthority(DataTableText.车辆成本, DataTableText.车辆成本, listReport);//车辆成本
                 }
 
                 if (this.sysConfig.UseWuLiuS)
-                    SearchAuthority(DataTableText.物流公司, DataTableText.批发物流跟踪, listSystem);//物流~快递完成
+                    SearchAuthority(DataTableText.物流公司, DataTableText.批发物流跟踪, listSystem);//物流公司~批发物流跟踪
 
                 this.uCauthoritySystem.Init(row, false, listSystem.ToArray());//系统
                 this.uCauthorityReport.Init(row, true, listReport.ToArray());//报表

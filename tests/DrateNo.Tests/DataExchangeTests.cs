@@ -46,7 +46,7 @@ namespace DrateNo.Tests
 
             Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
             Assert.Equal(cash + 10, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
-            Assert.NotNull(SQLdata.ExecuteScalar("select Id from PosOrderS where  cast(GuidString as varchar(50)) in ('" + guid + "')"));
+            Assert.NotNull(SQLdata.ExecuteScalar("select Id from PosOrderS where GuidString=@p0", new object[] { guid }));
         }
 
         [Fact]

@@ -49,7 +49,6 @@ namespace DrateNo.Tests
             TestDb.Open();
             // MainWindow lists the operator groups; WindowUser picks one of them (UCGroupS, Operator groups)
             var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First();
-            Assert.Equal(group.Id, GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id);
 
             // WindowUser.Save
             var user = new UserS();

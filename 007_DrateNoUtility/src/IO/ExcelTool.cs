@@ -54,7 +54,7 @@ namespace DrateNo.Utility.IO
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                ELLADOR.Data.ErrorS.WriteLogFile("ImportFileToDataTable\r\n" + ex.Message);
                 return null;
             }
         }

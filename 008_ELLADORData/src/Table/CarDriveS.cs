@@ -76,14 +76,15 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<CarDriveS> GetList(DateTime? from, DateTime? to, params EnumEnable[] enables)
         {
             var where = new List<string>();
-            if (from.HasValue) where.Add("CarDriveS.DateStart>='" + from.Value.ToString(dateFormat) + "'");
-            if (to.HasValue) where.Add("CarDriveS.DateStart<='" + to.Value.ToString(dateFormat) + "'");
+            var values = new List<object>();
+            if (from.HasValue) { where.Add("CarDriveS.DateStart>=@p" + values.Count); values.Add(from.Value.ToString(dateFormat)); }
+            if (to.HasValue) { where.Add("CarDriveS.DateStart<=@p" + values.Count); values.Add(to.Value.ToString(dateFormat)); }
             string enableWhere = FormatArrayToIntIncludeOr(tableName, "Enable", enables);
             if (enableWhere.Length > 0) where.Add(enableWhere);
             var coll = new ObservableCollection<CarDriveS>();
             foreach (DataRow row in SQLdata.GetDataRows(tableName,
                 "CarDriveS.*,CarS.Name as CarName,UserS.Name as OperatorerSName,CorS.Name as CorSName from CarDriveS left join CarS on CarS.Id=CarDriveS.CarSId left join UserS on UserS.Id=CarDriveS.OperatorerSId left join CorS on CorS.Id=CarDriveS.CorSId",
-                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarDriveS.Id desc"))
+                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarDriveS.Id desc", values.ToArray()))
             {
                 string end = row["DateEnd"] as string;
                 coll.Add(new CarDriveS()

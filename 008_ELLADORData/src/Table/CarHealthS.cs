@@ -42,14 +42,15 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<CarHealthS> GetList(DateTime? from, DateTime? to, long? carSId, params EnumFlag[] flags)
         {
             var where = new List<string>();
-            if (from.HasValue) where.Add("CarHealthS.DateEnd>='" + from.Value.ToString(dateFormat) + "'");
-            if (to.HasValue) where.Add("CarHealthS.DateEnd<='" + to.Value.ToString(dateFormat) + "'");
-            if (carSId.HasValue) where.Add("CarHealthS.CarSId=" + carSId.Value);
+            var values = new List<object>();
+            if (from.HasValue) { where.Add("CarHealthS.DateEnd>=@p" + values.Count); values.Add(from.Value.ToString(dateFormat)); }
+            if (to.HasValue) { where.Add("CarHealthS.DateEnd<=@p" + values.Count); values.Add(to.Value.ToString(dateFormat)); }
+            if (carSId.HasValue) { where.Add("CarHealthS.CarSId=@p" + values.Count); values.Add(carSId.Value); }
             string flagWhere = FormatArrayToIntIncludeOr(tableName, "Flag", flags);
             if (flagWhere.Length > 0) where.Add(flagWhere);
             var coll = new ObservableCollection<CarHealthS>();
             foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from CarHealthS",
-                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarHealthS.Id desc"))
+                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarHealthS.Id desc", values.ToArray()))
             {
                 string end = row["DateEnd"] as string;
                 coll.Add(new CarHealthS()

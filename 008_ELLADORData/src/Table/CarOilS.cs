@@ -36,11 +36,12 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<CarOilS> GetList(DateTime? from, DateTime? to)
         {
             var where = new List<string>();
-            if (from.HasValue) where.Add("CarOilS.OrderDateTime>='" + from.Value.ToString(dateFormat) + "'");
-            if (to.HasValue) where.Add("CarOilS.OrderDateTime<='" + to.Value.ToString(dateFormat) + "'");
+            var values = new List<object>();
+            if (from.HasValue) { where.Add("CarOilS.OrderDateTime>=@p" + values.Count); values.Add(from.Value.ToString(dateFormat)); }
+            if (to.HasValue) { where.Add("CarOilS.OrderDateTime<=@p" + values.Count); values.Add(to.Value.ToString(dateFormat)); }
             var coll = new ObservableCollection<CarOilS>();
             foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from CarOilS",
-                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarOilS.Id desc"))
+                (where.Count == 0 ? "" : " where " + string.Join(" and ", where)) + " order by CarOilS.Id desc", values.ToArray()))
                 coll.Add(new CarOilS()
                 {
                     Id = (long)row["Id"],

@@ -57,11 +57,11 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static ObservableCollection<ItDbS> GetList(EnumFlag flag, params EnumEnable[] enables)
         {
-            string where = " where ItDbS.Flag=" + (long)flag;
+            string where = " where ItDbS.Flag=@p0";
             string enableWhere = FormatArrayToIntIncludeOr(tableName, "Enable", enables);
             if (enableWhere.Length > 0) where += " and " + enableWhere;
             var coll = new ObservableCollection<ItDbS>();
-            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from ItDbS", where + " order by ItDbS.Code"))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from ItDbS", where + " order by ItDbS.Code", new object[] { (long)flag }))
             {
                 string date = row["PurchaseDate"] as string;
                 var item = new ItDbS()

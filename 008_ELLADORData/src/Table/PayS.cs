@@ -269,6 +269,15 @@ namespace ELLADOR.Data.Table
             values.Add(value);
             return this;
         }
+        /// <summary>列 like 任一非空文本；都为空时忽略。</summary>
+        internal SqlWhere AnyLike(string column, IEnumerable<string> items)
+        {
+            var ors = new List<string>();
+            if (items != null)
+                foreach (var v in items)
+                    if (!string.IsNullOrEmpty(v)) { ors.Add(column + " like @p" + values.Count); values.Add(v); }
+            return Add(ors.Count == 0 ? null : "(" + string.Join(" or ", ors) + ")");
+        }
         internal SqlWhere Dates(string column, DateTime? start, DateTime? end)
         {
             if (start.HasValue) Add(column + ">={0}", SqlParts.Date(start));

@@ -70,7 +70,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<PosOrderS> GetList(DateTime start, DateTime end, long[] storeSIds, string[] posNOs, long[] userSIds, EnumFlag[] flags)
         {
             return GetList(new SqlWhere().Dates("PosOrderS.OrderDateTime", start, end).Add(FormatArrayToIntIncludeOr(tableName, "StoreSId", storeSIds))
-                .Add(FormatArrayToStringIncludeOr(tableName, "PosNO", posNOs)).Add(FormatArrayToIntIncludeOr(tableName, "UserSId", userSIds))
+                .AnyLike("PosOrderS.PosNO", posNOs).Add(FormatArrayToIntIncludeOr(tableName, "UserSId", userSIds))
                 .Add(FormatArrayToIntIncludeOr(tableName, "Flag", flags)));
         }
         /// <summary>

@@ -120,10 +120,10 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static ObservableCollection<ProductS> GetList(string search, int[] flags, long? groupSId, bool isWuLiao)
         {
-            var where = "ProductS.Enable=0 and ProductS.IsWuLiao=" + (isWuLiao ? 1 : 0);
+            var where = "ProductS.Enable=0 and " + (isWuLiao ? "ProductS.IsWuLiao=1" : "ProductS.IsWuLiao=0");
             var f = FormatArrayToIntIncludeOr(tableName, "Flag", flags);
             if (f.Length > 0) where += " and " + f;
-            if (groupSId != null) where += " and ProductS.GroupSId=" + groupSId.Value;
+            if (groupSId != null) where += " and " + FormatArrayToIntIncludeOr(tableName, "GroupSId", new long[] { groupSId.Value });
             return Query(where, search);
         }
         /// <summary>

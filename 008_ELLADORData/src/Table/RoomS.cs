@@ -44,12 +44,12 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static ObservableCollection<RoomS> GetList(long houseSId, long? floor, params EnumEnable[] enables)
         {
-            string where = " where RoomS.HouseSId=" + houseSId;
-            if (floor.HasValue && floor.Value > 0) where += " and RoomS.FloorId=" + floor.Value;
+            string where = " where RoomS.HouseSId=@p0";
+            if (floor.HasValue && floor.Value > 0) where += " and RoomS.FloorId=@p1";
             string enableWhere = FormatArrayToIntIncludeOr(tableName, "Enable", enables);
             if (enableWhere.Length > 0) where += " and " + enableWhere;
             var coll = new ObservableCollection<RoomS>();
-            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from RoomS", where + " order by RoomS.FloorId,RoomS.Name"))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from RoomS", where + " order by RoomS.FloorId,RoomS.Name", floor.HasValue && floor.Value > 0 ? new object[] { houseSId, floor.Value } : new object[] { houseSId }))
                 coll.Add(new RoomS()
                 {
                     Id = (long)row["Id"],

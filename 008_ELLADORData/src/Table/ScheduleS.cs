@@ -33,7 +33,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<ScheduleS> GetList(long userSId)
         {
             var coll = new ObservableCollection<ScheduleS>();
-            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from ScheduleS", " where ScheduleS.UserSId=" + userSId + " order by ScheduleS.Id desc"))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from ScheduleS", " where ScheduleS.UserSId=@p0 order by ScheduleS.Id desc", new object[] { userSId }))
                 coll.Add(new ScheduleS()
                 {
                     Id = (long)row["Id"],

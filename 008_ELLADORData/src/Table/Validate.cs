@@ -44,7 +44,7 @@ namespace ELLADOR.Data.Table
 
         private static bool ShopFlagIsExist(StoreS order)
         {
-            return SQLdata.ExecuteScalar("select Id from StoreS where Flag=1 and ShopFlag like '" + EscapeSql(order.ShopFlag) + "' and Id<>" + order.Id) != null;
+            return SQLdata.ExecuteScalar("select Id from StoreS where Flag=1 and ShopFlag like '" + EscapeSql(order.ShopFlag) + "' and Id<>@p0", new object[] { order.Id }) != null;
         }
 
         internal static DataTableS.EnumDatabaseStatus VerificationRequiredFields(ItDbS order, long oldEnableId)

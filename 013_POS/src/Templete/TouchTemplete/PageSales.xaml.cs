@@ -91,7 +91,7 @@ namespace POS.Templete.TouchTemplete
             }
 
             // Hold, settings and return are disabled only when the user's authority is explicitly
-            // "禁止".
+            // None.
             buttonGuaDan.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.None);
             buttonConfig.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None);
             buttonTuiHuo.IsEnabled = (UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.None);

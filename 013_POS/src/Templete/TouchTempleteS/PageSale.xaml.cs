@@ -330,7 +330,7 @@ namespace POS.Templete.TouchTempleteS
                     break;
             }
 
-            // Settings stay available unless the login user has no authority for parameter
+            // Settings stay available unless the login user has no authority for system
             // settings.
             this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None;
 

@@ -373,7 +373,7 @@ namespace POS.Templete.WuJinTemplete
                 case 2: this.uCPagePanel1.Init(uip, PageListView.EnumModeTemplete.模式2); break;
                 default: this.uCPagePanel1.Init(uip, PageListView.EnumModeTemplete.模式1); break;
             }
-            // Each restricted button stays enabled for every authority level except 禁用.
+            // Each restricted button stays enabled for every authority level except None.
             this.buttonGuaDan.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.挂单) != UserS.EnumAuthority.None;
             this.buttonConfig.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.系统设置) != UserS.EnumAuthority.None;
             this.buttonTuiHuo.IsEnabled = UserS.LoginUser.GetAuthority(PosS.EnumAuthority.退货) != UserS.EnumAuthority.None;
