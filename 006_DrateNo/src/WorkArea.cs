@@ -1049,7 +1049,7 @@ namespace DrateNo
             if (selectedMenu == null)
                 return;
             var ws = new WindowSearch();
-            ws.Init(selectedMenu, uCPagePanel1.Items.GetType().GetGenericTypeDefinition());
+            ws.Init(selectedMenu, uCPagePanel1.Items?.GetType());
             ws.ShowDialog();
             if (ws.Items != null)
                 uCPagePanel1.LoadData(null, ws.Items);

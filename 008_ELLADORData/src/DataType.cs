@@ -1,8 +1,7 @@
 namespace ELLADOR.Data
 {
     /// <summary>
-    /// 数据库类型。配置以名称保存并用 Enum.Parse 读回；同一种库的各个名称取同一个值：
-    /// 本地文件库都是 SQLITE，SQL Server 都是 MSSQL。
+    /// 数据库类型。配置以名称保存并用 Enum.Parse 读回：本地文件库为 SQLITE，SQL Server 为 MSSQL。
     /// </summary>
     public enum DataType
     {
@@ -10,13 +9,6 @@ namespace ELLADOR.Data
         MSSQL = 1,
         MySql = 2,
         Shop = 3,
-        SQLite = SQLITE,
-        SQLit = SQLITE,
-        Access = SQLITE,
-        AccessOleDb = SQLITE,
-        mssql = MSSQL,
-        Sqlserver = MSSQL,
-        mysql = MySql,
     }
     /// <summary>
     /// 授权版本

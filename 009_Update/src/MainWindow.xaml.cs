@@ -50,7 +50,7 @@ namespace Update
                         sqlString.Add("ALTER TABLE ProductS ADD GrossWeight float");
                         sqlString.Add("ALTER TABLE ProductS ADD NetWeight float");
                         break;
-                    case DataType.SQLit:
+                    case DataType.SQLITE:
                         sqlString.Add("ALTER TABLE ProductS ADD RackId INTEGER");
                         sqlString.Add("ALTER TABLE ProductS ADD RowId INTEGER");
                         sqlString.Add("ALTER TABLE ProductS ADD Volume REAL");
@@ -122,8 +122,8 @@ namespace Update
             {
                 DrateNoConfig.AppConfig.DataConfigItems.Add(new DataConfig
                 {
-                    DataType = DataType.SQLit.ToString(),
-                    Flag = DataType.SQLit.ToString(),
+                    DataType = DataType.SQLITE.ToString(),
+                    Flag = DataType.SQLITE.ToString(),
                     DataAddress = DbDefine.dbFile
                 });
             }
@@ -151,7 +151,7 @@ namespace Update
         {
             // Local upgrade always targets the SQLit file DbDefine.dbFile, whatever the
             // configuration holds.
-            SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLit, string.Empty, DbDefine.dbFile, 0, null, null, 0, 80);
+            SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, string.Empty, DbDefine.dbFile, 0, null, null, 0, 80);
             UpdateNow();
         }
        

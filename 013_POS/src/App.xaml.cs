@@ -321,7 +321,7 @@ namespace POS {
 					goto case 2;
 				break;
 			case 2:
-				SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLite, string.Empty, DbDefine.dbFile, 0, null, null, 0,80);
+				SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, string.Empty, DbDefine.dbFile, 0, null, null, 0,80);
 				// Every other path leaves OffLine false.
 				offLine = true;
 				break;

@@ -36,7 +36,7 @@ namespace DrateNo.Utility.Configuration
 		}
 
 		//数据库类型
-		private string st = ELLADOR.Data.DataType.Access.ToString();
+		private string st = ELLADOR.Data.DataType.SQLITE.ToString();
 		public string DataType
 		{
 			get { return st; }

@@ -68,8 +68,8 @@ namespace DrateNo.Utility.Login
                 DrateNoConfig.AppConfig.DataConfigItems.Add(
                     new DataConfig
                     {
-                        DataType = DataType.AccessOleDb.ToString(),
-                        Flag = DataType.AccessOleDb.ToString(),
+                        DataType = DataType.SQLITE.ToString(),
+                        Flag = DataType.SQLITE.ToString(),
                         DataAddress = DbDefine.dbFile
                     });
             }

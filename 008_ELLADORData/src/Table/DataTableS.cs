@@ -109,7 +109,7 @@ namespace ELLADOR.Data.Table
         {
             System.Diagnostics.Debug.Assert(!string.IsNullOrEmpty(tableName));
             if (!string.IsNullOrEmpty(uploadFileName))
-                return DbDefine.MediaFileDirForClient + tableName + ((SQLdata.SqlConfig.DataType == DataType.Access) ? "\\" : "/") + uploadFileName;
+                return DbDefine.MediaFileDirForClient + tableName + ((SQLdata.SqlConfig.DataType == DataType.SQLITE) ? "\\" : "/") + uploadFileName;
             else
                 return string.Empty;
         }
