@@ -16,7 +16,7 @@ namespace ELLADOR.Data.Table
 
         /// <summary>
         /// 资料种类，名称与菜单的 DataTableText 名称相同（WorkArea 以 Enum.Parse 取得）；
-        /// 菜单 CaiWuS 与会计科目取同一个值。5 为支付方式（现金行即其中之一），16 为会员类型；
+        /// 5 为支付方式（现金行即其中之一），16 为会员类型；
         /// 数据交换把 0、5、11、12、16、17 带到 POS。
         /// </summary>
         public enum EnumFlag
@@ -25,7 +25,7 @@ namespace ELLADOR.Data.Table
             区域 = 1,
             客户性质 = 2,
             发票定义 = 3,
-            会计科目 = 4, CaiWuS = 4,
+            会计科目 = 4,
             支付方式 = 5,
             维修对象 = 6,
             维修类型 = 7,
@@ -45,7 +45,7 @@ namespace ELLADOR.Data.Table
             任务类型 = 21,
             任务阶段名称 = 22,
             LinkManS = 23, ProductTypeS = 24, 商品校验 = 25, CheckResultS = 26, MeiYeMoney = 27, DiaoDianMoney = 28,
-            PCMoney = 29, LowServiceS = 30, MiddleServiceS = 31, HightServiceS = 32, PayItemS = 33,
+            PCMoney = 29, CaiWuS = 30, PayItemS = 33,
         }
         /// <summary>
         /// 0 为普通；作废后为 1。
