@@ -50,7 +50,7 @@ namespace AfterSaleServiceS
             // 150.
             this.doubleUpDownShiShouJinE.Value = this.order.JiaoTongFei + this.order.FuWuFei;
 
-            this.comboBoxKeHuPingJiaHeShi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.回访反馈, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
+            this.comboBoxKeHuPingJiaHeShi.ItemsSource = ELLADOR.Data.Table.UniqueS.GetList(ELLADOR.Data.Table.UniqueS.EnumFlag.服务评价, ELLADOR.Data.Table.UniqueS.EnumEnable.普通);
             this.comboBoxKeHuPingJiaHeShi.DisplayMemberPath = "Name";
             this.comboBoxKeHuPingJiaHeShi.SelectedValuePath = "Id";
             // Preselects the rating by display text, so it matches only when the stored name

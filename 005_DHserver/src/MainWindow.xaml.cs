@@ -158,7 +158,8 @@ namespace DHserver
         private void ComboBoxIpSelectionChanged()
         {
             StopNet();
-            DrateNoConfig.AppConfig.ServerIP = comboBoxIp.SelectedItem.ToString();
+            allStation.Clear();
+            DrateNoConfig.AppConfig.ServerIP = Convert.ToString(comboBoxIp.SelectedItem);
             StartNet();
         }
 
@@ -204,7 +205,7 @@ namespace DHserver
 
         private void JieZhuan()
         {
-            if (dataGridExtStation.Items.Count > 1)
+            if (dataGridExtStation.Items.Count > 0)
             {
                 MessageWindow.Show("请上传POS端离线数据和关闭所有客户端连接再执行本操作.");
                 return;
@@ -289,6 +290,7 @@ namespace DHserver
         {
             listBoxLog.Items.Insert(0, $"开始清理 Data\\{dirName} 目录");
             List<string> list = new List<string>();
+            Directory.CreateDirectory(DbDefine.MediaFileDirForClient + dirName);
             foreach (DataRow dr in SQLdata.GetDataRows($"select UploadFile from {dirName} where UploadFile not like ''")
                 )
                 list.Add(dr[0] as string);

@@ -840,6 +840,7 @@ namespace DrateNo
             AddMenuItem(item, "UniqueS.dll", DataTableText.维修对象, true);
             AddMenuItem(item, "UniqueS.dll", DataTableText.维修类型, true);
             AddMenuItem(item, "UniqueS.dll", DataTableText.客户提供资料, true);
+            AddMenuItem(item, "UniqueS.dll", DataTableText.服务评价, true);
             return item;
         }
         private MenuItemBinding AddMoney3()
@@ -1209,7 +1210,7 @@ namespace DrateNo
                 return;
             }
             ShowMessageForm();
-            InitNet();       // 启动IPMessage通道
+            NetUtility.StartNet();       // 启动IPMessage通道
             LoadMessage();
             this.Show();
         }
@@ -1563,6 +1564,7 @@ namespace DrateNo
                 case DataTableText.维修对象:
                 case DataTableText.维修类型:
                 case DataTableText.客户提供资料:
+                case DataTableText.服务评价:
                 case DataTableText.支付方式:
                 case DataTableText.PayItemS:
                 case DataTableText.会计科目:

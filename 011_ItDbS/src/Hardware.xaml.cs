@@ -39,7 +39,7 @@ namespace ItDbS
 		private void InitVar()
 		{
 			this.uCGroupS1.Init(GroupS.EnumFlag.设备分类);
-			this.uCUniqueS1.Init(UniqueS.EnumFlag.任务类型);
+			this.uCUniqueS1.Init(UniqueS.EnumFlag.品牌);
 			this.checkComboBoxSoftware.ItemsSource = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用);
 			this.checkComboBoxSoftware.DisplayMemberPath = "Name";
 			this.checkComboBoxSoftware.SelectedMemberPath = "Id";

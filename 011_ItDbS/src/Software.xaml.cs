@@ -43,7 +43,7 @@ namespace ItDbS
 		private void InitVar()
 		{
 			this.uCGroupS1.Init(GroupS.EnumFlag.设备分类);
-			this.uCUniqueS1.Init(UniqueS.EnumFlag.任务类型);
+			this.uCUniqueS1.Init(UniqueS.EnumFlag.品牌);
 			// Unlike the hardware window, this list holds enabled physical devices shown by
 			// NameCode2, so this field links a software record to devices.
 			this.checkComboBoxSoftware.ItemsSource = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用);

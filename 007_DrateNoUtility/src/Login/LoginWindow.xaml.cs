@@ -146,10 +146,7 @@ namespace DrateNo.Utility.Login
             DrateNoConfig.AppConfig.DataFlag = ((DataConfig)comboBoxData.SelectedItem).Flag;
             ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, DbDefine.appConfigFile, true);
 
-            if (File.Exists("DrateNo.exe"))
-                Process.Start("DrateNo.exe");
-            else if (File.Exists("DHserver.exe"))
-                Process.Start("DHserver.exe");
+            Process.Start(Process.GetCurrentProcess().MainModule.FileName);
 
             Environment.Exit(0);
         }

@@ -452,11 +452,12 @@ namespace DrateNo.Utility.UC
             // Without a user config nothing is saved, and the list keeps its earlier widths and
             // indices.
             if (columns == null || DrateNoConfig.UserConfig == null) return;
-            // Pairs list entries with grid columns by position, so the i-th grid column's width
-            // and display index go to the i-th list entry.
+            // Each grid column's width and display index go to the list entry with its header;
+            // hidden entries have no grid column, and auto-generated columns no entry.
             for (int i = 0; i < Columns.Count; i++) {
-                DataGridColumnHeaderBinding col = columns[i];
                 DataGridColumn dcol = Columns[i];
+                DataGridColumnHeaderBinding col = columns.Find(f => Equals(f.Header, dcol.Header));
+                if (col == null) continue;
                 // ActualWidth is saved, so a column that was sized automatically comes back at a
                 // fixed width, for example 120.
                 col.Width = dcol.ActualWidth;

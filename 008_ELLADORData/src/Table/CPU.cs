@@ -691,7 +691,7 @@ namespace ELLADOR.Data.Table
         {
             InsertProductSInOrderS(order.ProductSList, ProductSInOrderS.EnumFlag.批发单, order.OrderNO);
             if (SysConfig.SysConfigParams.AutoAuditor)
-                Debug.Assert(order.UpdateTo(SalesOrderS.EnumEnable.审核) == DataTableS.EnumDatabaseStatus.操作成功); 
+                Checked(order.UpdateTo(SalesOrderS.EnumEnable.审核) == DataTableS.EnumDatabaseStatus.操作成功);
             if (InsertTableObject != null)
                 InsertTableObject(order);
         }
@@ -1332,10 +1332,10 @@ namespace ELLADOR.Data.Table
         {
             if (string.IsNullOrEmpty(order.RelatedOrderNO) || !order.RelatedOrderNO.StartsWith("PF"))
                 return;
-            // Pending points are confirmed only if a VipIO row exists for the order. Its
-            // VipIntegral is then added to the customer's stored total.
+            // Pending points are confirmed once, by the first approved payment of the order while
+            // its VipIO row is still pending. Its VipIntegral is then added to the customer's total.
             var dataRow = SQLdata.GetDataRow("select * from VipIO where OrderNO like '" + EscapeSql(order.RelatedOrderNO) + "'");
-            if (dataRow == null)
+            if (dataRow == null || (long)dataRow["Enable"] != (long)VipIO.EnumEnable.评估)
                 return;
             SQLdata.ExecuteNonQuery("update VipIO set Enable=1 where OrderNO like '" + EscapeSql(order.RelatedOrderNO) + "'");
             SQLdata.ExecuteNonQuery("update CorS set VipRemainIntegral=((select VipRemainIntegral from CorS where Id="

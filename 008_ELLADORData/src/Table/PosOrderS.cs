@@ -49,6 +49,7 @@ namespace ELLADOR.Data.Table
         {
             SQLdata.ExecuteNonQuery(SqlParts.Insert(tableName, columns), Values());
             this.Id = SQLdata.GetLastInsertId(tableName);
+            foreach (var p in ProductSIO.GetProductS(orderNO)) productSList.Add(p);
             CPU.InsertOffline(this);
             return EnumDatabaseStatus.操作成功;
         }
