@@ -44,7 +44,7 @@ namespace AfterSaleServiceS
             this.labelJiaoTongFei.Content = this.order.JiaoTongFei;
             this.labelKeHuPingJia.Content = this.order._FuWuPingJiaName;
 
-            this.uCuserSelect1.Init(ELLADOR.Data.Table.UserS.EnumFlag.操作员用户);
+            this.uCuserSelect1.Init(ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户);
             this.uCuserSelect1.Text = ELLADOR.Data.Table.UserS.LoginUser.Name;
             // Amount collected defaults to travel fee plus service fee, for example 30 + 120 =
             // 150.

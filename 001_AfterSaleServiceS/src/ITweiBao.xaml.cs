@@ -26,7 +26,7 @@ namespace AfterSaleServiceS
             this.corSinfo1.ShowWeiBao = true;
             this.corSinfo1.Init(true);
             this.uCUniqueSLevel.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.服务级别定义);
-            this.uCuserSelect1.Init(UserS.EnumFlag.操作员用户);
+            this.uCuserSelect1.Init(UserS.EnumFlag.系统管理用户);
 
             this.corSinfo1.SelectedObjectId = order.CorSId;
             this.textBoxOrderNO.Text = order.OrderNO;

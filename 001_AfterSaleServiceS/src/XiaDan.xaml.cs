@@ -18,7 +18,7 @@ namespace AfterSaleServiceS
             this.order = order;
             this.labelCorS.Content = order._CorSName;
             this.textBlockGuZhangMiaoShu.Text = order.GuZhangMiaoShu;
-            this.uCuserSelect1.Init(UserS.EnumFlag.操作员用户);
+            this.uCuserSelect1.Init(UserS.EnumFlag.系统管理用户);
             this.uCuserSelect1.SelectedObjectId = order.XiaDanUserSId;
             this.dateTimePickerArrivalDateTime.Value = order.ArrivalDateTime;
             this.buttonOK.Click += (ss, ee) => { if (Save()) Close(); };

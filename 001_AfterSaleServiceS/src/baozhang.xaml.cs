@@ -55,7 +55,7 @@ namespace AfterSaleServiceS
             this.uCUniqueSWeiXiuLeiXing.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.维修类型);
             this.uCUniqueSKeHuTiGongZiLiao.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.客户提供资料);
 
-            this.uCuserSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.操作员用户 });
+            this.uCuserSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.系统管理用户 });
 
             this.textBoxGuZhangMiaoShu.Init("AfterSaleServiceS",
                 new string[] { "GuZhangMiaoShu" },

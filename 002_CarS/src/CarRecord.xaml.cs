@@ -6,7 +6,7 @@ namespace CarS
 {
     /// <summary>
     /// 油票记录（CarOilS）与车辆记录（CarHealthS：违章、事故、维修、投保、年审）的登记；
-    /// 两者只有新增，已存的记录只读显示。
+    /// 两者只有新增，已存的记录只读显示；未审核的可审核（生成付款单）。
     /// </summary>
     public partial class CarRecord : Window
     {
@@ -21,12 +21,13 @@ namespace CarS
             comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList();
             corSelect1.Init(false);
             buttonOK.Click += (ss, ee) => Save();
+            buttonShenHe.Click += (ss, ee) => Done(oil != null ? oil.ShenHe() : health.ShenHe());
         }
 
         public void Init(CarOilS oil)
         {
             this.oil = oil;
-            Fill(oil.Id, oil.CarSId, oil.CorSId, oil.Money, oil.OrderNO, oil.OrderDateTime, oil.Note);
+            Fill(oil.Id, oil.CarSId, oil.CorSId, oil.Money, oil.OrderNO, oil.OrderDateTime, oil.Note, oil.Enable == 1);
         }
 
         public void Init(CarHealthS health, string kind)
@@ -34,10 +35,10 @@ namespace CarS
             this.health = health;
             Title = kind;
             labelDate.Content = "到  期  日:";
-            Fill(health.Id, health.CarSId, health.CorSId, health.Money, health.OrderNO, health.DateEnd, health.Note);
+            Fill(health.Id, health.CarSId, health.CorSId, health.Money, health.OrderNO, health.DateEnd, health.Note, health.Enable == CarHealthS.EnumEnable.审核);
         }
 
-        private void Fill(long id, long carSId, long corSId, double money, string orderNO, DateTime? date, string note)
+        private void Fill(long id, long carSId, long corSId, double money, string orderNO, DateTime? date, string note, bool audited)
         {
             comboBoxCar.SelectedValue = carSId;
             corSelect1.SelectedObjectId = corSId;
@@ -46,6 +47,7 @@ namespace CarS
             datePicker1.SelectedDate = date;
             textBoxNote.Text = note;
             buttonOK.IsEnabled = id == -1;
+            buttonShenHe.IsEnabled = id != -1 && !audited;
         }
 
         private void Save()
@@ -72,6 +74,11 @@ namespace CarS
                 health.Note = textBoxNote.Text;
                 r = health.Insert();
             }
+            Done(r);
+        }
+
+        private void Done(DataTableS.EnumDatabaseStatus r)
+        {
             if (r == DataTableS.EnumDatabaseStatus.操作成功) Close();
             else DrateNo.Utility.MessageWindow.Show(r.ToString());
         }

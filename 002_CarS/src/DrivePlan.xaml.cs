@@ -38,7 +38,7 @@ namespace CarS
                     comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList(ELLADOR.Data.Table.CarS.EnumEnable.Plan, ELLADOR.Data.Table.CarS.EnumEnable.Init, ELLADOR.Data.Table.CarS.EnumEnable.Drive, ELLADOR.Data.Table.CarS.EnumEnable.Repair);
                 else
                     comboBoxCar.ItemsSource = ELLADOR.Data.Table.CarS.GetList(ELLADOR.Data.Table.CarS.EnumEnable.Plan);
-                comboBoxOperator.ItemsSource = ELLADOR.Data.Table.UserS.GetList(ELLADOR.Data.Table.UserS.EnumEnable.启用, ELLADOR.Data.Table.UserS.EnumFlag.操作员用户);
+                comboBoxOperator.ItemsSource = ELLADOR.Data.Table.UserS.GetList(ELLADOR.Data.Table.UserS.EnumEnable.启用, ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户);
             }
             else
             {

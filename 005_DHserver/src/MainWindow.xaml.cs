@@ -183,7 +183,7 @@ namespace DHserver
 
         private void Login()
         {
-            if (!LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.操作员用户)) return;
+            if (!LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.系统管理用户)) return;
             if (UserS.LoginUser.UserNO != "root") return;
 
             InitUI(true);

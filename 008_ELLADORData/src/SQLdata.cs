@@ -833,7 +833,7 @@ namespace ELLADOR.Data
             gs4.Name = "未命名商品分类";
             gs4.Insert();
 
-            var us = new UserS(UserS.EnumFlag.系统管理用户);
+            var us = new UserS(UserS.EnumFlag.操作员);
             us.UserNO = "root";
             us.Name = "系统管理员";
             us.GroupSId = gs.Id;

@@ -48,7 +48,7 @@ namespace ItDbS
 			this.checkListBoxSign.DisplayMemberPath = "Name";
 			this.checkListBoxSign.ValueMemberPath = "Id";
 			this.comboBoxEnable.ItemsSource = Enum.GetNames(typeof(ItDbS.EnumEnable));
-			this.uCUserSelect1.Init(UserS.EnumFlag.操作员用户);
+			this.uCUserSelect1.Init(UserS.EnumFlag.系统管理用户);
 		}
 
 		private void InitEvent()

@@ -51,7 +51,7 @@ namespace ItDbS
 			this.checkComboBoxSoftware.SelectedMemberPath = "Id";
 			this.checkComboBoxSoftware.ValueMemberPath = "Id";
 			this.comboBoxEnable.ItemsSource = Enum.GetNames(typeof(ItDbS.EnumEnable));
-			this.uCUserSelect1.Init(UserS.EnumFlag.操作员用户);
+			this.uCUserSelect1.Init(UserS.EnumFlag.系统管理用户);
 		}
 
 		private void InitEvent()

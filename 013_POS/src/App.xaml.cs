@@ -264,7 +264,7 @@ namespace POS {
 			dataConfig = DrateNoConfig.AppConfig.DataConfigItems.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag);
 			if (dataConfig == null) {
 				// A successful login may add the missing settings, so they are looked up again.
-				if (LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.操作员用户)) {
+				if (LoginUtility.ShowLoginWindowSuccess(UserS.EnumFlag.系统管理用户)) {
 					dataConfig = DrateNoConfig.AppConfig.DataConfigItems.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag);
 				}
 				if (dataConfig == null) {

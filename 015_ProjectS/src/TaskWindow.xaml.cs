@@ -18,7 +18,7 @@ namespace ProjectS
             InitializeComponent();
             comboBoxProject.DisplayMemberPath = comboBoxSchedule.DisplayMemberPath = "Name";
             comboBoxProject.SelectedValuePath = comboBoxSchedule.SelectedValuePath = "Id";
-            userSelect1.Init(UserS.EnumFlag.系统管理用户, UserS.EnumFlag.操作员用户);
+            userSelect1.Init(UserS.EnumFlag.操作员, UserS.EnumFlag.系统管理用户);
             buttonSave.Click += (ss, ee) => Save();
             buttonWanCheng.Click += (ss, ee) => Done(task != null ? task.UpdateTo(ScheduleInProjectS.EnumEnable.完成) : feedback.UpdateTo(FeedbackInProjectS.EnumEnable.完成));
         }

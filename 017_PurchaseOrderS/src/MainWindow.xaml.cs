@@ -54,7 +54,7 @@ namespace PurchaseOrderS
             this.productSListInfoObject.Init(DrateNoConfig.UserConfig.GetUserUIparams(this.tableText));//初始化商品列表控件
             this.productSListInfoObject.ShowAverage = false;//初始化在列表上是否显示平均成本的信息
             this.corSelect1.Init(false);//初始化供应商选择控件
-            this.userSelect1.Init(UserS.EnumFlag.操作员用户);//初始化员工选择控件
+            this.userSelect1.Init(UserS.EnumFlag.系统管理用户);//初始化员工选择控件
             this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票定义);
             // Runs last because it assigns selected ids to the selector controls, which are
             // initialised in the lines above.

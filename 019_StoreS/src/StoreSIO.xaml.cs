@@ -37,7 +37,7 @@ namespace StoreS
             labelTitle.Content = Title = tableText.ToString();   
 
             // The user picker lists only the main program's operators.
-            userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.操作员用户 });
+            userSelect1.Init(new UserS.EnumFlag[] { UserS.EnumFlag.系统管理用户 });
             productSListInfoObject.Init(DrateNo.Utility.Configuration.DrateNoConfig.UserConfig.GetUserUIparams(DataTableText.仓库单据商品编辑));
 
             InitOrder();

@@ -568,7 +568,7 @@ namespace SysConfig
             this.uCauthorityPos.Items.Clear();
             this.uCauthorityReport.Items.Clear();
 
-            if (row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户)//supervisor
+            if (row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.操作员)//supervisor
             {
                 this.buttonAuthority.IsEnabled = false;
             }
@@ -634,7 +634,7 @@ namespace SysConfig
 
                 this.uCauthoritySystem.Init(row, false, listSystem.ToArray());//系统
                 this.uCauthorityReport.Init(row, true, listReport.ToArray());//报表
-                this.uCauthorityReport.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.操作员用户;//报表管理用户
+                this.uCauthorityReport.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户;//报表管理用户
                 this.uCauthoritySystem.IsEnabled = this.uCauthorityReport.IsEnabled;//系统
                 this.uCauthorityPos.IsEnabled = row.Flag == ELLADOR.Data.Table.UserS.EnumFlag.POS操作员;//终端为POS功能用户
             }

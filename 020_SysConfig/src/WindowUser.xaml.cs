@@ -35,7 +35,7 @@ namespace SysConfig
 
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户);
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.系统配置用户);
-            comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.操作员用户);
+            comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.POS操作员);
             comboBoxOperatorer.SelectedItem = order.Flag;
 
             this.textBoxUserNo.Text = order.UserNO;

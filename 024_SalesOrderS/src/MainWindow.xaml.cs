@@ -37,7 +37,7 @@ namespace SalesOrderS
             this.productSListInfoObject.MustHasStoreS = false; //销售单不指定仓库
             this.productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可销售商品;
             this.corSelect1.Init(true);//客户
-            this.userSelect1.Init(UserS.EnumFlag.操作员用户);
+            this.userSelect1.Init(UserS.EnumFlag.系统管理用户);
             this.uCUniqueSInvoice.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.发票定义);
             this.InitVar();
             this.InitOrder();

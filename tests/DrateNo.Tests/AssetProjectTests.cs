@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ELLADOR.Data;
 using ELLADOR.Data.Table;
 using Xunit;
 
@@ -44,6 +45,25 @@ namespace DrateNo.Tests
             Assert.Equal("粤A12345", back._CarName);
             Assert.Equal(CarDriveS.EnumEnable.登记受理, CarDriveS.GetList(null, null, CarDriveS.EnumEnable.登记受理).Single().Enable);
             Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
+        }
+
+        [Fact]
+        public void AuditedFuelRecordBooksItsPaymentOnce()
+        {
+            TestDb.Open();
+            var car = new CarS { Name = "粤B54321" };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, car.Insert());
+            var oil = new CarOilS { CarSId = car.Id, CorSId = 1, Money = 320.5, OrderNO = "YP0001" };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, oil.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, CarOilS.GetList(null, null).Single().ShenHe());
+
+            var pay = PayS.GetObjectByRelatedOrderNO("YP0001");
+            Assert.Equal(PayS.EnumFlag.付款单, pay.Flag);
+            Assert.Equal(320.5, pay.Money);
+            Assert.Equal(1L, CarOilS.GetList(null, null).Single().Enable);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据, oil.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, CarOilS.GetList(null, null).Single().ShenHe());
+            Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select count(*) from PayS where RelatedOrderNO=@p0", new object[] { "YP0001" }));
         }
 
         [Fact]

@@ -69,9 +69,9 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id;
-            Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, UserNO = "root", Flag = UserS.EnumFlag.操作员用户 }.Insert());
+            Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, UserNO = "root", Flag = UserS.EnumFlag.系统管理用户 }.Insert());
             Assert.Equal(S.编号已存在或为空, new UserS { Name = "李四", GroupSId = group, Flag = UserS.EnumFlag.POS操作员 }.Insert());
-            var user = new UserS { Name = "李四", GroupSId = group, UserNO = "002", Flag = UserS.EnumFlag.操作员用户 };
+            var user = new UserS { Name = "李四", GroupSId = group, UserNO = "002", Flag = UserS.EnumFlag.系统管理用户 };
             Assert.Equal(S.操作成功, user.Insert());
             Assert.Equal(S.操作成功, user.Update()); // its own number does not count
         }

@@ -21,8 +21,8 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id;
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "张三", GroupSId = group, UserNO = "001", Password = "123", Flag = UserS.EnumFlag.操作员用户 }.Insert());
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "李四", GroupSId = group, UserNO = "002", Password = "123", Flag = UserS.EnumFlag.操作员用户, Enable = UserS.EnumEnable.否 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "张三", GroupSId = group, UserNO = "001", Password = "123", Flag = UserS.EnumFlag.系统管理用户 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "李四", GroupSId = group, UserNO = "002", Password = "123", Flag = UserS.EnumFlag.系统管理用户, Enable = UserS.EnumEnable.否 }.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "王五", GroupSId = group, UserNO = "003", Password = "123", Flag = UserS.EnumFlag.POS操作员 }.Insert());
 
             Assert.Equal("张三", Login("001", "123").Name);

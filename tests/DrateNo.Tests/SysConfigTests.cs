@@ -56,13 +56,13 @@ namespace DrateNo.Tests
             user.UserNO = "u01";
             user.Password = "pw";
             user.Name = "张三";
-            user.Flag = UserS.EnumFlag.操作员用户;
+            user.Flag = UserS.EnumFlag.系统管理用户;
             user.Enable = UserS.EnumEnable.启用;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, user.Id == -1 ? user.Insert() : user.Update());
 
             // MainWindow.ChangeOperatorGroup, then SaveOperatorAuthority with the keys UCauthority holds
             var row = UserS.GetList(group.Id).Single(u => u.UserNO == "u01");
-            Assert.Equal(UserS.EnumFlag.操作员用户, row.Flag); // InitOperatorAuthority makes its rights editable
+            Assert.Equal(UserS.EnumFlag.系统管理用户, row.Flag); // InitOperatorAuthority makes its rights editable
             row.Authority.Clear();
             row.Authority.Add(DataTableText.系统配置.ToString(), UserS.EnumAuthority.Edit);
             row.Authority.Add(System.Enum.GetNames(typeof(PosS.EnumAuthority))[0], UserS.EnumAuthority.None);
@@ -85,7 +85,7 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.类别不能为空, new UserS { Name = "n", UserNO = "x" }.Insert());
             // the root user has every right, so SysConfig locks its authority button
             var root = UserS.GetList(group.Id).Single(u => u.UserNO == "root");
-            Assert.Equal(UserS.EnumFlag.系统管理用户, root.Flag);
+            Assert.Equal(UserS.EnumFlag.操作员, root.Flag);
             Assert.Equal(UserS.EnumAuthority.删除, root.GetAuthority(DataTableText.系统配置));
         }
     }

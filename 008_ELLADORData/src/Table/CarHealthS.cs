@@ -15,7 +15,7 @@ namespace ELLADOR.Data.Table
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
         public enum EnumFlag { 驾驶证 = 0, 事故赔偿 = 1, 维修保养 = 2, 保险 = 3, 年审记录 = 4 }
-        public enum EnumEnable { 登记受理 = 0 }
+        public enum EnumEnable { 登记受理 = 0, 审核 = 1 }
 
         public EnumDatabaseStatus Insert()
         {
@@ -25,6 +25,19 @@ namespace ELLADOR.Data.Table
                 new object[] { carSId, corSId, (long)flag, (long)enable, money, orderNO, dateEnd.HasValue ? dateEnd.Value.ToString(dateFormat) : null, Note });
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>
+        /// 审核：车辆回到空闲，Money 不为 0 时生成付款单；已审核的不能再审核。
+        /// </summary>
+        public EnumDatabaseStatus ShenHe()
+        {
+            var status = Validate.VerificationRequiredFields(this, (long)enable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            if (enable == EnumEnable.审核) return EnumDatabaseStatus.数据已入账_禁止操作;
+            SQLdata.ExecuteNonQuery("update CarHealthS set Enable=@p0 where Id=@p1", new object[] { (long)EnumEnable.审核, this.Id });
+            enable = EnumEnable.审核;
+            CPU.ShenHe(this);
             return EnumDatabaseStatus.操作成功;
         }
         /// <summary>

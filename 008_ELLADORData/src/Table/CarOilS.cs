@@ -15,6 +15,8 @@ namespace ELLADOR.Data.Table
         private const string dateFormat = "yyyyMMddHHmmss";
         public string TableName { get { return tableName; } }
         private long enable = 0;
+        /// <summary>0 登记，1 已审核</summary>
+        public long Enable { get { return enable; } }
 
         public EnumDatabaseStatus Insert()
         {
@@ -24,6 +26,19 @@ namespace ELLADOR.Data.Table
                 new object[] { carSId, corSId, money, orderNO, orderDateTime.ToString(dateFormat), enable, Note });
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
+            return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>
+        /// 审核：生成付款单；已审核的不能再审核。
+        /// </summary>
+        public EnumDatabaseStatus ShenHe()
+        {
+            var status = Validate.VerificationRequiredFields(this, enable);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            if (enable == 1) return EnumDatabaseStatus.数据已入账_禁止操作;
+            SQLdata.ExecuteNonQuery("update CarOilS set Enable=@p0 where Id=@p1", new object[] { 1L, this.Id });
+            enable = 1;
+            CPU.ShenHe(this);
             return EnumDatabaseStatus.操作成功;
         }
         public EnumDatabaseStatus ZuoFei()
@@ -50,6 +65,7 @@ namespace ELLADOR.Data.Table
                     money = (double)row["Money"],
                     orderNO = row["OrderNO"] as string,
                     orderDateTime = DateTime.ParseExact((string)row["OrderDateTime"], dateFormat, null),
+                    enable = (long)row["Enable"],
                     Note = row["Note"] as string,
                 });
             return coll;

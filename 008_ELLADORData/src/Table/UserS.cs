@@ -17,15 +17,15 @@ namespace ELLADOR.Data.Table
         public string TableName { get { return tableName; } }
 
         /// <summary>
-        /// 用户种类。0 为系统管理用户（root 所属，拥有全部权限）；1 为主程序的操作员；
+        /// 用户种类。0 为操作员（root 所属，拥有全部权限）；1 为系统管理用户，即主程序的用户；
         /// 2 为 POS 收银员（数据交换按 Flag=2 下载）；3 为客商的联系人；4 为不登录的系统配置用户。
         /// None 只用作登录窗口的参数。
         /// </summary>
         public enum EnumFlag
         {
             None = -1,
-            系统管理用户 = 0,
-            操作员用户 = 1,
+            操作员 = 0,
+            系统管理用户 = 1,
             POS操作员 = 2,
             客商 = 3,
             系统配置用户 = 4,
@@ -100,7 +100,7 @@ namespace ELLADOR.Data.Table
         public EnumAuthority GetAuthority(Enum item) { return GetAuthority(item.ToString()); }
         public EnumAuthority GetAuthority(string name)
         {
-            if (flag == EnumFlag.系统管理用户) return EnumAuthority.删除;
+            if (flag == EnumFlag.操作员) return EnumAuthority.删除;
             EnumAuthority a;
             return name != null && authority.TryGetValue(name, out a) ? a : EnumAuthority.None;
         }
@@ -145,7 +145,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<UserS> GetLoginUserForDrateNo()
         {
             return ToList(SQLdata.GetDataRows(selectHeader + "where u.Enable=0 and (u.Flag=@p0 or u.Flag=@p1) order by u.Id",
-                new object[] { (long)EnumFlag.系统管理用户, (long)EnumFlag.操作员用户 }));
+                new object[] { (long)EnumFlag.操作员, (long)EnumFlag.系统管理用户 }));
         }
         /// <summary>
         /// 可登录 POS 的启用收银员。
@@ -226,7 +226,7 @@ namespace ELLADOR.Data.Table
         public long GroupSId { get { return groupSId; } set { groupSId = value; } }
         private long corSId = -1;
         public long CorSId { get { return corSId; } set { corSId = value; } }
-        private EnumFlag flag = EnumFlag.操作员用户;
+        private EnumFlag flag = EnumFlag.系统管理用户;
         public EnumFlag Flag { get { return flag; } set { flag = value; } }
         private EnumEnable enable = EnumEnable.启用;
         public EnumEnable Enable { get { return enable; } set { enable = value; } }

@@ -249,7 +249,7 @@ namespace ELLADOR.Data.Table
             if (order.GroupSId == -1 && order.Flag != UserS.EnumFlag.客商) return DataTableS.EnumDatabaseStatus.类别不能为空;
             switch (order.Flag)
             {
-                case UserS.EnumFlag.操作员用户:
+                case UserS.EnumFlag.系统管理用户:
                 case UserS.EnumFlag.POS操作员:
                     {
                         if (string.IsNullOrEmpty(order.UserNO)) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
