@@ -93,7 +93,7 @@ namespace DataExchange
         private void InitEvent()
         {
             if (timerData != null)
-                timerData.Elapsed += new ElapsedEventHandler((ss, ee) => StartTimer());
+                timerData.Elapsed += new ElapsedEventHandler((ss, ee) => RefreshDataNow());
 
             this.Closing += new System.ComponentModel.CancelEventHandler((ss, ee) => CloseThis(ee));
             this.显示MenuItem.Click += new RoutedEventHandler((ss, ee) => this.Show());

@@ -27,7 +27,7 @@ namespace ReportS
             checkComboBoxCorS.ItemsSource = MainWindow.allCorS;
             checkComboBoxUser.DisplayMemberPath = "Name";
             checkComboBoxUser.ValueMemberPath = "Id";
-            checkComboBoxUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList( ELLADOR.Data.Table.UserS.EnumEnable.启用, ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户  );
+            checkComboBoxUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList( ELLADOR.Data.Table.UserS.EnumEnable.启用, ELLADOR.Data.Table.UserS.EnumFlag.POS操作员  );
         }
 
         private void InitEvent()

@@ -45,7 +45,7 @@ namespace ReportS
             this.checkComboBoxStore.DisplayMemberPath = "Name";
             this.checkComboBoxStore.ValueMemberPath = "Id";
 
-            this.checkComboBoxUser.ItemsSource = UserS.GetList(null, UserS.EnumFlag.系统管理用户);
+            this.checkComboBoxUser.ItemsSource = UserS.GetList(null, UserS.EnumFlag.POS操作员);
             this.checkComboBoxUser.DisplayMemberPath = "Name";
             this.checkComboBoxUser.ValueMemberPath = "Id";
 

@@ -47,6 +47,9 @@ namespace DrateNo.Tests
             Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
             Assert.Equal(cash + 10, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
             Assert.NotNull(SQLdata.ExecuteScalar("select Id from PosOrderS where GuidString=@p0", new object[] { guid }));
+            // Sent again after a stale upload index: not booked twice.
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已存在_不能重复插入, PosOrderS.RowToClass(row, true).InsertOffLine());
+            Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
         }
 
         [Fact]

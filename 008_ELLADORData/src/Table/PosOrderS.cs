@@ -47,6 +47,8 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public EnumDatabaseStatus InsertOffLine()
         {
+            if (SQLdata.ExecuteScalar("select Id from PosOrderS where GuidString=@p0", new object[] { guidString }) != null)
+                return EnumDatabaseStatus.数据已存在_不能重复插入;
             SQLdata.ExecuteNonQuery(SqlParts.Insert(tableName, columns), Values());
             this.Id = SQLdata.GetLastInsertId(tableName);
             foreach (var p in ProductSIO.GetProductS(orderNO)) productSList.Add(p);
