@@ -98,9 +98,9 @@ namespace PurchaseOrderS
         void InitOrder()
         {
             Debug.Assert(order != null);
-            // True means the order is locked: audited (审核) or voided (作废) orders can no longer
-            // be edited, saved, audited or voided.
-            bool enable = order.Enable == PurchaseOrderS.EnumEnable.审核 || order.Enable == PurchaseOrderS.EnumEnable.作废;
+            // True means the order is locked: only 未审核 orders can be edited, saved or audited
+            // (Validate refuses the others); 未审核 and 预付款 orders can be voided.
+            bool enable = order.Enable != PurchaseOrderS.EnumEnable.未审核;
             this.dateTimeUpDownKaiDan.IsReadOnly = enable;
             this.dateTimeUpDownDaoHuo.IsReadOnly = enable;
             this.corSelect1.IsEnabled = !enable;
@@ -108,7 +108,7 @@ namespace PurchaseOrderS
             this.textBoxNote.IsReadOnly = enable;
             this.uCStoreS1.IsEnabled = !enable;
             this.checkBoxDefault.IsEnabled = !enable;
-            this.buttonZuoFei.IsEnabled = !enable;
+            this.buttonZuoFei.IsEnabled = !enable || order.Enable == PurchaseOrderS.EnumEnable.预付款;
             this.buttonSave.IsEnabled = !enable;
             this.buttonShenHe.IsEnabled = !enable;
             this.uCUniqueSInvoice.IsEnabled = !enable;
@@ -152,6 +152,7 @@ namespace PurchaseOrderS
                     // even 未审核, while header fields still follow the audited/voided rule above.
                     case PurchaseOrderS.EnumEnable.未审核:
                     case PurchaseOrderS.EnumEnable.审核:
+                    case PurchaseOrderS.EnumEnable.预付款:
                     case PurchaseOrderS.EnumEnable.作废:
                     case PurchaseOrderS.EnumEnable.入账:
                         this.productSListInfoObject.EnableText = order.Enable.ToString();

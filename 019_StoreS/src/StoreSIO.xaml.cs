@@ -183,9 +183,9 @@ namespace StoreS
             order.StoreSId = uCStoreS1.SelectedObjectId;
 
             DataTableS.EnumDatabaseStatus eds;
-            // Orders other than purchases and purchase returns already exist and are only posted;
-            // purchases are inserted first and posted only if the insert succeeded.
-            if (tableText != DataTableText.非采购入库单  && tableText != DataTableText.非销售出库单)
+            // Stored orders, and every order of the other lists, already exist and are only posted;
+            // a new manual receipt or issue is inserted first and posted only if the insert succeeded.
+            if (order.Id != -1 || (tableText != DataTableText.非采购入库单  && tableText != DataTableText.非销售出库单))
             {
                 order.NoteNO=textBoxNoteNO.Text;
                 eds = order.ShenHe();

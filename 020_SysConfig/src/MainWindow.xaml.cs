@@ -105,7 +105,7 @@ namespace SysConfig
                 this.comboBoxEditMode.Items.Add(ELLADOR.Data.Table.SysConfig.EnumEditMode.Power);
                 this.comboBoxEditMode.SelectedIndex = (int)sysConfig.EditMode;
 
-                this.comboBoxJieZhuan.SelectedIndex = (int)sysConfig.JieZhuanMode;
+                this.comboBoxJieZhuan.SelectedIndex = (int)sysConfig.JieZhuanMode - 1;
                 this.integerUpDownJieZhuan.Value = (int)sysConfig.JieZhuanRi;
             }
             else
@@ -127,7 +127,7 @@ namespace SysConfig
                 sysConfig.CompanyName = this.textBoxCompanyName.Text;
                 sysConfig.CompanyTel = this.textBoxCompanyTel.Text;
                 sysConfig.CompanyWebSite = this.textBoxCompanyWebSite.Text;
-                sysConfig.JieZhuanMode = this.comboBoxJieZhuan.SelectedIndex;
+                sysConfig.JieZhuanMode = this.comboBoxJieZhuan.SelectedIndex + 1;
                 sysConfig.JieZhuanRi = this.integerUpDownJieZhuan.Value.Value;
             }
         }
@@ -580,6 +580,8 @@ namespace SysConfig
                 System.Collections.Generic.List<DataTableText> listReport = new System.Collections.Generic.List<DataTableText>();
                 SearchAuthority(DataTableText.系统配置, DataTableText.房间类型, listSystem);//系统配置~房间类型
                 SearchAuthority(DataTableText.会员积分排行表, DataTableText.维修记录表, listReport);//会员积分排行表~维修记录表
+                SearchAuthority(DataTableText.商品出入库明细表, DataTableText.商品实时库存表, listReport);//商品出入库明细表~商品实时库存表
+                SearchAuthority(DataTableText.商品毛利表, DataTableText.营业额, listReport);//商品毛利表~营业额
 
                 if (this.sysConfig.UsePurchaseOrderS)
                 {

@@ -36,6 +36,7 @@ namespace SysConfig
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.系统管理用户);
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.系统配置用户);
             comboBoxOperatorer.Items.Add(ELLADOR.Data.Table.UserS.EnumFlag.POS操作员);
+            if (order.Flag == ELLADOR.Data.Table.UserS.EnumFlag.操作员) comboBoxOperatorer.Items.Add(order.Flag);//root
             comboBoxOperatorer.SelectedItem = order.Flag;
 
             this.textBoxUserNo.Text = order.UserNO;
@@ -75,7 +76,7 @@ namespace SysConfig
         /// </summary>
         private void ChangedUserState()
         {
-            // order.Flag must be one of the three roles added in Init. Otherwise SelectedItem
+            // order.Flag must be one of the roles added in Init. Otherwise SelectedItem
             // stays null and this cast throws.
             this.textBoxUserNo.IsEnabled = (ELLADOR.Data.Table.UserS.EnumFlag)comboBoxOperatorer.SelectedItem != ELLADOR.Data.Table.UserS.EnumFlag.系统配置用户;
             this.textBoxPwd.IsEnabled = (ELLADOR.Data.Table.UserS.EnumFlag)comboBoxOperatorer.SelectedItem != ELLADOR.Data.Table.UserS.EnumFlag.系统配置用户;
