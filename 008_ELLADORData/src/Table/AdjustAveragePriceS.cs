@@ -21,7 +21,7 @@ namespace ELLADOR.Data.Table
             orderNO = GetNextOrderNO(tableName, "CK" + DateTime.Now.ToString("yyMMdd") + "TJ");
             if (UserSId == -1 && UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
             this.Id = OrderStockSql.Insert(tableName, "OrderNO,StoreSId,OrderDateTime,Note,UserSId",
-                new object[] { orderNO, storeSId, OrderStockSql.Text(orderDateTime), Note, UserSId });
+                new object[] { orderNO, storeSId, SqlParts.Date(orderDateTime), Note, UserSId });
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;
         }
@@ -40,7 +40,7 @@ namespace ELLADOR.Data.Table
                     UserSId = (long)row["UserSId"],
                     orderNO = row["OrderNO"] as string,
                     storeSId = (long)row["StoreSId"],
-                    orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
+                    orderDateTime = RowValue.T(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 });
             return coll;

@@ -62,7 +62,7 @@ namespace ELLADOR.Data.Table
         }
         private object[] Values()
         {
-            return new object[] { orderNO, (long)enable, storeSInId, storeSOutId, OrderStockSql.Text(orderDateTime), Note, UserSId };
+            return new object[] { orderNO, (long)enable, storeSInId, storeSOutId, SqlParts.Date(orderDateTime), Note, UserSId };
         }
         public static ObservableCollection<AllocationS> GetList(DateTime? start, DateTime? end, params EnumEnable[] enables)
         {
@@ -77,7 +77,7 @@ namespace ELLADOR.Data.Table
                     enable = (EnumEnable)(long)row["Enable"],
                     storeSInId = (long)row["StoreSInId"],
                     storeSOutId = (long)row["StoreSOutId"],
-                    orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
+                    orderDateTime = RowValue.T(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 };
                 o.loadedEnable = o.enable;

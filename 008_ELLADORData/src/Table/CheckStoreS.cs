@@ -26,7 +26,7 @@ namespace ELLADOR.Data.Table
             orderNO = GetNextOrderNO(tableName, "CK" + DateTime.Now.ToString("yyMMdd") + "PD");
             if (UserSId == -1 && UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
             this.Id = OrderStockSql.Insert(tableName, "OrderNO,Enable,StoreSId,OrderDateTime,Note,UserSId",
-                new object[] { orderNO, (long)enable, storeSId, OrderStockSql.Text(orderDateTime), Note, UserSId });
+                new object[] { orderNO, (long)enable, storeSId, SqlParts.Date(orderDateTime), Note, UserSId });
             loadedEnable = enable;
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;
@@ -72,7 +72,7 @@ namespace ELLADOR.Data.Table
                     orderNO = row["OrderNO"] as string,
                     enable = (EnumEnable)(long)row["Enable"],
                     storeSId = (long)row["StoreSId"],
-                    orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
+                    orderDateTime = RowValue.T(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 };
                 o.loadedEnable = o.enable;

@@ -85,7 +85,7 @@ namespace ELLADOR.Data.Table
         private object[] Values()
         {
             return new object[] { code, name, groupSId, (long)flag, (long)enable, tel, address, areaSId, keHuXingZhi, vipUsed ? 1L : 0L, vipNO, vipUniqueSId,
-                RowValue.T(vipDateStart), RowValue.T(vipDateEnd), Note };
+                SqlParts.Date(vipDateStart), SqlParts.Date(vipDateEnd), Note };
         }
         /// <summary>
         /// 会员卡号为空，或已被其它客商使用。

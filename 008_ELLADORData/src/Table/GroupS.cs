@@ -103,20 +103,4 @@ namespace ELLADOR.Data.Table
         private string uploadFile = string.Empty;
         public string UploadFile { get { return uploadFile; } set { uploadFile = value; } }
     }
-
-    /// <summary>
-    /// 读取数据行的值：整数列为 Int64，实数列为 Double，日期以 yyyyMMddHHmmss 文本保存。
-    /// </summary>
-    internal static class RowValue
-    {
-        internal static long L(DataRow row, string col) { var v = row[col]; return v is DBNull ? -1 : Convert.ToInt64(v); }
-        internal static double D(DataRow row, string col) { var v = row[col]; return v is DBNull ? 0 : Convert.ToDouble(v); }
-        internal static bool B(DataRow row, string col) { var v = row[col]; return !(v is DBNull) && Convert.ToInt64(v) != 0; }
-        internal static DateTime T(DataRow row, string col)
-        {
-            DateTime d;
-            return DateTime.TryParseExact(row[col] as string, "yyyyMMddHHmmss", null, System.Globalization.DateTimeStyles.None, out d) ? d : DateTime.MinValue;
-        }
-        internal static string T(DateTime d) { return d.ToString("yyyyMMddHHmmss"); }
-    }
 }

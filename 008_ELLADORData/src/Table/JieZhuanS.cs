@@ -12,7 +12,7 @@ namespace ELLADOR.Data.Table
 
         public EnumDatabaseStatus Insert()
         {
-            SQLdata.ExecuteNonQuery("insert into JieZhuanS(OrderDateTime,Note) values(@p0,@p1)", new object[] { RowValue.T(orderDateTime), Note });
+            SQLdata.ExecuteNonQuery("insert into JieZhuanS(OrderDateTime,Note) values(@p0,@p1)", new object[] { SqlParts.Date(orderDateTime), Note });
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.Globalization;
 using System.Linq;
 using ELLADOR.Data.Interface;
 
@@ -224,67 +223,5 @@ namespace ELLADOR.Data.Table
         public string _CorSName { get { return corSName; } set { corSName = value; } }
         private string bankName;
         public string _BankName { get { return bankName; } set { bankName = value; } }
-    }
-
-    /// <summary>
-    /// 参数化语句的拼装：列名以逗号分隔，值依次绑定到 @p0, @p1, ...；日期存为 yyyyMMddHHmmss 文本。
-    /// </summary>
-    internal static class SqlParts
-    {
-        internal const string DateFormat = "yyyyMMddHHmmss";
-        internal static string Insert(string table, string columns)
-        {
-            return "insert into " + table + "(" + columns + ") values(" + string.Join(",", columns.Split(',').Select((c, i) => "@p" + i)) + ")";
-        }
-        /// <summary>Id 绑定在最后一个参数。</summary>
-        internal static string Update(string table, string columns)
-        {
-            var cols = columns.Split(',');
-            return "update " + table + " set " + string.Join(",", cols.Select((c, i) => c + "=@p" + i)) + " where Id=@p" + cols.Length;
-        }
-        internal static string Date(DateTime? value) { return value.HasValue ? value.Value.ToString(DateFormat) : string.Empty; }
-        internal static DateTime? ToDate(object value)
-        {
-            DateTime d;
-            return DateTime.TryParseExact(value as string, DateFormat, null, DateTimeStyles.None, out d) ? d : (DateTime?)null;
-        }
-        internal static bool ToBool(object value) { return !(value is DBNull) && Convert.ToInt64(value) != 0; }
-    }
-
-    /// <summary>
-    /// where 子句：条件中的 {0} 换成下一个参数名。空条件忽略。
-    /// </summary>
-    internal sealed class SqlWhere
-    {
-        private readonly List<string> parts = new List<string>();
-        private readonly List<object> values = new List<object>();
-        internal SqlWhere Add(string condition)
-        {
-            if (!string.IsNullOrEmpty(condition)) parts.Add(condition);
-            return this;
-        }
-        internal SqlWhere Add(string condition, object value)
-        {
-            parts.Add(string.Format(condition, "@p" + values.Count));
-            values.Add(value);
-            return this;
-        }
-        /// <summary>列 like 任一非空文本；都为空时忽略。</summary>
-        internal SqlWhere AnyLike(string column, IEnumerable<string> items)
-        {
-            var ors = new List<string>();
-            if (items != null)
-                foreach (var v in items)
-                    if (!string.IsNullOrEmpty(v)) { ors.Add(column + " like @p" + values.Count); values.Add(v); }
-            return Add(ors.Count == 0 ? null : "(" + string.Join(" or ", ors) + ")");
-        }
-        internal SqlWhere Dates(string column, DateTime? start, DateTime? end)
-        {
-            if (start.HasValue) Add(column + ">={0}", SqlParts.Date(start));
-            if (end.HasValue) Add(column + "<={0}", SqlParts.Date(end));
-            return this;
-        }
-        internal string Text { get { return parts.Count == 0 ? string.Empty : " where " + string.Join(" and ", parts); } }
-        internal object[] Values { get { return values.ToArray(); } }
     }
 }

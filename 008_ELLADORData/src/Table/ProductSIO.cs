@@ -21,7 +21,7 @@ namespace ELLADOR.Data.Table
             if (s != EnumDatabaseStatus.操作成功) return s;
             SQLdata.ExecuteNonQuery("insert into ProductSIO(ProductSId,StoreSId,CorSId,Quantity,Price,AveragePrice,Enable,RelatedOrderNO,OrderDateTime,SerialNumber,GuidString)" +
                 " values(@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10)",
-                new object[] { ProductSId, StoreSId, CorSId, Quantity, Price, AveragePrice, (long)Enable, RelatedOrderNO, RowValue.T(OrderDateTime), SerialNumber, Guid.NewGuid().ToString() });
+                new object[] { ProductSId, StoreSId, CorSId, Quantity, Price, AveragePrice, (long)Enable, RelatedOrderNO, SqlParts.Date(OrderDateTime), SerialNumber, Guid.NewGuid().ToString() });
             this.Id = SQLdata.GetLastInsertId(tableName);
             return EnumDatabaseStatus.操作成功;
         }
@@ -55,7 +55,7 @@ namespace ELLADOR.Data.Table
                 FormatArrayToIntIncludeOr(tableName, "Enable", enable) })
                 if (f.Length > 0) where.Add(f);
             return ToList(SQLdata.GetDataRows("select " + header + "where " + string.Join(" and ", where) + " order by ProductSIO.OrderDateTime",
-                new object[] { start == null ? null : RowValue.T(start.Value), end == null ? null : RowValue.T(end.Value) }));
+                new object[] { start == null ? null : SqlParts.Date(start.Value), end == null ? null : SqlParts.Date(end.Value) }));
         }
         /// <summary>
         /// 在途（未过账）的入库数量。

@@ -93,8 +93,8 @@ namespace ELLADOR.Data.Table
         {
             money = 0;
             foreach (ProductS p in ProductSList) if (p.Id != -1) money += p._TempQuantity * p._TempPrice;
-            return new object[] { orderNO, (long)flag, (long)enable, advance, money, corSId, storeSId, OrderStockSql.Text(orderDateTime),
-                OrderStockSql.Text(arrivalDateTime), auditorUserSId, operatorerSId, address, invoiceType, Note, UserSId };
+            return new object[] { orderNO, (long)flag, (long)enable, advance, money, corSId, storeSId, SqlParts.Date(orderDateTime),
+                SqlParts.Date(arrivalDateTime), auditorUserSId, operatorerSId, address, invoiceType, Note, UserSId };
         }
 
         public static PurchaseOrderS GetObject(string orderNO)
@@ -141,8 +141,8 @@ namespace ELLADOR.Data.Table
                 money = (double)row["Money"],
                 corSId = (long)row["CorSId"],
                 storeSId = (long)row["StoreSId"],
-                orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
-                arrivalDateTime = OrderStockSql.Date(row["ArrivalDateTime"]),
+                orderDateTime = RowValue.T(row, "OrderDateTime"),
+                arrivalDateTime = RowValue.T(row, "ArrivalDateTime"),
                 auditorUserSId = (long)row["AuditorUserSId"],
                 operatorerSId = (long)row["OperatorerSId"],
                 address = row["Address"] as string,

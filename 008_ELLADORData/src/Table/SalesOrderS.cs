@@ -93,7 +93,7 @@ namespace ELLADOR.Data.Table
         {
             money = 0;
             foreach (ProductS p in ProductSList) if (p.Id != -1) money += p._TempQuantity * p._TempPrice;
-            return new object[] { orderNO, (long)flag, (long)enable, advance, money, corSId, OrderStockSql.Text(orderDateTime), OrderStockSql.Text(arrivalDateTime),
+            return new object[] { orderNO, (long)flag, (long)enable, advance, money, corSId, SqlParts.Date(orderDateTime), SqlParts.Date(arrivalDateTime),
                 auditorUserSId, operatorerSId, address, invoiceType, vipId, baoXiu, Note, UserSId };
         }
 
@@ -135,8 +135,8 @@ namespace ELLADOR.Data.Table
                 advance = (double)row["Advance"],
                 money = (double)row["Money"],
                 corSId = (long)row["CorSId"],
-                orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
-                arrivalDateTime = OrderStockSql.Date(row["ArrivalDateTime"]),
+                orderDateTime = RowValue.T(row, "OrderDateTime"),
+                arrivalDateTime = RowValue.T(row, "ArrivalDateTime"),
                 auditorUserSId = (long)row["AuditorUserSId"],
                 operatorerSId = (long)row["OperatorerSId"],
                 address = row["Address"] as string,

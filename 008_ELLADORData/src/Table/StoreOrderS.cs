@@ -40,8 +40,8 @@ namespace ELLADOR.Data.Table
                 ? "CK" + DateTime.Now.ToString("yyMMdd") + (flag == EnumFlag.出库单 ? "CK" : "RK") : relatedOrderNO);
             if (UserSId == -1 && UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
             this.Id = OrderStockSql.Insert(tableName, "OrderNO,RelatedOrderNO,Flag,Enable,StoreSId,CorSId,OrderDateTime,ArrivalDateTime,Address,NoteNO,Note,UserSId",
-                new object[] { orderNO, relatedOrderNO, (long)flag, (long)enable, storeSId, corSId, OrderStockSql.Text(orderDateTime),
-                    OrderStockSql.Text(arrivalDateTime), address, noteNO, Note, UserSId });
+                new object[] { orderNO, relatedOrderNO, (long)flag, (long)enable, storeSId, corSId, SqlParts.Date(orderDateTime),
+                    SqlParts.Date(arrivalDateTime), address, noteNO, Note, UserSId });
             loadedEnable = enable;
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;
@@ -53,7 +53,7 @@ namespace ELLADOR.Data.Table
             if (status != EnumDatabaseStatus.操作成功) return status;
             enable = EnumEnable.审核;
             OrderStockSql.Update(tableName, Id, "Enable,StoreSId,CorSId,NoteNO,OrderDateTime,Note",
-                new object[] { (long)enable, storeSId, corSId, noteNO, OrderStockSql.Text(orderDateTime), Note });
+                new object[] { (long)enable, storeSId, corSId, noteNO, SqlParts.Date(orderDateTime), Note });
             loadedEnable = enable;
             CPU.ShenHe(this);
             return EnumDatabaseStatus.操作成功;
@@ -107,8 +107,8 @@ namespace ELLADOR.Data.Table
                 enable = (EnumEnable)(long)row["Enable"],
                 storeSId = (long)row["StoreSId"],
                 corSId = (long)row["CorSId"],
-                orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
-                arrivalDateTime = OrderStockSql.Date(row["ArrivalDateTime"]),
+                orderDateTime = RowValue.T(row, "OrderDateTime"),
+                arrivalDateTime = RowValue.T(row, "ArrivalDateTime"),
                 address = row["Address"] as string,
                 noteNO = row["NoteNO"] as string,
                 Note = row["Note"] as string,

@@ -75,7 +75,7 @@ namespace ELLADOR.Data.Table
         public EnumDatabaseStatus UpdateLastLoginDate(DateTime date)
         {
             LastLoginDate = date;
-            SQLdata.ExecuteNonQuery("update SysConfig set LastLoginDate=@p0 where Id=@p1", new object[] { RowValue.T(date), Id });
+            SQLdata.ExecuteNonQuery("update SysConfig set LastLoginDate=@p0 where Id=@p1", new object[] { SqlParts.Date(date), Id });
             return EnumDatabaseStatus.操作成功;
         }
         /// <summary>
@@ -97,7 +97,7 @@ namespace ELLADOR.Data.Table
                 B(MoreCoupons), B(CanNotDeleteStoreOrderS), PosOfflineMode, CompanyName, CompanyAddress, CompanyFax, CompanyTel,
                 CompanyWebSite, CompanyEmail, EditMode, JieZhuanMode, JieZhuanRi, B(CarUsePaySShenHe), B(LastPurchasePrice),
                 B(NegativeSales), B(PosShenHe), B(LockQuantityWherePanDian), B(CheckBarcode), RequestTime, DefaultKaoHeFenShu,
-                WeiBaoAlertDay, B(FanXiuHasSale), Convert.ToInt64(CalcMoneyAfterSaleServiceS), FuKuanAlertDay, ShouKuanAlertDay, RowValue.T(LastLoginDate),
+                WeiBaoAlertDay, B(FanXiuHasSale), Convert.ToInt64(CalcMoneyAfterSaleServiceS), FuKuanAlertDay, ShouKuanAlertDay, SqlParts.Date(LastLoginDate),
                 B(ForceVerificationDate), B(UseCarRentS), string.Join(",", models.Where(f => f.Used).Select(f => (int)f.ModelText)), Note };
         }
         private static long B(bool b) { return b ? 1 : 0; }

@@ -17,7 +17,7 @@ namespace ELLADOR.Data.Table
         public EnumDatabaseStatus Insert()
         {
             SQLdata.ExecuteNonQuery("insert into VipIO(CorSId,VipIntegral,Enable,OrderNO,OrderDateTime,GuidString) values(@p0,@p1,@p2,@p3,@p4,@p5)",
-                new object[] { CorSId, VipIntegral, (long)Enable, OrderNO, RowValue.T(OrderDateTime), Guid.NewGuid().ToString() });
+                new object[] { CorSId, VipIntegral, (long)Enable, OrderNO, SqlParts.Date(OrderDateTime), Guid.NewGuid().ToString() });
             this.Id = SQLdata.GetLastInsertId(tableName);
             return EnumDatabaseStatus.操作成功;
         }

@@ -55,7 +55,7 @@ namespace ELLADOR.Data.Table
         }
         private object[] Values()
         {
-            return new object[] { orderNO, relatedOrderNO, (long)flag, (long)enable, corSId, money, OrderStockSql.Text(orderDateTime), http, Note, UserSId };
+            return new object[] { orderNO, relatedOrderNO, (long)flag, (long)enable, corSId, money, SqlParts.Date(orderDateTime), http, Note, UserSId };
         }
         public static WuLiuS GetObjectByRelatedOrderNO(string relatedOrderNO)
         {
@@ -88,7 +88,7 @@ namespace ELLADOR.Data.Table
                 enable = (EnumEnable)(long)row["Enable"],
                 corSId = (long)row["CorSId"],
                 money = (double)row["Money"],
-                orderDateTime = OrderStockSql.Date(row["OrderDateTime"]),
+                orderDateTime = RowValue.T(row, "OrderDateTime"),
                 http = row["Http"] as string,
                 Note = row["Note"] as string,
             };
