@@ -581,19 +581,9 @@ namespace ELLADOR.Data
         /// </summary>
         /// <param name="tableName"></param>
         /// <param name="whereSql"></param>
+        /// <param name="values">依次绑定到 whereSql 中的 @p0, @p1, ...；null 时不绑定</param>
         /// <returns></returns>
-        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql)
-        {
-            if (SysConfig.SysConfigParams.GroupDataCount != 0)
-                return GetDataRows(tableName, SqlHeader, whereSql,
-                   SysConfig.SysConfigParams._Temp_uint + 0, SysConfig.SysConfigParams.GroupDataCount);
-            else
-                return GetDataRows(tableName, SqlHeader, whereSql, 0, 0);
-        }
-        /// <summary>
-        /// 同上，values 依次绑定到 whereSql 中的 @p0, @p1, ...
-        /// </summary>
-        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql, object[] values)
+        internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql, object[] values = null)
         {
             if (SysConfig.SysConfigParams.GroupDataCount != 0)
                 return GetDataRows(tableName, SqlHeader, whereSql,
