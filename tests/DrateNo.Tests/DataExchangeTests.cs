@@ -31,21 +31,19 @@ namespace DrateNo.Tests
             StoreS store;
             var product = NewProduct(out store);
             var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01" };
-            var line = ProductS.GetObject(null, product.Id);
-            line._TempQuantity = 2;
-            line._TempPrice = 5;
+            var line = TestDb.Line(product.Id, 2, 5);
             order.ProductSList.Add(line);
             Assert.Equal(OK, order.Insert());
             // The offline row as DataExchange reads it; its ProductSIO rows are already on the server.
             DataRow row = SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single();
             var guid = row["GuidString"] as string;
             SQLdata.ExecuteNonQuery("delete from PosOrderS", new object[0]);
-            var cash = (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
+            var cash = TestDb.Cash();
 
             Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
 
             Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
-            Assert.Equal(cash + 10, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
+            Assert.Equal(cash + 10, TestDb.Cash());
             Assert.NotNull(SQLdata.ExecuteScalar("select Id from PosOrderS where GuidString=@p0", new object[] { guid }));
             // Sent again after a stale upload index: not booked twice.
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已存在_不能重复插入, PosOrderS.RowToClass(row, true).InsertOffLine());

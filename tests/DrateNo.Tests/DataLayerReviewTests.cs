@@ -30,14 +30,6 @@ namespace DrateNo.Tests
             return p;
         }
 
-        private static ProductS Line(ProductS p, double quantity, double price)
-        {
-            var line = ProductS.GetObject(null, p.Id);
-            line._TempQuantity = quantity;
-            line._TempPrice = price;
-            return line;
-        }
-
         [Fact]
         public void SalesPointsAreConfirmedOnceWhenAdvanceAndRestArePaid()
         {
@@ -45,7 +37,7 @@ namespace DrateNo.Tests
             CorS member; StoreS store;
             var p = Setup(out member, out store);
             var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = member.Id, Advance = 3 };
-            order.ProductSList.Add(Line(p, 4, 8));
+            order.ProductSList.Add(TestDb.Line(p.Id, 4, 8));
             Assert.Equal(OK, order.Insert());
             Assert.Equal(OK, order.ShenHe());
 
@@ -71,7 +63,7 @@ namespace DrateNo.Tests
             CorS member; StoreS store;
             var p = Setup(out member, out store);
             var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", CorSId = member.Id };
-            order.ProductSList.Add(Line(p, 2, 5));
+            order.ProductSList.Add(TestDb.Line(p.Id, 2, 5));
             Assert.Equal(OK, order.Insert());
             // The server holds the uploaded ProductSIO rows, but neither the order nor its points yet.
             DataRow row = SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single();
@@ -90,7 +82,7 @@ namespace DrateNo.Tests
             var p = Setup(out member, out store);
             SysConfig.SysConfigParams.AutoAuditor = true;
             var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = member.Id };
-            order.ProductSList.Add(Line(p, 1, 8));
+            order.ProductSList.Add(TestDb.Line(p.Id, 1, 8));
             Assert.Equal(OK, order.Insert());
             Assert.Equal(SalesOrderS.EnumEnable.审核, SalesOrderS.GetObject(order.OrderNO).Enable);
             Assert.NotNull(StoreOrderS.GetObject(order.OrderNO + "0001"));

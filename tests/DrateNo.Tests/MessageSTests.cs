@@ -22,9 +22,7 @@ namespace DrateNo.Tests
             var store = new StoreS { Name = "总仓" };
             Assert.Equal(OK, store.Insert());
             var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store.Id, AuditorUserSId = UserS.LoginUser.Id };
-            var line = ProductS.GetObject(null, product.Id);
-            line._TempQuantity = 1;
-            line._TempPrice = 2;
+            var line = TestDb.Line(product.Id, 1, 2);
             order.ProductSList.Add(line);
             Assert.Equal(OK, order.Insert());
             Assert.Equal(OK, order.ShenHe());

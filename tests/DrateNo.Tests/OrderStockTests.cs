@@ -32,19 +32,11 @@ namespace DrateNo.Tests
             store = s.Id;
         }
 
-        private static ProductS Line(long id, double quantity, double price)
-        {
-            var p = ProductS.GetObject(null, id);
-            p._TempQuantity = quantity;
-            p._TempPrice = price;
-            return p;
-        }
-
         private static PurchaseOrderS NewPurchase(double advance = 0)
         {
             var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store, Advance = advance };
-            order.ProductSList.Add(Line(products[0], 2, 10));
-            order.ProductSList.Add(Line(products[1], 3, 4));
+            order.ProductSList.Add(TestDb.Line(products[0], 2, 10));
+            order.ProductSList.Add(TestDb.Line(products[1], 3, 4));
             Assert.Equal(OK, order.Insert());
             return order;
         }
@@ -69,13 +61,13 @@ namespace DrateNo.Tests
         {
             Open();
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            receipt.ProductSList.Add(Line(products[0], 10, 5));
+            receipt.ProductSList.Add(TestDb.Line(products[0], 10, 5));
             Assert.Equal(OK, receipt.Insert());
             Assert.Equal(0, ProductSInStoreS.GetQuantity(products[0], new[] { store }));
             Assert.Equal(OK, receipt.ShenHe());
 
             var issue = new StoreOrderS(StoreOrderS.EnumFlag.出库单) { StoreSId = store };
-            issue.ProductSList.Add(Line(products[0], 4, 9));
+            issue.ProductSList.Add(TestDb.Line(products[0], 4, 9));
             Assert.Equal(OK, issue.Insert());
             Assert.Equal(OK, StoreOrderS.GetObject(issue.OrderNO).ShenHe());
 
@@ -89,7 +81,7 @@ namespace DrateNo.Tests
         {
             Open();
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            receipt.ProductSList.Add(Line(products[0], 1, 1));
+            receipt.ProductSList.Add(TestDb.Line(products[0], 1, 1));
             Assert.Equal(OK, receipt.Insert());
             Assert.Equal(OK, receipt.ShenHe());
 
@@ -129,7 +121,7 @@ namespace DrateNo.Tests
             Open();
             var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store };
             Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
-            order.ProductSList.Add(Line(products[0], 1, 1));
+            order.ProductSList.Add(TestDb.Line(products[0], 1, 1));
             order.StoreSId = -1;
             Assert.Equal(DataTableS.EnumDatabaseStatus.仓库验证失败, order.Insert());
             order.StoreSId = store;

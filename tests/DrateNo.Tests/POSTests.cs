@@ -16,9 +16,7 @@ namespace DrateNo.Tests
         private static PosOrderS Order(PosOrderS.EnumFlag flag, long storeSId, long productSId, double quantity, double price)
         {
             var order = new PosOrderS(flag) { StoreSId = storeSId, PosNO = "P01" };
-            var line = ProductS.GetObject(null, productSId);
-            line._TempQuantity = quantity;
-            line._TempPrice = price;
+            var line = TestDb.Line(productSId, quantity, price);
             order.ProductSList.Add(line);
             return order;
         }
@@ -33,7 +31,7 @@ namespace DrateNo.Tests
             Assert.Equal(OK, product.Insert());
             var store = new StoreS { Name = "门店仓" };
             Assert.Equal(OK, store.Insert());
-            double cash = (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
+            double cash = TestDb.Cash();
 
             var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 3, 4);
             sale.ZengSongUserSId = 1;
@@ -44,7 +42,7 @@ namespace DrateNo.Tests
             var back = Order(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 4);
             Assert.Equal(OK, back.Insert());
             Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
-            Assert.Equal(cash + 12 - 4, (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId }));
+            Assert.Equal(cash + 12 - 4, TestDb.Cash());
         }
 
         [Fact]

@@ -9,11 +9,6 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        private static double Cash()
-        {
-            return (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
-        }
-
         private static PayS Receivable(double money)
         {
             var bill = new PayS(PayS.EnumFlag.收款单) { CorSId = DbDefine.posUserId, Money = money, BankId = DbDefine.cashBankId };
@@ -36,13 +31,13 @@ namespace DrateNo.Tests
             var first = open.Single(p => p.Money == 100);
             first.RealMoney = first.Money;
             Assert.Equal(OK, first.ShenHe(true));
-            Assert.Equal(70, Cash());
+            Assert.Equal(70, TestDb.Cash());
             Assert.Equal(0, CorS.GetMoney(DbDefine.posUserId));
 
             var second = PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.收款单).Single();
             second.RealMoney = 35;
             Assert.Equal(OK, second.ShenHe(false));
-            Assert.Equal(105, Cash());
+            Assert.Equal(105, TestDb.Cash());
             Assert.Empty(PayS.GetBill(CorSId: DbDefine.posUserId, Flags: PayS.EnumFlag.收款单));
         }
 

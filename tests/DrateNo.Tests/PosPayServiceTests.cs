@@ -10,11 +10,6 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        private static double Cash()
-        {
-            return (double)SQLdata.ExecuteScalar("select DoubleValue from UniqueS where Id=@p0", new object[] { DbDefine.cashBankId });
-        }
-
         [Fact]
         public void PosSaleBooksStockCashAndOnAccountSettlement()
         {
@@ -28,14 +23,12 @@ namespace DrateNo.Tests
             Assert.Equal(OK, store.Insert());
 
             var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", IsPay = false };
-            var line = ProductS.GetObject(null, product.Id);
-            line._TempQuantity = 2;
-            line._TempPrice = 5;
+            var line = TestDb.Line(product.Id, 2, 5);
             order.ProductSList.Add(line);
             Assert.Equal(OK, order.Insert());
 
             Assert.StartsWith("PS", order.OrderNO);
-            Assert.Equal(10, Cash());
+            Assert.Equal(10, TestDb.Cash());
             Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
             Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select count(*) from ProductSIO where RelatedOrderNO=@p0", new object[] { order.OrderNO }));
             var saved = PosOrderS.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), null, null, null, new[] { PosOrderS.EnumFlag.POS销售单 }).Single();
@@ -150,7 +143,7 @@ namespace DrateNo.Tests
             bill.BankId = DbDefine.cashBankId;
             Assert.Equal(OK, bill.Insert());
 
-            Assert.Equal(-50, Cash());
+            Assert.Equal(-50, TestDb.Cash());
             var saved = PayS.GetList(null, null, PayS.EnumFlag.其它费用支出单, null).Cast<PayS>().Single();
             Assert.Equal(PayS.EnumEnable.审核, saved.Enable);
             Assert.Equal(2, saved._PayDetail.Count);
@@ -170,7 +163,7 @@ namespace DrateNo.Tests
             var deposit = new BankMoneyS();
             deposit._DetailText.Add(new BankMoneyS.DetailTextClass { Name = "存现", BankIdIn = bank.Id, BankIdOut = DbDefine.cashBankId, Money = 200 });
             Assert.Equal(OK, deposit.Insert());
-            Assert.Equal(-200, Cash());
+            Assert.Equal(-200, TestDb.Cash());
             var saved = BankMoneyS.GetList(null, null).Single();
             Assert.Equal("工商银行", saved._DetailText.Single()._BankNameIn);
         }

@@ -23,9 +23,7 @@ namespace DrateNo.Tests
         private static StoreOrderS StockOrder(StoreOrderS.EnumFlag flag, long store, long product, double quantity, double price)
         {
             var order = new StoreOrderS(flag) { StoreSId = store };
-            var line = ProductS.GetObject(null, product);
-            line._TempQuantity = quantity;
-            line._TempPrice = price;
+            var line = TestDb.Line(product, quantity, price);
             order.ProductSList.Add(line);
             Assert.Equal(OK, order.Insert());
             return order;
@@ -63,9 +61,7 @@ namespace DrateNo.Tests
             Func<PurchaseOrderS> order = () =>
             {
                 var o = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = s.Id };
-                var line = ProductS.GetObject(null, a);
-                line._TempQuantity = 1;
-                line._TempPrice = 3;
+                var line = TestDb.Line(a, 1, 3);
                 o.ProductSList.Add(line);
                 Assert.Equal(OK, o.Insert());
                 return o;

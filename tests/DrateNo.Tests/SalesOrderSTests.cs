@@ -23,14 +23,14 @@ namespace DrateNo.Tests
             var s = new StoreS { Name = "总仓" };
             Assert.Equal(OK, s.Insert());
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = s.Id };
-            var line = ProductS.GetObject(null, p.Id); line._TempQuantity = 10; line._TempPrice = 5;
+            var line = TestDb.Line(p.Id, 10, 5);
             receipt.ProductSList.Add(line);
             Assert.Equal(OK, receipt.Insert());
             Assert.Equal(OK, receipt.ShenHe());
 
             var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId };
             Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
-            line = ProductS.GetObject(null, p.Id); line._TempQuantity = 4; line._TempPrice = 8;
+            line = TestDb.Line(p.Id, 4, 8);
             order.ProductSList.Add(line);
             Assert.Equal(OK, order.Insert());
             Assert.Matches("^PF\\d{6}DD0001$", order.OrderNO);

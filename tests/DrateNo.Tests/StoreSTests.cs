@@ -26,9 +26,7 @@ namespace DrateNo.Tests
             Assert.Equal(OK, s.Insert());
             store2 = s.Id;
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            var line = ProductS.GetObject(null, product);
-            line._TempQuantity = 10;
-            line._TempPrice = 5;
+            var line = TestDb.Line(product, 10, 5);
             receipt.ProductSList.Add(line);
             Assert.Equal(OK, receipt.Insert());
             Assert.Equal(OK, receipt.ShenHe());
