@@ -40,7 +40,7 @@ namespace ELLADOR.Data.Table
                     UserSId = (long)row["UserSId"],
                     orderNO = row["OrderNO"] as string,
                     storeSId = (long)row["StoreSId"],
-                    orderDateTime = RowValue.T(row, "OrderDateTime"),
+                    orderDateTime = RowValue.Date(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 });
             return coll;

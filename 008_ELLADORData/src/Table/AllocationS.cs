@@ -77,7 +77,7 @@ namespace ELLADOR.Data.Table
                     enable = (EnumEnable)(long)row["Enable"],
                     storeSInId = (long)row["StoreSInId"],
                     storeSOutId = (long)row["StoreSOutId"],
-                    orderDateTime = RowValue.T(row, "OrderDateTime"),
+                    orderDateTime = RowValue.Date(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 };
                 o.loadedEnable = o.enable;

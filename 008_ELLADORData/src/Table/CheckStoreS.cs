@@ -72,7 +72,7 @@ namespace ELLADOR.Data.Table
                     orderNO = row["OrderNO"] as string,
                     enable = (EnumEnable)(long)row["Enable"],
                     storeSId = (long)row["StoreSId"],
-                    orderDateTime = RowValue.T(row, "OrderDateTime"),
+                    orderDateTime = RowValue.Date(row, "OrderDateTime"),
                     Note = row["Note"] as string,
                 };
                 o.loadedEnable = o.enable;

@@ -24,7 +24,7 @@ namespace ELLADOR.Data.Table
         {
             var row = SQLdata.GetDataRow("select * from JieZhuanS order by Id", new object[0]);
             if (row == null) return null;
-            return new JieZhuanS() { Id = (long)row["Id"], orderDateTime = RowValue.T(row, "OrderDateTime"), Note = row["Note"] as string };
+            return new JieZhuanS() { Id = (long)row["Id"], orderDateTime = RowValue.Date(row, "OrderDateTime"), Note = row["Note"] as string };
         }
         private DateTime orderDateTime = DateTime.Now;
         public DateTime OrderDateTime { get { return orderDateTime; } set { orderDateTime = value; } }

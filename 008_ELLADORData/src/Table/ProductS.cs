@@ -210,8 +210,8 @@ namespace ELLADOR.Data.Table
             foreach (var p in productSList)
             {
                 var row = SQLdata.GetDataRow("select Quantity,AveragePrice from ProductSInStoreS where ProductSId=@p0 and StoreSId=@p1", new object[] { p.Id, storeSId });
-                p._Quantity = row == null ? 0 : RowValue.D(row, "Quantity");
-                p._AveragePrice = row == null ? 0 : RowValue.D(row, "AveragePrice");
+                p._Quantity = row == null ? 0 : RowValue.Double(row, "Quantity");
+                p._AveragePrice = row == null ? 0 : RowValue.Double(row, "AveragePrice");
             }
         }
         /// <summary>
@@ -246,18 +246,18 @@ namespace ELLADOR.Data.Table
                 brandId = (long)row["BrandId"],
                 placeId = (long)row["PlaceId"],
                 flag = (EnumFlag)(long)row["Flag"],
-                isWuLiao = RowValue.B(row, "IsWuLiao"),
-                isScore = RowValue.B(row, "IsScore"),
-                purchasePrice = RowValue.D(row, "PurchasePrice"),
-                salesPrice = RowValue.D(row, "SalesPrice"),
-                vipPrice = RowValue.D(row, "VipPrice"),
+                isWuLiao = RowValue.Bool(row, "IsWuLiao"),
+                isScore = RowValue.Bool(row, "IsScore"),
+                purchasePrice = RowValue.Double(row, "PurchasePrice"),
+                salesPrice = RowValue.Double(row, "SalesPrice"),
+                vipPrice = RowValue.Double(row, "VipPrice"),
                 posCanNotUse = row["PosCanNotUse"] as string,
                 Note = row["Note"] as string,
                 unitName = row["_UnitName"] as string,
                 brandName = row["_BrandName"] as string,
                 placeName = row["_PlaceName"] as string,
-                quantity = RowValue.D(row, "_Quantity"),
-                averagePrice = RowValue.D(row, "_AveragePrice"),
+                quantity = RowValue.Double(row, "_Quantity"),
+                averagePrice = RowValue.Double(row, "_AveragePrice"),
             };
         }
         #endregion

@@ -75,8 +75,8 @@ namespace ELLADOR.Data.Table
             {
                 var p = ProductS.GetObject((long)row["StoreSId"], (long)row["ProductSId"]);
                 if (p == null) continue;
-                p._TempQuantity = Math.Abs(RowValue.D(row, "Quantity"));
-                p._TempPrice = RowValue.D(row, "Price");
+                p._TempQuantity = Math.Abs(RowValue.Double(row, "Quantity"));
+                p._TempPrice = RowValue.Double(row, "Price");
                 p._SerialNumber = row["SerialNumber"] as string;
                 coll.Add(p);
             }
@@ -94,12 +94,12 @@ namespace ELLADOR.Data.Table
                     ProductSId = (long)row["ProductSId"],
                     StoreSId = (long)row["StoreSId"],
                     CorSId = (long)row["CorSId"],
-                    Quantity = RowValue.D(row, "Quantity"),
-                    Price = RowValue.D(row, "Price"),
-                    AveragePrice = RowValue.D(row, "AveragePrice"),
+                    Quantity = RowValue.Double(row, "Quantity"),
+                    Price = RowValue.Double(row, "Price"),
+                    AveragePrice = RowValue.Double(row, "AveragePrice"),
                     Enable = (EnumEnable)(long)row["Enable"],
                     RelatedOrderNO = row["RelatedOrderNO"] as string,
-                    OrderDateTime = RowValue.T(row, "OrderDateTime"),
+                    OrderDateTime = RowValue.Date(row, "OrderDateTime"),
                     SerialNumber = row["SerialNumber"] as string,
                     _ProductSName = row["_ProductSName"] as string,
                     _StoreSName = row["_StoreSName"] as string,

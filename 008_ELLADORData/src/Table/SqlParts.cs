@@ -75,10 +75,10 @@ namespace ELLADOR.Data.Table
     /// </summary>
     internal static class RowValue
     {
-        internal static long L(DataRow row, string col) { var v = row[col]; return v is DBNull ? -1 : Convert.ToInt64(v); }
-        internal static double D(DataRow row, string col) { var v = row[col]; return v is DBNull ? 0 : Convert.ToDouble(v); }
-        internal static bool B(DataRow row, string col) { return SqlParts.ToBool(row[col]); }
-        internal static DateTime T(DataRow row, string col)
+        internal static long Long(DataRow row, string col) { var v = row[col]; return v is DBNull ? -1 : Convert.ToInt64(v); }
+        internal static double Double(DataRow row, string col) { var v = row[col]; return v is DBNull ? 0 : Convert.ToDouble(v); }
+        internal static bool Bool(DataRow row, string col) { return SqlParts.ToBool(row[col]); }
+        internal static DateTime Date(DataRow row, string col)
         {
             DateTime d;
             return DateTime.TryParseExact(row[col] as string, SqlParts.DateFormat, null, DateTimeStyles.None, out d) ? d : DateTime.MinValue;

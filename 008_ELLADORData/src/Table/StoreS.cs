@@ -75,7 +75,7 @@ namespace ELLADOR.Data.Table
                 flag = (EnumFlag)(long)row["Flag"],
                 enable = (EnumEnable)(long)row["Enable"],
                 shopFlag = row["ShopFlag"] as string,
-                isDefault = RowValue.B(row, "IsDefault"),
+                isDefault = RowValue.Bool(row, "IsDefault"),
                 Note = row["Note"] as string,
                 address = row["Address"] as string,
             };

@@ -125,8 +125,8 @@ namespace ELLADOR.Data.Table
                 name = row["Name"] as string,
                 flag = (EnumFlag)(long)row["Flag"],
                 enable = (EnumEnable)(long)row["Enable"],
-                doubleValue = RowValue.D(row, "DoubleValue"),
-                boolValue = RowValue.B(row, "BoolValue"),
+                doubleValue = RowValue.Double(row, "DoubleValue"),
+                boolValue = RowValue.Bool(row, "BoolValue"),
                 stringValue = row["StringValue"] as string,
                 Note = row["Note"] as string,
             };

@@ -88,7 +88,7 @@ namespace ELLADOR.Data.Table
                 enable = (EnumEnable)(long)row["Enable"],
                 corSId = (long)row["CorSId"],
                 money = (double)row["Money"],
-                orderDateTime = RowValue.T(row, "OrderDateTime"),
+                orderDateTime = RowValue.Date(row, "OrderDateTime"),
                 http = row["Http"] as string,
                 Note = row["Note"] as string,
             };
