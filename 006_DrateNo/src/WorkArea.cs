@@ -574,6 +574,9 @@ namespace DrateNo
                 var mi = new MenuItem() { Header = "网络设备搜索" };
                 mi.Click += (ss, ee) => pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "ItDbS.dll", string.Empty, DataTableText.Null);
                 item1.ContextMenuItems.Add(mi);
+                var mi2 = new MenuItem() { Header = "按订单导入" };
+                mi2.Click += (ss, ee) => pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "ItDbS.dll", string.Empty, DataTableText.采购订单);
+                item1.ContextMenuItems.Add(mi2);
             }
             AddMenuItem(item, "ItDbS.dll", DataTableText.软件, null, ELLADOR.Data.Table.UserS.EnumAuthority.Edit, true);
 
@@ -1400,10 +1403,10 @@ namespace DrateNo
                     objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.硬件:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
                 case DataTableText.软件:
-                    objItems = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
+                    objItems = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
                     break;
                 case DataTableText.POS机器号:
                     objItems = PosS.GetList();
@@ -1524,6 +1527,7 @@ namespace DrateNo
                     objItems = ProductS.GetList(null, new int[] { 0, 1, 3, 4 }, null, false);
                     break;
                 case DataTableText.可销售物料清单:
+                case DataTableText.SetmealS:
                     objItems = ProductS.GetWuLiaoList(null, true);
                     break;
                 case DataTableText.可采购商品:
@@ -1651,6 +1655,7 @@ namespace DrateNo
                 case DataTableText.可采购物料清单:
                 case DataTableText.可销售商品:
                 case DataTableText.可销售物料清单:
+                case DataTableText.SetmealS:
                     group = ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.商品分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通);
                     break;
                 default:

@@ -6,7 +6,7 @@ using ELLADOR.Data.Table;
 namespace HouseS
 {
     /// <summary>
-    /// 公寓插件：公寓、楼层菜单打开 MainWindow 的房间页。
+    /// 公寓插件：公寓、楼层菜单打开 MainWindow 的房间页；房屋管理（没有 Tag）打开楼的页。
     /// 菜单的 Tag 为楼的 Id 或 "楼Id.层号"；没有选中房间时按 Tag 新建该楼该层的房间。
     /// </summary>
     public class HouseSExt : Plugin
@@ -22,6 +22,7 @@ namespace HouseS
             this.m_host = host;
             switch (this.TableText)
             {
+                case DataTableText.Null:
                 case DataTableText.公寓:
                 case DataTableText.楼层:
                     form = new MainWindow();

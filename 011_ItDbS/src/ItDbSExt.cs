@@ -21,8 +21,8 @@ namespace ItDbS
 
 			m_host = host;
 
-			// The table text picks the window: asset and software tables open an editor, and
-			// anything else opens the search window.
+			// The table text picks the window: asset and software tables open an editor, a
+			// purchase order is imported, and anything else opens the search window.
 			switch (this.TableText)
 			{
 				case DataTableText.硬件:
@@ -38,6 +38,19 @@ namespace ItDbS
 					software.Init(this.DataTable as ItDbS);
 					software.Owner = (Window)host.WorkAreaWindow;
 					software.Show();
+					break;
+				case DataTableText.采购订单:
+					// 按订单导入: 输入采购订单号, 其商品成为资产记录
+					var input = new TextInputWindow() { Owner = (Window)host.WorkAreaWindow };
+					input.Init("按订单导入 采购订单号", null);
+					input.ShowDialog();
+					if (string.IsNullOrWhiteSpace(input.GetText))
+						break;
+					var order = PurchaseOrderS.GetObject(input.GetText.Trim());
+					if (order == null)
+						MessageWindow.Show("没有找到采购订单 " + input.GetText);
+					else
+						ImportByOrder(order);
 					break;
 				default:
 					search = new SearchWindow();

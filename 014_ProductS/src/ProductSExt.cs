@@ -4,7 +4,7 @@ using DrateNo.Plugins;
 namespace ProductS
 {
     /// <summary>
-    /// ProductS外挂：商品资料与物料清单
+    /// ProductS外挂：商品资料与物料清单（套餐 SetmealS 即可销售的物料清单）
     /// </summary>
     public class ProductSExt : Plugin
     {
@@ -21,8 +21,9 @@ namespace ProductS
                 case DataTableText.物料清单:
                 case DataTableText.可采购物料清单:
                 case DataTableText.可销售物料清单:
+                case DataTableText.SetmealS:
                     window = new MainWindow();
-                    window.Init(DataTable as ELLADOR.Data.Table.ProductS, TableText == DataTableText.物料清单 || TableText == DataTableText.可采购物料清单 || TableText == DataTableText.可销售物料清单);
+                    window.Init(DataTable as ELLADOR.Data.Table.ProductS, TableText == DataTableText.物料清单 || TableText == DataTableText.可采购物料清单 || TableText == DataTableText.可销售物料清单 || TableText == DataTableText.SetmealS);
                     window.ShowDialog();
                     break;
             }

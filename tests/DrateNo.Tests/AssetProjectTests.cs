@@ -67,6 +67,15 @@ namespace DrateNo.Tests
         }
 
         [Fact]
+        public void FirstBuildingOfANewDatabaseIsListed()
+        {
+            TestDb.Open();
+            Assert.Empty(HouseS.GetList(HouseS.EnumEnable.未删除));
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new HouseS { Name = "一号楼", Floor = 2 }.Insert());
+            Assert.Equal(2L, HouseS.GetList(HouseS.EnumEnable.未删除).Single().Floor);
+        }
+
+        [Fact]
         public void RoomsOfAHouseAreListedByFloor()
         {
             TestDb.Open();

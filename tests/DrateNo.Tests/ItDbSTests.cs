@@ -11,15 +11,16 @@ namespace DrateNo.Tests
         public void DeviceAndSoftwareAreSavedAndListedByKind()
         {
             TestDb.Open();
-            var pc = new ItDbS { Flag = ItDbS.EnumFlag.物理设备, Enable = ItDbS.EnumEnable.启用, Name = "服务器", Code = "IT001", IpV4 = "127.0.0.1", PurchaseDate = new DateTime(2020, 1, 2) };
+            // Saved with the status the Hardware and Software forms open on (None).
+            var pc = new ItDbS { Flag = ItDbS.EnumFlag.物理设备, Name = "服务器", Code = "IT001", IpV4 = "127.0.0.1", PurchaseDate = new DateTime(2020, 1, 2) };
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, pc.Insert());
-            var sw = new ItDbS { Flag = ItDbS.EnumFlag.软件, Enable = ItDbS.EnumEnable.启用, Name = "数据库", Code = "SW001", RelatedSoftware = pc.Id.ToString(), File = new byte[] { 1, 2, 3 } };
+            var sw = new ItDbS { Flag = ItDbS.EnumFlag.软件, Name = "数据库", Code = "SW001", RelatedSoftware = pc.Id.ToString(), File = new byte[] { 1, 2, 3 } };
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, sw.Insert());
 
-            var back = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用).Single();
+            var back = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用).Single();
             Assert.Equal("服务器(IT001)", back.NameCode2);
             Assert.Equal(new DateTime(2020, 1, 2), back.PurchaseDate);
-            var soft = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用).Single();
+            var soft = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用).Single();
             Assert.Equal(pc.Id.ToString(), soft.RelatedSoftware);
             Assert.Equal(new byte[] { 1, 2, 3 }, soft.File);
         }
