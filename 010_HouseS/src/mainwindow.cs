@@ -158,10 +158,7 @@ namespace HouseS
         /// </summary>
         private void ZuoFeiHouse()
         {
-            var status = this.orderHouseS.ZuoFei();
-            DrateNo.Utility.MessageWindow.Show(status.ToString());
-            if (status == DataTableS.EnumDatabaseStatus.操作成功)
-                this.allHouseS.Remove(this.orderHouseS);
+            DrateNo.Utility.MessageWindow.Show(this.orderHouseS.ZuoFei().ToString());
             // After voiding, the form switches to a fresh unsaved building, so a later save
             // inserts it rather than touching the voided record.
             this.orderHouseS = new HouseS();
@@ -320,10 +317,7 @@ namespace HouseS
         /// </summary>
         private void ZuoFeiRoom()
         {
-            var status = this.orderRoomS.ZuoFei();
-            DrateNo.Utility.MessageWindow.Show(status.ToString());
-            if (status == DataTableS.EnumDatabaseStatus.操作成功)
-                this.allRoomS.Remove(this.orderRoomS);
+            DrateNo.Utility.MessageWindow.Show(this.orderRoomS.ZuoFei().ToString());
             // After voiding, the form switches to a fresh unsaved room.
             this.orderRoomS = new RoomS();
             InitRoom();
