@@ -11,8 +11,6 @@ namespace ReportS
 	{
 		private static MainWindow mw;
 
-		private static Mutex mutex;
-
 		public static MainWindow Window
 		{
 			get
@@ -25,9 +23,10 @@ namespace ReportS
 		{
 			base.OnStartup(e);
 			bool flag;
-			mutex = new Mutex(true, "ReportS.exe", out flag);
+			Mutex m = new Mutex(true, "ReportS.exe", out flag);
 			if (flag)
 			{
+				m.ReleaseMutex();
 				mw = new MainWindow();
 				mw.Init(e.Args);
 				mw.Show();

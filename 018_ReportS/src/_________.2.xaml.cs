@@ -65,7 +65,7 @@ namespace ReportS
                     corIdAs.Add(int.Parse(str));
 
             List<TempClass> listAS = new List<TempClass>();
-            // Only examined purchase orders are read, and empty store or supplier arrays are
+            // Only examined or posted purchase orders are read, and empty store or supplier arrays are
             // passed through when nothing is checked.
             foreach (var tt in PurchaseOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)PurchaseOrderS.EnumFlag.采购订单 }, new int[] { (int)UserS.EnumExamined.已审核, (int)PurchaseOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray()))
             {

@@ -65,7 +65,7 @@ namespace ReportS
                     corIdAs.Add(int.Parse(str));
 
             List<TempClass> listAS = new List<TempClass>();
-            // Only examined sales orders are read, and empty store or customer arrays are passed
+            // Only examined or posted sales orders are read, and empty store or customer arrays are passed
             // through when nothing is checked.
             foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核, (int)SalesOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
             {
