@@ -53,7 +53,7 @@ namespace ReportS
             // The list is rebuilt on every click, so old rows and totals never carry over.
             List<TempClass> list = new List<TempClass>();
 
-            foreach (var item in ProductSIO.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, true,NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), productS, ProductSIO.EnumEnable.启用))
+            foreach (var item in ProductSIO.GetListOfSales(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), productS))
             {
 
                 TempClass tc = new TempClass();

@@ -123,7 +123,7 @@ namespace ReportS
             {
                 TempClass tempcalss = new TempClass();
                 tempcalss._Name = ps.Flag.ToString();
-                tempcalss._Money = obj.Where(w => w.Flag == ps.Flag).Sum(f => f.Money);
+                tempcalss._Money = obj.Where(w => w.Flag == ps.Flag).Sum(f => f._SalesMoney);
 
                 list.Add(tempcalss);
             }
@@ -139,7 +139,7 @@ namespace ReportS
                 // The store name is taken from the first order seen for that StoreSId. Orders that
                 // share an id but carry a different _StoreSName are shown under this name.
                 tempcalss._Name = ps._StoreSName;
-                tempcalss._Money = obj.Where(w => w.StoreSId == ps.StoreSId).Sum(f => f.Money);
+                tempcalss._Money = obj.Where(w => w.StoreSId == ps.StoreSId).Sum(f => f._SalesMoney);
                 list.Add(tempcalss);
             }
             return list;
@@ -153,7 +153,7 @@ namespace ReportS
                 TempClass tempcalss = new TempClass();
                 // As with stores, the cashier name comes from the first order of that UserSId.
                 tempcalss._Name = ps._UserSName;
-                tempcalss._Money = obj.Where(w => w.UserSId == ps.UserSId).Sum(f => f.Money);
+                tempcalss._Money = obj.Where(w => w.UserSId == ps.UserSId).Sum(f => f._SalesMoney);
                 list.Add(tempcalss);
             }
             return list;
@@ -166,7 +166,7 @@ namespace ReportS
             {
                 TempClass tempcalss = new TempClass();
                 tempcalss._Name = ps.PosNO;
-                tempcalss._Money = obj.Where(w => w.PosNO == ps.PosNO).Sum(f => f.Money);
+                tempcalss._Money = obj.Where(w => w.PosNO == ps.PosNO).Sum(f => f._SalesMoney);
                 list.Add(tempcalss);
             }
             return list;
@@ -186,7 +186,7 @@ namespace ReportS
                     tempcalss = new TempClass();
                     tempcalss._Name = item.Key;
                     foreach (PosOrderS ps in item.Value)
-                        tempcalss._Money += ps.Money;
+                        tempcalss._Money += ps._SalesMoney;
                     list.Add(tempcalss);
                 }
             }

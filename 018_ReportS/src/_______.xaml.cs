@@ -1,3 +1,5 @@
+using DrateNo.Utility;
+using ELLADOR.Data.Table;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -12,6 +14,7 @@ namespace ReportS
         public 积分消费明细表()
         {
             InitializeComponent();
+            buttonSearch.Click += (ss, ee) => uCdataGrid1.Init(DataTableText.积分消费明细表, VipIO.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime));
         }
     }
 }

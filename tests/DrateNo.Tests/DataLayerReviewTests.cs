@@ -15,7 +15,7 @@ namespace DrateNo.Tests
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
         /// <summary>A member customer (active type earns points) and a scored product.</summary>
-        private static ProductS Setup(out CorS member, out StoreS store)
+        internal static ProductS Setup(out CorS member, out StoreS store)
         {
             var vipType = new UniqueS(UniqueS.EnumFlag.会员分类) { Name = "金卡", BoolValue = true };
             Assert.Equal(OK, vipType.Insert());

@@ -11,13 +11,22 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        private static long NewProduct(string name)
+        /// <summary>A product; with a price it earns member points and sells at that price.</summary>
+        private static long NewProduct(string name, double scoredPrice = 0)
         {
             var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" + name };
             Assert.Equal(OK, unit.Insert());
-            var p = new ProductS { Name = name, GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
+            var p = new ProductS { Name = name, GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, IsScore = scoredPrice > 0, SalesPrice = scoredPrice };
             Assert.Equal(OK, p.Insert());
             return p.Id;
+        }
+
+        private static PosOrderS PosOrder(PosOrderS.EnumFlag flag, long store, long product, double quantity, double price)
+        {
+            var order = new PosOrderS(flag) { StoreSId = store, PosNO = "P01" };
+            order.ProductSList.Add(TestDb.Line(product, quantity, price));
+            Assert.Equal(OK, order.Insert());
+            return order;
         }
 
         private static StoreOrderS StockOrder(StoreOrderS.EnumFlag flag, long store, long product, double quantity, double price)
@@ -30,25 +39,92 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void GrossProfitReportListsPostedIssuesWithSalePriceOverAverageCost()
+        public void GrossProfitReportListsPostedSalesAndTheirReturnsOnly()
         {
             TestDb.Open();
-            long a = NewProduct("甲"), b = NewProduct("乙");
+            long a = NewProduct("甲");
             var s = new StoreS { Name = "总仓" };
             Assert.Equal(OK, s.Insert());
+            var shop = new StoreS { Name = "门店" };
+            Assert.Equal(OK, shop.Insert());
             Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, a, 10, 5).ShenHe());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, b, 10, 5).ShenHe());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.出库单, s.Id, a, 4, 9).ShenHe());
-            StockOrder(StoreOrderS.EnumFlag.出库单, s.Id, a, 1, 20); // not posted
+            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.出库单, s.Id, a, 1, 9).ShenHe());
+            var transfer = new AllocationS { StoreSOutId = s.Id, StoreSInId = shop.Id };
+            transfer.ProductSList.Add(TestDb.Line(a, 2, 5));
+            Assert.Equal(OK, transfer.Insert());
+            Assert.Equal(OK, transfer.ShenHe());
+            var orders = new[] { SalesOrderS.EnumFlag.销售订单, SalesOrderS.EnumFlag.销售退货单 }.Select(flag =>
+            {
+                var order = new SalesOrderS(flag) { CorSId = DbDefine.posUserId };
+                order.ProductSList.Add(TestDb.Line(a, 1, 8));
+                Assert.Equal(OK, order.Insert());
+                Assert.Equal(OK, order.ShenHe());
+                var io = StoreOrderS.GetObject(order.OrderNO + "0001");
+                io.StoreSId = s.Id;
+                Assert.Equal(OK, io.ShenHe());
+                return io.OrderNO;
+            }).ToList();
+            orders.Add(PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 2, 7).OrderNO);
+            orders.Add(PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 7).OrderNO);
 
-            // 商品毛利表: outflows only, posted only, of the picked stores and products.
-            var rows = ProductSIO.GetList(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), true, new[] { s.Id }, null, ProductSIO.EnumEnable.启用);
-            var row = Assert.Single(rows);
-            Assert.Equal(-4, row.Quantity);
-            Assert.Equal(5, row.AveragePrice);
-            Assert.Equal(16, row._GrossProfit);
-            Assert.Equal("甲", row._ProductSName);
-            Assert.Empty(ProductSIO.GetList(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), true, new[] { s.Id }, new[] { b }, ProductSIO.EnumEnable.启用));
+            // 商品毛利表: sales (negative quantity) and returns (positive), neither the plain issue nor the transfer.
+            var rows = ProductSIO.GetListOfSales(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), null, null);
+            Assert.Equal(orders.OrderBy(n => n), rows.Select(r => r.RelatedOrderNO).OrderBy(n => n));
+            Assert.Equal(-1, rows.Sum(r => r.Quantity));
+            Assert.Equal(3, rows.Single(r => r.RelatedOrderNO == orders[0])._GrossProfit);
+            Assert.True(rows.Single(r => r.RelatedOrderNO == orders[1])._GrossProfit < 0);
+            Assert.Empty(ProductSIO.GetListOfSales(null, null, new[] { shop.Id }, null));
+        }
+
+        [Fact]
+        public void RetailReportCountsReturnsAgainstSales()
+        {
+            TestDb.Open();
+            long a = NewProduct("甲");
+            var s = new StoreS { Name = "门店" };
+            Assert.Equal(OK, s.Insert());
+            PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 20);
+            PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 8);
+            PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 4);
+
+            // 零售统计表: the orders of the window's dates and stores, summed as sales.
+            var list = PosOrderS.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), new[] { s.Id }, null, new long[0], new PosOrderS.EnumFlag[0]);
+            Assert.Equal(24, list.Sum(f => f._SalesMoney));
+        }
+
+        [Fact]
+        public void PointsRuleReportGivesNameAndPointsOfEachProductInStock()
+        {
+            TestDb.Open();
+            long scored = NewProduct("甲", 20), plain = NewProduct("乙");
+            var s = new StoreS { Name = "总仓" };
+            Assert.Equal(OK, s.Insert());
+            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, scored, 5, 10).ShenHe());
+            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, plain, 5, 10).ShenHe());
+            SysConfig.SysConfigParams.ScoreValue = 4;
+
+            // 积分规则表: the chosen store's rows, named, with the points one sale at the sales price earns.
+            var rows = ProductSInStoreS.GetList(new[] { s.Id }, null).ToList();
+            Assert.Equal(new[] { "甲", "乙" }, rows.Select(r => r._ProductSName));
+            Assert.Equal(new[] { 5.0, 0 }, rows.Select(r => r.Score));
+        }
+
+        [Fact]
+        public void PointsReportListsThePointRowsOfTheWindowsDates()
+        {
+            TestDb.Open();
+            CorS member; StoreS store;
+            var p = DataLayerReviewTests.Setup(out member, out store);
+            var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", CorSId = member.Id };
+            order.ProductSList.Add(TestDb.Line(p.Id, 2, 5));
+            Assert.Equal(OK, order.Insert());
+
+            // 积分消费明细表's 查询.
+            var row = Assert.Single(VipIO.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)));
+            Assert.Equal(member.Id, row.CorSId);
+            Assert.Equal(order.OrderNO, row.OrderNO);
+            Assert.Equal(10, row.VipIntegral);
+            Assert.Empty(VipIO.GetList(DateTime.Now.AddDays(-2), DateTime.Now.AddDays(-1)));
         }
 
         [Fact]

@@ -198,31 +198,15 @@ namespace DrateNo.Utility.UC
             Dictionary<string, List<object>> dic = new Dictionary<string, List<object>>();
             DateTime firstDate = ((IOrder)obj[0]).OrderDateTime;
             DateTime endDate = ((IOrder)obj[obj.Count - 1]).OrderDateTime;
-            // This is an inclusive day count. For example, from Jan 30 to Feb 2 gives 31 - 30 + 1
-            // + 2 = 4.
-            int length = this.GetAllDay(firstDate, endDate);
-            //获取第一周的剩余天数
-            int firstweek = 7 - (int)firstDate.DayOfWeek;
-
-
-            if (length < (int)firstDate.DayOfWeek)
+            // Weeks run from Monday to Sunday and each week is one span: the first starts at the
+            // first date, the last ends at the last date.
+            DateTime weekEnd;
+            for (DateTime start = firstDate.Date; start <= endDate; start = weekEnd.AddDays(1))
             {
-                dic.Add(firstDate.ToString("yyyy-MM-dd") + " - " + firstDate.AddDays(length).ToString("yyyy-MM-dd"), this.GetList(obj, firstDate, firstDate.AddDays(length)));
-                return dic;
+                weekEnd = start.AddDays((7 - (int)start.DayOfWeek) % 7);
+                if (weekEnd > endDate) weekEnd = endDate;
+                dic.Add(start.ToString("yyyy-MM-dd") + " - " + weekEnd.ToString("yyyy-MM-dd"), this.GetList(obj, start, weekEnd));
             }
-
-            dic.Add(firstDate.ToString("yyyy-MM-dd") + " - " + firstDate.AddDays(firstweek).ToString("yyyy-MM-dd"), this.GetList(obj, firstDate, firstDate.AddDays(firstweek)));
-            //获取结束日期所在的位置到当前周的天数
-            int last = endDate.DayOfWeek == DayOfWeek.Sunday ? -6 : -((int)endDate.DayOfWeek - 1);
-            for (int i = 7; i <= length - firstweek - last - 2; i += 7)
-            {
-                DateTime start = firstDate.AddDays(firstweek + i - 6);
-                DateTime end = start.AddDays(6);
-                dic.Add(start.ToString("yyyy-MM-dd") + " - " + end.ToString("yyyy-MM-dd"), this.GetList(obj, start, end));
-            }
-            // The last span runs from the Monday of the end date's week to the end date. It can
-            // duplicate an earlier key, which makes Dictionary.Add throw.
-            dic.Add(endDate.AddDays(last).ToString("yyyy-MM-dd") + " - " + endDate.ToString("yyyy-MM-dd"), this.GetList(obj, endDate.AddDays(last), endDate));
             return dic;
         }
 

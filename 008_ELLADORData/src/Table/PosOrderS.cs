@@ -143,6 +143,8 @@ namespace ELLADOR.Data.Table
         {
             get { return productSList.Count == 0 ? money : Math.Round(productSList.Sum(p => p._TempSum), SysConfig.SysConfigParams.DecimalPlaces); }
         }
+        /// <summary>计入销售额的金额：退货单为负。</summary>
+        public double _SalesMoney { get { return flag == EnumFlag.POS退货单 ? -Money : Money; } }
         private string orderNO = string.Empty;
         public string OrderNO { get { return orderNO; } }
         private DateTime orderDateTime = DateTime.Now;

@@ -47,10 +47,23 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static ObservableCollection<ProductSIO> GetList(DateTime? start, DateTime? end, bool? isOut, long[] storeSIds, long[] productSIds, params EnumEnable[] enable)
         {
+            return GetList(start, end, isOut == null ? null : "ProductSIO.Quantity" + (isOut.Value ? "<0" : ">0"), storeSIds, productSIds, enable);
+        }
+        /// <summary>
+        /// 已过账的销售及其退货的明细：POS 零售单与销售订单、销售退货单的出入库（销售数量为负，退货为正）。
+        /// </summary>
+        public static ObservableCollection<ProductSIO> GetListOfSales(DateTime? start, DateTime? end, long[] storeSIds, long[] productSIds)
+        {
+            return GetList(start, end, "(ProductSIO.RelatedOrderNO in (select OrderNO from PosOrderS) or ProductSIO.RelatedOrderNO in (select StoreOrderS.OrderNO from StoreOrderS"
+                + " join SalesOrderS on SalesOrderS.OrderNO=StoreOrderS.RelatedOrderNO where " + FormatArrayToIntIncludeOr("SalesOrderS", "Flag",
+                new[] { SalesOrderS.EnumFlag.销售订单, SalesOrderS.EnumFlag.销售退货单 }) + "))", storeSIds, productSIds, new[] { EnumEnable.启用 });
+        }
+        private static ObservableCollection<ProductSIO> GetList(DateTime? start, DateTime? end, string condition, long[] storeSIds, long[] productSIds, EnumEnable[] enable)
+        {
             var where = new List<string> { "1=1" };
             if (start != null) where.Add("ProductSIO.OrderDateTime>=@p0");
             if (end != null) where.Add("ProductSIO.OrderDateTime<=@p1");
-            if (isOut != null) where.Add("ProductSIO.Quantity" + (isOut.Value ? "<0" : ">0"));
+            if (condition != null) where.Add(condition);
             foreach (var f in new[] { FormatArrayToIntIncludeOr(tableName, "StoreSId", storeSIds), FormatArrayToIntIncludeOr(tableName, "ProductSId", productSIds),
                 FormatArrayToIntIncludeOr(tableName, "Enable", enable) })
                 if (f.Length > 0) where.Add(f);

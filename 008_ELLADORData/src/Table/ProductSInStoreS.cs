@@ -66,8 +66,15 @@ namespace ELLADOR.Data.Table
             var where = new List<string>();
             foreach (var c in conditions) if (!string.IsNullOrEmpty(c)) where.Add(c);
             var coll = new ObservableCollection<ProductSInStoreS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from ProductSInStoreS" + (where.Count == 0 ? "" : " where " + string.Join(" and ", where)), new object[0]))
-                coll.Add(RowToClass(row));
+            foreach (DataRow row in SQLdata.GetDataRows("select ProductSInStoreS.*, ProductS.Name as ProductSName, ProductS.IsScore, ProductS.SalesPrice from ProductSInStoreS"
+                + " left join ProductS on ProductS.Id=ProductSInStoreS.ProductSId" + (where.Count == 0 ? "" : " where " + string.Join(" and ", where)), new object[0]))
+            {
+                var p = RowToClass(row);
+                p._ProductSName = row["ProductSName"] as string;
+                // 同 CPU 计算会员积分：计积分的商品按销售价除以积分比例
+                p.Score = RowValue.Bool(row, "IsScore") ? RowValue.Double(row, "SalesPrice") / SysConfig.SysConfigParams.ScoreValue : 0;
+                coll.Add(p);
+            }
             return coll;
         }
         private static ProductSInStoreS RowToClass(DataRow row)
@@ -96,5 +103,8 @@ namespace ELLADOR.Data.Table
         public double QuantityMax { get { return quantityMax; } }
         private double quantityMin = 0;
         public double QuantityMin { get { return quantityMin; } }
+        public string _ProductSName { get; private set; }
+        /// <summary>按销售价售出一件所得的会员积分，不计积分的商品为 0。</summary>
+        public double Score { get; private set; }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.ObjectModel;
+using System.Data;
 
 namespace ELLADOR.Data.Table
 {
@@ -20,6 +22,23 @@ namespace ELLADOR.Data.Table
                 new object[] { CorSId, VipIntegral, (long)Enable, OrderNO, SqlParts.Date(OrderDateTime), Guid.NewGuid().ToString() });
             this.Id = SQLdata.GetLastInsertId(tableName);
             return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>一段时间内的积分变动，按时间排列。</summary>
+        public static ObservableCollection<VipIO> GetList(DateTime start, DateTime end)
+        {
+            var where = new SqlWhere().Dates("OrderDateTime", start, end);
+            var coll = new ObservableCollection<VipIO>();
+            foreach (DataRow row in SQLdata.GetDataRows("select * from VipIO" + where.Text + " order by OrderDateTime, Id", where.Values))
+                coll.Add(new VipIO
+                {
+                    Id = (long)row["Id"],
+                    CorSId = (long)row["CorSId"],
+                    VipIntegral = RowValue.Double(row, "VipIntegral"),
+                    Enable = (EnumEnable)(long)row["Enable"],
+                    OrderNO = row["OrderNO"] as string,
+                    OrderDateTime = RowValue.Date(row, "OrderDateTime"),
+                });
+            return coll;
         }
         public long CorSId { get; set; } = -1;
         public EnumEnable Enable { get; set; }
