@@ -47,7 +47,8 @@ namespace POS
 
         public void Init()
         {
-            App.Pos = PosS.GetObject(DrateNoConfig.AppConfig.PosNO);
+            // 新机器首次启动时登记自己（PosShenHe 打开时须在工作区审核），只有普通状态的机器可用。
+            App.Pos = PosS.GetOrInsert(DrateNoConfig.AppConfig.PosNO);
             if (App.Pos == null || App.Pos.Enable != PosS.EnumEnable.普通)
             {
                 MessageWindow.Show("机器号 " + DrateNoConfig.AppConfig.PosNO + " 不存在、未审核或已停用.");

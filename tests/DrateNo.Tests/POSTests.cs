@@ -46,6 +46,28 @@ namespace DrateNo.Tests
         }
 
         [Fact]
+        public void NewTillRegistersInTheDefaultStoreAndStartsOnceApproved()
+        {
+            TestDb.Open();
+            Assert.Null(PosS.GetOrInsert("P01"));
+            var store = new StoreS { Name = "总仓", IsDefault = true };
+            Assert.Equal(OK, store.Insert());
+            SysConfig.SysConfigParams.PosShenHe = true;
+
+            var pos = PosS.GetOrInsert("P01");
+            Assert.Equal(PosS.EnumEnable.需审核, pos.Enable);
+            Assert.Equal(store.Id, pos.StoreSId);
+            // Approved in the work area's list of machines.
+            Assert.Equal(OK, PosS.GetList(PosS.EnumEnable.需审核).Single().UpdateTo(PosS.EnumEnable.普通));
+            var started = PosS.GetOrInsert("P01");
+            Assert.Equal(pos.Id, started.Id);
+            Assert.Equal(PosS.EnumEnable.普通, started.Enable);
+
+            SysConfig.SysConfigParams.PosShenHe = false;
+            Assert.Equal(PosS.EnumEnable.普通, PosS.GetOrInsert("P02").Enable);
+        }
+
+        [Fact]
         public void ShiftHandoverIsWrittenOnceAsFinished()
         {
             TestDb.Open();

@@ -52,6 +52,17 @@ namespace ELLADOR.Data.Table
             return RowToClass(SQLdata.GetDataRow("select * from PosS where PosNO=@p0", new object[] { posNO }));
         }
         /// <summary>
+        /// 本机的机器：机器号未登记时在默认仓库登记（见 Insert），登记失败或没有机器号时为 null。
+        /// </summary>
+        public static PosS GetOrInsert(string posNO)
+        {
+            var pos = GetObject(posNO);
+            if (pos != null || string.IsNullOrEmpty(posNO)) return pos;
+            var store = StoreS.GetDefault();
+            pos = new PosS { posNO = posNO, storeSId = store == null ? -1 : store.Id };
+            return pos.Insert() == EnumDatabaseStatus.操作成功 ? pos : null;
+        }
+        /// <summary>
         /// 给定状态的机器；不给状态时取全部。
         /// </summary>
         public static ObservableCollection<PosS> GetList(params EnumEnable[] enables)
