@@ -68,6 +68,37 @@ namespace DrateNo.Tests
         }
 
         [Fact]
+        public void ReturnTakesOffTheMemberPointsOfItsSale()
+        {
+            TestDb.Open();
+            var vipType = new UniqueS(UniqueS.EnumFlag.会员分类) { Name = "金卡", BoolValue = true };
+            Assert.Equal(OK, vipType.Insert());
+            var member = new CorS { Name = "会员", GroupSId = GroupS.GetList(GroupS.EnumFlag.客商分类, null).First().Id, VipUsed = true, VipNO = "V1", VipUniqueSId = vipType.Id, VipDateEnd = DateTime.Now.AddYears(1) };
+            Assert.Equal(OK, member.Insert());
+            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
+            Assert.Equal(OK, unit.Insert());
+            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售, IsScore = true };
+            Assert.Equal(OK, product.Insert());
+            var store = new StoreS { Name = "门店仓" };
+            Assert.Equal(OK, store.Insert());
+
+            var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 2, 5);
+            sale.CorSId = member.Id;
+            Assert.Equal(OK, sale.Insert());
+            Assert.Equal(10, CorS.GetObject(member.Id).VipRemainIntegral);
+            var back = Order(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 5);
+            back.CorSId = member.Id;
+            Assert.Equal(OK, back.Insert());
+            Assert.Equal(5, CorS.GetObject(member.Id).VipRemainIntegral);
+
+            // The same return uploaded from an offline till.
+            var row = SQLdata.GetDataRows("select * from PosOrderS where Id=@p0", new object[] { back.Id }).Cast<System.Data.DataRow>().Single();
+            SQLdata.ExecuteNonQuery("delete from PosOrderS where Id=@p0", new object[] { back.Id });
+            Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
+            Assert.Equal(0, CorS.GetObject(member.Id).VipRemainIntegral);
+        }
+
+        [Fact]
         public void ShiftHandoverIsWrittenOnceAsFinished()
         {
             TestDb.Open();

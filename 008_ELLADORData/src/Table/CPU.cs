@@ -990,7 +990,7 @@ namespace ELLADOR.Data.Table
             // and no point records.
             CalcProductSInStoreSOffline(ProductSIO.GetProductS(order.OrderNO), order.StoreSId, order.Flag == PosOrderS.EnumFlag.POS退货单);
             UpdateBalanceMoneyForPayS(DbDefine.cashBankId, order.Flag == PosOrderS.EnumFlag.POS销售单 ? order.Money : -order.Money);
-            CalcVipOffline(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.入账);            
+            CalcVipOffline(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.入账, order.Flag == PosOrderS.EnumFlag.POS退货单);            
         }
 
         internal static void Insert(PosOrderS order)
@@ -1263,18 +1263,18 @@ namespace ELLADOR.Data.Table
 
         private static void CalcVip(SalesOrderS order,long corSId)
         {
-            // Only sales orders and sales returns earn points. Points from a sales document start
-            // unconfirmed and are confirmed when payment is approved.
+            // Only sales orders earn points and only sales returns take them off. Points from a sales
+            // document start unconfirmed and are confirmed when payment is approved.
             if (order.Flag == SalesOrderS.EnumFlag.销售订单 || order.Flag == SalesOrderS.EnumFlag.销售退货单)
-                CalcVipByProductS(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.评估);
+                CalcVipByProductS(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.评估, order.Flag == SalesOrderS.EnumFlag.销售退货单);
         }
 
         private static void CalcVip(PosOrderS order)
         {
-            CalcVipByProductS(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.入账);
+            CalcVipByProductS(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.入账, order.Flag == PosOrderS.EnumFlag.POS退货单);
         }
 
-        private static void CalcVipOffline(IList<ProductS> productSList, long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable)
+        private static void CalcVipOffline(IList<ProductS> productSList, long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable, bool isReturn)
         {
             // Only active members count: membership flag on, end date today or later, and a member
             // type enabled in UniqueS Flag 16. Anyone else is skipped.
@@ -1288,13 +1288,10 @@ namespace ELLADOR.Data.Table
             foreach (var p in productSList)
                 if (p.IsScore)
                     sum += p._TempSum / SysConfig.SysConfigParams.ScoreValue;
-            // Points are item sum divided by ScoreValue, summed over scored items only. Both signs
-            // move the stored total up by the size of the sum. Example: with 50 points, a sum of
-            // 20 gives 70, and a sum of -20 also gives 70.
-            if (sum < 0)
-                sum = (double)dataRow["VipRemainIntegral"] - sum;
-            else
-                sum = (double)dataRow["VipRemainIntegral"] + sum;
+            // Points are item sum divided by ScoreValue, summed over scored items only. A sale adds
+            // them to the stored total and a return takes them off. Example: with 50 points, a sale
+            // of 20 gives 70 and a return of 20 gives 30.
+            sum = (double)dataRow["VipRemainIntegral"] + (isReturn ? -sum : sum);
             SQLdata.ExecuteNonQuery("update CorS set  VipRemainIntegral=" + sum + " where Id=" + corSId);
         }
 
@@ -1304,7 +1301,7 @@ namespace ELLADOR.Data.Table
             SQLdata.ExecuteNonQuery("delete from VipIO where Enable=" + 0 + " and OrderNO like '" + EscapeSql(orderNO) + "'");
         }
 
-        private static void CalcVipByProductS(IList<ProductS> productSList, long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable)
+        private static void CalcVipByProductS(IList<ProductS> productSList, long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable, bool isReturn)
         {
             var dataRow = SQLdata.GetDataRow("select  VipRemainIntegral from CorS where Id=" + corSId
                 + " and VipUsed=1 and   VipDateEnd    >='" + DateTime.Now.ToString("yyyyMMdd000000")
@@ -1316,10 +1313,8 @@ namespace ELLADOR.Data.Table
             foreach (var p in productSList)
                 if (p.IsScore)
                     sum += p._TempSum / SysConfig.SysConfigParams.ScoreValue;
-            if (sum < 0)
-                sum = (double)dataRow["VipRemainIntegral"] - sum;
-            else
-                sum = (double)dataRow["VipRemainIntegral"] + sum;
+            // A return takes off the points that a sale of the same goods adds.
+            sum = (double)dataRow["VipRemainIntegral"] + (isReturn ? -sum : sum);
             // The VipIO row records the points this order earns. Pending (评估) points reach the
             // customer's total only when CalcVipByPay confirms them.
             CreateVip(corSId, orderDateTime, orderNO, enable, sum - (double)dataRow["VipRemainIntegral"]);
