@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ELLADOR.Data;
@@ -48,6 +49,38 @@ namespace DrateNo.Tests
             // Sent again after a stale upload index: not booked twice.
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已存在_不能重复插入, PosOrderS.RowToClass(row, true).InsertOffLine());
             Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
+        }
+
+        [Fact]
+        public void TwoTillsOrdersOfOneDayUploadedLeaveTheRightStock()
+        {
+            // Each till sells one unit on its own local database.
+            var orders = new List<DataRow>();
+            var lines = new List<DataRow>();
+            StoreS store;
+            foreach (var posNO in new[] { "P01", "P02" })
+            {
+                TestDb.Open();
+                var sold = NewProduct(out store);
+                var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = posNO };
+                order.ProductSList.Add(TestDb.Line(sold.Id, 1, 5));
+                Assert.Equal(OK, order.Insert());
+                orders.Add(SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single());
+                lines.AddRange(SQLdata.GetDataRows("select * from ProductSIO", new object[0]).Cast<DataRow>());
+            }
+
+            // The server gets both tills' ProductSIO rows, then books their orders.
+            TestDb.Open();
+            var product = NewProduct(out store);
+            foreach (var line in lines)
+            {
+                var columns = line.Table.Columns.Cast<DataColumn>().Where(c => c.ColumnName != "Id").ToList();
+                SQLdata.ExecuteNonQuery("insert into ProductSIO(" + string.Join(",", columns.Select(c => c.ColumnName)) + ") values(" +
+                    string.Join(",", columns.Select((c, i) => "@p" + i)) + ")", columns.Select(c => line[c]).ToArray());
+            }
+            foreach (var row in orders)
+                Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
+            Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
         }
 
         [Fact]

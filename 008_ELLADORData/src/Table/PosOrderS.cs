@@ -36,7 +36,8 @@ namespace ELLADOR.Data.Table
             money = Money;
             orderDateTime = DateTime.Now;
             if (UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
-            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS");
+            // 单号带机器号：各收银台（离线时各用本地库）的单号互不相同，上传后按单号取的 ProductSIO 只属于本单。
+            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS" + posNO);
             SQLdata.ExecuteNonQuery(SqlParts.Insert(tableName, columns), Values());
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
