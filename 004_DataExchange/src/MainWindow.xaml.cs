@@ -384,7 +384,7 @@ namespace DataExchange
                 {
                     AddLog(DateTime.Now + ":" + sc.TableName + "->" + "没有可上传数据");
                 }
-                else if (SQLdata.ExecuteScalar("select Id from " + sc.TableName + " where  cast(GuidString as varchar(50)) in (" + sc.GuidStringList + ")") == null)
+                else if (SQLdata.ExecuteScalar("select Id from " + sc.TableName + " where  cast(GuidString as varchar) in (" + sc.GuidStringList + ")") != null)
                 {   
                     r = false;
 
@@ -394,7 +394,7 @@ namespace DataExchange
                 else
                 {
                     sc.UploadSuccess = true;
-                    UpdatePosOfflineDataIndex(sc.TableName, Convert.ToInt32(sc.Table.Compute("max(Id)", "")));
+                    UpdatePosOfflineDataIndex(sc.TableName, GetPosOfflineDataIndex(sc.TableName) + sc.UploadData.Count);
                     AddLog(DateTime.Now + ":" + sc.TableName + "->" + "上传成功");
                 }
             }
@@ -454,7 +454,7 @@ namespace DataExchange
                 if (dc.DataType == typeof(String))
                     sbValue.Append("\'" + EscapeSql(row[dc].ToString()) + "\',");
                 else
-                    sbValue.Append((row[dc] is DBNull ? "null" : Convert.ToString(row[dc], System.Globalization.CultureInfo.InvariantCulture)) + ",");
+                    sbValue.Append(row[dc] + ",");
             }
             sbName.Remove(sbName.Length - 1, 1);
             sbValue.Remove(sbValue.Length - 1, 1);

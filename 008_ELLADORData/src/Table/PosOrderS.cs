@@ -45,6 +45,7 @@ namespace ELLADOR.Data.Table
         }
         /// <summary>
         /// 上传离线 POS 的单据：行原样写入，库存、现金与积分按已上传的 ProductSIO 记账。
+        /// 数据交换器的上传索引在首次上传后少算一行，最后一张单会再送一次：已有同一 GuidString 的单不再记账。
         /// </summary>
         public EnumDatabaseStatus InsertOffLine()
         {
