@@ -36,7 +36,8 @@ namespace ELLADOR.Data.Table
             money = Money;
             orderDateTime = DateTime.Now;
             if (UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
-            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS");
+            // 单号带机器号：各收银台（离线时各用本地库）的单号互不相同，上传后按单号取的 ProductSIO 只属于本单。
+            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS" + posNO);
             SQLdata.ExecuteNonQuery(SqlParts.Insert(tableName, columns), Values());
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
@@ -44,6 +45,7 @@ namespace ELLADOR.Data.Table
         }
         /// <summary>
         /// 上传离线 POS 的单据：行原样写入，库存、现金与积分按已上传的 ProductSIO 记账。
+        /// 数据交换器的上传索引在首次上传后少算一行，最后一张单会再送一次：已有同一 GuidString 的单不再记账。
         /// </summary>
         public EnumDatabaseStatus InsertOffLine()
         {
