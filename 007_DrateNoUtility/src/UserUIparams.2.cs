@@ -29,6 +29,8 @@ namespace DrateNo.Utility
         private const string 商品编辑列 = "Code:编号,Barcode:条码,Name:名称,_TempQuantity:数量:e,_TempPrice:单价:e,_TempSum:金额,Note:备注";
         private const string 单据列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,Money:金额,Note:备注";
         private const string 资料列 = "Code:编号,Name:名称,Note:备注";
+        /// <summary>盘点界面的行（PanDian.TempClass），盘点数可编辑</summary>
+        private const string 盘点列 = "_Code:编号,_Barcode:条码,_Name:名称,_Standard:规格,_UnitName:单位,_BrandName:品牌,_PlaceName:产地,_QuantityOld:账面数量,_QuantityNew:盘点数量:e";
 
         /// <summary>
         /// 当前 TableText 的默认列；没有默认列的表返回空表（表格按数据自动生成列）
@@ -51,8 +53,10 @@ namespace DrateNo.Utility
                 case DataTableText.盘点单据商品编辑:
                 case DataTableText.请货单商品编辑:
                 case DataTableText.配送单商品编辑:
-                case DataTableText.盘点准备单:
                     spec = 商品编辑列;
+                    break;
+                case DataTableText.盘点准备单:
+                    spec = 盘点列;
                     break;
                 case DataTableText.仓库单据入库单:
                 case DataTableText.仓库单据出库单:

@@ -115,12 +115,6 @@ namespace StoreS
 				MessageWindow.Show("请查询需要盘点的商品.");
 				return;
 			}
-			// A stored count is already started; starting again would insert it a second time.
-			if (this.order.Id != -1)
-			{
-				MessageWindow.Show("盘点已开始");
-				return;
-			}
 
 			PanDianStart panDianStart = new PanDianStart();
 			panDianStart.ShowDialog();

@@ -1,4 +1,6 @@
 using System.Linq;
+using DrateNo.Utility;
+using DrateNo.Utility.Configuration;
 using ELLADOR.Data.Table;
 using Xunit;
 
@@ -41,7 +43,10 @@ namespace DrateNo.Tests
         public void ClosedStockCountSetsStockToCountedQuantity()
         {
             Open();
-            // PanDian: 准备 查询仓库商品，开始 按账面数与成本写行，保存盘点数，结束 审核。
+            // PanDian: 准备 查询仓库商品，开始 按账面数与成本写行，在表格中填盘点数后保存，结束 审核。
+            var columns = new UserConfig().GetUserUIparams(DataTableText.盘点准备单).Items;
+            Assert.Contains("_QuantityOld", columns.Select(c => c.BindingName));
+            Assert.Equal(new[] { "_QuantityNew" }, columns.Where(c => !c.IsReadOnly).Select(c => c.BindingName));
             var p = ProductS.GetListInStoreSBySearch(store, null).Single(f => f.Id == product);
             var order = new CheckStoreS { StoreSId = store };
             order.ProductSList.Add(new ProductSInCheckStoreS { ProductSId = p.Id, QuantityOld = p._Quantity, AveragePrice = p._AveragePrice });
