@@ -66,6 +66,33 @@ namespace DrateNo.Tests
         }
 
         [Fact]
+        public void OpenCountLocksTheStockOfItsStoreWhenSet()
+        {
+            Open();
+            // 系统参数窗口勾选“盘点时锁定库存”后保存。
+            var config = SysConfig.SysConfigParams;
+            config.LockQuantityWherePanDian = true;
+            Assert.Equal(OK, config.Update());
+            var count = new CheckStoreS { StoreSId = store };
+            Assert.Equal(OK, count.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.当前盘点仓库已开始或盘点日期错误, new CheckStoreS { StoreSId = store }.Insert());
+
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
+            receipt.ProductSList.Add(TestDb.Line(product, 1, 5));
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, receipt.ShenHe());
+            var transfer = new AllocationS { StoreSOutId = store2, StoreSInId = store };
+            transfer.ProductSList.Add(TestDb.Line(product, 1, 5));
+            Assert.Equal(OK, transfer.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, transfer.ShenHe());
+            Assert.Equal(10, Stock(store).Quantity);
+
+            Assert.Equal(OK, count.ZuoFei());
+            Assert.Equal(OK, receipt.ShenHe());
+            Assert.Equal(11, Stock(store).Quantity);
+        }
+
+        [Fact]
         public void AuditedTransferMovesStockBetweenStores()
         {
             Open();

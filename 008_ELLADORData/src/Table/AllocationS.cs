@@ -44,6 +44,7 @@ namespace ELLADOR.Data.Table
         {
             var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
             if (status != EnumDatabaseStatus.操作成功) return status;
+            if (CheckStoreS.QuantityLocked(storeSOutId) || CheckStoreS.QuantityLocked(storeSInId)) return EnumDatabaseStatus.盘点状态禁止出入库;
             enable = EnumEnable.审核;
             OrderStockSql.Update(tableName, Id, "Enable", new object[] { (long)enable });
             loadedEnable = enable;

@@ -23,6 +23,7 @@ namespace ELLADOR.Data.Table
         {
             var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
             if (status != EnumDatabaseStatus.操作成功) return status;
+            if (QuantityLocked(storeSId)) return EnumDatabaseStatus.当前盘点仓库已开始或盘点日期错误;
             orderNO = GetNextOrderNO(tableName, "CK" + DateTime.Now.ToString("yyMMdd") + "PD");
             if (UserSId == -1 && UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
             this.Id = OrderStockSql.Insert(tableName, "OrderNO,Enable,StoreSId,OrderDateTime,Note,UserSId",
@@ -59,6 +60,12 @@ namespace ELLADOR.Data.Table
             Delete(tableName);
             CPU.ZuoFeiEvent(this);
             return EnumDatabaseStatus.操作成功;
+        }
+        /// <summary>系统参数“盘点时锁定库存”开启且该仓库有未结束的盘点时，库存数量不能变动。</summary>
+        internal static bool QuantityLocked(long storeSId)
+        {
+            return SysConfig.SysConfigParams.LockQuantityWherePanDian &&
+                SQLdata.ExecuteScalar("select Id from CheckStoreS where StoreSId=@p0 and Enable=0", new object[] { storeSId }) != null;
         }
         public static ObservableCollection<CheckStoreS> GetList(DateTime? start, DateTime? end, int[] enables)
         {

@@ -51,6 +51,7 @@ namespace ELLADOR.Data.Table
         {
             var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
             if (status != EnumDatabaseStatus.操作成功) return status;
+            if (CheckStoreS.QuantityLocked(storeSId)) return EnumDatabaseStatus.盘点状态禁止出入库;
             enable = EnumEnable.审核;
             OrderStockSql.Update(tableName, Id, "Enable,StoreSId,CorSId,NoteNO,OrderDateTime,Note",
                 new object[] { (long)enable, storeSId, corSId, noteNO, SqlParts.Date(orderDateTime), Note });
