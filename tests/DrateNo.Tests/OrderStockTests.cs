@@ -99,6 +99,7 @@ namespace DrateNo.Tests
             Assert.Equal(OK, audited.ShenHe());
             Assert.Equal(PurchaseOrderS.EnumEnable.审核, audited.Enable);
             Assert.Equal(Locked, audited.Update());
+            Assert.Equal(Locked, audited.ZuoFei());
 
             var prepaid = NewPurchase(5);
             Assert.Equal(OK, prepaid.ShenHe());
@@ -112,6 +113,7 @@ namespace DrateNo.Tests
             var posted = PurchaseOrderS.GetObject(audited.OrderNO);
             Assert.Equal(PurchaseOrderS.EnumEnable.入账, posted.Enable);
             Assert.Equal(Locked, posted.Update());
+            Assert.Equal(Locked, posted.ZuoFei());
             Assert.Equal(3, ProductSInStoreS.GetQuantity(products[1], new[] { store }));
         }
 

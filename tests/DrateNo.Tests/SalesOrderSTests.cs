@@ -8,42 +8,59 @@ namespace DrateNo.Tests
     public class SalesOrderSTests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
+        private const DataTableS.EnumDatabaseStatus Locked = DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
+        private static long product, store;
 
-        /// <summary>
-        /// 销售订单保存（PF 单号）、审核生成出库单；出库单选仓库审核后销售单入账、库存减少、生成整单金额的收款单。
-        /// </summary>
-        [Fact]
-        public void AuditedSalesOrderIsPostedByItsIssueOrder()
+        /// <summary>新库：一个商品在一个仓库入库 10 个、单价 5。</summary>
+        private static void Open()
         {
             TestDb.Open();
             var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
             Assert.Equal(OK, unit.Insert());
             var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
             Assert.Equal(OK, p.Insert());
+            product = p.Id;
             var s = new StoreS { Name = "总仓" };
             Assert.Equal(OK, s.Insert());
+            store = s.Id;
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = s.Id };
-            var line = TestDb.Line(p.Id, 10, 5);
-            receipt.ProductSList.Add(line);
+            receipt.ProductSList.Add(TestDb.Line(p.Id, 10, 5));
             Assert.Equal(OK, receipt.Insert());
             Assert.Equal(OK, receipt.ShenHe());
+        }
 
+        /// <summary>出库单选仓库后审核（StoreSIO 的 保存）。</summary>
+        private static void Issue(string orderNO)
+        {
+            var issue = StoreOrderS.GetObject(orderNO + "0001");
+            Assert.Equal(StoreOrderS.EnumFlag.出库单, issue.Flag);
+            issue.StoreSId = store;
+            Assert.Equal(OK, issue.ShenHe());
+        }
+
+        /// <summary>
+        /// 销售订单保存（PF 单号）、审核生成出库单；出库单选仓库审核后销售单入账、库存减少、生成整单金额的收款单。
+        /// 审核与入账的订单不能修改或作废。
+        /// </summary>
+        [Fact]
+        public void AuditedSalesOrderIsPostedByItsIssueOrder()
+        {
+            Open();
             var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId };
             Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
-            line = TestDb.Line(p.Id, 4, 8);
-            order.ProductSList.Add(line);
+            order.ProductSList.Add(TestDb.Line(product, 4, 8));
             Assert.Equal(OK, order.Insert());
             Assert.Matches("^PF\\d{6}DD0001$", order.OrderNO);
             Assert.Equal(OK, order.ShenHe());
-            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, order.Update());
+            Assert.Equal(Locked, order.Update());
+            Assert.Equal(Locked, order.ZuoFei());
 
-            var issue = StoreOrderS.GetObject(order.OrderNO + "0001");
-            Assert.Equal(StoreOrderS.EnumFlag.出库单, issue.Flag);
-            issue.StoreSId = s.Id;
-            Assert.Equal(OK, issue.ShenHe());
+            Issue(order.OrderNO);
 
-            Assert.Equal(SalesOrderS.EnumEnable.入账, SalesOrderS.GetObject(order.OrderNO).Enable);
-            Assert.Equal(6, ProductSInStoreS.GetQuantity(p.Id, new[] { s.Id }));
+            var posted = SalesOrderS.GetObject(order.OrderNO);
+            Assert.Equal(SalesOrderS.EnumEnable.入账, posted.Enable);
+            Assert.Equal(Locked, posted.ZuoFei());
+            Assert.Equal(6, ProductSInStoreS.GetQuantity(product, new[] { store }));
             var pay = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
             Assert.Equal(PayS.EnumFlag.收款单, pay.Flag);
             Assert.Equal(32, pay.Money);

@@ -74,10 +74,11 @@ namespace ELLADOR.Data.Table
             CPU.ShenHe(this);
             return EnumDatabaseStatus.操作成功;
         }
-        /// <summary>CPU 先撤销未审核的预付款（仅预付款状态），再置作废。</summary>
+        /// <summary>审核与入账的单据不能作废；CPU 先撤销未审核的预付款（仅预付款状态），再置作废。</summary>
         public EnumDatabaseStatus ZuoFei()
         {
             if (Validate.EnableIsChanged(tableName, Id, (long)loadedEnable)) return EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
+            if (enable == EnumEnable.审核 || enable == EnumEnable.入账) return EnumDatabaseStatus.数据已入账_禁止操作;
             CPU.ZuoFei(this);
             UpdateEnable(EnumEnable.作废);
             return EnumDatabaseStatus.操作成功;

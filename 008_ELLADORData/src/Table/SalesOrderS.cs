@@ -78,6 +78,7 @@ namespace ELLADOR.Data.Table
         public EnumDatabaseStatus ZuoFei()
         {
             if (Validate.EnableIsChanged(tableName, Id, (long)loadedEnable)) return EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
+            if (enable == EnumEnable.审核 || enable == EnumEnable.入账) return EnumDatabaseStatus.数据已入账_禁止操作;
             CPU.ZuoFei(this);
             UpdateEnable(EnumEnable.作废);
             return EnumDatabaseStatus.操作成功;
