@@ -38,6 +38,14 @@ namespace DrateNo.Tests
             Assert.Equal(OK, issue.ShenHe());
         }
 
+        /// <summary>收付款窗口按应收金额审核单据最新的收款单。</summary>
+        private static void Receive(string orderNO)
+        {
+            var pay = PayS.GetObjectByRelatedOrderNO(orderNO);
+            pay.RealMoney = pay.Money;
+            Assert.Equal(OK, pay.ShenHe(false));
+        }
+
         /// <summary>
         /// 销售订单保存（PF 单号）、审核生成出库单；出库单选仓库审核后销售单入账、库存减少、生成整单金额的收款单。
         /// 审核与入账的订单不能修改或作废。
@@ -64,6 +72,24 @@ namespace DrateNo.Tests
             var pay = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
             Assert.Equal(PayS.EnumFlag.收款单, pay.Flag);
             Assert.Equal(32, pay.Money);
+        }
+
+        /// <summary>96 的订单预收 10：预收款审核后出库，入账的收款单只收余款，现金共增加 96。</summary>
+        [Fact]
+        public void PaidAdvanceIsBookedOnce()
+        {
+            Open();
+            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId, Advance = 10 };
+            order.ProductSList.Add(TestDb.Line(product, 8, 12));
+            Assert.Equal(OK, order.Insert());
+            Assert.Equal(OK, order.ShenHe());
+            var cash = TestDb.Cash();
+
+            Receive(order.OrderNO);
+            Issue(order.OrderNO);
+            Receive(order.OrderNO);
+
+            Assert.Equal(cash + 96, TestDb.Cash());
         }
     }
 }

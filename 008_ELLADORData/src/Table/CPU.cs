@@ -792,9 +792,9 @@ namespace ELLADOR.Data.Table
                         case SalesOrderS.EnumFlag.销售订单:
                         case SalesOrderS.EnumFlag.赠品出库单:
                             CalcProductSInStoreS(order.ProductSList, order.StoreSId, order.OrderNO, false);
-                            // The sales receipt is for the full order amount. The advance is not
-                            // subtracted here.
-                            NewPayS(salesOrderS.CorSId, salesOrderS.Money,
+                            // As on the purchase side, the receipt leaves out the advance already
+                            // received.
+                            NewPayS(salesOrderS.CorSId, salesOrderS.Money - salesOrderS.Advance,
                                 order.RelatedOrderNO, salesOrderS.OrderDateTime, PayS.EnumFlag.收款单, salesOrderS.InvoiceType, false, order.Flag.ToString(), "300101");
                             break;
                         case SalesOrderS.EnumFlag.销售退货单:
