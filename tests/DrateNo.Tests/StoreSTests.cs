@@ -107,6 +107,7 @@ namespace DrateNo.Tests
             Assert.Equal(OK, order.Insert());
             Assert.Null(Stock(store2));
             Assert.Equal(OK, order.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, order.ShenHe());
 
             Assert.Equal(6, Stock(store).Quantity);
             Assert.Equal(4, Stock(store2).Quantity);

@@ -10,7 +10,7 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class AllocationS : DataTableS, IDataTable, IOrder
     {
-        /// <summary>大于审核的状态禁止修改。</summary>
+        /// <summary>审核及以后的状态禁止修改与再次审核。</summary>
         public enum EnumEnable
         {
             普通 = 0,

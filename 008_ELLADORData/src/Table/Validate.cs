@@ -109,7 +109,7 @@ namespace ELLADOR.Data.Table
         internal static DataTableS.EnumDatabaseStatus VerificationRequiredFields(AllocationS order, long oldEnableId)
         {
             if (EnableIsChanged(order.TableName, order.Id, oldEnableId)) return DataTableS.EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
-            if (order.Enable > AllocationS.EnumEnable.审核) return DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
+            if (order.Enable >= AllocationS.EnumEnable.审核) return DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
             if (order.ProductSList.Count == 0) return DataTableS.EnumDatabaseStatus.明细记录不能为空;
             if (order.StoreSInId == -1 || order.StoreSOutId == -1 || order.StoreSInId == order.StoreSOutId) return DataTableS.EnumDatabaseStatus.仓库验证失败;
             return DataTableS.EnumDatabaseStatus.操作成功;
