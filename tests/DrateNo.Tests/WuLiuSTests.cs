@@ -1,3 +1,4 @@
+using System.Linq;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
 using Xunit;
@@ -19,6 +20,21 @@ namespace DrateNo.Tests
             Assert.Equal(80, WuLiuS.GetObjectByRelatedOrderNO("PF1").Money);
             Assert.Single(PayS.GetList(null, null, PayS.EnumFlag.付款单, null));
             Assert.Equal(80, PayS.GetObjectByRelatedOrderNO(w._FullOrderNO).Money);
+        }
+
+        [Fact]
+        public void EditingAnApprovedChargeRefundsWhatWasPaid()
+        {
+            TestDb.Open();
+            var w = new WuLiuS { Flag = WuLiuS._EnumFlag.仓库物流跟踪, CorSId = DbDefine.posUserId, OrderNO = "SF002", RelatedOrderNO = "PF2", Money = 50 };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Insert());
+            var paid = PayS.GetObjectByRelatedOrderNO(w._FullOrderNO);
+            paid.RealMoney = paid.Money;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, paid.ShenHe(false));
+
+            w.Money = 80;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Update());
+            Assert.Equal(50, PayS.GetBill(DbDefine.posUserId, PayS.EnumFlag.收款单).Single().Money);
         }
     }
 }

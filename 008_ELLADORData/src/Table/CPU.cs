@@ -474,12 +474,13 @@ namespace ELLADOR.Data.Table
         internal static void ZuoFei(WuLiuS order)
         {
             // A logistics charge still in the draft state is deleted. An approved one is offset by
-            // a new receipt for the same amount. A record without a charge has nothing to undo.
+            // a new receipt for the amount that was paid. A record without a charge has nothing
+            // to undo.
             PayS po = PayS.GetObjectByRelatedOrderNO(order._FullOrderNO);
             if(po?.Enable == PayS.EnumEnable.评估)
                 po.Delete(po.TableName);
             else if (po?.Enable == PayS.EnumEnable.审核)
-                NewPayS(order.CorSId, order.Money, order._FullOrderNO, order.OrderDateTime, PayS.EnumFlag.收款单, -1, false, "物流费用(退款)", "4003");
+                NewPayS(order.CorSId, po.RealMoney, order._FullOrderNO, order.OrderDateTime, PayS.EnumFlag.收款单, -1, false, "物流费用(退款)", "4003");
             order.Delete(order.TableName);
         }
 
