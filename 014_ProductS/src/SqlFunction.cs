@@ -45,6 +45,7 @@ namespace ProductS
             {
                 storeS = new StoreSProperty();
                 storeS.Id = (long)storeSbaseRow["Id"];
+                storeS.ProductSId = productSId;
                 foreach (DataRow row in storeSInAndOut)
                 {
                     // Nested scan, stores × joined rows. Fine for a few stores, but it grows
@@ -88,6 +89,8 @@ namespace ProductS
         }
         #endregion
         private long id;
+        /// <summary>EndEdit 保存库存上下限所属的商品</summary>
+        internal long ProductSId { get; set; }
         private string storeSName;
         private double quantityIn;
         private double quantityOut;
@@ -149,7 +152,8 @@ namespace ProductS
 
         /// <summary>
         /// Runs when a grid row edit is committed. Equal min and max pass. If min exceeds max, min
-        /// resets to 0 instead of the edit being rejected, because CancelEdit does nothing.
+        /// resets to 0 instead of the edit being rejected, because CancelEdit does nothing. The
+        /// limits are then saved to the product's stock row in that store.
         /// </summary>
         void System.ComponentModel.IEditableObject.EndEdit()
         {
@@ -161,6 +165,7 @@ namespace ProductS
                 // value.
                 NotifyPropertyChanged("QuantityMin");
             }
+            ProductSInStoreS.UpdateQuantityLimit(ProductSId, Id, QuantityMin, QuantityMax);
         }
 
         #endregion

@@ -117,6 +117,20 @@ namespace DrateNo.Tests
             Assert.Equal(3, ProductSInStoreS.GetQuantity(products[1], new[] { store }));
         }
 
+        /// <summary>各仓库存窗口提交一行即保存上下限（没有库存行时新建）；自动补货按上下限补货时读出。</summary>
+        [Fact]
+        public void StockLimitsAreSavedForRestocking()
+        {
+            Open();
+            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(products[0], store, 10, 50));
+            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(products[0], store, 20, 100));
+
+            var limited = ProductSInStoreS.GetListWhereSetQuantityMax(new[] { store }).Single();
+            Assert.Equal(products[0], limited.ProductSId);
+            Assert.Equal(20, limited.QuantityMin);
+            Assert.Equal(100, limited.QuantityMax);
+        }
+
         [Fact]
         public void PurchaseOrderNeedsLinesStoreAndSupplier()
         {

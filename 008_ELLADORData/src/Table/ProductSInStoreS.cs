@@ -23,6 +23,14 @@ namespace ELLADOR.Data.Table
                 new object[] { quantity, averagePrice, productSId, storeSId });
             return EnumDatabaseStatus.操作成功;
         }
+        /// <summary>保存商品在仓库的库存下限与上限；没有库存行时新建（数量为 0）。</summary>
+        public static EnumDatabaseStatus UpdateQuantityLimit(long productSId, long storeSId, double quantityMin, double quantityMax)
+        {
+            var p = GetObject(productSId, storeSId);
+            if (p == null) return new ProductSInStoreS { productSId = productSId, storeSId = storeSId, quantityMin = quantityMin, quantityMax = quantityMax }.Insert();
+            SQLdata.ExecuteNonQuery("update ProductSInStoreS set QuantityMin=@p0,QuantityMax=@p1 where Id=@p2", new object[] { quantityMin, quantityMax, p.Id });
+            return EnumDatabaseStatus.操作成功;
+        }
         internal static ProductSInStoreS GetObject(long productSId, long storeSId)
         {
             return RowToClass(SQLdata.GetDataRow("select * from ProductSInStoreS where ProductSId=@p0 and StoreSId=@p1", new object[] { productSId, storeSId }));

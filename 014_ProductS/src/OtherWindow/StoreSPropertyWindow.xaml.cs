@@ -3,7 +3,7 @@ using System.Windows;
 namespace ProductS.OtherWindow
 {
     /// <summary>
-    /// 商品在各仓库的库存与进出量
+    /// 商品在各仓库的库存与进出量；库存上下限可在此修改，提交一行即保存
     /// </summary>
     public partial class StoreSPropertyWindow : Window
     {
