@@ -80,6 +80,7 @@ namespace PromotionS {
             order.Note = this.textBoxNote.Text;
             order.StartDateTime = (DateTime)this.dateTimePickerStart.Value;
             order.EndDateTime = (DateTime)this.dateTimePickerEnd.Value;
+            order.IsScore = this.checkBoxJiFen.IsChecked == true;
             // The ids are comma-joined, so 3 and 7 become "3,7". With no products, ProductSIdList
             // keeps its previous value, and the check keeps Remove off an empty builder.
             if (this.listBoxProductSIdList.HasItems) {

@@ -38,5 +38,14 @@ namespace DrateNo.Tests
             Assert.Empty(PromotionS.GetList(null, null, PromotionS.EnumEnable.普通));
             Assert.Single(PromotionS.GetList(null, null, PromotionS.EnumEnable.作废));
         }
+
+        [Fact]
+        public void CouponBatchKeepsItsScoreChoice()
+        {
+            TestDb.Open();
+            // WindowCoupons 勾选“积分”后发放 J01~J02。
+            Assert.Equal(OK, new CouponsS { Name = "积分券", Money = 5, IsScore = true }.Insert("J01", "J02"));
+            Assert.Equal(new[] { true, true }, CouponsS.GetList(null, null, CouponsS.EnumEnable.可用).Select(c => c.IsScore));
+        }
     }
 }

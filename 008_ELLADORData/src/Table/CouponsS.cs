@@ -117,7 +117,7 @@ namespace ELLADOR.Data.Table
         private DateTime endDateTime = DateTime.Today.AddMonths(1);
         public DateTime EndDateTime { get { return endDateTime; } set { endDateTime = value; } }
         private bool isScore = false;
-        public bool IsScore { get { return isScore; } }
+        public bool IsScore { get { return isScore; } set { isScore = value; } }
         private string productSIdList = string.Empty;
         public string ProductSIdList { get { return productSIdList; } set { productSIdList = value; } }
         private EnumEnable enable = EnumEnable.可用;
