@@ -159,7 +159,8 @@ namespace PurchaseOrderS
             foreach (var ps in sio_list)
             {
                 // One row per product, and the first movement's store becomes the row's store. The
-                // sold total, Quantity and QuantityIn below all cover every selected store.
+                // sold total below covers every selected store, while Quantity and QuantityIn are
+                // for the row's store only.
                 if (this.items.Count(f => f.ProductSId == ps.ProductSId) >= 1)
                     continue;
 
@@ -190,8 +191,8 @@ namespace PurchaseOrderS
                     total -= item.Quantity;
                 }
 
-                prop.Quantity = ProductSInStoreS.GetQuantity(ps.ProductSId, GetStoreSId());
-                prop.QuantityIn = GetStoreSId().Sum(s => ProductSIO.GetQuantityIn(s, ps.ProductSId));
+                prop.Quantity = ProductSInStoreS.GetQuantity(ps.ProductSId, new long[] { ps.StoreSId });
+                prop.QuantityIn = ProductSIO.GetQuantityIn(ps.StoreSId, ps.ProductSId);
 
                 // The suggestion never goes below zero. With total 8 and 2 in transit it is 6;
                 // with 10 in transit it is 0.
@@ -239,14 +240,14 @@ namespace PurchaseOrderS
                 prop.UniqueS = product._UnitName;
                 prop.StoreSName = ((DataTableS)product).GetNameById("StoreS", ps.StoreSId);
 
-                // Target level is the midpoint of the limits. For example, max 100 and min 20
-                // give a target of 60.
-                double max_quan = (ps.QuantityMax + ps.QuantityMin) / 2;
+                // Target level is half the gap between the limits. For example, max 100 and min 20
+                // give a target of 40.
+                double max_quan = (ps.QuantityMax - ps.QuantityMin) / 2;
 
                 prop.Quantity = ProductSInStoreS.GetQuantity(ps.ProductSId, new long[] { ps.StoreSId });
                 prop.QuantityIn = ProductSIO.GetQuantityIn(ps.StoreSId, ps.ProductSId);
 
-                // With a target of 60, stock of 45 and 5 in transit, the suggestion is 10. Once
+                // With a target of 40, stock of 25 and 5 in transit, the suggestion is 10. Once
                 // stock plus transit exceeds the target, it is 0.
                 if ((prop.QuantityIn + prop.Quantity) > max_quan)
                     prop.QuantitySuggest = 0;

@@ -149,7 +149,7 @@ namespace PurchaseOrderS
                 switch (order.Enable)
                 {
                     // Any stored order in one of these states makes the product lines read-only,
-                    // even 未审核, while header fields still follow the audited/voided rule above.
+                    // even 未审核, while header fields still follow the 未审核 rule above.
                     case PurchaseOrderS.EnumEnable.未审核:
                     case PurchaseOrderS.EnumEnable.审核:
                     case PurchaseOrderS.EnumEnable.预付款:

@@ -34,8 +34,8 @@ namespace StoreS
                 case DataTableText.仓库单据出库单:
                 case DataTableText.仓库单据入库单:
                     ioWin = new StoreSIO(host);
-                    // For purchase and sales orders DataTable is the order itself; it may be null,
-                    // which StoreSIO treats as a new order.
+                    // DataTable is the stock order itself; it may be null, which StoreSIO treats
+                    // as a new order.
                     StoreOrderS order = base.DataTable as StoreOrderS;
                     ioWin.Init(order, base.TableText);
                     ioWin.Owner = (Window)host.WorkAreaWindow;
@@ -70,8 +70,8 @@ namespace StoreS
                 case DataTableText.仓库商品入库单:
                 case DataTableText.仓库商品出库单:
                     ioWin = new StoreSIO(host);
-                    // Logistics and processing orders carry a related order number, and the stock
-                    // order is loaded from it.
+                    // A product line carries its stock order's number as its related order
+                    // number, and the stock order is loaded from it.
                     ProductSIO pif = base.DataTable as ProductSIO;
                     System.Diagnostics.Debug.Assert(pif != null);
                     StoreOrderS olist = StoreOrderS.GetObject(pif.RelatedOrderNO);

@@ -68,8 +68,8 @@ namespace StoreS
                 case DataTableText.仓库单据入库单:
                 case DataTableText.仓库商品入库单:
                 case DataTableText.仓库商品出库单:
-                    // Sales, logistics and processing orders fall back to a new 出库单-flagged
-                    // order when none is given.
+                    // Stock orders made from other orders, listed by order or by product line,
+                    // fall back to a new 出库单-flagged order when none is given.
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.出库单);
                     InitOrder1();
                     break;              
@@ -94,11 +94,11 @@ namespace StoreS
                 textBoxNoteNO.IsEnabled = false;
                 dateTimeUpDownDaoHuo.IsEnabled = false;
             }
-            //判断是否采购单
+            //判断是否入库单
             if (tableText == DataTableText.非采购入库单)
             {
-                // Purchase orders list purchasable products and do not require a warehouse per
-                // line; returns list sellable products and do.
+                // Receipts list purchasable products and do not require a warehouse per line;
+                // issues list sellable products and do.
                 productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可采购商品;
                 productSListInfoObject.MustHasStoreS = false;
                 productSListInfoObject.SetProductSType = ProductS.GetProductS.EnumProductS.可采购商品;
