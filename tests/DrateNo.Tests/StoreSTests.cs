@@ -1,4 +1,6 @@
 using System.Linq;
+using DrateNo.Utility;
+using DrateNo.Utility.Configuration;
 using ELLADOR.Data.Table;
 using Xunit;
 
@@ -41,7 +43,10 @@ namespace DrateNo.Tests
         public void ClosedStockCountSetsStockToCountedQuantity()
         {
             Open();
-            // PanDian: 准备 查询仓库商品，开始 按账面数与成本写行，保存盘点数，结束 审核。
+            // PanDian: 准备 查询仓库商品，开始 按账面数与成本写行，在表格中填盘点数后保存，结束 审核。
+            var columns = new UserConfig().GetUserUIparams(DataTableText.盘点准备单).Items;
+            Assert.Contains("_QuantityOld", columns.Select(c => c.BindingName));
+            Assert.Equal(new[] { "_QuantityNew" }, columns.Where(c => !c.IsReadOnly).Select(c => c.BindingName));
             var p = ProductS.GetListInStoreSBySearch(store, null).Single(f => f.Id == product);
             var order = new CheckStoreS { StoreSId = store };
             order.ProductSList.Add(new ProductSInCheckStoreS { ProductSId = p.Id, QuantityOld = p._Quantity, AveragePrice = p._AveragePrice });
@@ -61,6 +66,33 @@ namespace DrateNo.Tests
         }
 
         [Fact]
+        public void OpenCountLocksTheStockOfItsStoreWhenSet()
+        {
+            Open();
+            // 系统参数窗口勾选“盘点时锁定库存”后保存。
+            var config = SysConfig.SysConfigParams;
+            config.LockQuantityWherePanDian = true;
+            Assert.Equal(OK, config.Update());
+            var count = new CheckStoreS { StoreSId = store };
+            Assert.Equal(OK, count.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.当前盘点仓库已开始或盘点日期错误, new CheckStoreS { StoreSId = store }.Insert());
+
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
+            receipt.ProductSList.Add(TestDb.Line(product, 1, 5));
+            Assert.Equal(OK, receipt.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, receipt.ShenHe());
+            var transfer = new AllocationS { StoreSOutId = store2, StoreSInId = store };
+            transfer.ProductSList.Add(TestDb.Line(product, 1, 5));
+            Assert.Equal(OK, transfer.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, transfer.ShenHe());
+            Assert.Equal(10, Stock(store).Quantity);
+
+            Assert.Equal(OK, count.ZuoFei());
+            Assert.Equal(OK, receipt.ShenHe());
+            Assert.Equal(11, Stock(store).Quantity);
+        }
+
+        [Fact]
         public void AuditedTransferMovesStockBetweenStores()
         {
             Open();
@@ -75,6 +107,7 @@ namespace DrateNo.Tests
             Assert.Equal(OK, order.Insert());
             Assert.Null(Stock(store2));
             Assert.Equal(OK, order.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, order.ShenHe());
 
             Assert.Equal(6, Stock(store).Quantity);
             Assert.Equal(4, Stock(store2).Quantity);

@@ -10,7 +10,7 @@ namespace ELLADOR.Data.Table
     /// </summary>
     public sealed class AllocationS : DataTableS, IDataTable, IOrder
     {
-        /// <summary>大于审核的状态禁止修改。</summary>
+        /// <summary>审核及以后的状态禁止修改与再次审核。</summary>
         public enum EnumEnable
         {
             普通 = 0,
@@ -44,6 +44,7 @@ namespace ELLADOR.Data.Table
         {
             var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
             if (status != EnumDatabaseStatus.操作成功) return status;
+            if (CheckStoreS.QuantityLocked(storeSOutId) || CheckStoreS.QuantityLocked(storeSInId)) return EnumDatabaseStatus.盘点状态禁止出入库;
             enable = EnumEnable.审核;
             OrderStockSql.Update(tableName, Id, "Enable", new object[] { (long)enable });
             loadedEnable = enable;
