@@ -120,7 +120,6 @@ namespace DHserver
 
                 debugCode.Append($"update {tableName} set Code='{code}' where Id={dr["Id"]}");
                 debugCode.Append("\r\n");
-                File.WriteAllText("c:\\q.txt", debugCode.ToString());
                 list.Add($"update {tableName} set Code='{code}' where Id={dr["Id"]}");
                 listBoxLog.Items.Insert(0, dr["Name"] + " Code 修正为:" + code);
 
@@ -169,6 +168,7 @@ namespace DHserver
             var wd = new SysConfig.MainWindow();
             wd.Init(null);
             wd.ShowDialog();
+            ConfigSerializer.SaveConfig(DrateNoConfig.UserConfig, UserS.LoginUser.Id);
         }
 
         private void InitUI(bool bl)
@@ -290,13 +290,13 @@ namespace DHserver
         {
             listBoxLog.Items.Insert(0, $"开始清理 Data\\{dirName} 目录");
             List<string> list = new List<string>();
-            Directory.CreateDirectory(DbDefine.MediaFileDirForClient + dirName);
+            Directory.CreateDirectory(ELLADOR.Data.Utility.GetFilePathStart(DbDefine.dataDir, dirName));
             foreach (DataRow dr in SQLdata.GetDataRows($"select UploadFile from {dirName} where UploadFile not like ''")
                 )
                 list.Add(dr[0] as string);
             foreach (
                 var item in
-                    Directory.GetFiles(DbDefine.MediaFileDirForClient + dirName))
+                    Directory.GetFiles(ELLADOR.Data.Utility.GetFilePathStart(DbDefine.dataDir, dirName)))
             {
                 if (!list.Contains(Path.GetFileName(item)))
                 {

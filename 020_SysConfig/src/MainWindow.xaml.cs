@@ -426,7 +426,7 @@ namespace SysConfig
 
                 if (string.IsNullOrEmpty(this.textBoxCompanyEmail.Text))
                 {
-                    var util = new ELLADOR.Data.Utility();
+                    var util = new ELLADOR.Data.Utility { EmailSmtp = DrateNoConfig.UserConfig.EmailSmtp, EmailPort = DrateNoConfig.UserConfig.EmailPort, EmailSsl = DrateNoConfig.UserConfig.EmailSsl, EmailPwd = DrateNoConfig.UserConfig.EmailPwd };
                     Action<string> action = util.SendMail;
                     action.BeginInvoke(this.textBoxEmailName.Text, null, null);//发送邮件
                 }
