@@ -71,5 +71,29 @@ namespace DrateNo.Tests
             var saved = PosRequestS.GetList(PosRequestS.EnumFlag.请货单, null, PosRequestS.EnumEnable.已审核).Single();
             Assert.Equal(3, saved.ProductSList.Single()._TempQuantity);
         }
+        /// <summary>Name, type, NOT NULL and default of each column of a table, by name.</summary>
+        private static string[] Columns(string table)
+        {
+            return SQLdata.GetDataRows("select name, upper(type), \"notnull\", dflt_value from pragma_table_info(@p0) order by name", new object[] { table })
+                .Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+        }
+
+        [Fact]
+        public void UpgradedDatabaseHoldsTheColumnsOfANewOne()
+        {
+            TestDb.Open();
+            var product = Columns("ProductS");
+            var project = Columns("ProjectS");
+            // The tables as at version 50.1, then Update501's and Update502's SQLite statements (009 MainWindow).
+            foreach (var column in new[] { "ProductS DROP COLUMN RackId", "ProductS DROP COLUMN RowId", "ProductS DROP COLUMN Volume",
+                "ProductS DROP COLUMN GrossWeight", "ProductS DROP COLUMN NetWeight", "ProjectS DROP COLUMN Url",
+                "ProjectS ADD Url text", "ProductS ADD RackId INTEGER", "ProductS ADD RowId INTEGER", "ProductS ADD Volume REAL",
+                "ProductS ADD GrossWeight REAL", "ProductS ADD NetWeight REAL" })
+                SQLdata.ExecuteNonQuery("ALTER TABLE " + column, new object[0]);
+
+            // DataExchange's download writes the server's rows, nulls included, into the POS machine's new database.
+            Assert.Equal(product, Columns("ProductS"));
+            Assert.Equal(project, Columns("ProjectS"));
+        }
     }
 }
