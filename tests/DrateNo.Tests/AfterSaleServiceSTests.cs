@@ -33,7 +33,7 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void ContractWithApprovedReceiptCannotBeTerminated()
+        public void ContractTakesEffectWhenItsReceiptIsApprovedAndIsThenLocked()
         {
             TestDb.Open();
             var contract = Contract("WB-03");
@@ -41,6 +41,11 @@ namespace DrateNo.Tests
             pay.RealMoney = pay.Money;
             Assert.Equal(OK, pay.ShenHe(false));
 
+            var effective = WeiBaoS.GetList(WeiBaoS.EnumFlag.维护中).Single();
+            Assert.Equal(WeiBaoS.EnumEnable.合同生效, effective.Enable);
+            effective.Money = 800;
+            Assert.NotEqual(OK, effective.Update());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.编号已存在或为空, new WeiBaoS { OrderNO = "WB-03", CorSId = DbDefine.posUserId, OperaterId = 1, UniqueSId = 1 }.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, contract.ZuoFei());
             Assert.Equal("WB-03", WeiBaoS.IsWeiBaoNow(DbDefine.posUserId).OrderNO);
         }

@@ -961,6 +961,10 @@ namespace ELLADOR.Data.Table
             }
             else
                 UpdateBalanceMoneyForPayS(order.BankId, isFuKuan ? -realMoney : realMoney);
+            // An approved receipt puts its maintenance contract into effect.
+            if (order.Flag == PayS.EnumFlag.收款单)
+                SQLdata.ExecuteNonQuery("update WeiBaoS set Enable=@p0 where OrderNO=@p1 and Enable=@p2",
+                    new object[] { (long)WeiBaoS.EnumEnable.合同生效, order.RelatedOrderNO, (long)WeiBaoS.EnumEnable.评估 });
             // Approving an advance payment frees the linked stock order (Enable=0). It also moves
             // the source order to Enable=1, and the order number's prefix ("CG" or "PF") chooses
             // the table.

@@ -9,7 +9,7 @@ namespace ELLADOR.Data.Table
 {
     /// <summary>
     /// 维保（外包维护）合同：OrderNO 为合同编号，UniqueSId 为服务级别（其 DoubleValue 为响应小时数）。
-    /// 保存时生成收款单；维保的设备清单在 ProductSInWeiBaoS。
+    /// 保存时生成收款单，收款单审核后合同生效（CPU.ShenHe）；维保的设备清单在 ProductSInWeiBaoS。
     /// </summary>
     public sealed class WeiBaoS : DataTableS, IDataTable
     {
