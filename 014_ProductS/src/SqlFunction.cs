@@ -24,16 +24,17 @@ namespace ProductS
             if (productSId == -1) return null; //销售内码不正确
             //获取商店的进货量
             StringBuilder sbIn = new StringBuilder();
-            // StoreS is the driving table of the left join, so every enabled store yields one
-            // row. Its stock columns are DBNull when the product has no ProductSInStoreS row
+            // StoreS is the driving table of left joins, so every enabled store yields at least
+            // one row. Its stock columns are DBNull when the product has no ProductSInStoreS row
             // there.
-            // Inbound movements are enabled IO rows (Enable=0) whose RelatedOrderNO matches PF%TH%,
-            // CG%DD% or CG%ZP%; outbound ones match PF%DD%, PF%ZP% or CG%TH%. Each is summed in its
-            // own sub-query, so neither side repeats the other's rows.
-            sbIn.Append("select (select sum(Quantity) from ProductSIO where ProductSId=@p0 and StoreSId=StoreS.Id and Enable=0 and (RelatedOrderNO like 'PF%DD%' or RelatedOrderNO like 'PF%ZP%' or RelatedOrderNO like 'CG%TH%')) as QuantityOut,");
-            sbIn.Append("(select sum(Quantity) from ProductSIO where ProductSId=@p0 and StoreSId=StoreS.Id and Enable=0 and (RelatedOrderNO like 'PF%TH%' or RelatedOrderNO like 'CG%DD%' or RelatedOrderNO like 'CG%ZP%')) as QuantityIn,");
-            sbIn.Append("StoreS.Id,StoreS.Name,ProductSInStoreS.AveragePrice,ProductSInStoreS.Quantity,ProductSInStoreS.QuantityMax,ProductSInStoreS.QuantityMin ");
-            sbIn.Append(" from StoreS  left join ProductSInStoreS on ProductSInStoreS.StoreSId=StoreS.Id and ProductSInStoreS.ProductSId=@p0");
+            sbIn.Append("select ProductSIO_1.Quantity as QuantityOut,ProductSIO.Quantity as QuantityIn,StoreS.Id,StoreS.Name,ProductSInStoreS.AveragePrice,ProductSInStoreS.Quantity,ProductSInStoreS.QuantityMax,ProductSInStoreS.QuantityMin ");
+            sbIn.Append(" from StoreS  left join ProductSInStoreS on ProductSInStoreS.StoreSId=StoreS.Id and ProductSInStoreS.ProductSId=" + productSId);
+            // Inbound movements: enabled IO rows (Enable=0) whose RelatedOrderNO matches one of
+            // these three patterns. They are summed into QuantityIn.
+            sbIn.Append(" left join (select StoreSId,sum(Quantity) as Quantity from ProductSIO where ProductSId=@p0 and Enable=0 and (RelatedOrderNO like 'PF%TH%' or RelatedOrderNO like 'CG%DD%' or RelatedOrderNO like 'CG%ZP%') group by StoreSId) as ProductSIO on ProductSIO.StoreSId=StoreS.Id");
+            // Outbound movements use a second alias of the same table with the other three
+            // patterns. They are summed into QuantityOut.
+            sbIn.Append(" left join (select StoreSId,sum(Quantity) as Quantity from ProductSIO where ProductSId=@p0 and Enable=0 and (RelatedOrderNO like 'PF%DD%' or RelatedOrderNO like 'PF%ZP%' or RelatedOrderNO like 'CG%TH%') group by StoreSId) as ProductSIO_1 on ProductSIO_1.StoreSId=StoreS.Id");
             sbIn.Append(" where StoreS.Id in (select Id from StoreS where Enable=0)");
             DataRowCollection storeSInAndOut = SQLdata.GetDataRows(sbIn.ToString(), new object[] { productSId });
             
@@ -50,10 +51,12 @@ namespace ProductS
                     // Nested scan, stores × joined rows. Fine for a few stores, but it grows
                     // quickly.
                     if ((long)row["Id"] != (long)storeSbaseRow["Id"]) continue;
-                    // DBNull counts as 0, and a non-double column type would throw
-                    // InvalidCastException.
+                    // In and out quantities add up over every joined row of the store. DBNull
+                    // counts as 0, and a non-double column type would throw InvalidCastException.
                     storeS.QuantityIn += row["QuantityIn"] is DBNull ? 0 : (double)row["QuantityIn"];
                     storeS.QuantityOut += row["QuantityOut"] is DBNull ? 0 : (double)row["QuantityOut"];
+                    // These fields are overwritten on each matching row, so the last row for the
+                    // store wins.
                     storeS.StoreSName = row["Name"] as string;
                     storeS.AveragePrice = (row["AveragePrice"] is DBNull ? 0 : (double)row["AveragePrice"]);
                     storeS.Quantity = (row["Quantity"] is DBNull ? 0 : (double)row["Quantity"]);
