@@ -163,7 +163,7 @@ namespace AfterSaleServiceS
 
         private void Save()
         {
-            // Disabled first so a second click cannot save twice; enabled again when the save
+            // Disabled first so a second click cannot save twice; it stays disabled when the save
             // fails.
             this.buttonSave.IsEnabled = false;
 
@@ -177,7 +177,7 @@ namespace AfterSaleServiceS
             if (this.order.Id == -1) result = this.order.Insert();
             else result = this.order.Update();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else { this.buttonSave.IsEnabled = true; DrateNo.Utility.MessageWindow.Show(result.ToString()); }
+            else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
 
         private void ShenHe()

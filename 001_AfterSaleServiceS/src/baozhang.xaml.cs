@@ -193,8 +193,7 @@ namespace AfterSaleServiceS
                 result = order.Insert();
             else
                 result = order.Update();
-            // On failure the window stays open and shows why.
-            if (result != DataTableS.EnumDatabaseStatus.操作成功) MessageWindow.Show(result.ToString());
+            // On failure the window stays open and no message is shown here.
             return result == DataTableS.EnumDatabaseStatus.操作成功;
         }
 

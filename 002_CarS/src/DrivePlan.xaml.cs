@@ -263,8 +263,8 @@ namespace CarS
                 iRet = orderS.Insert();
             else
             {
-                // 登记受理 orders are updated; any other saved order is a return: its edits are
-                // updated and then RuZhang closes it.
+                // Only 登记受理 orders are updated in full; any other saved order is treated as a
+                // return and goes through RuZhang.
                 if (ELLADOR.Data.Table.CarDriveS.EnumEnable.登记受理 == orderS.Enable)
                     iRet = orderS.Update();
                 else
@@ -275,8 +275,7 @@ namespace CarS
                         DrateNo.Utility.MessageWindow.Show("还车里程数_必须大于_出车里程数");
                         return;
                     }
-                    iRet = orderS.Update();
-                    if (ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功 == iRet) iRet = RuZhang();
+                    iRet = RuZhang();
                 }
             }
             // The window closes only on 操作成功; any other status is shown by name and the edits

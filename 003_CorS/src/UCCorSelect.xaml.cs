@@ -113,13 +113,9 @@ namespace CorS
         private void TextBoxExtTextLostFocus()
         {
             // On leaving, free text with no selection is discarded, and an emptied box clears the
-            // selection and raises CorSChanged with null.
+            // selection. Neither case raises CorSChanged.
             if (this.CorS == null) textBoxExtText.Text = string.Empty;
-            else if (string.IsNullOrEmpty(textBoxExtText.Text))
-            {
-                this.CorS = null;
-                if (CorSChanged != null) CorSChanged(null);
-            }
+            else if (string.IsNullOrEmpty(textBoxExtText.Text)) this.CorS = null;
         }
         #endregion
 
