@@ -6,13 +6,11 @@ namespace CorS
     /// <summary>
     /// 维保合同：有效期与服务级别
     /// </summary>
-    public class UCweiBao : UserControl
+    public partial class UCweiBao : UserControl
     {
-        private readonly TextBlock textBlock = new TextBlock();
-
         public UCweiBao()
         {
-            Content = textBlock;
+            InitializeComponent();
         }
 
         public void SetDate(DateTime start, DateTime end, string levelName)
