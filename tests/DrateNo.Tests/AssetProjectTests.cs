@@ -108,20 +108,18 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void VoidedProjectVoidsItsOpenTasksAndFeedback()
+        public void VoidedProjectVoidsItsOpenTasks()
         {
             TestDb.Open();
             var project = NewProject();
             NewTask(project, "布线");
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, NewTask(project, "验线").UpdateTo(ScheduleInProjectS.EnumEnable.完成));
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new FeedbackInProjectS { ProjectSId = project.Id, OperatorerSId = "1", Name = "网络不通" }.Insert());
 
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, project.ZuoFei());
             Assert.Equal(DataTableS.EnumDatabaseStatus.停用或作废单据禁止修改, project.Update());
             var tasks = ScheduleInProjectS.GetList();
             Assert.Equal(ScheduleInProjectS.EnumEnable.作废, tasks.Single(t => t.Name == "布线").Enable);
             Assert.Equal(ScheduleInProjectS.EnumEnable.完成, tasks.Single(t => t.Name == "验线").Enable);
-            Assert.Equal(FeedbackInProjectS.EnumEnable.作废, FeedbackInProjectS.GetList().Single().Enable);
         }
 
         [Fact]

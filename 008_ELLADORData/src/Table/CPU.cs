@@ -173,10 +173,9 @@ namespace ELLADOR.Data.Table
 
         internal static void ZuoFei(ProjectS order)
         {
-            // Voiding a project closes all of its tasks and feedback (Enable=3) except those already
-            // at Enable=2.
+            // Voiding a project closes all of its schedule rows (Enable=3) except those already at
+            // Enable=2.
             SQLdata.ExecuteNonQuery("update ScheduleInProjectS set Enable=3 where ProjectSId=" + order.Id +" and Enable<>2");
-            SQLdata.ExecuteNonQuery("update FeedbackInProjectS set Enable=3 where ProjectSId=@p0 and Enable<>2", new object[] { order.Id });
         }
 
         internal static void RuZhang(ProjectS order) {
