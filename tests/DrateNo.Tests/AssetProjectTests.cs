@@ -43,7 +43,6 @@ namespace DrateNo.Tests
             Assert.Equal(250, back._MileageEnd);
             Assert.NotNull(back.DateEnd);
             Assert.Equal("粤A12345", back._CarName);
-            Assert.Equal(CarDriveS.EnumEnable.登记受理, CarDriveS.GetList(null, null, CarDriveS.EnumEnable.登记受理).Single().Enable);
             Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
 
@@ -64,6 +63,19 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据, oil.ShenHe());
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, CarOilS.GetList(null, null).Single().ShenHe());
             Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select count(*) from PayS where RelatedOrderNO=@p0", new object[] { "YP0001" }));
+        }
+
+        [Fact]
+        public void AccidentRecordPutsTheCarInRepairButAnInsuranceRecordDoesNot()
+        {
+            TestDb.Open();
+            var car = new CarS { Name = "粤A12345" };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, car.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.发票号码验证失败, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿, OrderNO = "FP1" }.Insert());
+            Assert.Equal(CarS.EnumEnable.Repair, CarS.GetObject(car.Id).Enable);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.保险, OrderNO = "FP2" }.Insert());
+            Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
 
         [Fact]

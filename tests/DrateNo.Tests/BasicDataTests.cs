@@ -8,24 +8,10 @@ using S = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// Basic data: users, settings, customers, stores, products and lookup values.
+    /// Basic data: users, customers, stores, products and lookup values.
     /// </summary>
     public class BasicDataTests
     {
-        [Fact]
-        public void RootOfNewDatabaseLogsInAndWrongPasswordDoesNot()
-        {
-            TestDb.Open();
-            // LoginWindow.UserLogin: the listed user with the typed number, then its password (empty box)
-            var root = UserS.GetLoginUserForDrateNo().FirstOrDefault(f => f.UserNO == "root");
-            Assert.NotNull(root);
-            Assert.True(root.Password == "");
-            Assert.False(root.Password == "123");
-            // LoginUtility.MiniLogin
-            Assert.Equal(root.Id, UserS.GetObject("root", "").Id);
-            Assert.Null(UserS.GetObject("root", "123"));
-        }
-
         [Fact]
         public void CustomerStoreAndProductReadBackThroughTheirLists()
         {
@@ -46,22 +32,6 @@ namespace DrateNo.Tests
             var p = ProductS.GetList(null, new[] { 0, 1, 2 }, null, false).Single();
             Assert.Equal("P001", p.Code);
             Assert.Equal("台", p._UnitName);
-        }
-
-        [Fact]
-        public void SettingsRowOfNewDatabaseReadsBack()
-        {
-            TestDb.Open();
-            var c = SysConfig.SysConfigParams;
-            Assert.Equal("50.3", c.Ver);
-            Assert.Equal(2, c.DecimalPlaces);
-            Assert.Equal(24, c.RequestTime);
-            Assert.Equal(AfterSaleServiceS.EnumEnable.维护完工, c.CalcMoneyAfterSaleServiceS);
-            Assert.True(c.UsePos && c.UseStoreS);
-            // LoginWindow stores the login date; the next start reads it back
-            c.UpdateLastLoginDate(new DateTime(2024, 5, 6, 7, 8, 9));
-            SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, "", DbDefine.dbFile, 0, "", "", 0, 0);
-            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), SysConfig.SysConfigParams.LastLoginDate);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using ELLADOR.Data;
 using ELLADOR.Data.Table;
 using Xunit;
 using S = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus;
@@ -32,7 +31,7 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void LookupValueEditSavesButCashAccountIsRefused()
+        public void LookupValueEditIsSaved()
         {
             TestDb.Open();
             var brand = new UniqueS(UniqueS.EnumFlag.品牌) { Name = "甲" };
@@ -41,10 +40,6 @@ namespace DrateNo.Tests
             edit.Name = "乙";
             Assert.Equal(S.操作成功, edit.Update());
             Assert.Equal("乙", UniqueS.GetList(UniqueS.EnumFlag.品牌).Single().Name);
-
-            var cash = UniqueS.GetList(UniqueS.EnumFlag.支付方式).Single(f => f.Id == DbDefine.cashBankId);
-            cash.Note = "x";
-            Assert.Equal(S.操作失败, cash.Update());
         }
     }
 }

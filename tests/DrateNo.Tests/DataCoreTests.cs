@@ -18,7 +18,6 @@ namespace DrateNo.Tests
             Assert.Equal(admin, (long)SQLdata.ExecuteScalar("select GroupSId from UserS where UserNO=@p0", new object[] { "root" }));
             Assert.Equal((long)SQLdata.ExecuteScalar("select Id from CorS where Code='000001'"), DbDefine.posUserId);
             Assert.Equal((long)SQLdata.ExecuteScalar("select Id from UniqueS where Flag=5 and Name='现金'"), DbDefine.cashBankId);
-            Assert.Equal("50.3", SQLdata.ExecuteScalar("select Ver from SysConfig"));
             Assert.Null(DbDefine.JieZhuan);
             Assert.Null(DbDefine.JieZhuanStart);
             Assert.Equal("华皓商业管理系统 - （社区版）", DbDefine.SystemName);

@@ -7,7 +7,7 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// The data-layer paths DataExchange (offline POS orders) and PosUtility's 请货单 rest on.
+    /// The data-layer path DataExchange's offline POS orders rest on.
     /// </summary>
     public class DataExchangeTests
     {
@@ -48,28 +48,6 @@ namespace DrateNo.Tests
             // Sent again after a stale upload index: not booked twice.
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已存在_不能重复插入, PosOrderS.RowToClass(row, true).InsertOffLine());
             Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
-        }
-
-        [Fact]
-        public void ShopStockRequestNeedsLinesAndShopAndIsApproved()
-        {
-            TestDb.Open();
-            StoreS store;
-            var product = NewProduct(out store);
-            var request = new PosRequestS(PosRequestS.EnumFlag.请货单) { ShopFlag = store.ShopFlag };
-            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, request.Insert());
-            var line = ProductS.GetListForPos(store.Id, "扳手").Single();
-            line._TempQuantity = 3;
-            request.ProductSList.Add(line);
-            request.ShopFlag = string.Empty;
-            Assert.Equal(DataTableS.EnumDatabaseStatus.连锁门店标识为空或已存在, request.Insert());
-            request.ShopFlag = store.ShopFlag;
-            Assert.Equal(OK, request.Insert());
-            Assert.StartsWith("LS", request.OrderNO);
-            Assert.Equal(OK, request.ShenHe());
-
-            var saved = PosRequestS.GetList(PosRequestS.EnumFlag.请货单, null, PosRequestS.EnumEnable.已审核).Single();
-            Assert.Equal(3, saved.ProductSList.Single()._TempQuantity);
         }
     }
 }

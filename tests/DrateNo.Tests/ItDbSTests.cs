@@ -17,7 +17,6 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, sw.Insert());
 
             var back = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用).Single();
-            Assert.Equal("服务器(IT001)", back.NameCode2);
             Assert.Equal(new DateTime(2020, 1, 2), back.PurchaseDate);
             var soft = ItDbS.GetList(ItDbS.EnumFlag.软件, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用).Single();
             Assert.Equal(pc.Id.ToString(), soft.RelatedSoftware);

@@ -5,19 +5,13 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// DrateNo's start: WorkArea.Init → LoginUtility.ShowLoginWindowSuccess → LoginWindow.UserLogin, the part without WPF.
+    /// DrateNo's start: WorkArea.Init → LoginUtility.ShowLoginWindowSuccess → LoginWindow.UserLogin, the part without WPF;
+    /// and DataExchange's LoginUtility.MiniLogin.
     /// </summary>
     public class LoginTests
     {
-        /// <summary>LoginWindow.UserLogin's check over the list InitSqlData loads.</summary>
-        private static UserS Login(string name, string pwd)
-        {
-            UserS user = UserS.GetLoginUserForDrateNo().FirstOrDefault(f => f.UserNO == name);
-            return user == null || user.Password != pwd ? null : user;
-        }
-
         [Fact]
-        public void StoppedUserAndPosCashierCannotLogInToTheWorkArea()
+        public void StoppedUserAndPosCashierAreNotListedForTheWorkAreaLogin()
         {
             TestDb.Open();
             var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id;
@@ -25,9 +19,18 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "李四", GroupSId = group, UserNO = "002", Password = "123", Flag = UserS.EnumFlag.系统管理用户, Enable = UserS.EnumEnable.否 }.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "王五", GroupSId = group, UserNO = "003", Password = "123", Flag = UserS.EnumFlag.POS操作员 }.Insert());
 
-            Assert.Equal("张三", Login("001", "123").Name);
-            Assert.Null(Login("002", "123"));   // 停用
-            Assert.Null(Login("003", "123"));   // POS 收银员只登录 POS
+            // UserLogin looks the typed number up in this list and compares the typed password with the user's.
+            var users = UserS.GetLoginUserForDrateNo();
+            Assert.Equal(new[] { "root", "001" }, users.Select(f => f.UserNO));   // 停用 and POS 收银员 are not listed
+            Assert.Equal(new[] { "", "123" }, users.Select(f => f.Password));    // root of a new database has an empty password
+        }
+
+        [Fact]
+        public void MiniLoginFindsTheUserByNumberAndPassword()
+        {
+            TestDb.Open();
+            Assert.Equal("root", UserS.GetObject("root", "").UserNO);
+            Assert.Null(UserS.GetObject("root", "123"));
         }
     }
 }

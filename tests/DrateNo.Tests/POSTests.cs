@@ -7,7 +7,7 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// What the POS main window books when it finishes an order or a shift: a sale with a gift line, a return slip, a handover.
+    /// What the POS main window books when it finishes an order or a shift: a sale on account with a gift line, a return slip, a handover.
     /// </summary>
     public class POSTests
     {
@@ -34,6 +34,7 @@ namespace DrateNo.Tests
             double cash = TestDb.Cash();
 
             var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 3, 4);
+            sale.IsPay = false;
             sale.ZengSongUserSId = 1;
             sale.ZengSongList.Add(new ProductSInZengSongS { ProductSId = product.Id, Quantity = 1 });
             Assert.Equal(OK, sale.Insert());
@@ -43,6 +44,11 @@ namespace DrateNo.Tests
             Assert.Equal(OK, back.Insert());
             Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
             Assert.Equal(cash + 12 - 4, TestDb.Cash());
+
+            // The sale was put on account (记账单); settling it takes it off the unpaid list.
+            var unpaid = PosOrderS.GetListForNoPay(null, null, null, null).Cast<PosOrderS>().Single();
+            Assert.Equal(OK, unpaid.Update());
+            Assert.Empty(PosOrderS.GetListForNoPay(null, null, null, null));
         }
 
         [Fact]

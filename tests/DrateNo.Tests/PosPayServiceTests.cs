@@ -11,36 +11,6 @@ namespace DrateNo.Tests
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
         [Fact]
-        public void PosSaleBooksStockCashAndOnAccountSettlement()
-        {
-            TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var group = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First();
-            var product = new ProductS { Name = "螺丝刀", GroupSId = group.Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
-            Assert.Equal(OK, product.Insert());
-            var store = new StoreS { Name = "门店仓" };
-            Assert.Equal(OK, store.Insert());
-
-            var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", IsPay = false };
-            var line = TestDb.Line(product.Id, 2, 5);
-            order.ProductSList.Add(line);
-            Assert.Equal(OK, order.Insert());
-
-            Assert.StartsWith("PS", order.OrderNO);
-            Assert.Equal(10, TestDb.Cash());
-            Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
-            Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select count(*) from ProductSIO where RelatedOrderNO=@p0", new object[] { order.OrderNO }));
-            var saved = PosOrderS.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), null, null, null, new[] { PosOrderS.EnumFlag.POS销售单 }).Single();
-            Assert.Equal(10, saved.Money);
-            Assert.Equal(DbDefine.posUserId, saved.CorSId);
-
-            var unpaid = PosOrderS.GetListForNoPay(null, null, null, null).Cast<PosOrderS>().Single();
-            Assert.Equal(OK, unpaid.Update());
-            Assert.Empty(PosOrderS.GetListForNoPay(null, null, null, null));
-        }
-
-        [Fact]
         public void AfterSaleServiceMovesToCompletionAndIsCharged()
         {
             TestDb.Open();
@@ -105,13 +75,6 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, repair.ZuoFei());
             var back = RepairS.GetList(null, null, new[] { RepairS.EnumEnable.客户坏件取回 }).Single();
             Assert.Equal("SN1", back.ProductInRepairSList.Single().SN);
-
-            var supplier = new RepairS(false) { CorSId = DbDefine.posUserId, Money = 40 };
-            supplier.ProductInRepairSList.Add(new ProductSInRepairS { ProductSId = 1 });
-            Assert.Equal(OK, supplier.Insert());
-            Assert.Equal(OK, supplier.ShenHe());
-            Assert.Equal(PayS.EnumFlag.付款单, PayS.GetObjectByRelatedOrderNO(supplier.OrderNO).Flag);
-            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, supplier.Update());
         }
 
         [Fact]

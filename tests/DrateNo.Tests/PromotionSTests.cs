@@ -31,8 +31,9 @@ namespace DrateNo.Tests
 
             var back = PromotionS.GetList(null, null, PromotionS.EnumEnable.普通).Single();
             Assert.Equal("满百送", back.Name);
-            var ids = back.FlagValue.Split(',').Select(long.Parse).ToArray();
-            Assert.Equal(new[] { "赠品B", "赠品A" }, ProductS.GetListInStoreSById(null, ids).Select(p => p.Name));
+            // WindowPromotion lists the gifts of FlagValue's ids through GetListInStoreSById.
+            Assert.Equal(b.Id + "," + a.Id, back.FlagValue);
+            Assert.Equal(new[] { "赠品B", "赠品A" }, ProductS.GetListInStoreSById(null, new[] { b.Id, a.Id }).Select(p => p.Name));
 
             Assert.Equal(OK, back.ZuoFei());
             Assert.Empty(PromotionS.GetList(null, null, PromotionS.EnumEnable.普通));

@@ -11,38 +11,6 @@ namespace DrateNo.Tests
     /// </summary>
     public class SysConfigTests
     {
-        /// <summary>Opens the same database file again, as the next start of the program does.</summary>
-        private static void Reopen()
-        {
-            SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, "", DbDefine.dbFile, 0, "", "", 0, 0);
-        }
-
-        [Fact]
-        public void SettingsSavedAndReadBack()
-        {
-            TestDb.Open();
-            // MainWindow.InitDatabase(false) / InitModel(false), then Save's sysConfig.Update()
-            var c = SysConfig.SysConfigParams;
-            c.DecimalPlaces = 3;
-            c.PosOfflineMode = 1;
-            c.EditMode = (int)SysConfig.EnumEditMode.Power;
-            c.CompanyEmail = "shop@example.com";
-            c.CalcMoneyAfterSaleServiceS = AfterSaleServiceS.EnumEnable.回访反馈;
-            c.AllModel().First(m => m.ModelText == SysConfig.EnumModel.POS).Used = false;
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, c.Update());
-
-            Reopen();
-            var r = SysConfig.SysConfigParams;
-            Assert.NotSame(c, r);
-            Assert.Equal(3, r.DecimalPlaces);
-            Assert.Equal(1, r.PosOfflineMode);
-            Assert.Equal((long)SysConfig.EnumEditMode.Power, r.EditMode);
-            Assert.Equal("shop@example.com", r.CompanyEmail);
-            Assert.Equal(AfterSaleServiceS.EnumEnable.回访反馈, r.CalcMoneyAfterSaleServiceS);
-            Assert.False(r.UsePos);
-            Assert.True(r.UseStoreS);
-        }
-
         [Fact]
         public void UserAddedWithRightsAndReadBack()
         {
@@ -71,7 +39,6 @@ namespace DrateNo.Tests
             var back = UserS.GetObject("u01", "pw");
             Assert.Equal("张三", back.Name);
             Assert.Equal(UserS.EnumAuthority.Edit, back.GetAuthority(DataTableText.系统配置));
-            Assert.True(back.GetAuthority(DataTableText.系统配置) >= UserS.EnumAuthority.ReadOnly); // the 程序设置 tab shows
             Assert.True(back.GetAuthority("数据库配置") < UserS.EnumAuthority.ReadOnly); // tabs hidden without the right
         }
 

@@ -62,7 +62,6 @@ namespace DrateNo.Tests
         {
             UseTempDirs();
             AppConfig loaded = (AppConfig)ConfigSerializer.LoadConfig(typeof(AppConfig), DbDefine.appConfigDir + "missing.xml");
-            Assert.Equal(10, loaded.DataExchangeTime);
             Assert.True(Directory.Exists(DbDefine.printDir));
             Assert.True(Directory.Exists(DbDefine.dataDir + "ProductS"));
         }

@@ -6,9 +6,9 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// The data-layer paths behind the forms of PosUtility (配送单 from a 请货单) and CarS (车辆记录).
+    /// The data-layer paths behind PosUtility's QingHuoDan: a 请货单 and the 配送单 made from it.
     /// </summary>
-    public class PluginFormTests
+    public class PosUtilityTests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
@@ -37,19 +37,6 @@ namespace DrateNo.Tests
             Assert.Equal(3, saved.ProductSList.Single()._TempQuantity);
             Assert.Equal(OK, saved.ShenHe());
             Assert.Equal((long)StoreOrderS.EnumFlag.出库单, SQLdata.ExecuteScalar("select Flag from StoreOrderS where RelatedOrderNO=@p0", new object[] { saved.OrderNO }));
-        }
-
-        [Fact]
-        public void AccidentRecordPutsTheCarInRepairButAnInsuranceRecordDoesNot()
-        {
-            TestDb.Open();
-            var car = new CarS { Name = "粤A12345" };
-            Assert.Equal(OK, car.Insert());
-            Assert.Equal(DataTableS.EnumDatabaseStatus.发票号码验证失败, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿 }.Insert());
-            Assert.Equal(OK, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿, OrderNO = "FP1" }.Insert());
-            Assert.Equal(CarS.EnumEnable.Repair, CarS.GetObject(car.Id).Enable);
-            Assert.Equal(OK, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.保险, OrderNO = "FP2" }.Insert());
-            Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
     }
 }
