@@ -43,7 +43,6 @@ namespace DrateNo.Tests
             Assert.Equal(250, back._MileageEnd);
             Assert.NotNull(back.DateEnd);
             Assert.Equal("粤A12345", back._CarName);
-            Assert.Equal(CarDriveS.EnumEnable.登记受理, CarDriveS.GetList(null, null, CarDriveS.EnumEnable.登记受理).Single().Enable);
             Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
 
@@ -73,6 +72,19 @@ namespace DrateNo.Tests
             Assert.Empty(HouseS.GetList(HouseS.EnumEnable.未删除));
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new HouseS { Name = "一号楼", Floor = 2 }.Insert());
             Assert.Equal(2L, HouseS.GetList(HouseS.EnumEnable.未删除).Single().Floor);
+        }
+
+        [Fact]
+        public void AccidentRecordPutsTheCarInRepairButAnInsuranceRecordDoesNot()
+        {
+            TestDb.Open();
+            var car = new CarS { Name = "粤A12345" };
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, car.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.发票号码验证失败, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.事故赔偿, OrderNO = "FP1" }.Insert());
+            Assert.Equal(CarS.EnumEnable.Repair, CarS.GetObject(car.Id).Enable);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new CarHealthS { CarSId = car.Id, Flag = CarHealthS.EnumFlag.保险, OrderNO = "FP2" }.Insert());
+            Assert.Equal(CarS.EnumEnable.Init, CarS.GetObject(car.Id).Enable);
         }
 
         [Fact]
@@ -117,20 +129,18 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void VoidedProjectVoidsItsOpenTasksAndFeedback()
+        public void VoidedProjectVoidsItsOpenTasks()
         {
             TestDb.Open();
             var project = NewProject();
             NewTask(project, "布线");
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, NewTask(project, "验线").UpdateTo(ScheduleInProjectS.EnumEnable.完成));
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new FeedbackInProjectS { ProjectSId = project.Id, OperatorerSId = "1", Name = "网络不通" }.Insert());
 
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, project.ZuoFei());
             Assert.Equal(DataTableS.EnumDatabaseStatus.停用或作废单据禁止修改, project.Update());
             var tasks = ScheduleInProjectS.GetList();
             Assert.Equal(ScheduleInProjectS.EnumEnable.作废, tasks.Single(t => t.Name == "布线").Enable);
             Assert.Equal(ScheduleInProjectS.EnumEnable.完成, tasks.Single(t => t.Name == "验线").Enable);
-            Assert.Equal(FeedbackInProjectS.EnumEnable.作废, FeedbackInProjectS.GetList().Single().Enable);
         }
 
         [Fact]

@@ -114,7 +114,7 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             CorS member; StoreS store;
-            var p = DataLayerReviewTests.Setup(out member, out store);
+            var p = SalesOrderSTests.Setup(out member, out store);
             var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", CorSId = member.Id };
             order.ProductSList.Add(TestDb.Line(p.Id, 2, 5));
             Assert.Equal(OK, order.Insert());
