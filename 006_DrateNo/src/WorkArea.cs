@@ -240,7 +240,7 @@ namespace DrateNo
                     if (control.VerticalOffset < 1)
                         return;
                     ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint += ELLADOR.Data.Table.SysConfig.SysConfigParams.GroupDataCount;
-                    BeginBindData();
+                    BeginBindData(true);
                 }
                 else
                     scrollVerticalOffset = control.VerticalOffset;
@@ -1354,10 +1354,13 @@ namespace DrateNo
         /// <summary>
         /// 绑定 树状菜单 的数据网格
         /// </summary>
-        private void BeginBindData()
+        /// <param name="nextPage">滚动到底时读取下一页并追加；其它时候从第一页重新读取</param>
+        private void BeginBindData(bool nextPage = false)
         {
             if (selectedMenu == null) return;
+            if (!nextPage) ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint = 0;
             IList objItems = null;
+            SQLdata.Paging = true;
             #region load
             switch (selectedMenu.TableText)
             {
@@ -1616,6 +1619,7 @@ namespace DrateNo
                     break;
             }
             #endregion
+            SQLdata.Paging = false;
             if (ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint == 0)
                 this.uCPagePanel1.Dispatcher.Invoke((Action)(() => this.uCPagePanel1.LoadData(GetGroupItems(), objItems)));
             else
@@ -1664,6 +1668,9 @@ namespace DrateNo
             if (selectedMenu == null || selectedMenu.TableText != DataTableText.我的消息)
                 return null;
             ObservableCollection<MessageS> allMessageS = ELLADOR.Data.Table.MessageS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);  // 读取系统消息表
+            SQLdata.Paging = false;     // 提醒不分页，只随第一页列出
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams._Temp_uint != 0)
+                return allMessageS;
 
             if (sysConfig.UseAfterSaleServiceS)
             {

@@ -577,6 +577,10 @@ namespace ELLADOR.Data
 
         #region    最后
         /// <summary>
+        /// 工作区读取列表时为 true，其间的分页读取只取一页（起始行 SysConfig._Temp_uint）；其它时候取全部。
+        /// </summary>
+        public static bool Paging { get; set; }
+        /// <summary>
         /// 按系统设置的分组数量分页取数。
         /// </summary>
         /// <param name="tableName"></param>
@@ -585,6 +589,7 @@ namespace ELLADOR.Data
         /// <returns></returns>
         internal static DataRowCollection GetDataRows(string tableName, string SqlHeader, string whereSql, object[] values = null)
         {
+            if (!Paging) return GetDataRows(tableName, SqlHeader, whereSql, 0, 0, values);
             if (SysConfig.SysConfigParams.GroupDataCount != 0)
                 return GetDataRows(tableName, SqlHeader, whereSql,
                    SysConfig.SysConfigParams._Temp_uint + 0, SysConfig.SysConfigParams.GroupDataCount, values);

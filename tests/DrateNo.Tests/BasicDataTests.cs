@@ -48,6 +48,27 @@ namespace DrateNo.Tests
             Assert.Equal("台", p._UnitName);
         }
 
+        /// <summary>WorkArea.BeginBindData pages its list (GroupDataCount rows from _Temp_uint); a form's combo reads all.</summary>
+        [Fact]
+        public void WorkAreaListReadsOnePageAndOtherReadsAll()
+        {
+            TestDb.Open();
+            for (int i = 0; i < 6; i++)
+                Assert.Equal(S.操作成功, new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "U" + i }.Insert());
+            SysConfig.SysConfigParams.GroupDataCount = 2;
+            try
+            {
+                SQLdata.Paging = true;
+                var first = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通).Select(f => f.Name);
+                SysConfig.SysConfigParams._Temp_uint = 2;
+                var second = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通).Select(f => f.Name);
+                Assert.Equal(new[] { "U0", "U1" }, first);
+                Assert.Equal(new[] { "U2", "U3" }, second);
+            }
+            finally { SQLdata.Paging = false; }
+            Assert.Equal(6, UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通).Count);
+        }
+
         [Fact]
         public void SettingsRowOfNewDatabaseReadsBack()
         {

@@ -56,6 +56,24 @@ namespace DrateNo.Tests
             Assert.Equal(new[] { 10.0, 4.0 }, saved.ProductSList.Select(p => p._TempPrice));
         }
 
+        /// <summary>WindowSearch writes "表名.列名" for a table column and the bare name for a _ column (the query's alias).</summary>
+        [Fact]
+        public void AdvancedSearchFindsOrdersByTheListsColumns()
+        {
+            Open();
+            var order = NewPurchase();
+            NewPurchase();
+            Assert.Equal(new[] { order.OrderNO }, new PurchaseOrderS().GetListByWhere(" where PurchaseOrderS.OrderNO = '" + order.OrderNO + "'")
+                .Cast<PurchaseOrderS>().Select(f => f.OrderNO));
+
+            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store, CorSId = DbDefine.posUserId };
+            receipt.ProductSList.Add(TestDb.Line(products[0], 1, 5));
+            Assert.Equal(OK, receipt.Insert());
+            var found = new StoreOrderS().GetListByWhere(" where _CorSName like '%零售%' and StoreOrderS.Flag = '0'").Cast<StoreOrderS>().Single();
+            Assert.Equal(receipt.OrderNO, found.OrderNO);
+            Assert.Equal("零售客户", found._CorSName);
+        }
+
         [Fact]
         public void PostedStockOrderMovesStockAtAveragePrice()
         {

@@ -33,7 +33,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<AdjustAveragePriceS> GetList(DateTime? start, DateTime? end, long? storeSId)
         {
             var coll = new ObservableCollection<AdjustAveragePriceS>();
-            foreach (DataRow row in OrderStockSql.Rows("t.* from AdjustAveragePriceS t", start, end, storeSId.HasValue ? FormatArrayToIntIncludeOr("t", "StoreSId", new long[] { storeSId.Value }) : null))
+            foreach (DataRow row in OrderStockSql.Rows(tableName, "AdjustAveragePriceS.* from AdjustAveragePriceS", start, end, storeSId.HasValue ? FormatArrayToIntIncludeOr(tableName, "StoreSId", new long[] { storeSId.Value }) : null))
                 coll.Add(new AdjustAveragePriceS()
                 {
                     Id = (long)row["Id"],

@@ -89,8 +89,8 @@ namespace ELLADOR.Data.Table
         private static ObservableCollection<AfterSaleServiceS> GetList(SqlWhere where)
         {
             var coll = new ObservableCollection<AfterSaleServiceS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select AfterSaleServiceS.*, CorS.Name as CorSName, UniqueS.Name as FuWuPingJiaName from AfterSaleServiceS left join CorS on CorS.Id=AfterSaleServiceS.CorSId left join UniqueS on UniqueS.Id=AfterSaleServiceS.FuWuPingJia"
-                + where.Text + " order by AfterSaleServiceS.Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "AfterSaleServiceS.*, CorS.Name as CorSName, UniqueS.Name as FuWuPingJiaName from AfterSaleServiceS left join CorS on CorS.Id=AfterSaleServiceS.CorSId left join UniqueS on UniqueS.Id=AfterSaleServiceS.FuWuPingJia",
+                where.Text + " order by AfterSaleServiceS.Id desc", where.Values))
             {
                 var a = new AfterSaleServiceS
                 {

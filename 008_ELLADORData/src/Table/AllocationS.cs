@@ -67,7 +67,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<AllocationS> GetList(DateTime? start, DateTime? end, params EnumEnable[] enables)
         {
             var coll = new ObservableCollection<AllocationS>();
-            foreach (DataRow row in OrderStockSql.Rows("t.* from AllocationS t", start, end, FormatArrayToIntIncludeOr("t", "Enable", enables)))
+            foreach (DataRow row in OrderStockSql.Rows(tableName, "AllocationS.* from AllocationS", start, end, FormatArrayToIntIncludeOr(tableName, "Enable", enables)))
             {
                 var o = new AllocationS()
                 {

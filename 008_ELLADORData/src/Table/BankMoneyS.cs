@@ -57,7 +57,7 @@ namespace ELLADOR.Data.Table
         {
             var where = new SqlWhere().Dates("OrderDateTime", start, end);
             var coll = new ObservableCollection<BankMoneyS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from BankMoneyS" + where.Text + " order by Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from BankMoneyS", where.Text + " order by Id desc", where.Values))
             {
                 var b = new BankMoneyS
                 {

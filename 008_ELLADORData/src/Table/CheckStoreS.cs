@@ -63,7 +63,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<CheckStoreS> GetList(DateTime? start, DateTime? end, int[] enables)
         {
             var coll = new ObservableCollection<CheckStoreS>();
-            foreach (DataRow row in OrderStockSql.Rows("t.* from CheckStoreS t", start, end, FormatArrayToIntIncludeOr("t", "Enable", enables)))
+            foreach (DataRow row in OrderStockSql.Rows(tableName, "CheckStoreS.* from CheckStoreS", start, end, FormatArrayToIntIncludeOr(tableName, "Enable", enables)))
             {
                 var o = new CheckStoreS()
                 {

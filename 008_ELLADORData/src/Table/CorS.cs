@@ -150,7 +150,7 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static ObservableCollection<CorS> GetWuLiuList()
         {
-            return ToList(SQLdata.GetDataRows("select " + header + "where CorS.Enable=0 and CorS.Flag=@p0 order by CorS.Id", new object[] { (long)EnumFlag.物流公司 }));
+            return ToList(SQLdata.GetDataRows(tableName, header, "where CorS.Enable=0 and CorS.Flag=@p0 order by CorS.Id", new object[] { (long)EnumFlag.物流公司 }));
         }
         /// <summary>
         /// 客商的往来余额，找不到时为 0。

@@ -85,7 +85,7 @@ namespace ELLADOR.Data.Table
             if (start.HasValue) where.Add("EndDateTime>={0}", SqlParts.Date(start));
             if (end.HasValue) where.Add("StartDateTime<={0}", SqlParts.Date(end));
             var coll = new ObservableCollection<CouponsS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from CouponsS" + where.Text + " order by OrderNO", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from CouponsS", where.Text + " order by OrderNO", where.Values))
             {
                 var c = new CouponsS
                 {

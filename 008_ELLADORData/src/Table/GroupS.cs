@@ -28,7 +28,7 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public enum EnumEnable { 普通 = 0 }
 
-        private GroupS() { }
+        public GroupS() { }
         public GroupS(EnumFlag flag) { this.flag = flag; }
 
         public EnumDatabaseStatus Insert()
@@ -69,8 +69,8 @@ namespace ELLADOR.Data.Table
         {
             var coll = new ObservableCollection<GroupS>();
             var rows = enable == null
-                ? SQLdata.GetDataRows("select * from GroupS where Flag=@p0 order by Id", new object[] { (long)flag })
-                : SQLdata.GetDataRows("select * from GroupS where Flag=@p0 and Enable=@p1 order by Id", new object[] { (long)flag, (long)enable.Value });
+                ? SQLdata.GetDataRows(tableName, "* from GroupS", "where Flag=@p0 order by Id", new object[] { (long)flag })
+                : SQLdata.GetDataRows(tableName, "* from GroupS", "where Flag=@p0 and Enable=@p1 order by Id", new object[] { (long)flag, (long)enable.Value });
             foreach (DataRow row in rows)
                 coll.Add(RowToClass(row));
             return coll;

@@ -24,7 +24,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<MessageS> GetList(long userSId)
         {
             var coll = new ObservableCollection<MessageS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from MessageS where Receiver=@p0 order by Id desc", new object[] { userSId }))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from MessageS", "where Receiver=@p0 order by Id desc", new object[] { userSId }))
                 coll.Add(new MessageS
                 {
                     Id = (long)row["Id"],

@@ -137,7 +137,7 @@ namespace ELLADOR.Data.Table
         private static ObservableCollection<PayS> GetList(SqlWhere where)
         {
             var coll = new ObservableCollection<PayS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select " + select + where.Text + " order by PayS.Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, select, where.Text + " order by PayS.Id desc", where.Values))
                 coll.Add(RowToClass(row));
             return coll;
         }

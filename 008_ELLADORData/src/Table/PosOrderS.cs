@@ -87,7 +87,7 @@ namespace ELLADOR.Data.Table
         private static ObservableCollection<PosOrderS> GetList(SqlWhere where)
         {
             var coll = new ObservableCollection<PosOrderS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select " + select + where.Text + " order by PosOrderS.Id", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, select, where.Text + " order by PosOrderS.Id", where.Values))
                 coll.Add(RowToClass(row, false));
             return coll;
         }

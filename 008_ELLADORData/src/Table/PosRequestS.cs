@@ -79,7 +79,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<PosRequestS> GetList(EnumFlag flag, string shopFlag, params EnumEnable[] enables)
         {
             var coll = new ObservableCollection<PosRequestS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from PosRequestS where Flag=@p0" + (shopFlag == null ? "" : " and ShopFlag=@p1") +
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from PosRequestS", "where Flag=@p0" + (shopFlag == null ? "" : " and ShopFlag=@p1") +
                 (enables == null || enables.Length == 0 ? "" : " and " + FormatArrayToIntIncludeOr("", "Enable", enables)) + " order by Id desc",
                 shopFlag == null ? new object[] { (long)flag } : new object[] { (long)flag, shopFlag }))
             {

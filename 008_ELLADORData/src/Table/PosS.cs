@@ -58,7 +58,7 @@ namespace ELLADOR.Data.Table
         {
             var coll = new ObservableCollection<PosS>();
             var where = FormatArrayToIntIncludeOr(tableName, "Enable", enables);
-            foreach (DataRow row in SQLdata.GetDataRows("select * from PosS" + (where.Length == 0 ? "" : " where " + where) + " order by PosNO", new object[0]))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from PosS", (where.Length == 0 ? "" : " where " + where) + " order by PosNO", new object[0]))
                 coll.Add(RowToClass(row));
             return coll;
         }

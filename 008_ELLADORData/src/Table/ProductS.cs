@@ -135,7 +135,7 @@ namespace ELLADOR.Data.Table
         }
         public static ObservableCollection<ProductS> GetListWherePosCanNotUsed()
         {
-            return ToList(SQLdata.GetDataRows("select " + Header(null) + "where ProductS.Enable=0 and ProductS.PosCanNotUse<>'' order by ProductS.Id", new object[0]));
+            return ToList(SQLdata.GetDataRows(tableName, Header(null), "where ProductS.Enable=0 and ProductS.PosCanNotUse<>'' order by ProductS.Id", new object[0]));
         }
         /// <summary>
         /// POS 可销售的商品（种类 0、1，未禁售），按编号或条码精确查找、按名称模糊查找；没有文本时取全部。

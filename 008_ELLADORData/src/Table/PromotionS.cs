@@ -52,7 +52,7 @@ namespace ELLADOR.Data.Table
             if (start.HasValue) where.Add("EndDateTime>={0}", SqlParts.Date(start));
             if (end.HasValue) where.Add("StartDateTime<={0}", SqlParts.Date(end));
             var coll = new ObservableCollection<PromotionS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from PromotionS" + where.Text + " order by Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from PromotionS", where.Text + " order by Id desc", where.Values))
             {
                 var p = new PromotionS
                 {

@@ -32,8 +32,8 @@ namespace ELLADOR.Data.Table
             入账 = 4,
         }
         private const string tableName = "PurchaseOrderS";
-        private const string header = "t.*,c.Name as CorSName,o.Name as OperatorerSName,u.Name as UserSName from PurchaseOrderS t" +
-            " left join CorS c on c.Id=t.CorSId left join UserS o on o.Id=t.OperatorerSId left join UserS u on u.Id=t.UserSId";
+        private const string header = "PurchaseOrderS.*,c.Name as CorSName,o.Name as OperatorerSName,u.Name as UserSName from PurchaseOrderS" +
+            " left join CorS c on c.Id=PurchaseOrderS.CorSId left join UserS o on o.Id=PurchaseOrderS.OperatorerSId left join UserS u on u.Id=PurchaseOrderS.UserSId";
         private const string columns = "OrderNO,Flag,Enable,Advance,Money,CorSId,StoreSId,OrderDateTime,ArrivalDateTime,AuditorUserSId,OperatorerSId,Address,InvoiceType,Note,UserSId";
         public string TableName { get { return tableName; } }
 
@@ -99,7 +99,7 @@ namespace ELLADOR.Data.Table
 
         public static PurchaseOrderS GetObject(string orderNO)
         {
-            return RowToClass(SQLdata.GetDataRow("select " + header + " where t.OrderNO=@p0", new object[] { orderNO }));
+            return RowToClass(SQLdata.GetDataRow("select " + header + " where PurchaseOrderS.OrderNO=@p0", new object[] { orderNO }));
         }
         public static PurchaseOrderS GetPreObject(long id, EnumFlag flag)
         {
@@ -111,12 +111,12 @@ namespace ELLADOR.Data.Table
         }
         public static ObservableCollection<PurchaseOrderS> GetList(DateTime? start, DateTime? end, EnumFlag[] flags, EnumEnable[] enables)
         {
-            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables)));
+            return ToList(OrderStockSql.Rows(tableName, header, start, end, FormatArrayToIntIncludeOr(tableName, "Flag", flags), FormatArrayToIntIncludeOr(tableName, "Enable", enables)));
         }
         public static ObservableCollection<PurchaseOrderS> GetList(DateTime start, DateTime end, int[] flags, int[] enables, int[] storeSIds, int[] corSIds)
         {
-            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables),
-                FormatArrayToIntIncludeOr("t", "StoreSId", storeSIds), FormatArrayToIntIncludeOr("t", "CorSId", corSIds)));
+            return ToList(OrderStockSql.Rows(tableName, header, start, end, FormatArrayToIntIncludeOr(tableName, "Flag", flags), FormatArrayToIntIncludeOr(tableName, "Enable", enables),
+                FormatArrayToIntIncludeOr(tableName, "StoreSId", storeSIds), FormatArrayToIntIncludeOr(tableName, "CorSId", corSIds)));
         }
         public IList GetListByWhere(string where)
         {

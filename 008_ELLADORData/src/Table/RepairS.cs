@@ -83,7 +83,7 @@ namespace ELLADOR.Data.Table
         {
             var where = new SqlWhere().Dates("StartDateTime", start, end).Add(FormatArrayToIntIncludeOr(tableName, "Enable", enables));
             var coll = new ObservableCollection<RepairS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from RepairS" + where.Text + " order by Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from RepairS", where.Text + " order by Id desc", where.Values))
             {
                 var r = new RepairS
                 {

@@ -31,8 +31,8 @@ namespace ELLADOR.Data.Table
             入账 = 4,
         }
         private const string tableName = "SalesOrderS";
-        private const string header = "t.*,c.Name as CorSName,c.Tel as CorSTel,o.Name as OperatorerSName,u.Name as UserSName from SalesOrderS t" +
-            " left join CorS c on c.Id=t.CorSId left join UserS o on o.Id=t.OperatorerSId left join UserS u on u.Id=t.UserSId";
+        private const string header = "SalesOrderS.*,c.Name as CorSName,c.Tel as CorSTel,o.Name as OperatorerSName,u.Name as UserSName from SalesOrderS" +
+            " left join CorS c on c.Id=SalesOrderS.CorSId left join UserS o on o.Id=SalesOrderS.OperatorerSId left join UserS u on u.Id=SalesOrderS.UserSId";
         private const string columns = "OrderNO,Flag,Enable,Advance,Money,CorSId,OrderDateTime,ArrivalDateTime,AuditorUserSId,OperatorerSId,Address,InvoiceType,VipId,BaoXiu,Note,UserSId";
         public string TableName { get { return tableName; } }
 
@@ -99,19 +99,19 @@ namespace ELLADOR.Data.Table
 
         public static SalesOrderS GetObject(string orderNO)
         {
-            return RowToClass(SQLdata.GetDataRow("select " + header + " where t.OrderNO=@p0", new object[] { orderNO }));
+            return RowToClass(SQLdata.GetDataRow("select " + header + " where SalesOrderS.OrderNO=@p0", new object[] { orderNO }));
         }
         /// <param name="enables">null 不限状态</param>
         public static ObservableCollection<SalesOrderS> GetList(DateTime? start, DateTime? end, EnumFlag[] flags, EnumEnable[] enables)
         {
-            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables)));
+            return ToList(OrderStockSql.Rows(tableName, header, start, end, FormatArrayToIntIncludeOr(tableName, "Flag", flags), FormatArrayToIntIncludeOr(tableName, "Enable", enables)));
         }
         /// <summary>仓库按其出入库单（RelatedOrderNO 为本单号）的仓库过滤。</summary>
         public static ObservableCollection<SalesOrderS> GetList(DateTime start, DateTime end, int[] flags, int[] enables, int[] storeSIds, int[] corSIds)
         {
             string stores = FormatArrayToIntIncludeOr("", "StoreSId", storeSIds);
-            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", flags), FormatArrayToIntIncludeOr("t", "Enable", enables),
-                stores == string.Empty ? null : "t.OrderNO in (select RelatedOrderNO from StoreOrderS where " + stores + ")", FormatArrayToIntIncludeOr("t", "CorSId", corSIds)));
+            return ToList(OrderStockSql.Rows(tableName, header, start, end, FormatArrayToIntIncludeOr(tableName, "Flag", flags), FormatArrayToIntIncludeOr(tableName, "Enable", enables),
+                stores == string.Empty ? null : "SalesOrderS.OrderNO in (select RelatedOrderNO from StoreOrderS where " + stores + ")", FormatArrayToIntIncludeOr(tableName, "CorSId", corSIds)));
         }
         public IList GetListByWhere(string where)
         {

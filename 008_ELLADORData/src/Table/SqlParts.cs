@@ -103,18 +103,19 @@ namespace ELLADOR.Data.Table
             SQLdata.ExecuteNonQuery(SqlParts.Update(table, columns), values.Concat(new object[] { id }).ToArray());
         }
         /// <summary>
-        /// select + 表头（主表别名 t），按单据日期（null 不限）及其余条件过滤，新的在前。
+        /// select + 表头（主表以表名 table 出现，查询窗口的“表名.列名”条件才能用），按单据日期（null 不限）及其余条件过滤，新的在前；
+        /// 工作区的列表分页读取。
         /// </summary>
-        internal static DataRowCollection Rows(string header, DateTime? start, DateTime? end, params string[] conditions)
+        internal static DataRowCollection Rows(string table, string header, DateTime? start, DateTime? end, params string[] conditions)
         {
-            var where = new SqlWhere().Dates("t.OrderDateTime", start, end);
+            var where = new SqlWhere().Dates(table + ".OrderDateTime", start, end);
             foreach (var c in conditions) where.Add(c);
-            return SQLdata.GetDataRows("select " + header + where.Text + " order by t.Id desc", where.Values);
+            return SQLdata.GetDataRows(table, header, where.Text + " order by " + table + ".Id desc", where.Values);
         }
         /// <summary>与 id 相邻的同类单据（next 为后一条，否则前一条；id 为 -1 时前一条即最新一条）。</summary>
         internal static DataRow Neighbour(string header, string table, long id, long flag, bool next)
         {
-            return SQLdata.GetDataRow("select " + header + " where t.Id=(select " + (next ? "min" : "max") + "(Id) from " + table +
+            return SQLdata.GetDataRow("select " + header + " where " + table + ".Id=(select " + (next ? "min" : "max") + "(Id) from " + table +
                 " where Id" + (next ? ">" : "<") + "@p0 and Flag=@p1)", new object[] { (!next && id == -1) ? long.MaxValue : id, flag });
         }
         /// <summary>

@@ -26,7 +26,7 @@ namespace ELLADOR.Data.Table
             预付款 = 2,
         }
         private const string tableName = "StoreOrderS";
-        private const string header = "t.* from StoreOrderS t";
+        private const string header = "StoreOrderS.*,c.Name as CorSName from StoreOrderS left join CorS c on c.Id=StoreOrderS.CorSId";
         public string TableName { get { return tableName; } }
 
         public StoreOrderS() { }
@@ -68,7 +68,7 @@ namespace ELLADOR.Data.Table
 
         public static StoreOrderS GetObject(string orderNO)
         {
-            return RowToClass(SQLdata.GetDataRow("select " + header + " where t.OrderNO=@p0", new object[] { orderNO }));
+            return RowToClass(SQLdata.GetDataRow("select " + header + " where StoreOrderS.OrderNO=@p0", new object[] { orderNO }));
         }
         public static StoreOrderS GetPreObject(long id, EnumFlag flag)
         {
@@ -83,7 +83,7 @@ namespace ELLADOR.Data.Table
         {
             var list = new List<EnumEnable>(enables ?? new EnumEnable[0]);
             if (includeAdvance) list.Add(EnumEnable.预付款);
-            return ToList(OrderStockSql.Rows(header, start, end, FormatArrayToIntIncludeOr("t", "Flag", new EnumFlag[] { flag }), FormatArrayToIntIncludeOr("t", "Enable", list.ToArray())));
+            return ToList(OrderStockSql.Rows(tableName, header, start, end, FormatArrayToIntIncludeOr(tableName, "Flag", new EnumFlag[] { flag }), FormatArrayToIntIncludeOr(tableName, "Enable", list.ToArray())));
         }
         public IList GetListByWhere(string where)
         {
@@ -112,6 +112,7 @@ namespace ELLADOR.Data.Table
                 address = row["Address"] as string,
                 noteNO = row["NoteNO"] as string,
                 Note = row["Note"] as string,
+                corSName = row["CorSName"] as string,
             };
             o.loadedEnable = o.enable;
             return o;
@@ -140,6 +141,8 @@ namespace ELLADOR.Data.Table
         private string noteNO = string.Empty;
         /// <summary>票号。</summary>
         public string NoteNO { get { return noteNO; } set { noteNO = value; } }
+        private string corSName;
+        public string _CorSName { get { return corSName; } }
         private ObservableCollection<ProductS> productSList;
         /// <summary>已保存的单据在首次读取时由出入库记录载入商品行。</summary>
         public ObservableCollection<ProductS> ProductSList

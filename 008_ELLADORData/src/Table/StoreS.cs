@@ -53,7 +53,7 @@ namespace ELLADOR.Data.Table
             var where = FormatArrayToIntIncludeOr(null, "Enable", enable);
             if (isShop != null) where += (where.Length > 0 ? " and " : "") + "Flag=@p0";
             var coll = new ObservableCollection<StoreS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select * from StoreS" + (where.Length > 0 ? " where " + where : "") + " order by Id",
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, "* from StoreS", (where.Length > 0 ? " where " + where : "") + " order by Id",
                 new object[] { isShop == true ? (long)EnumFlag.连锁门店 : (long)EnumFlag.仓库 }))
                 coll.Add(RowToClass(row));
             return coll;

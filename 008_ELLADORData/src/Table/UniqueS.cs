@@ -56,7 +56,7 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public enum EnumKeMuType { 其它收入 = 3, 其它费用 = 4 }
 
-        private UniqueS() { }
+        public UniqueS() { }
         public UniqueS(EnumFlag flag) { this.flag = flag; }
 
         public EnumDatabaseStatus Insert()
@@ -99,7 +99,7 @@ namespace ELLADOR.Data.Table
         public static ObservableCollection<UniqueS> GetList(EnumFlag flag, params EnumEnable[] enable)
         {
             var where = FormatArrayToIntIncludeOr(null, "Enable", enable);
-            return ToList(SQLdata.GetDataRows("select * from UniqueS where Flag=@p0" + (where.Length > 0 ? " and " + where : "") + " order by Id",
+            return ToList(SQLdata.GetDataRows(tableName, "* from UniqueS", "where Flag=@p0" + (where.Length > 0 ? " and " + where : "") + " order by Id",
                 new object[] { (long)flag }));
         }
         /// <summary>

@@ -90,7 +90,7 @@ namespace ELLADOR.Data.Table
         private static ObservableCollection<WeiBaoS> GetList(SqlWhere where)
         {
             var coll = new ObservableCollection<WeiBaoS>();
-            foreach (DataRow row in SQLdata.GetDataRows("select " + select + where.Text + " order by WeiBaoS.Id desc", where.Values))
+            foreach (DataRow row in SQLdata.GetDataRows(tableName, select, where.Text + " order by WeiBaoS.Id desc", where.Values))
             {
                 var w = new WeiBaoS
                 {

@@ -25,7 +25,7 @@ namespace ELLADOR.Data.Table
             已发货 = 0,
         }
         private const string tableName = "WuLiuS";
-        private const string header = "t.* from WuLiuS t";
+        private const string header = "WuLiuS.* from WuLiuS";
         private const string columns = "OrderNO,RelatedOrderNO,Flag,Enable,CorSId,Money,OrderDateTime,Http,Note,UserSId";
         public string TableName { get { return tableName; } }
 
@@ -59,11 +59,11 @@ namespace ELLADOR.Data.Table
         }
         public static WuLiuS GetObjectByRelatedOrderNO(string relatedOrderNO)
         {
-            return RowToClass(SQLdata.GetDataRow("select " + header + " where t.RelatedOrderNO=@p0", new object[] { relatedOrderNO }));
+            return RowToClass(SQLdata.GetDataRow("select " + header + " where WuLiuS.RelatedOrderNO=@p0", new object[] { relatedOrderNO }));
         }
         public static ObservableCollection<WuLiuS> GetList(_EnumFlag flag)
         {
-            return ToList(OrderStockSql.Rows(header, null, null, FormatArrayToIntIncludeOr("t", "Flag", new _EnumFlag[] { flag })));
+            return ToList(OrderStockSql.Rows(tableName, header, null, null, FormatArrayToIntIncludeOr(tableName, "Flag", new _EnumFlag[] { flag })));
         }
         public IList GetListByWhere(string where)
         {
