@@ -29,9 +29,27 @@ namespace DrateNo.Utility
         private const string 商品编辑列 = "Code:编号,Barcode:条码,Name:名称,_TempQuantity:数量:e,_TempPrice:单价:e,_TempSum:金额,Note:备注";
         private const string 单据列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,Money:金额,Note:备注";
         private const string 资料列 = "Code:编号,Name:名称,Note:备注";
+        private const string 出入库单列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,Note:备注";
+        private const string 待办事项列 = "Flag:标志,Note:内容";
+        private const string 消息列 = "OrderDateTime:日期,Name:标题,Note:内容";
+        private const string 促销列 = "OrderNO:编号,Name:名称,StartDateTime:开始日期,EndDateTime:结束日期,Note:备注";
+        private const string 房间列 = "Name:房号,FloorId:楼层,RoomArea:面积,Direction:朝向,Note:备注";
+        private const string 设备列 = "Code:编号,Name:名称,Model:型号,Standard:规格,Quantity:数量,PurchaseDate:购买日期,Note:备注";
+        private const string POS机器列 = "PosNO:机器号,Flag:种类,Enable:状态,Note:备注";
+        private const string 项目列 = "OrderNO:编号,Name:名称,Money:金额,StartDateTime:开始日期,EndDateTime:结束日期,Enable:状态,Note:备注";
+        private const string 任务列 = "Name:名称,StartDateTime:开始日期,EndDateTime:结束日期,Enable:状态,Note:备注";
+        private const string 反馈列 = "Name:问题,Enable:状态,Note:备注";
+        private const string 物流列 = "OrderNO:承运单号,RelatedOrderNO:单号,OrderDateTime:日期,Money:运费,Note:备注";
+        private const string POS账单列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,_StoreSName:门店,PosNO:机器号,Note:备注";
+        private const string 车辆列 = "Name:车辆,RentDay:日租金,RentHour:时租金,RentMonth:月租金,Enable:状态,Note:备注";
+        private const string 行车列 = "_CarName:车辆,_CorSName:客户,_OperatorerSName:驾驶员,DateStart:出车日期,DatePlan:预计还车,DateEnd:还车日期,Money:金额,Enable:状态,Note:备注";
+        private const string 车辆费用列 = "OrderNO:票号,Money:金额,Enable:状态,Note:备注";
+        private const string 商品出入库列 = "RelatedOrderNO:单号,OrderDateTime:日期,_ProductSName:商品,_StoreSName:仓库,Quantity:数量,Price:单价,SerialNumber:序列号,Note:备注";
+        private const string 合同列 = "OrderNO:合同号,_CorSName:客户,_UniqueSName:服务级别,StartDateTime:开始日期,EndDateTime:结束日期,Money:金额,Note:备注";
+        private const string 坏件列 = "OrderNO:单号,StartDateTime:送修日期,EndDateTime:返回日期,Money:金额,Note:备注";
 
         /// <summary>
-        /// 当前 TableText 的默认列；没有默认列的表返回空表（表格按数据自动生成列）
+        /// 当前 TableText 的默认列，没有可检索的列时全部可检索；没有默认列的表返回空表（表格按数据自动生成列）
         /// </summary>
         public List<DataGridColumnHeaderBinding> GetListViewBinding()
         {
@@ -54,10 +72,6 @@ namespace DrateNo.Utility
                 case DataTableText.盘点准备单:
                     spec = 商品编辑列;
                     break;
-                case DataTableText.仓库单据入库单:
-                case DataTableText.仓库单据出库单:
-                case DataTableText.非采购入库单:
-                case DataTableText.非销售出库单:
                 case DataTableText.调拨单:
                 case DataTableText.库存调价单:
                 case DataTableText.盘点单:
@@ -80,6 +94,15 @@ namespace DrateNo.Utility
                 case DataTableText.资金借出单:
                 case DataTableText.资金借入单:
                 case DataTableText.银行存取款:
+                case DataTableText.PurchaseOrderSFromOrderS:
+                case DataTableText.PurchaseOrderS:
+                case DataTableText.SalesOrderListS:
+                case DataTableText.SalesOrderS:
+                case DataTableText.SalesOrderSForCreate:
+                case DataTableText.维护完工:
+                case DataTableText.回访反馈:
+                case DataTableText.未开具发票:
+                case DataTableText.未收取发票:
                     spec = 单据列;
                     break;
                 case DataTableText.操作员:
@@ -98,7 +121,103 @@ namespace DrateNo.Utility
                 case DataTableText.可销售商品:
                 case DataTableText.POS禁售商品:
                 case DataTableText.连锁门店:
+                case DataTableText.物料清单:
+                case DataTableText.可采购物料清单:
+                case DataTableText.可销售物料清单:
+                case DataTableText.设备分类:
+                case DataTableText.物流公司:
+                case DataTableText.LinkManS:
+                case DataTableText.ProductTypeS:
+                case DataTableText.商品校验:
+                case DataTableText.CheckResultS:
+                case DataTableText.MeiYeMoney:
+                case DataTableText.DiaoDianMoney:
+                case DataTableText.PCMoney:
+                case DataTableText.标记:
+                case DataTableText.任务阶段名称:
+                case DataTableText.服务级别定义:
+                case DataTableText.CaiWuS:
+                case DataTableText.区域:
+                case DataTableText.维修对象:
+                case DataTableText.维修类型:
+                case DataTableText.客户提供资料:
+                case DataTableText.服务评价:
+                case DataTableText.支付方式:
+                case DataTableText.PayItemS:
+                case DataTableText.会计科目:
                     spec = 资料列;
+                    break;
+                case DataTableText.仓库单据入库单:
+                case DataTableText.仓库单据出库单:
+                case DataTableText.非采购入库单:
+                case DataTableText.非销售出库单:
+                    spec = 出入库单列;
+                    break;
+                case DataTableText.待办事项:
+                    spec = 待办事项列;
+                    break;
+                case DataTableText.我的消息:
+                    spec = 消息列;
+                    break;
+                case DataTableText.优惠券:
+                case DataTableText.促销方案:
+                    spec = 促销列;
+                    break;
+                case DataTableText.公寓:
+                case DataTableText.楼层:
+                    spec = 房间列;
+                    break;
+                case DataTableText.硬件:
+                case DataTableText.软件:
+                    spec = 设备列;
+                    break;
+                case DataTableText.POS机器号:
+                    spec = POS机器列;
+                    break;
+                case DataTableText.项目列表:
+                    spec = 项目列;
+                    break;
+                case DataTableText.任务跟踪:
+                    spec = 任务列;
+                    break;
+                case DataTableText.问题反馈:
+                    spec = 反馈列;
+                    break;
+                case DataTableText.采购物流跟踪:
+                case DataTableText.仓库物流跟踪:
+                case DataTableText.批发物流跟踪:
+                    spec = 物流列;
+                    break;
+                case DataTableText.POS账单:
+                    spec = POS账单列;
+                    break;
+                case DataTableText.车辆档案:
+                    spec = 车辆列;
+                    break;
+                case DataTableText.预订车辆:
+                case DataTableText.行车记录:
+                    spec = 行车列;
+                    break;
+                case DataTableText.油票记录:
+                case DataTableText.违章处罚:
+                case DataTableText.事故赔偿:
+                case DataTableText.维修保养:
+                case DataTableText.投保记录:
+                case DataTableText.年审记录:
+                    spec = 车辆费用列;
+                    break;
+                case DataTableText.仓库商品入库单:
+                case DataTableText.仓库商品出库单:
+                    spec = 商品出入库列;
+                    break;
+                case DataTableText.外包合同:
+                    spec = 合同列;
+                    break;
+                case DataTableText.客户坏件送修:
+                case DataTableText.客户坏件取回:
+                case DataTableText.供应商坏件送修:
+                case DataTableText.供应商坏件返回:
+                    spec = 坏件列;
                     break;
                 default:
                     return new List<DataGridColumnHeaderBinding>();
@@ -109,6 +228,8 @@ namespace DrateNo.Utility
                 string[] s = column.Split(':');
                 list.Add(new DataGridColumnHeaderBinding { BindingName = s[0], Header = s[1], IsReadOnly = s.Length < 3, Index = list.Count, CanSearch = s[0] == "Name" || s[0] == "Code" || s[0] == "OrderNO" });
             }
+            if (!list.Exists(f => f.CanSearch))
+                list.ForEach(f => f.CanSearch = true);
             return list;
         }
     }

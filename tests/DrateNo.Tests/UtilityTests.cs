@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using DrateNo.Utility;
 using DrateNo.Utility.Configuration;
 using DrateNo.Utility.Search;
 using ELLADOR.Data;
+using ELLADOR.Data.Table;
 using Xunit;
 
 namespace DrateNo.Tests
@@ -27,12 +29,6 @@ namespace DrateNo.Tests
             DbDefine.langDir = dir + "Lang" + sep;
             DbDefine.dataDir = dir + "Data" + sep;
             return dir;
-        }
-
-        public class Item
-        {
-            public string Code { get; set; }
-            public string Name { get; set; }
         }
 
         [Fact]
@@ -91,20 +87,40 @@ namespace DrateNo.Tests
             Assert.Equal(25, ConfigSerializer.LoadUserConfig(43).EmailPort);
         }
 
-        [Fact]
-        public void SearchFindsTextInTheGivenFieldsOnly()
+        /// <summary>The columns WorkArea.SearchObjByText searches: those its list marks searchable.</summary>
+        private static string[] SearchFields(DataTableText tableText)
         {
-            List<Item> list = new List<Item>
-            {
-                new Item { Code = "A01", Name = "Apple" },
-                new Item { Code = "B02", Name = "Banana" },
-                new Item { Code = "P03", Name = "Cherry" },
-            };
-            SearchUtility su = new SearchUtility();
-            Assert.Equal(new[] { "Apple" }, su.Search(list, "ap", "Name").Cast<Item>().Select(f => f.Name));
-            Assert.Equal(new[] { "Cherry" }, su.Search(list, "p", "Code").Cast<Item>().Select(f => f.Name));
-            Assert.Same(list, su.Search(list, "x"));
+            return new UserUIparams { TableText = tableText }.Items.Where(f => f.CanSearch).Select(f => f.BindingName).ToArray();
         }
 
+        [Fact]
+        public void QuickSearchFindsRowsByTheListsSearchableColumns()
+        {
+            TestDb.Open();
+            new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "台" }.Insert();
+            new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" }.Insert();
+            new CarS { Name = "粤B12345" }.Insert();
+            SearchUtility su = new SearchUtility();
+            var units = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通);
+            Assert.Equal(new[] { "台" }, su.Search(units, "台", SearchFields(DataTableText.计量单位)).Cast<UniqueS>().Select(f => f.Name));
+            Assert.Single(su.Search(CarS.GetList(), "粤B", SearchFields(DataTableText.车辆档案)));
+        }
+
+        /// <summary>WorkArea.Print → PrintForm.ShowPrint: the order in its list's columns, its lines in the order window's.</summary>
+        [Fact]
+        public void OrderPrintsTheCaptionsAndColumnsOfItsListAndLines()
+        {
+            UseTempDirs();
+            DrateNoConfig.UserConfig = new UserConfig();
+            var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { Note = "急" };
+            order.ProductSList.Add(new ProductS { Code = "P1", Name = "打印机", _TempQuantity = 2, _TempPrice = 5 });
+
+            DataTable[] tables = DrateNo.Utility.Print.PrintForm.GetDataTable(order, DataTableText.采购订单);
+
+            Assert.Equal(new[] { "单号", "日期", "客商", "金额", "备注" }, tables[0].Columns.Cast<DataColumn>().Select(c => c.Caption));
+            Assert.Equal("急", tables[0].Rows[0]["Note"]);
+            Assert.Equal(new[] { "编号", "条码", "名称", "数量", "单价", "金额", "备注" }, tables[1].Columns.Cast<DataColumn>().Select(c => c.Caption));
+            Assert.Equal("10", tables[1].Rows[0]["_TempSum"]);
+        }
     }
 }

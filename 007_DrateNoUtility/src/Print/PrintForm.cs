@@ -26,7 +26,7 @@ namespace DrateNo.Utility.Print
         public static void ShowPrint(object order, DataTableText tableText, string frxTemplate)
         {
             if (order == null) return;
-            Print(Title(frxTemplate, tableText), tableText, GetDataTable(order));
+            Print(Title(frxTemplate, tableText), tableText, GetDataTable(order, tableText));
         }
 
         public static void ShowPrint(DataGridExt grid, DataTableText tableText, string frxTemplate)
@@ -48,12 +48,13 @@ namespace DrateNo.Utility.Print
         }
 
         /// <summary>
-        /// 对象转为表：[0] 为对象自身的简单属性（一行），其后每个非空列表属性一张表
+        /// 对象转为表：[0] 为对象自身（一行），其后每个非空列表属性一张表。给出列表 tableText 时，对象取该列表显示的列，
+        /// 商品行取单据窗口商品列表（LinesTableText）显示的列，列头为标题；没有列设置时取全部简单属性
         /// </summary>
-        public static DataTable[] GetDataTable(object obj)
+        public static DataTable[] GetDataTable(object obj, DataTableText tableText = DataTableText.Null)
         {
             List<DataTable> result = new List<DataTable>();
-            DataTable fields = RowsToTable(obj.GetType().Name, obj.GetType(), new object[] { obj });
+            DataTable fields = RowsToTable(obj.GetType().Name, obj.GetType(), new object[] { obj }, ShownColumns(tableText));
             fields.ExtendedProperties[FieldsTable] = true;
             result.Add(fields);
             foreach (PropertyInfo pi in obj.GetType().GetProperties())
@@ -62,23 +63,78 @@ namespace DrateNo.Utility.Print
                 IEnumerable list;
                 try { list = pi.GetValue(obj, null) as IEnumerable; } catch { continue; }
                 object[] items = list == null ? new object[0] : list.Cast<object>().Where(f => f != null).ToArray();
-                if (items.Length > 0) result.Add(RowsToTable(pi.Name, items[0].GetType(), items));
+                if (items.Length > 0) result.Add(RowsToTable(pi.Name, items[0].GetType(), items, ShownColumns(LinesTableText(tableText))));
             }
             return result.ToArray();
         }
 
-        private static DataTable RowsToTable(string name, Type type, object[] items)
+        /// <summary>
+        /// 单据列表所对应的单据窗口商品列表；不是单据列表时为 Null
+        /// </summary>
+        public static DataTableText LinesTableText(DataTableText tableText)
+        {
+            switch (tableText)
+            {
+                case DataTableText.采购订单:
+                case DataTableText.采购询价单:
+                case DataTableText.采购退货单:
+                case DataTableText.赠品入库单:
+                case DataTableText.PurchaseOrderSFromOrderS:
+                case DataTableText.PurchaseOrderS:
+                    return DataTableText.采购单据商品编辑;
+                case DataTableText.销售询价单:
+                    return DataTableText.销售询价单商品编辑;
+                case DataTableText.销售订单:
+                case DataTableText.销售退货单:
+                case DataTableText.赠品出库单:
+                case DataTableText.SalesOrderListS:
+                case DataTableText.SalesOrderS:
+                case DataTableText.SalesOrderSForCreate:
+                    return DataTableText.销售单据商品编辑;
+                case DataTableText.仓库单据入库单:
+                case DataTableText.仓库单据出库单:
+                case DataTableText.非采购入库单:
+                case DataTableText.非销售出库单:
+                    return DataTableText.仓库单据商品编辑;
+                case DataTableText.调拨单:
+                    return DataTableText.仓库调拨单商品编辑;
+                case DataTableText.库存调价单:
+                    return DataTableText.库存调价单商品编辑;
+                case DataTableText.盘点单:
+                    return DataTableText.盘点单据商品编辑;
+                default:
+                    return DataTableText.Null;
+            }
+        }
+
+        /// <summary>
+        /// 列表设置中可见的列，按显示顺序；没有列设置时为 null
+        /// </summary>
+        private static List<DataGridColumnHeaderBinding> ShownColumns(DataTableText tableText)
+        {
+            if (tableText == DataTableText.Null || DrateNoConfig.UserConfig == null) return null;
+            List<DataGridColumnHeaderBinding> cols = DrateNoConfig.UserConfig.GetUserUIparams(tableText).Items.Where(f => f.Visible).OrderBy(f => f.Index).ToList();
+            return cols.Count == 0 ? null : cols;
+        }
+
+        /// <summary>
+        /// 给出列时按列取值（列名为绑定名，标题为列头），否则取全部简单属性
+        /// </summary>
+        private static DataTable RowsToTable(string name, Type type, object[] items, List<DataGridColumnHeaderBinding> columns)
         {
             DataTable dt = new DataTable(name);
-            PropertyInfo[] pis = type.GetProperties().Where(f => f.GetIndexParameters().Length == 0 && IsSimple(f.PropertyType)).ToArray();
-            foreach (PropertyInfo pi in pis)
-                dt.Columns.Add(pi.Name, typeof(string));
+            if (columns == null)
+                columns = type.GetProperties().Where(f => f.GetIndexParameters().Length == 0 && IsSimple(f.PropertyType))
+                    .Select(f => new DataGridColumnHeaderBinding { BindingName = f.Name, Header = f.Name }).ToList();
+            foreach (DataGridColumnHeaderBinding c in columns)
+                if (!dt.Columns.Contains(c.BindingName))
+                    dt.Columns.Add(c.BindingName, typeof(string)).Caption = c.Header;
             foreach (object item in items)
             {
                 DataRow row = dt.NewRow();
-                foreach (PropertyInfo pi in pis)
+                foreach (DataColumn c in dt.Columns)
                 {
-                    try { row[pi.Name] = Convert.ToString(pi.GetValue(item, null)); } catch { }
+                    try { row[c] = Convert.ToString(GetValue(item, c.ColumnName)); } catch { }
                 }
                 dt.Rows.Add(row);
             }
@@ -98,8 +154,10 @@ namespace DrateNo.Utility.Print
         {
             DataTable dt = new DataTable("TableList");
             List<string> paths = new List<string>();
-            foreach (DataGridColumn c in grid.Columns.Where(f => f.Visibility == Visibility.Visible).OrderBy(f => f.DisplayIndex))
+            for (int i = 0; i < grid.Columns.Count; i++)
             {
+                DataGridColumn c = grid.ColumnFromDisplayIndex(i);
+                if (c.Visibility != Visibility.Visible) continue;
                 Binding b = (c is DataGridHyperlinkColumn ? ((DataGridHyperlinkColumn)c).ContentBinding : c is DataGridBoundColumn ? ((DataGridBoundColumn)c).Binding : null) as Binding;
                 if (b == null || b.Path == null || dt.Columns.Contains(b.Path.Path)) continue;
                 dt.Columns.Add(b.Path.Path, typeof(string)).Caption = Convert.ToString(c.Header);
