@@ -26,6 +26,17 @@ namespace ELLADOR.Data.Table
             CPU.Insert(this);
             return EnumDatabaseStatus.操作成功;
         }
+        /// <summary>
+        /// 改写已有一条的标志与内容。
+        /// </summary>
+        public EnumDatabaseStatus Update()
+        {
+            var status = Validate.VerificationRequiredFields(this, 0);
+            if (status != EnumDatabaseStatus.操作成功) return status;
+            SQLdata.ExecuteNonQuery("update ScheduleS set Flag=@p0,Note=@p1 where Id=@p2", new object[] { (long)flag, Note, Id });
+            CPU.ReloadTableListNow(this);
+            return EnumDatabaseStatus.操作成功;
+        }
         public EnumDatabaseStatus ZuoFei()
         {
             return EnumDatabaseStatus.当前项目不支持此功能;
