@@ -226,8 +226,9 @@ namespace CarS
                 DrateNo.Utility.MessageWindow.Show("经办人不能为空\r\n车牌不能为空");
                 result = false;
             }
-            // The check reads the rent type now selected in the combo box.
-            if (ELLADOR.Data.Table.CarDriveS.EnumFlag.None != (ELLADOR.Data.Table.CarDriveS.EnumFlag)comboBoxZuLinType.SelectedItem)
+            // The check reads orderS.Flag, the flag stored on the order, not the rent type now
+            // selected in the combo box.
+            if (ELLADOR.Data.Table.CarDriveS.EnumFlag.None != orderS.Flag)
             {
                 if (string.IsNullOrEmpty(textBoxCustomerSCode.Text))
                 {
