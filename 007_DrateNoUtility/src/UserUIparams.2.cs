@@ -28,7 +28,9 @@ namespace DrateNo.Utility
         /// </summary>
         private const string 商品编辑列 = "Code:编号,Barcode:条码,Name:名称,_TempQuantity:数量:e,_TempPrice:单价:e,_TempSum:金额,Note:备注";
         private const string 单据列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,Money:金额,Note:备注";
+        private const string 单号列 = "OrderNO:单号,OrderDateTime:日期,Note:备注";
         private const string 资料列 = "Code:编号,Name:名称,Note:备注";
+        private const string 名称列 = "Name:名称,Note:备注";
         /// <summary>盘点界面的行（PanDian.TempClass），盘点数可编辑</summary>
         private const string 盘点列 = "_Code:编号,_Barcode:条码,_Name:名称,_Standard:规格,_UnitName:单位,_BrandName:品牌,_PlaceName:产地,_QuantityOld:账面数量,_QuantityNew:盘点数量:e";
         private const string 出入库单列 = "OrderNO:单号,OrderDateTime:日期,_CorSName:客商,Note:备注";
@@ -76,9 +78,6 @@ namespace DrateNo.Utility
                 case DataTableText.盘点准备单:
                     spec = 盘点列;
                     break;
-                case DataTableText.调拨单:
-                case DataTableText.库存调价单:
-                case DataTableText.盘点单:
                 case DataTableText.采购询价单:
                 case DataTableText.采购订单:
                 case DataTableText.采购退货单:
@@ -89,47 +88,50 @@ namespace DrateNo.Utility
                 case DataTableText.赠品出库单:
                 case DataTableText.POS请货单:
                 case DataTableText.POS配送单:
-                case DataTableText.客户报修:
-                case DataTableText.售后派单:
                 case DataTableText.收款单:
                 case DataTableText.付款单:
                 case DataTableText.其它费用支出单:
                 case DataTableText.其它费用收入单:
                 case DataTableText.资金借出单:
                 case DataTableText.资金借入单:
-                case DataTableText.银行存取款:
                 case DataTableText.PurchaseOrderSFromOrderS:
                 case DataTableText.PurchaseOrderS:
                 case DataTableText.SalesOrderListS:
                 case DataTableText.SalesOrderS:
                 case DataTableText.SalesOrderSForCreate:
-                case DataTableText.维护完工:
-                case DataTableText.回访反馈:
                 case DataTableText.未开具发票:
                 case DataTableText.未收取发票:
                     spec = 单据列;
                     break;
+                case DataTableText.调拨单:
+                case DataTableText.库存调价单:
+                case DataTableText.盘点单:
+                case DataTableText.银行存取款:
+                    spec = 单号列;
+                    break;
                 case DataTableText.操作员:
-                case DataTableText.客商分类:
                 case DataTableText.供应商:
                 case DataTableText.客户:
                 case DataTableText.会员资料:
-                case DataTableText.会员分类:
                 case DataTableText.产地:
-                case DataTableText.品牌:
-                case DataTableText.计量单位:
-                case DataTableText.商品分类:
                 case DataTableText.仓库商品:
-                case DataTableText.仓库:
                 case DataTableText.可采购商品:
                 case DataTableText.可销售商品:
                 case DataTableText.POS禁售商品:
-                case DataTableText.连锁门店:
                 case DataTableText.物料清单:
                 case DataTableText.可采购物料清单:
                 case DataTableText.可销售物料清单:
-                case DataTableText.设备分类:
                 case DataTableText.物流公司:
+                    spec = 资料列;
+                    break;
+                case DataTableText.客商分类:
+                case DataTableText.会员分类:
+                case DataTableText.品牌:
+                case DataTableText.计量单位:
+                case DataTableText.商品分类:
+                case DataTableText.仓库:
+                case DataTableText.连锁门店:
+                case DataTableText.设备分类:
                 case DataTableText.LinkManS:
                 case DataTableText.ProductTypeS:
                 case DataTableText.商品校验:
@@ -149,12 +151,16 @@ namespace DrateNo.Utility
                 case DataTableText.支付方式:
                 case DataTableText.PayItemS:
                 case DataTableText.会计科目:
-                    spec = 资料列;
+                    spec = 名称列;
                     break;
                 case DataTableText.仓库单据入库单:
                 case DataTableText.仓库单据出库单:
                 case DataTableText.非采购入库单:
                 case DataTableText.非销售出库单:
+                case DataTableText.客户报修:
+                case DataTableText.售后派单:
+                case DataTableText.维护完工:
+                case DataTableText.回访反馈:
                     spec = 出入库单列;
                     break;
                 case DataTableText.待办事项:
