@@ -69,24 +69,17 @@ namespace DrateNo.Utility.Print
         }
 
         /// <summary>
-        /// 单据列表所对应的单据窗口商品列表；不是单据列表时为 Null
+        /// 单据列表所对应的单据窗口商品列表；没有这样的商品列表时为 Null
         /// </summary>
         public static DataTableText LinesTableText(DataTableText tableText)
         {
             switch (tableText)
             {
                 case DataTableText.采购订单:
-                case DataTableText.采购询价单:
-                case DataTableText.采购退货单:
-                case DataTableText.赠品入库单:
                 case DataTableText.PurchaseOrderSFromOrderS:
                 case DataTableText.PurchaseOrderS:
                     return DataTableText.采购单据商品编辑;
-                case DataTableText.销售询价单:
-                    return DataTableText.销售询价单商品编辑;
                 case DataTableText.销售订单:
-                case DataTableText.销售退货单:
-                case DataTableText.赠品出库单:
                 case DataTableText.SalesOrderListS:
                 case DataTableText.SalesOrderS:
                 case DataTableText.SalesOrderSForCreate:
@@ -100,8 +93,6 @@ namespace DrateNo.Utility.Print
                     return DataTableText.仓库调拨单商品编辑;
                 case DataTableText.库存调价单:
                     return DataTableText.库存调价单商品编辑;
-                case DataTableText.盘点单:
-                    return DataTableText.盘点单据商品编辑;
                 default:
                     return DataTableText.Null;
             }
