@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ELLADOR.Data.Table;
 using Xunit;
@@ -6,17 +7,19 @@ using S = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// CorS.MainWindow (customer editor) and UniqueS.UniqueSExt (lookup-value editor) saves.
+    /// CorS.MainWindow (customer editor) saves, and the lists that show its customers.
     /// </summary>
     public class CorSTests
     {
         [Fact]
-        public void EditedCustomerKeepsFieldsAndItsNewContact()
+        public void EditedCustomerIsListedAndKeepsFieldsAndItsNewContact()
         {
             TestDb.Open();
             var group = GroupS.GetList(GroupS.EnumFlag.客商分类, GroupS.EnumEnable.普通).First().Id;
-            var c = new CorS { Name = "华强电子", GroupSId = group };
+            var c = new CorS { Name = "华强电子", Tel = "0755-1234", GroupSId = group };
             Assert.Equal(S.操作成功, c.Insert());
+            Assert.Equal("0755-1234", CorS.GetList(null, new[] { 0 }, new[] { 0, 2 }).Single(f => f.Id == c.Id).Tel); // 客户 menu
+            Assert.Equal(c.Id, CorS.GetList("华强", null, CorS.EnumEnable.作用中, CorS.EnumFlag.客户).Single().Id); // GetCorS search
             // MainWindow.Save on an existing row: Update, then UpdateCorSInfo for the contacts
             var edit = CorS.GetObject(c.Id);
             edit.Address = "深圳";
@@ -31,15 +34,18 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void LookupValueEditIsSaved()
+        public void VipNumberIsUniqueAndExpiredMembershipIsDropped()
         {
             TestDb.Open();
-            var brand = new UniqueS(UniqueS.EnumFlag.品牌) { Name = "甲" };
-            Assert.Equal(S.操作成功, brand.Insert());
-            var edit = UniqueS.GetList(UniqueS.EnumFlag.品牌, UniqueS.EnumEnable.普通).Single();
-            edit.Name = "乙";
-            Assert.Equal(S.操作成功, edit.Update());
-            Assert.Equal("乙", UniqueS.GetList(UniqueS.EnumFlag.品牌).Single().Name);
+            var a = TestDb.Member();
+            Assert.Single(CorS.GetVipList("V1", true));
+
+            var b = new CorS { Name = "会员乙", GroupSId = a.GroupSId, VipUsed = true, VipNO = "V1", VipUniqueSId = a.VipUniqueSId, VipDateEnd = DateTime.Now.AddYears(1) };
+            Assert.Equal(S.会员卡号为空或者已存在, b.Insert());
+            b.VipNO = "V2";
+            b.VipDateEnd = DateTime.Now.AddDays(-1);
+            Assert.Equal(S.操作成功, b.Insert());
+            Assert.False(CorS.GetObject(b.Id).VipUsed);
         }
     }
 }

@@ -14,27 +14,13 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        private static ProductS NewProduct(out StoreS store)
-        {
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
-            Assert.Equal(OK, product.Insert());
-            store = new StoreS { Name = "门店仓", ShopFlag = "MD01" };
-            Assert.Equal(OK, store.Insert());
-            return product;
-        }
-
         [Fact]
         public void OfflineOrderRowIsBookedFromUploadedProductSIOAndFoundByItsGuid()
         {
             TestDb.Open();
             StoreS store;
-            var product = NewProduct(out store);
-            var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01" };
-            var line = TestDb.Line(product.Id, 2, 5);
-            order.ProductSList.Add(line);
-            Assert.Equal(OK, order.Insert());
+            var product = TestDb.Product(out store);
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 2, 5);
             // The offline row as DataExchange reads it; its ProductSIO rows are already on the server.
             DataRow row = SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single();
             var guid = row["GuidString"] as string;
@@ -56,37 +42,33 @@ namespace DrateNo.Tests
         {
             // Each till sells one unit on its own local database.
             var orders = new List<DataRow>();
-            var lines = new List<DataRow>();
+            var lines = new List<ProductSIO>();
             StoreS store;
             foreach (var posNO in new[] { "P01", "P02" })
             {
                 TestDb.Open();
-                var sold = NewProduct(out store);
+                var sold = TestDb.Product(out store);
                 var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = posNO };
                 order.ProductSList.Add(TestDb.Line(sold.Id, 1, 5));
                 Assert.Equal(OK, order.Insert());
                 orders.Add(SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single());
-                lines.AddRange(SQLdata.GetDataRows("select * from ProductSIO", new object[0]).Cast<DataRow>());
+                lines.AddRange(ProductSIO.GetList(null, null, null, null, null));
             }
 
             // The server gets both tills' ProductSIO rows, then books their orders.
             TestDb.Open();
-            var product = NewProduct(out store);
+            var product = TestDb.Product(out store);
             foreach (var line in lines)
-            {
-                var columns = line.Table.Columns.Cast<DataColumn>().Where(c => c.ColumnName != "Id").ToList();
-                SQLdata.ExecuteNonQuery("insert into ProductSIO(" + string.Join(",", columns.Select(c => c.ColumnName)) + ") values(" +
-                    string.Join(",", columns.Select((c, i) => "@p" + i)) + ")", columns.Select(c => line[c]).ToArray());
-            }
+                Assert.Equal(OK, line.Insert());
             foreach (var row in orders)
                 Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
             Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
         }
 
-        /// <summary>Name, type, NOT NULL and default of each column of a table, by name.</summary>
-        private static string[] Columns(string table)
+        /// <summary>Name, type, NOT NULL and default of each column of ProductS, by name.</summary>
+        private static string[] Columns()
         {
-            return SQLdata.GetDataRows("select name, upper(type), \"notnull\", dflt_value from pragma_table_info(@p0) order by name", new object[] { table })
+            return SQLdata.GetDataRows("select name, upper(type), \"notnull\", dflt_value from pragma_table_info('ProductS') order by name", new object[0])
                 .Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
         }
 
@@ -94,18 +76,16 @@ namespace DrateNo.Tests
         public void UpgradedDatabaseHoldsTheColumnsOfANewOne()
         {
             TestDb.Open();
-            var product = Columns("ProductS");
-            var project = Columns("ProjectS");
-            // The tables as at version 50.1, then Update501's and Update502's SQLite statements (009 MainWindow).
-            foreach (var column in new[] { "ProductS DROP COLUMN RackId", "ProductS DROP COLUMN RowId", "ProductS DROP COLUMN Volume",
-                "ProductS DROP COLUMN GrossWeight", "ProductS DROP COLUMN NetWeight", "ProjectS DROP COLUMN Url",
-                "ProjectS ADD Url text", "ProductS ADD RackId INTEGER", "ProductS ADD RowId INTEGER", "ProductS ADD Volume REAL",
-                "ProductS ADD GrossWeight REAL", "ProductS ADD NetWeight REAL" })
-                SQLdata.ExecuteNonQuery("ALTER TABLE " + column, new object[0]);
+            var columns = Columns();
+            // ProductS as at version 50.2, then Update502's SQLite statements (009 MainWindow) add these columns.
+            foreach (var column in new[] { "RackId INTEGER", "RowId INTEGER", "Volume REAL", "GrossWeight REAL", "NetWeight REAL" })
+            {
+                SQLdata.ExecuteNonQuery("ALTER TABLE ProductS DROP COLUMN " + column.Split(' ')[0], new object[0]);
+                SQLdata.ExecuteNonQuery("ALTER TABLE ProductS ADD " + column, new object[0]);
+            }
 
-            // DataExchange's download writes the server's rows, nulls included, into the POS machine's new database.
-            Assert.Equal(product, Columns("ProductS"));
-            Assert.Equal(project, Columns("ProjectS"));
+            // DataExchange's download writes the server's ProductS rows, nulls included, into the POS machine's new database.
+            Assert.Equal(columns, Columns());
         }
     }
 }

@@ -33,12 +33,8 @@ namespace DrateNo.Tests
         {
             TestDb.Open();
             UserS.LoginUser = UserS.GetLoginUserForDrateNo().First(f => f.UserNO == "root");
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var product = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
-            Assert.Equal(OK, product.Insert());
-            var store = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, store.Insert());
+            StoreS store;
+            var product = TestDb.Product(out store);
             var order = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = store.Id, AuditorUserSId = UserS.LoginUser.Id };
             var line = TestDb.Line(product.Id, 1, 2);
             order.ProductSList.Add(line);

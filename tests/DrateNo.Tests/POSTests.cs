@@ -13,35 +13,21 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        private static PosOrderS Order(PosOrderS.EnumFlag flag, long storeSId, long productSId, double quantity, double price)
-        {
-            var order = new PosOrderS(flag) { StoreSId = storeSId, PosNO = "P01" };
-            var line = TestDb.Line(productSId, quantity, price);
-            order.ProductSList.Add(line);
-            return order;
-        }
-
         [Fact]
         public void SaleWithGiftThenReturnSlipBooksStockCashAndGift()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
-            Assert.Equal(OK, product.Insert());
-            var store = new StoreS { Name = "门店仓" };
-            Assert.Equal(OK, store.Insert());
+            StoreS store;
+            var product = TestDb.Product(out store);
             double cash = TestDb.Cash();
 
-            var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 3, 4);
-            sale.IsPay = false;
-            sale.ZengSongUserSId = 1;
+            var sale = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", IsPay = false, ZengSongUserSId = 1 };
+            sale.ProductSList.Add(TestDb.Line(product.Id, 3, 4));
             sale.ZengSongList.Add(new ProductSInZengSongS { ProductSId = product.Id, Quantity = 1 });
             Assert.Equal(OK, sale.Insert());
             Assert.Equal(1L, (long)SQLdata.ExecuteScalar("select UserSId from ProductSInZengSongS where RelatedOrderNO=@p0 and ProductSId=@p1", new object[] { sale.OrderNO, product.Id }));
 
-            var back = Order(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 4);
-            Assert.Equal(OK, back.Insert());
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 4);
             Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
             Assert.Equal(cash + 12 - 4, TestDb.Cash());
 
@@ -77,24 +63,13 @@ namespace DrateNo.Tests
         public void ReturnTakesOffTheMemberPointsOfItsSale()
         {
             TestDb.Open();
-            var vipType = new UniqueS(UniqueS.EnumFlag.会员分类) { Name = "金卡", BoolValue = true };
-            Assert.Equal(OK, vipType.Insert());
-            var member = new CorS { Name = "会员", GroupSId = GroupS.GetList(GroupS.EnumFlag.客商分类, null).First().Id, VipUsed = true, VipNO = "V1", VipUniqueSId = vipType.Id, VipDateEnd = DateTime.Now.AddYears(1) };
-            Assert.Equal(OK, member.Insert());
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var product = new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售, IsScore = true };
-            Assert.Equal(OK, product.Insert());
-            var store = new StoreS { Name = "门店仓" };
-            Assert.Equal(OK, store.Insert());
+            var member = TestDb.Member();
+            StoreS store;
+            var product = TestDb.Product(out store, true);
 
-            var sale = Order(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 2, 5);
-            sale.CorSId = member.Id;
-            Assert.Equal(OK, sale.Insert());
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 2, 5, member.Id);
             Assert.Equal(10, CorS.GetObject(member.Id).VipRemainIntegral);
-            var back = Order(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 5);
-            back.CorSId = member.Id;
-            Assert.Equal(OK, back.Insert());
+            var back = TestDb.PosOrder(PosOrderS.EnumFlag.POS退货单, store.Id, product.Id, 1, 5, member.Id);
             Assert.Equal(5, CorS.GetObject(member.Id).VipRemainIntegral);
 
             // The same return uploaded from an offline till.

@@ -55,5 +55,42 @@ namespace DrateNo.Tests
             Assert.Empty(PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, false));
             Assert.Equal("FP-001", PayS.GetListAboutInvoice(null, null, PayS.EnumFlag.收款单, true).Cast<PayS>().Single().Invoice);
         }
+
+        [Fact]
+        public void OtherExpenseIsBookedFromItsLinesAndApprovedPaymentCannotBeVoided()
+        {
+            TestDb.Open();
+            var bill = new PayS(PayS.EnumFlag.其它费用支出单);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, bill.Insert());
+            bill._PayDetail.Add(new DetailInPayS { Name = "水电", Money = 30 });
+            bill._PayDetail.Add(new DetailInPayS { Name = "网费", Money = 20 });
+            Assert.Equal(DataTableS.EnumDatabaseStatus.支付方式验证失败, bill.Insert());
+            bill.BankId = DbDefine.cashBankId;
+            Assert.Equal(OK, bill.Insert());
+
+            Assert.Equal(-50, TestDb.Cash());
+            var saved = PayS.GetList(null, null, PayS.EnumFlag.其它费用支出单, null).Cast<PayS>().Single();
+            Assert.Equal(PayS.EnumEnable.审核, saved.Enable);
+            Assert.Equal(2, saved._PayDetail.Count);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, saved.ZuoFei());
+        }
+
+        [Fact]
+        public void BankTransferMovesBalancesAndRefusesSameAccount()
+        {
+            TestDb.Open();
+            var bank = new UniqueS(UniqueS.EnumFlag.支付方式) { Name = "工商银行" };
+            Assert.Equal(OK, bank.Insert());
+            var same = new BankMoneyS();
+            same._DetailText.Add(new BankMoneyS.DetailTextClass { BankIdIn = bank.Id, BankIdOut = bank.Id, Money = 1 });
+            Assert.Equal(DataTableS.EnumDatabaseStatus.转出银行与转入银行不可相同, same.Insert());
+
+            var deposit = new BankMoneyS();
+            deposit._DetailText.Add(new BankMoneyS.DetailTextClass { Name = "存现", BankIdIn = bank.Id, BankIdOut = DbDefine.cashBankId, Money = 200 });
+            Assert.Equal(OK, deposit.Insert());
+            Assert.Equal(-200, TestDb.Cash());
+            var saved = BankMoneyS.GetList(null, null).Single();
+            Assert.Equal("工商银行", saved._DetailText.Single()._BankNameIn);
+        }
     }
 }

@@ -16,13 +16,10 @@ namespace DrateNo.Tests
         public void DistributionOrderFromARequestTakesItOffTheListAndItsApprovalMakesAnIssue()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            Assert.Equal(OK, new ProductS { Name = "扳手", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 }.Insert());
-            var store = new StoreS { Name = "门店仓", ShopFlag = "MD01" };
-            Assert.Equal(OK, store.Insert());
+            StoreS store;
+            TestDb.Product(out store);
             var request = new PosRequestS(PosRequestS.EnumFlag.请货单) { ShopFlag = store.ShopFlag };
-            var line = ProductS.GetListForPos(store.Id, "扳手").Single();
+            var line = ProductS.GetListForPos(store.Id, "商品").Single();
             line._TempQuantity = 3;
             request.ProductSList.Add(line);
             Assert.Equal(OK, request.Insert());

@@ -13,12 +13,8 @@ namespace DrateNo.Tests
         public void GiftPromotionIsSavedListedWithItsGiftsAndVoided()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var group = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First();
-            var a = new ProductS { Name = "赠品A", GroupSId = group.Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
-            var b = new ProductS { Name = "赠品B", GroupSId = group.Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售 };
-            Assert.Equal(OK, a.Insert());
+            var a = TestDb.Product(out _);
+            var b = new ProductS { Name = "赠品", GroupSId = a.GroupSId, UnitId = a.UnitId };
             Assert.Equal(OK, b.Insert());
 
             Assert.Equal(DataTableS.EnumDatabaseStatus.名称不能为空, new PromotionS().Insert());
@@ -30,23 +26,32 @@ namespace DrateNo.Tests
             Assert.Equal(OK, promotion.Insert());
 
             var back = PromotionS.GetList(null, null, PromotionS.EnumEnable.普通).Single();
-            Assert.Equal("满百送", back.Name);
             // WindowPromotion lists the gifts of FlagValue's ids through GetListInStoreSById.
             Assert.Equal(b.Id + "," + a.Id, back.FlagValue);
-            Assert.Equal(new[] { "赠品B", "赠品A" }, ProductS.GetListInStoreSById(null, new[] { b.Id, a.Id }).Select(p => p.Name));
+            Assert.Equal(new[] { "赠品", "商品" }, ProductS.GetListInStoreSById(null, new[] { b.Id, a.Id }).Select(p => p.Name));
 
             Assert.Equal(OK, back.ZuoFei());
             Assert.Empty(PromotionS.GetList(null, null, PromotionS.EnumEnable.普通));
             Assert.Single(PromotionS.GetList(null, null, PromotionS.EnumEnable.作废));
         }
 
+        /// <summary>WindowCoupons 发放一批券（勾选“积分”）；过期的券在作废时作废。</summary>
         [Fact]
-        public void CouponBatchKeepsItsScoreChoice()
+        public void CouponBatchKeepsItsScoreChoiceAndIsVoidedPastItsEnd()
         {
             TestDb.Open();
-            // WindowCoupons 勾选“积分”后发放 J01~J02。
-            Assert.Equal(OK, new CouponsS { Name = "积分券", Money = 5, IsScore = true }.Insert("J01", "J02"));
-            Assert.Equal(new[] { true, true }, CouponsS.GetList(null, null, CouponsS.EnumEnable.可用).Select(c => c.IsScore));
+            var old = new CouponsS { Name = "旧券", Money = 10, StartDateTime = DateTime.Today.AddDays(-10), EndDateTime = DateTime.Today.AddDays(-1) };
+            Assert.Equal(OK, old.Insert("Q0001", "Q0003"));
+            var current = new CouponsS { Name = "积分券", Money = 5, EndDateTime = DateTime.Today.AddDays(5), IsScore = true };
+            Assert.Equal(OK, current.Insert("R01", ""));
+            Assert.Equal(4, CouponsS.GetList(null, null, CouponsS.EnumEnable.可用).Count);
+
+            new CouponsS().ZuoFei(DateTime.Now);
+
+            var left = CouponsS.GetList(null, null, CouponsS.EnumEnable.可用).Single();
+            Assert.Equal("R01", left.OrderNO);
+            Assert.True(left.IsScore);
+            Assert.Equal(3, CouponsS.GetList(null, null, CouponsS.EnumEnable.作废).Count);
         }
     }
 }

@@ -11,44 +11,16 @@ namespace DrateNo.Tests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
 
-        /// <summary>A product; with a price it earns member points and sells at that price.</summary>
-        private static long NewProduct(string name, double scoredPrice = 0)
-        {
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" + name };
-            Assert.Equal(OK, unit.Insert());
-            var p = new ProductS { Name = name, GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, IsScore = scoredPrice > 0, SalesPrice = scoredPrice };
-            Assert.Equal(OK, p.Insert());
-            return p.Id;
-        }
-
-        private static PosOrderS PosOrder(PosOrderS.EnumFlag flag, long store, long product, double quantity, double price)
-        {
-            var order = new PosOrderS(flag) { StoreSId = store, PosNO = "P01" };
-            order.ProductSList.Add(TestDb.Line(product, quantity, price));
-            Assert.Equal(OK, order.Insert());
-            return order;
-        }
-
-        private static StoreOrderS StockOrder(StoreOrderS.EnumFlag flag, long store, long product, double quantity, double price)
-        {
-            var order = new StoreOrderS(flag) { StoreSId = store };
-            var line = TestDb.Line(product, quantity, price);
-            order.ProductSList.Add(line);
-            Assert.Equal(OK, order.Insert());
-            return order;
-        }
-
         [Fact]
         public void GrossProfitReportListsPostedSalesAndTheirReturnsOnly()
         {
             TestDb.Open();
-            long a = NewProduct("甲");
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
+            StoreS s;
+            long a = TestDb.Product(out s).Id;
             var shop = new StoreS { Name = "门店" };
             Assert.Equal(OK, shop.Insert());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, a, 10, 5).ShenHe());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.出库单, s.Id, a, 1, 9).ShenHe());
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, s.Id, a, 10, 5);
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.出库单, s.Id, a, 1, 9);
             var transfer = new AllocationS { StoreSOutId = s.Id, StoreSInId = shop.Id };
             transfer.ProductSList.Add(TestDb.Line(a, 2, 5));
             Assert.Equal(OK, transfer.Insert());
@@ -64,8 +36,8 @@ namespace DrateNo.Tests
                 Assert.Equal(OK, io.ShenHe());
                 return io.OrderNO;
             }).ToList();
-            orders.Add(PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 2, 7).OrderNO);
-            orders.Add(PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 7).OrderNO);
+            orders.Add(TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 2, 7).OrderNO);
+            orders.Add(TestDb.PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 7).OrderNO);
 
             // 商品毛利表: sales (negative quantity) and returns (positive), neither the plain issue nor the transfer.
             var rows = ProductSIO.GetListOfSales(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), null, null);
@@ -80,12 +52,11 @@ namespace DrateNo.Tests
         public void RetailReportCountsReturnsAgainstSales()
         {
             TestDb.Open();
-            long a = NewProduct("甲");
-            var s = new StoreS { Name = "门店" };
-            Assert.Equal(OK, s.Insert());
-            PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 20);
-            PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 8);
-            PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 4);
+            StoreS s;
+            long a = TestDb.Product(out s).Id;
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 20);
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, s.Id, a, 1, 8);
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS退货单, s.Id, a, 1, 4);
 
             // 零售统计表: the orders of the window's dates and stores, summed as sales.
             var list = PosOrderS.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), new[] { s.Id }, null, new long[0], new PosOrderS.EnumFlag[0]);
@@ -96,28 +67,28 @@ namespace DrateNo.Tests
         public void PointsRuleReportGivesNameAndPointsOfEachProductInStock()
         {
             TestDb.Open();
-            long scored = NewProduct("甲", 20), plain = NewProduct("乙");
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, scored, 5, 10).ShenHe());
-            Assert.Equal(OK, StockOrder(StoreOrderS.EnumFlag.入库单, s.Id, plain, 5, 10).ShenHe());
+            StoreS s;
+            var plain = TestDb.Product(out s);
+            var scored = new ProductS { Name = "积分商品", GroupSId = plain.GroupSId, UnitId = plain.UnitId, IsScore = true, SalesPrice = 20 };
+            Assert.Equal(OK, scored.Insert());
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, s.Id, plain.Id, 5, 10);
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, s.Id, scored.Id, 5, 10);
             SysConfig.SysConfigParams.ScoreValue = 4;
 
             // 积分规则表: the chosen store's rows, named, with the points one sale at the sales price earns.
             var rows = ProductSInStoreS.GetList(new[] { s.Id }, null).ToList();
-            Assert.Equal(new[] { "甲", "乙" }, rows.Select(r => r._ProductSName));
-            Assert.Equal(new[] { 5.0, 0 }, rows.Select(r => r.Score));
+            Assert.Equal(new[] { "商品", "积分商品" }, rows.Select(r => r._ProductSName));
+            Assert.Equal(new[] { 0, 5.0 }, rows.Select(r => r.Score));
         }
 
         [Fact]
         public void PointsReportListsThePointRowsOfTheWindowsDates()
         {
             TestDb.Open();
-            CorS member; StoreS store;
-            var p = SalesOrderSTests.Setup(out member, out store);
-            var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = "P01", CorSId = member.Id };
-            order.ProductSList.Add(TestDb.Line(p.Id, 2, 5));
-            Assert.Equal(OK, order.Insert());
+            var member = TestDb.Member();
+            StoreS store;
+            var p = TestDb.Product(out store, true);
+            var order = TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, p.Id, 2, 5, member.Id);
 
             // 积分消费明细表's 查询.
             var row = Assert.Single(VipIO.GetList(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)));
@@ -131,9 +102,8 @@ namespace DrateNo.Tests
         public void PriceChangeReportReadsAuditedAndPostedOrdersOnly()
         {
             TestDb.Open();
-            long a = NewProduct("甲");
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
+            StoreS s;
+            long a = TestDb.Product(out s).Id;
             Func<PurchaseOrderS> order = () =>
             {
                 var o = new PurchaseOrderS(PurchaseOrderS.EnumFlag.采购订单) { CorSId = DbDefine.posUserId, StoreSId = s.Id };

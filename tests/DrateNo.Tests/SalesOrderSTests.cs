@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
@@ -12,22 +11,14 @@ namespace DrateNo.Tests
         private const DataTableS.EnumDatabaseStatus Locked = DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
         private static long product, store;
 
-        /// <summary>新库：一个商品在一个仓库入库 10 个、单价 5。</summary>
+        /// <summary>新库：一个积分商品在一个仓库入库 10 个、单价 5。</summary>
         private static void Open()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
-            Assert.Equal(OK, p.Insert());
-            product = p.Id;
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
+            StoreS s;
+            product = TestDb.Product(out s, true).Id;
             store = s.Id;
-            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = s.Id };
-            receipt.ProductSList.Add(TestDb.Line(p.Id, 10, 5));
-            Assert.Equal(OK, receipt.Insert());
-            Assert.Equal(OK, receipt.ShenHe());
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, store, product, 10, 5);
         }
 
         /// <summary>出库单选仓库后审核（StoreSIO 的 保存）。</summary>
@@ -75,75 +66,37 @@ namespace DrateNo.Tests
             Assert.Equal(32, pay.Money);
         }
 
-        /// <summary>96 的订单预收 10：预收款审核后出库，入账的收款单只收余款，现金共增加 96。</summary>
+        /// <summary>
+        /// 会员的 96 的订单预收 10：预收款审核后出库，入账的收款单只收余款，现金共增加 96；
+        /// 积分在预收款审核时确认，余款审核时不再加。
+        /// </summary>
         [Fact]
-        public void PaidAdvanceIsBookedOnce()
+        public void PaidAdvanceAndItsPointsAreBookedOnce()
         {
             Open();
-            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId, Advance = 10 };
+            var member = TestDb.Member();
+            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = member.Id, Advance = 10 };
             order.ProductSList.Add(TestDb.Line(product, 8, 12));
             Assert.Equal(OK, order.Insert());
             Assert.Equal(OK, order.ShenHe());
             var cash = TestDb.Cash();
 
             Receive(order.OrderNO);
+            Assert.Equal(96, CorS.GetObject(member.Id).VipRemainIntegral);
             Issue(order.OrderNO);
             Receive(order.OrderNO);
 
             Assert.Equal(cash + 96, TestDb.Cash());
-        }
-
-        /// <summary>A member customer (active type earns points) and a scored product.</summary>
-        internal static ProductS Setup(out CorS member, out StoreS store)
-        {
-            var vipType = new UniqueS(UniqueS.EnumFlag.会员分类) { Name = "金卡", BoolValue = true };
-            Assert.Equal(OK, vipType.Insert());
-            member = new CorS { Name = "会员", GroupSId = GroupS.GetList(GroupS.EnumFlag.客商分类, null).First().Id, VipUsed = true, VipNO = "V1", VipUniqueSId = vipType.Id, VipDateEnd = DateTime.Now.AddYears(1) };
-            Assert.Equal(OK, member.Insert());
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id, Flag = ProductS.EnumFlag.可销售, IsScore = true };
-            Assert.Equal(OK, p.Insert());
-            store = new StoreS { Name = "总仓", ShopFlag = "MD01" };
-            Assert.Equal(OK, store.Insert());
-            return p;
-        }
-
-        [Fact]
-        public void SalesPointsAreConfirmedOnceWhenAdvanceAndRestArePaid()
-        {
-            TestDb.Open();
-            CorS member; StoreS store;
-            var p = Setup(out member, out store);
-            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = member.Id, Advance = 3 };
-            order.ProductSList.Add(TestDb.Line(p.Id, 4, 8));
-            Assert.Equal(OK, order.Insert());
-            Assert.Equal(OK, order.ShenHe());
-
-            var advance = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
-            advance.RealMoney = 3;
-            Assert.Equal(OK, advance.ShenHe(false));
-            Assert.Equal(32, CorS.GetObject(member.Id).VipRemainIntegral);
-
-            var issue = StoreOrderS.GetObject(order.OrderNO + "0001");
-            issue.StoreSId = store.Id;
-            Assert.Equal(OK, issue.ShenHe());
-            var rest = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
-            Assert.NotEqual(advance.Id, rest.Id);
-            rest.RealMoney = rest.Money;
-            Assert.Equal(OK, rest.ShenHe(false));
-            Assert.Equal(32, CorS.GetObject(member.Id).VipRemainIntegral);
+            Assert.Equal(96, CorS.GetObject(member.Id).VipRemainIntegral);
         }
 
         [Fact]
         public void AutoAuditorAuditsASavedSalesOrder()
         {
-            TestDb.Open();
-            CorS member; StoreS store;
-            var p = Setup(out member, out store);
+            Open();
             SysConfig.SysConfigParams.AutoAuditor = true;
-            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = member.Id };
-            order.ProductSList.Add(TestDb.Line(p.Id, 1, 8));
+            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId };
+            order.ProductSList.Add(TestDb.Line(product, 1, 8));
             Assert.Equal(OK, order.Insert());
             Assert.Equal(SalesOrderS.EnumEnable.审核, SalesOrderS.GetObject(order.OrderNO).Enable);
             Assert.NotNull(StoreOrderS.GetObject(order.OrderNO + "0001"));

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DrateNo.Tests
 {
-    /// <summary>盘点、调拨与库存调价，按 StoreS 插件的窗口调用数据层的方式。</summary>
+    /// <summary>仓库、出入库单、盘点、调拨、库存调价与库存上下限，按 StoreS 插件的窗口调用数据层的方式。</summary>
     public class StoreSTests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
@@ -16,27 +16,69 @@ namespace DrateNo.Tests
         private static void Open()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var p = new ProductS { Name = "商品", GroupSId = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First().Id, UnitId = unit.Id };
-            Assert.Equal(OK, p.Insert());
-            product = p.Id;
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
+            StoreS s;
+            product = TestDb.Product(out s).Id;
             store = s.Id;
             s = new StoreS { Name = "分仓" };
             Assert.Equal(OK, s.Insert());
             store2 = s.Id;
-            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            var line = TestDb.Line(product, 10, 5);
-            receipt.ProductSList.Add(line);
-            Assert.Equal(OK, receipt.Insert());
-            Assert.Equal(OK, receipt.ShenHe());
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, store, product, 10, 5);
         }
 
         private static ProductSInStoreS Stock(long storeSId)
         {
             return ProductSInStoreS.GetList(new[] { storeSId }, new[] { product }).SingleOrDefault();
+        }
+
+        [Fact]
+        public void ShopFlagIsUniqueAndOneDefaultStore()
+        {
+            TestDb.Open();
+            var shop = new StoreS { Name = "东门店", Flag = StoreS.EnumFlag.连锁门店, ShopFlag = "D01" };
+            Assert.Equal(OK, shop.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.连锁门店标识为空或已存在, new StoreS { Name = "西门店", Flag = StoreS.EnumFlag.连锁门店, ShopFlag = "D01" }.Insert());
+            shop.Name = "东门旗舰店";
+            Assert.Equal(OK, shop.Update());
+
+            var first = new StoreS { Name = "甲仓", IsDefault = true };
+            first.Insert();
+            var second = new StoreS { Name = "乙仓", IsDefault = true };
+            second.Insert();
+            Assert.Equal(second.Id, StoreS.GetDefault().Id);
+            Assert.Equal(new[] { "甲仓", "乙仓" }, StoreS.GetList(false, StoreS.EnumEnable.未删除).Select(f => f.Name));
+        }
+
+        /// <summary>StoreSIO: 出库单保存后不动库存，审核后按平均成本出库，之后不能再审核或作废。</summary>
+        [Fact]
+        public void PostedStockOrderMovesStockAtAveragePriceAndIsLocked()
+        {
+            Open();
+            var issue = new StoreOrderS(StoreOrderS.EnumFlag.出库单) { StoreSId = store };
+            issue.ProductSList.Add(TestDb.Line(product, 4, 9));
+            Assert.Equal(OK, issue.Insert());
+            Assert.Equal(10, Stock(store).Quantity);
+            Assert.Equal(OK, StoreOrderS.GetObject(issue.OrderNO).ShenHe());
+            Assert.Equal(6, Stock(store).Quantity);
+            Assert.Equal(5, Stock(store).AveragePrice);
+
+            var saved = StoreOrderS.GetObject(issue.OrderNO);
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, saved.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, saved.ZuoFei());
+            Assert.Equal(6, Stock(store).Quantity);
+        }
+
+        /// <summary>各仓库存窗口提交一行即保存上下限（没有库存行时新建）；自动补货按上下限补货时读出。</summary>
+        [Fact]
+        public void StockLimitsAreSavedForRestocking()
+        {
+            Open();
+            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(product, store2, 10, 50));
+            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(product, store2, 20, 100));
+
+            var limited = ProductSInStoreS.GetListWhereSetQuantityMax(new[] { store2 }).Single();
+            Assert.Equal(product, limited.ProductSId);
+            Assert.Equal(20, limited.QuantityMin);
+            Assert.Equal(100, limited.QuantityMax);
         }
 
         [Fact]

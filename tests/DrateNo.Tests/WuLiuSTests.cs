@@ -7,8 +7,9 @@ namespace DrateNo.Tests
 {
     public class WuLiuSTests
     {
+        /// <summary>A freight charge books its payment; editing it rebooks a draft payment, and refunds what was paid once approved.</summary>
         [Fact]
-        public void FreightBooksItsPaymentAndRebooksItOnUpdate()
+        public void FreightBooksItsPaymentAndEditingRebooksOrRefundsIt()
         {
             TestDb.Open();
             var w = new WuLiuS { Flag = WuLiuS._EnumFlag.仓库物流跟踪, CorSId = DbDefine.posUserId, OrderNO = "SF001", RelatedOrderNO = "PF1", Money = 50 };
@@ -18,23 +19,14 @@ namespace DrateNo.Tests
             w.Money = 80;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Update());
             Assert.Equal(80, WuLiuS.GetObjectByRelatedOrderNO("PF1").Money);
-            Assert.Single(PayS.GetList(null, null, PayS.EnumFlag.付款单, null));
-            Assert.Equal(80, PayS.GetObjectByRelatedOrderNO(w._FullOrderNO).Money);
-        }
+            var paid = PayS.GetList(null, null, PayS.EnumFlag.付款单, null).Cast<PayS>().Single();
+            Assert.Equal(80, paid.Money);
 
-        [Fact]
-        public void EditingAnApprovedChargeRefundsWhatWasPaid()
-        {
-            TestDb.Open();
-            var w = new WuLiuS { Flag = WuLiuS._EnumFlag.仓库物流跟踪, CorSId = DbDefine.posUserId, OrderNO = "SF002", RelatedOrderNO = "PF2", Money = 50 };
-            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Insert());
-            var paid = PayS.GetObjectByRelatedOrderNO(w._FullOrderNO);
             paid.RealMoney = paid.Money;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, paid.ShenHe(false));
-
-            w.Money = 80;
+            w.Money = 100;
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, w.Update());
-            Assert.Equal(50, PayS.GetBill(DbDefine.posUserId, PayS.EnumFlag.收款单).Single().Money);
+            Assert.Equal(80, PayS.GetBill(DbDefine.posUserId, PayS.EnumFlag.收款单).Single().Money);
         }
     }
 }

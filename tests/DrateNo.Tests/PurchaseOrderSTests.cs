@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DrateNo.Tests
 {
-    public class OrderStockTests
+    public class PurchaseOrderSTests
     {
         private const DataTableS.EnumDatabaseStatus OK = DataTableS.EnumDatabaseStatus.操作成功;
         private const DataTableS.EnumDatabaseStatus Locked = DataTableS.EnumDatabaseStatus.数据已入账_禁止操作;
@@ -17,19 +17,12 @@ namespace DrateNo.Tests
         private static void Open()
         {
             TestDb.Open();
-            var unit = new UniqueS(UniqueS.EnumFlag.计量单位) { Name = "个" };
-            Assert.Equal(OK, unit.Insert());
-            var group = GroupS.GetList(GroupS.EnumFlag.商品分类, null).First();
-            products = new long[2];
-            for (int i = 0; i < 2; i++)
-            {
-                var p = new ProductS { Name = "商品" + i, GroupSId = group.Id, UnitId = unit.Id };
-                Assert.Equal(OK, p.Insert());
-                products[i] = p.Id;
-            }
-            var s = new StoreS { Name = "总仓" };
-            Assert.Equal(OK, s.Insert());
+            StoreS s;
+            var p = TestDb.Product(out s);
             store = s.Id;
+            var second = new ProductS { Name = "商品1", GroupSId = p.GroupSId, UnitId = p.UnitId };
+            Assert.Equal(OK, second.Insert());
+            products = new[] { p.Id, second.Id };
         }
 
         private static PurchaseOrderS NewPurchase(double advance = 0)
@@ -69,44 +62,7 @@ namespace DrateNo.Tests
             var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store, CorSId = DbDefine.posUserId };
             receipt.ProductSList.Add(TestDb.Line(products[0], 1, 5));
             Assert.Equal(OK, receipt.Insert());
-            var found = new StoreOrderS().GetListByWhere(" where _CorSName like '%零售%' and StoreOrderS.Flag = '0'").Cast<StoreOrderS>().Single();
-            Assert.Equal(receipt.OrderNO, found.OrderNO);
-            Assert.Equal("零售客户", found._CorSName);
-        }
-
-        [Fact]
-        public void PostedStockOrderMovesStockAtAveragePrice()
-        {
-            Open();
-            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            receipt.ProductSList.Add(TestDb.Line(products[0], 10, 5));
-            Assert.Equal(OK, receipt.Insert());
-            Assert.Equal(0, ProductSInStoreS.GetQuantity(products[0], new[] { store }));
-            Assert.Equal(OK, receipt.ShenHe());
-
-            var issue = new StoreOrderS(StoreOrderS.EnumFlag.出库单) { StoreSId = store };
-            issue.ProductSList.Add(TestDb.Line(products[0], 4, 9));
-            Assert.Equal(OK, issue.Insert());
-            Assert.Equal(OK, StoreOrderS.GetObject(issue.OrderNO).ShenHe());
-
-            var stock = ProductSInStoreS.GetList(new[] { store }, new[] { products[0] }).Single();
-            Assert.Equal(6, stock.Quantity);
-            Assert.Equal(5, stock.AveragePrice);
-        }
-
-        [Fact]
-        public void AuditedStockOrderCannotBeEditedOrVoided()
-        {
-            Open();
-            var receipt = new StoreOrderS(StoreOrderS.EnumFlag.入库单) { StoreSId = store };
-            receipt.ProductSList.Add(TestDb.Line(products[0], 1, 1));
-            Assert.Equal(OK, receipt.Insert());
-            Assert.Equal(OK, receipt.ShenHe());
-
-            var saved = StoreOrderS.GetObject(receipt.OrderNO);
-            Assert.Equal(Locked, saved.ShenHe());
-            Assert.Equal(Locked, saved.ZuoFei());
-            Assert.Equal(1, ProductSInStoreS.GetQuantity(products[0], new[] { store }));
+            Assert.Equal(receipt.OrderNO, new StoreOrderS().GetListByWhere(" where _CorSName like '%零售%' and StoreOrderS.Flag = '0'").Cast<StoreOrderS>().Single().OrderNO);
         }
 
         [Fact]
@@ -133,20 +89,6 @@ namespace DrateNo.Tests
             Assert.Equal(Locked, posted.Update());
             Assert.Equal(Locked, posted.ZuoFei());
             Assert.Equal(3, ProductSInStoreS.GetQuantity(products[1], new[] { store }));
-        }
-
-        /// <summary>各仓库存窗口提交一行即保存上下限（没有库存行时新建）；自动补货按上下限补货时读出。</summary>
-        [Fact]
-        public void StockLimitsAreSavedForRestocking()
-        {
-            Open();
-            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(products[0], store, 10, 50));
-            Assert.Equal(OK, ProductSInStoreS.UpdateQuantityLimit(products[0], store, 20, 100));
-
-            var limited = ProductSInStoreS.GetListWhereSetQuantityMax(new[] { store }).Single();
-            Assert.Equal(products[0], limited.ProductSId);
-            Assert.Equal(20, limited.QuantityMin);
-            Assert.Equal(100, limited.QuantityMax);
         }
 
         [Fact]

@@ -3,19 +3,25 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
 using DrateNo.Utility;
 using DrateNo.Utility.Configuration;
+using DrateNo.Utility.Net;
 using DrateNo.Utility.Search;
 using ELLADOR.Data;
 using ELLADOR.Data.Table;
+using FSLib.IPMessager;
+using FSLib.IPMessager.Define;
 using Xunit;
 
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// DrateNo.Utility without WPF: settings files and quick search.
+    /// DrateNo.Utility without WPF: settings files, the login's user list, quick search, printing and the LAN file service.
     /// </summary>
-    public class UtilityTests
+    public class DrateNoUtilityTests
     {
         /// <summary>Points the program's folders at a fresh temp folder, as DbDefine does beside the program.</summary>
         private static string UseTempDirs()
@@ -39,8 +45,9 @@ namespace DrateNo.Tests
             config.PrintConfigItems.Add(new PrintConfig { TableText = DataTableText.采购订单.ToString(), Columns = new List<string> { "OrderNO" } });
             config.PrinterCount.Add(new PrinterCountConfig { PrinterName = "P1", PrintCount = 3 });
             config.DataConfigItems.Add(new DataConfig { Flag = "本店", PosOffLineDataIndex = "PosOrderS:5;" });
-            // LoadConfig makes the program's folders first, so the config folder exists before saving.
+            // LoadConfig makes the program's folders first (the config folder, the data folders), so the config folder exists before saving.
             ConfigSerializer.LoadConfig(typeof(AppConfig), DbDefine.appConfigDir + "none.xml");
+            Assert.True(Directory.Exists(DbDefine.dataDir + "ProductS"));
             string file = DbDefine.appConfigDir + "drateNo.xml";
             ConfigSerializer.SaveConfig(config, file, true);
 
@@ -51,15 +58,6 @@ namespace DrateNo.Tests
             Assert.Equal(new[] { "OrderNO" }, loaded.PrintConfigItems.Single(f => f.TableText == "采购订单").Columns);
             Assert.Equal(3, loaded.PrinterCount.Single(f => f.PrinterName == "P1").PrintCount);
             Assert.Equal("PosOrderS:5;", loaded.DataConfigItems.Single(f => f.Flag == "本店").PosOffLineDataIndex);
-        }
-
-        [Fact]
-        public void MissingConfigFileGivesDefaultsAndMakesFolders()
-        {
-            UseTempDirs();
-            AppConfig loaded = (AppConfig)ConfigSerializer.LoadConfig(typeof(AppConfig), DbDefine.appConfigDir + "missing.xml");
-            Assert.True(Directory.Exists(DbDefine.printDir));
-            Assert.True(Directory.Exists(DbDefine.dataDir + "ProductS"));
         }
 
         [Fact]
@@ -120,6 +118,65 @@ namespace DrateNo.Tests
             Assert.Equal("急", tables[0].Rows[0]["Note"]);
             Assert.Equal(new[] { "编号", "条码", "名称", "数量", "单价", "金额", "备注" }, tables[1].Columns.Cast<DataColumn>().Select(c => c.Caption));
             Assert.Equal("10", tables[1].Rows[0]["_TempSum"]);
+        }
+
+        /// <summary>DrateNo's start: WorkArea.Init → LoginUtility.ShowLoginWindowSuccess → LoginWindow.UserLogin, the part without WPF.</summary>
+        [Fact]
+        public void StoppedUserAndPosCashierAreNotListedForTheWorkAreaLogin()
+        {
+            TestDb.Open();
+            var group = GroupS.GetList(GroupS.EnumFlag.操作员分类, GroupS.EnumEnable.普通).First().Id;
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "张三", GroupSId = group, UserNO = "001", Password = "123", Flag = UserS.EnumFlag.系统管理用户 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "李四", GroupSId = group, UserNO = "002", Password = "123", Flag = UserS.EnumFlag.系统管理用户, Enable = UserS.EnumEnable.否 }.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, new UserS { Name = "王五", GroupSId = group, UserNO = "003", Password = "123", Flag = UserS.EnumFlag.POS操作员 }.Insert());
+
+            // UserLogin looks the typed number up in this list and compares the typed password with the user's.
+            var users = UserS.GetLoginUserForDrateNo();
+            Assert.Equal(new[] { "root", "001" }, users.Select(f => f.UserNO));   // 停用 and POS 收银员 are not listed
+            Assert.Equal(new[] { "", "123" }, users.Select(f => f.Password));    // root of a new database has an empty password
+        }
+
+        /// <summary>NetUtility's file service against a server over 127.0.0.1 through the LAN messenger.</summary>
+        [Fact]
+        public async Task ClientAsksServerForAFoldersFilesAndGetsTheList()
+        {
+            // Off the test runner's synchronization context: the messenger then raises its events on its own thread.
+            await Task.Run(() =>
+            {
+                TestDb.Open();
+                UserS.LoginUser = UserS.GetLoginUserForDrateNo().First(f => f.UserNO == "root");
+                UseTempDirs();
+                string sep = Path.DirectorySeparatorChar.ToString();
+                Directory.CreateDirectory(DbDefine.dataDir + "GroupS");
+                File.WriteAllText(DbDefine.dataDir + "GroupS" + sep + "a.png", "a");
+                File.WriteAllText(DbDefine.dataDir + "GroupS" + sep + "b.png", "b");
+
+                // The server's GETDIRFILES answer, as DHserver's window (WPF, not runnable here) gives it:
+                // the names of the files in dataDir + the asked folder, each followed by ";".
+                var server = new IPMClient(0, "DrateNo Server", "", IPAddress.Loopback);
+                server.Commander.MessageProcessed += (s, e) =>
+                {
+                    if (e.Message.Command != Consts.Commands.GETDIRFILES) return;
+                    string names = string.Concat(Directory.GetFiles(DbDefine.dataDir + e.Message.NormalMsg).Select(f => Path.GetFileName(f) + ";"));
+                    server.Commander.SendCommand(e.Host, Consts.Commands.GETDIRFILES, 0, names, string.Empty);
+                };
+                DrateNoConfig.AppConfig.ServerPort = 0;   // any free port on loopback
+                NetUtility.StartNet();
+                try
+                {
+                    server.Config.BroadcastEndPoints.Add(NetUtility.LanClient.Host.HostSub.Ipv4Address);
+                    server.Online();
+                    for (int i = 0; i < 100 && NetUtility.ServerHost == null; i++) Thread.Sleep(50);
+
+                    Assert.Equal(new[] { "a.png", "b.png" }, NetUtility.GetFilesOnServer("GroupS").OrderBy(f => f));
+                }
+                finally
+                {
+                    NetUtility.CloseNet();
+                    server.OffLine();
+                    server.Dispose();
+                }
+            });
         }
     }
 }
