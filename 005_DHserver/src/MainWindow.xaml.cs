@@ -290,13 +290,14 @@ namespace DHserver
         {
             listBoxLog.Items.Insert(0, $"开始清理 Data\\{dirName} 目录");
             List<string> list = new List<string>();
-            Directory.CreateDirectory(ELLADOR.Data.Utility.GetFilePathStart(DbDefine.dataDir, dirName));
+            string dir = ELLADOR.Data.Utility.GetFilePathStart(DbDefine.dataDir, dirName);
+            Directory.CreateDirectory(dir);
             foreach (DataRow dr in SQLdata.GetDataRows($"select UploadFile from {dirName} where UploadFile not like ''")
                 )
                 list.Add(dr[0] as string);
             foreach (
                 var item in
-                    Directory.GetFiles(ELLADOR.Data.Utility.GetFilePathStart(DbDefine.dataDir, dirName)))
+                    Directory.GetFiles(dir))
             {
                 if (!list.Contains(Path.GetFileName(item)))
                 {
