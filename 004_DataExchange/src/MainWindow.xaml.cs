@@ -454,7 +454,7 @@ namespace DataExchange
                 if (dc.DataType == typeof(String))
                     sbValue.Append("\'" + EscapeSql(row[dc].ToString()) + "\',");
                 else
-                    sbValue.Append(row[dc] + ",");
+                    sbValue.Append((row[dc] is DBNull ? "null" : row[dc]) + ",");
             }
             sbName.Remove(sbName.Length - 1, 1);
             sbValue.Remove(sbValue.Length - 1, 1);
