@@ -640,12 +640,11 @@ namespace ELLADOR.Data
                         else
                         {
                             var what = System.Text.RegularExpressions.Regex.Match(whereSql, @"\sorder\s+by\s+", RegexOptions.IgnoreCase);
-                            if (what.Success)
-                                sb.Append(whereSql.Substring(0, what.Index));
-                            else
-                                sb.Append(whereSql);
-                            sb.Append(" and " + tableName + ".Id not in (select top " + index + " " + tableName + ".Id from " + tableName +
+                            var filter = what.Success ? whereSql.Substring(0, what.Index) : whereSql;
+                            sb.Append(filter);
+                            sb.Append((Regex.IsMatch(filter, @"\bwhere\b", RegexOptions.IgnoreCase) ? " and " : " where ") + tableName + ".Id not in (select top " + index + " " + tableName + ".Id from " + tableName + " " +
                                       whereSql + ")");
+                            if (what.Success) sb.Append(whereSql.Substring(what.Index));
                         }
                         break; 
                     case DataType.SQLITE:
