@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ELLADOR.Data;
@@ -38,31 +37,28 @@ namespace DrateNo.Tests
         }
 
         [Fact]
-        public void TwoTillsOrdersOfOneDayUploadedLeaveTheRightStock()
+        public void TwoTillsOrdersOfOneDayUploadedLeaveTheRightStockAndNumbers()
         {
-            // Each till sells one unit on its own local database.
-            var orders = new List<DataRow>();
-            var lines = new List<ProductSIO>();
-            StoreS store;
-            foreach (var posNO in new[] { "P01", "P02" })
-            {
-                TestDb.Open();
-                var sold = TestDb.Product(out store);
-                var order = new PosOrderS(PosOrderS.EnumFlag.POS销售单) { StoreSId = store.Id, PosNO = posNO };
-                order.ProductSList.Add(TestDb.Line(sold.Id, 1, 5));
-                Assert.Equal(OK, order.Insert());
-                orders.Add(SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single());
-                lines.AddRange(ProductSIO.GetList(null, null, null, null, null));
-            }
-
-            // The server gets both tills' ProductSIO rows, then books their orders.
+            // Till P10 sells one unit on its own local database.
             TestDb.Open();
+            StoreS store;
             var product = TestDb.Product(out store);
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 1, 5, posNO: "P10");
+            var offline = SQLdata.GetDataRows("select * from PosOrderS", new object[0]).Cast<DataRow>().Single();
+            var lines = ProductSIO.GetList(null, null, null, null, null);
+
+            // On the server till P1, whose machine number P10's begins with, sells twice; P10's order and lines are uploaded; P1 sells again.
+            TestDb.Open();
+            product = TestDb.Product(out store);
+            for (int i = 0; i < 2; i++)
+                TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 1, 5, posNO: "P1");
             foreach (var line in lines)
                 Assert.Equal(OK, line.Insert());
-            foreach (var row in orders)
-                Assert.Equal(OK, PosOrderS.RowToClass(row, true).InsertOffLine());
-            Assert.Equal(-2, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
+            Assert.Equal(OK, PosOrderS.RowToClass(offline, true).InsertOffLine());
+            TestDb.PosOrder(PosOrderS.EnumFlag.POS销售单, store.Id, product.Id, 1, 5, posNO: "P1");
+
+            Assert.Equal(4, SQLdata.GetDataRows("select distinct OrderNO from PosOrderS", new object[0]).Count);
+            Assert.Equal(-4, ProductSInStoreS.GetQuantity(product.Id, new[] { store.Id }));
         }
 
         /// <summary>Name, type, NOT NULL and default of each column of ProductS, by name.</summary>

@@ -58,10 +58,10 @@ namespace DrateNo.Tests
             Assert.Equal(OK, order.ShenHe());
         }
 
-        /// <summary>A POS order of one line from till P01, saved (CorSId -1 is the retail customer).</summary>
-        public static PosOrderS PosOrder(PosOrderS.EnumFlag flag, long storeSId, long productSId, double quantity, double price, long corSId = -1)
+        /// <summary>A POS order of one line from till P01 (or posNO), saved (CorSId -1 is the retail customer).</summary>
+        public static PosOrderS PosOrder(PosOrderS.EnumFlag flag, long storeSId, long productSId, double quantity, double price, long corSId = -1, string posNO = "P01")
         {
-            var order = new PosOrderS(flag) { StoreSId = storeSId, PosNO = "P01", CorSId = corSId };
+            var order = new PosOrderS(flag) { StoreSId = storeSId, PosNO = posNO, CorSId = corSId };
             order.ProductSList.Add(Line(productSId, quantity, price));
             Assert.Equal(OK, order.Insert());
             return order;

@@ -36,8 +36,9 @@ namespace ELLADOR.Data.Table
             money = Money;
             orderDateTime = DateTime.Now;
             if (UserS.LoginUser != null) UserSId = UserS.LoginUser.Id;
-            // 单号带机器号：各收银台（离线时各用本地库）的单号互不相同，上传后按单号取的 ProductSIO 只属于本单。
-            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS" + posNO);
+            // 单号带机器号，前置其长度与“-”：任一收银台的单号头都不是另一台单号的开头，各收银台（离线时各用本地库）的单号互不相同，
+            // 上传后按单号取的 ProductSIO 只属于本单。
+            orderNO = GetNextOrderNO(tableName, "PS" + orderDateTime.ToString("yyMMdd") + "LS" + posNO.Length + "-" + posNO);
             SQLdata.ExecuteNonQuery(SqlParts.Insert(tableName, columns), Values());
             this.Id = SQLdata.GetLastInsertId(tableName);
             CPU.Insert(this);
