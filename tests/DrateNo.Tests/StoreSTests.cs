@@ -127,11 +127,19 @@ namespace DrateNo.Tests
             transfer.ProductSList.Add(TestDb.Line(product, 1, 5));
             Assert.Equal(OK, transfer.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, transfer.ShenHe());
+            // 门店收货 of a 配送单 to this store (shop MD01) is refused before the 配送单 changes.
+            var delivery = new PosRequestS(PosRequestS.EnumFlag.配送单) { ShopFlag = "MD01" };
+            delivery.ProductSList.Add(TestDb.Line(product, 2, 5));
+            Assert.Equal(OK, delivery.Insert());
+            Assert.Equal(OK, delivery.ShenHe());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.盘点状态禁止出入库, delivery.ShouHuo());
+            Assert.Equal(PosRequestS.EnumEnable.已审核, PosRequestS.GetList(PosRequestS.EnumFlag.配送单, null).Single().Enable);
             Assert.Equal(10, Stock(store).Quantity);
 
             Assert.Equal(OK, count.ZuoFei());
             Assert.Equal(OK, receipt.ShenHe());
-            Assert.Equal(11, Stock(store).Quantity);
+            Assert.Equal(OK, delivery.ShouHuo());
+            Assert.Equal(13, Stock(store).Quantity);
         }
 
         [Fact]

@@ -51,8 +51,13 @@ namespace ELLADOR.Data.Table
         }
         /// <summary>置已审核；配送单由 CPU 生成总部的出库单。</summary>
         public EnumDatabaseStatus ShenHe() { return SetEnable(EnumEnable.已审核); }
-        /// <summary>门店收货：置门店入账，CPU 生成门店仓库的入库单并即时审核。</summary>
-        public EnumDatabaseStatus ShouHuo() { return SetEnable(EnumEnable.门店入账); }
+        /// <summary>门店收货：置门店入账，CPU 生成门店仓库的入库单并即时审核；门店仓库盘点锁定库存时不收货。</summary>
+        public EnumDatabaseStatus ShouHuo()
+        {
+            var shop = SQLdata.ExecuteScalar("select Id from StoreS where ShopFlag=@p0", new object[] { shopFlag });
+            if (shop != null && CheckStoreS.QuantityLocked((long)shop)) return EnumDatabaseStatus.盘点状态禁止出入库;
+            return SetEnable(EnumEnable.门店入账);
+        }
         private EnumDatabaseStatus SetEnable(EnumEnable value)
         {
             var status = Validate.VerificationRequiredFields(this, (long)loadedEnable);
