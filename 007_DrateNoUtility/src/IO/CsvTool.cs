@@ -55,15 +55,23 @@ namespace DrateNo.Utility.IO
 
         public void ExportData(DataTable dataTable)
         {
-            List<string[]> rows = new List<string[]> { dataTable.Columns.Cast<DataColumn>().Select(f => f.ColumnName).ToArray() };
-            foreach (DataRow r in dataTable.Rows)
-                rows.Add(r.ItemArray.Select(f => Convert.ToString(f)).ToArray());
-            Write(rows);
+            Write(TableTexts(dataTable));
         }
 
         public void ExportDataGridToFile(DataGridExt grid)
         {
             Write(GridTexts(grid));
+        }
+
+        /// <summary>
+        /// 数据表的列名与各行的值（以文本表示）
+        /// </summary>
+        internal static List<string[]> TableTexts(DataTable dataTable)
+        {
+            List<string[]> rows = new List<string[]> { dataTable.Columns.Cast<DataColumn>().Select(f => f.ColumnName).ToArray() };
+            foreach (DataRow r in dataTable.Rows)
+                rows.Add(r.ItemArray.Select(f => Convert.ToString(f)).ToArray());
+            return rows;
         }
 
         /// <summary>

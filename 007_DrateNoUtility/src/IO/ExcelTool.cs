@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using DrateNo.Utility.UC;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -61,10 +60,7 @@ namespace DrateNo.Utility.IO
 
         public void ExportData(DataTable dataTable)
         {
-            List<string[]> rows = new List<string[]> { dataTable.Columns.Cast<DataColumn>().Select(f => f.ColumnName).ToArray() };
-            foreach (DataRow r in dataTable.Rows)
-                rows.Add(r.ItemArray.Select(f => Convert.ToString(f)).ToArray());
-            Write(rows);
+            Write(CsvTool.TableTexts(dataTable));
         }
 
         public void ExportDataGridToFile(DataGridExt grid)
