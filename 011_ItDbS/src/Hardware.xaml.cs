@@ -69,13 +69,13 @@ namespace ItDbS
 				order.Mac = this.textBoxMac.Text;
 				order.Dns = this.textBoxDns.Text;
 				order.Netmask = this.textBoxNetmask.Text;
-				order.AdminPort = this.integerUpDownPort.Value.Value;
+				order.AdminPort = this.integerUpDownPort.Value ?? 0;
 				order.Sign = this.checkListBoxSign.SelectedValue;
 				order.PurchaseDate = this.datePicker1.SelectedDate;
 				// Here Quantity holds the warranty period in months, as the 保修期 and 月 labels show.
-				order.Quantity = this.integerUpDownBaoxiu.Value.Value;
+				order.Quantity = this.integerUpDownBaoxiu.Value ?? 0;
 				order.PurchaseOrderNO = this.textBoxRelatedOrderNO.Text;
-				order.PurchasePrice = this.doubleUpDownMoney.Value.Value;
+				order.PurchasePrice = this.doubleUpDownMoney.Value ?? 0;
 				// The combo is filled from Enum.GetNames and set from Enable.ToString, so its text
 				// parses back to the same value.
 				order.Enable = (ItDbS.EnumEnable)Enum.Parse(typeof(ItDbS.EnumEnable), this.comboBoxEnable.Text);

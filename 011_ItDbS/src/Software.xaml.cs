@@ -68,9 +68,9 @@ namespace ItDbS
 				order.Code = this.textBoxCode.Text;
 				order.License = this.textBoxLicense.Text;
 				order.PurchaseDate = this.datePicker1.SelectedDate;
-				order.Quantity = this.integerUpDownBaoxiu.Value.Value;
+				order.Quantity = this.integerUpDownBaoxiu.Value ?? 0;
 				order.PurchaseOrderNO = this.textBoxRelatedOrderNO.Text;
-				order.PurchasePrice = this.doubleUpDownMoney.Value.Value;
+				order.PurchasePrice = this.doubleUpDownMoney.Value ?? 0;
 				order.Enable = (ItDbS.EnumEnable)Enum.Parse(typeof(ItDbS.EnumEnable), this.comboBoxEnable.Text);
 				order.OperatorId = this.uCUserSelect1.SelectedObjectId;
 				order.Note = this.textBoxNote.Text;
