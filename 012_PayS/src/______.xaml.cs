@@ -66,6 +66,11 @@ namespace PayS
                 // bill direction: positive for receivables, negative for payables.
                 if ((s < 0 && TableText == DataTableText.付款单) || (s > 0 && TableText == DataTableText.收款单))
                     checkBoxCorSMoney.Visibility = Visibility.Visible;
+                else
+                {
+                    checkBoxCorSMoney.Visibility = Visibility.Collapsed;
+                    checkBoxCorSMoney.IsChecked = false;
+                }
             }
         }
 
