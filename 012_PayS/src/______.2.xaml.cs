@@ -63,9 +63,8 @@ namespace PayS
             order.UseInvoice = true;
             order.Invoice = textBox1.Text;
             order.InvoiceType = uCUniqueS1.SelectedObjectId;
-            // InitVar presets the date to now, so Value is present unless the user clears the
-            // picker.
-            order.InvoiceDateTime = datePicker1.SelectedDate.Value;
+            // InitVar presets the date to now; a cleared picker also saves now.
+            order.InvoiceDateTime = datePicker1.SelectedDate ?? DateTime.Now;
             DataTableS.EnumDatabaseStatus status= order.UpdateInvoice();
             if (status != DataTableS.EnumDatabaseStatus.操作成功)
                 MessageWindow.Show(status.ToString());
