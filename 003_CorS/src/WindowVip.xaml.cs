@@ -26,7 +26,7 @@ namespace CorS
 			uCUniqueS1.Init(ELLADOR.Data.Table.UniqueS.EnumFlag.会员分类);
 
 			// New memberships default to starting today and lasting one year; InitOrder overwrites
-			// both for an existing entry.
+			// both for an entry that has membership dates.
 			datePickerVipStart.SelectedDate = DateTime.Now;
 			datePickerVipEnd.SelectedDate = DateTime.Now.AddYears(1);
 
@@ -42,8 +42,9 @@ namespace CorS
 			uCUniqueS1.SelectedObjectId = order.VipUniqueSId;
 			textBoxVipNO.Text = order.VipNO;
 
-			datePickerVipStart.SelectedDate = order.VipDateStart;
-			datePickerVipEnd.SelectedDate = order.VipDateEnd;
+			// A customer with no membership dates yet keeps the new-membership defaults.
+			datePickerVipStart.SelectedDate = order.VipDateEnd == DateTime.MinValue ? DateTime.Now : order.VipDateStart;
+			datePickerVipEnd.SelectedDate = order.VipDateEnd == DateTime.MinValue ? DateTime.Now.AddYears(1) : order.VipDateEnd;
 			checkBoxVipEnable.IsChecked = order.VipUsed;
 
 			textBlockRemainIntegral.Text = order.VipRemainIntegral.ToString();
@@ -54,8 +55,8 @@ namespace CorS
 
 		private void InitEvent()
 		{
-			// Picking another customer switches which entry Save will update.
-			customerSinfo1.CorSChanged += ee => { order = ee; };
+			// Picking another customer switches which entry Save will update and shows its fields.
+			customerSinfo1.CorSChanged += ee => { order = ee; InitOrder(); };
 			InitOrder();
 
 			buttonSave.Click += (ss, ee) => { Save(); };
@@ -66,9 +67,9 @@ namespace CorS
 			// With no entry loaded Save does nothing.
 			if (order == null) return;
 
-			// Value throws if a date picker has been cleared.
-			order.VipDateStart = datePickerVipStart.SelectedDate.Value;
-			order.VipDateEnd = datePickerVipEnd.SelectedDate.Value;
+			// A cleared date picker keeps the entry's date.
+			order.VipDateStart = datePickerVipStart.SelectedDate ?? order.VipDateStart;
+			order.VipDateEnd = datePickerVipEnd.SelectedDate ?? order.VipDateEnd;
 			order.VipNO = textBoxVipNO.Text;
 			order.VipUniqueSId = uCUniqueS1.SelectedObjectId;
 			order.VipUsed = (checkBoxVipEnable.IsChecked == true);
