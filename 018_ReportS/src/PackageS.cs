@@ -64,6 +64,7 @@ namespace ReportS
 		{
 			DateTime? startTime = new DateTime?(uCDateTime1.StartDateTime);
 			DateTime? endTime = new DateTime?(uCDateTime1.EndDateTime);
+			long[] corS = NormalUtility.FormatStringToInt64(checkComboBoxCorS.SelectedValue);
 			IEnumerable<SalesOrderS> enumerable = from SalesOrderS f
 				in SalesOrderS.GetList(startTime, endTime, new SalesOrderS.EnumFlag[]
 				{
@@ -73,13 +74,13 @@ namespace ReportS
 				{
 					SalesOrderS.EnumEnable.入账
 				})
-			where f.BaoXiu > 0
+			where f.BaoXiu > 0 && (corS.Length == 0 || corS.Contains(f.CorSId))
 			select f;
 			List<TempClass> list = new List<TempClass>();
 			foreach (SalesOrderS item in enumerable)
 			{
 				int p = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
-				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList)
+				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList.Where(f => this.productS == null || this.productS.Contains(f.Id)))
 				{
 					TempClass TempClass = new TempClass();
 					TempClass._ProductSName = productS.Name;
