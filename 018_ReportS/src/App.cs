@@ -11,6 +11,8 @@ namespace ReportS
 	{
 		private static MainWindow mw;
 
+		private static Mutex mutex;
+
 		public static MainWindow Window
 		{
 			get
@@ -23,10 +25,10 @@ namespace ReportS
 		{
 			base.OnStartup(e);
 			bool flag;
-			Mutex m = new Mutex(true, "ReportS.exe", out flag);
+			mutex = new Mutex(true, "ReportS.exe", out flag);
 			if (flag)
 			{
-				m.ReleaseMutex();
+				mutex.ReleaseMutex();
 				mw = new MainWindow();
 				mw.Init(e.Args);
 				mw.Show();
