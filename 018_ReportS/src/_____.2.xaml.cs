@@ -70,9 +70,8 @@ namespace ReportS
             // The totals row is appended after all sales rows. Each total is rounded to the
             // configured decimal places; quantities 1.25 and 2.5 with one place give 3.8.
             TempClass temp = new TempClass() { _ProductSName = "合计", WholesalePrice = Math.Round(list.Sum(w => w.WholesalePrice), SysConfigParams.DecimalPlaces), Quantity = Math.Round(list.Sum(q => q.Quantity), SysConfigParams.DecimalPlaces), AveragePrice = Math.Round(list.Sum(w => w.AveragePrice), SysConfigParams.DecimalPlaces) };
-            // The totals row's gross profit comes from the rounded totals, not from summing each
-            // row's gross profit.
-            temp._GrossProfit = Math.Round(temp.WholesalePrice - temp.AveragePrice, SysConfigParams.DecimalPlaces);
+            // The totals row's gross profit is the rounded sum of the rows' gross profit.
+            temp._GrossProfit = Math.Round(list.Sum(g => g._GrossProfit), SysConfigParams.DecimalPlaces);
             list.Add(temp);
 
 
