@@ -69,8 +69,8 @@ namespace StoreS
                 case DataTableText.仓库商品入库单:
                 case DataTableText.仓库商品出库单:
                     // Stock orders made from other orders, listed by order or by product line,
-                    // fall back to a new 出库单-flagged order when none is given.
-                    order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.出库单);
+                    // fall back to a new order of the list's flag when none is given.
+                    order = order ?? new StoreOrderS(tableText == DataTableText.仓库单据入库单 || tableText == DataTableText.仓库商品入库单 ? StoreOrderS.EnumFlag.入库单 : StoreOrderS.EnumFlag.出库单);
                     InitOrder1();
                     break;              
                 default: break;
@@ -192,7 +192,11 @@ namespace StoreS
             }
             else
             {
-                // Value is nullable; an empty date picker throws here.
+                if (dateTimeUpDownKaiDan.Value == null)
+                {
+                    MessageWindow.Show("请选择日期");
+                    return;
+                }
                 order.OrderDateTime = dateTimeUpDownKaiDan.Value.Value;
                 order.CorSId = corSelect1.SelectedObjectId;
 
