@@ -129,6 +129,7 @@ namespace StoreS
 
 			// Each line records the book quantity and average price as they stood when the list
 			// was queried. Later stock changes do not alter the baseline.
+			this.order.ProductSList.Clear();
 			foreach (TempClass _p in this.productInList)
 			{
 				this.order.ProductSList.Add(new ProductSInCheckStoreS
