@@ -384,7 +384,7 @@ namespace DataExchange
                 {
                     AddLog(DateTime.Now + ":" + sc.TableName + "->" + "没有可上传数据");
                 }
-                else if (SQLdata.ExecuteScalar("select Id from " + sc.TableName + " where  cast(GuidString as varchar) in (" + sc.GuidStringList + ")") != null)
+                else if (SQLdata.ExecuteScalar("select Id from " + sc.TableName + " where  cast(GuidString as varchar(50)) in (" + sc.GuidStringList + ")") == null)
                 {   
                     r = false;
 
