@@ -210,6 +210,11 @@ namespace DHserver
                 MessageWindow.Show("请上传POS端离线数据和关闭所有客户端连接再执行本操作.");
                 return;
             }
+            if (dateTimePickerStart.Value == null)
+            {
+                MessageWindow.Show("请选择结转日期");
+                return;
+            }
             var ok = true;
 
             if (DbDefine.JieZhuan != null)
@@ -261,7 +266,7 @@ namespace DHserver
             else
             {
                 DrateNoConfig.AppConfig.ServerIP = comboBoxIp.Text;
-                DrateNoConfig.AppConfig.ServerPort = integerUpDownPort.Value.Value;
+                DrateNoConfig.AppConfig.ServerPort = integerUpDownPort.Value ?? DrateNoConfig.AppConfig.ServerPort;
                 DrateNoConfig.AppConfig.UseBuilt_InWeb = checkBoxWeb.IsChecked.Value;
                 ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, DbDefine.appConfigFile, true);
                 pluginManager.UnloadAllExtension();
