@@ -14,10 +14,11 @@ namespace DrateNo.Utility.UC
         public UCDatabaseConfig()
         {
             InitializeComponent();
-            // Handlers are attached after InitVar, so the initial selection does not fill the
-            // editor fields.
+            // Handlers are attached after InitVar, so the editor fields of the initial selection
+            // are filled here.
             InitVar();
             InitEvent();
+            SelectedSql();
         }
         #region private
         private void InitVar()
@@ -82,14 +83,13 @@ namespace DrateNo.Utility.UC
 
             dataConfig.DataType = comboBoxDataType.Text;
             dataConfig.DataAddress = textBoxIpOrName.Text;
-            // Each up-down box must hold a value, because reading .Value of an empty nullable
-            // throws.
-            dataConfig.Port = integerUpDownPort.Value.Value;
+            // An empty up-down box is saved as 0.
+            dataConfig.Port = integerUpDownPort.Value.GetValueOrDefault();
             dataConfig.DataName = textBoxFile.Text;
             dataConfig.DataUser = textBoxName.Text;
             dataConfig.DataPassword = passwordBoxPwd.Password;
-            dataConfig.TimeOut = integerUpDownTimeOut.Value.Value;
-            dataConfig.HttpPort = integerUpDownWeb.Value.Value;
+            dataConfig.TimeOut = integerUpDownTimeOut.Value.GetValueOrDefault();
+            dataConfig.HttpPort = integerUpDownWeb.Value.GetValueOrDefault();
 
 
             
