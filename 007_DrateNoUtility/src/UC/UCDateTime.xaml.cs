@@ -56,9 +56,8 @@ namespace DrateNo.Utility.UC
 
         private void IsDateTimeOK()
         {
-            // Both pickers must hold a value here, because reading Value on an empty nullable
-            // throws.
-            if (this.dateTimePickerEnd.Value.Value < this.dateTimePickerStart.Value.Value)
+            // An empty picker compares as false, so nothing is checked until both hold a value.
+            if (this.dateTimePickerEnd.Value < this.dateTimePickerStart.Value)
             {
                 MessageWindow.Show("结束日期不能小于开始日期");
                 this.dateTimePickerEnd.Value = this.dateTimePickerStart.Value;
@@ -216,12 +215,12 @@ namespace DrateNo.Utility.UC
             DateTime firstDate = ((IOrder)obj[0]).OrderDateTime;
             DateTime endDate = ((IOrder)obj[obj.Count-1]).OrderDateTime;
             int length = this.GetAllDay(firstDate, endDate);
-            // The span length comes from the day box and is assumed to be at least 1, matching the
-            // XAML Minimum. A zero value would make the loop never end.
-            for (int i = 0; i < length; i+=this.intergerUpDownDay.Value.Value)
+            // The span length comes from the day box, at least 1 by its XAML Minimum; an emptied
+            // box counts as 1, its XAML Value. A zero value would make the loop never end.
+            for (int i = 0; i < length; i+=this.intergerUpDownDay.Value.GetValueOrDefault(1))
             {
                 DateTime start = firstDate.AddDays(i);
-                DateTime end = firstDate.AddDays(i + this.intergerUpDownDay.Value.Value - 1);
+                DateTime end = firstDate.AddDays(i + this.intergerUpDownDay.Value.GetValueOrDefault(1) - 1);
                 // The last span can run past endDate. For example, with 10 days and a span of 3,
                 // the final key covers days 9 to 11.
                 dic.Add(start.ToString("yyyy-MM-dd - ") + end.ToString("yyyy-MM-dd"), this.GetList(obj, start, end));
@@ -296,7 +295,7 @@ namespace DrateNo.Utility.UC
         /// </summary>
         public DateTime StartDateTime
         {
-            get { return this.dateTimePickerStart.Value.Value; }
+            get { return this.dateTimePickerStart.Value.GetValueOrDefault(); }
         }
         /// <summary>
         /// 开始日期字符串
@@ -310,7 +309,7 @@ namespace DrateNo.Utility.UC
         /// </summary>
         public DateTime EndDateTime
         {
-            get { return this.dateTimePickerEnd.Value.Value; }
+            get { return this.dateTimePickerEnd.Value.GetValueOrDefault(); }
         }
         /// <summary>
         /// 结束日期字符串
