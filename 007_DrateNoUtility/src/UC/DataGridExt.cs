@@ -162,7 +162,9 @@ namespace DrateNo.Utility.UC
        
         public DataGridColumn GetColumn(string bindingName) {
             // Matches on the binding path, not the header text; returns null when no path matches.
-            return Columns.FirstOrDefault(f => ((Binding)((DataGridBoundColumn)f).Binding).Path.Path == bindingName);
+            // Template columns (progress bar, image) and hyperlink columns, whose Binding is left
+            // unset, never match.
+            return Columns.FirstOrDefault(f => f is DataGridBoundColumn && ((DataGridBoundColumn)f).Binding is Binding && ((Binding)((DataGridBoundColumn)f).Binding).Path.Path == bindingName);
         }
         /// <summary>
         /// 获取指定的Cell，必要时滚动条移动到该单元格上
@@ -414,6 +416,8 @@ namespace DrateNo.Utility.UC
                         column.ElementStyle = this.Resources[item.StyleKey] as Style;
                         column.IsReadOnly = item.IsReadOnly;
                         column.Header = item.Header;
+                        // Binding (NavigateUri) stays unset: a click raises Hyperlink.Click, which
+                        // PageDataGrid passes on, while a NavigateUri would navigate its Frame away.
                         column.ContentBinding = new Binding(item.ContentBindingName);
                         this.Columns.Add(column);
                     }
@@ -465,7 +469,9 @@ namespace DrateNo.Utility.UC
             }
         }
         private DataGridColumnHeaderBinding GetColumnBinding() {
-            if (selectedDataGridBoundColumn == null || columns == null) return null;
+            // A hyperlink column has no Binding (only ContentBinding), so no entry is found for it
+            // and its search and alignment items do nothing.
+            if (selectedDataGridBoundColumn == null || !(selectedDataGridBoundColumn.Binding is Binding) || columns == null) return null;
             DataGridColumnHeaderBinding item = columns.Find(f => f.BindingName == ((Binding)selectedDataGridBoundColumn.Binding).Path.Path);
             return item;
         }
