@@ -343,8 +343,10 @@ namespace DrateNo.Utility.UC
                     mi.IsChecked = !mi.IsChecked;
                     DataGridColumnHeaderBinding dataGridHeader = (DataGridColumnHeaderBinding)mi.Tag;
                     dataGridHeader.Visible = !dataGridHeader.Visible;
+                    // The grid column is found by its header, as image, progress-bar and hyperlink
+                    // columns have no Binding to match.
                     if (!dataGridHeader.Visible)
-                        this.Columns.Remove(this.Columns.Where(f => f is DataGridBoundColumn && ((DataGridBoundColumn)f).Binding is Binding && ((Binding)((DataGridBoundColumn)f).Binding).Path.Path == dataGridHeader.BindingName).FirstOrDefault());
+                        this.Columns.Remove(this.Columns.Where(f => Equals(f.Header, dataGridHeader.Header)).FirstOrDefault());
                     else AddColumn(dataGridHeader);
                 };
                 if (item.Visible) AddColumn(item);
