@@ -79,7 +79,8 @@ namespace DrateNo.Utility.UC
         private void InitUI()
         {
             comboBox = new ComboBox();
-            comboBox.IsSynchronizedWithCurrentItem = true;
+            // Not synchronized, so a new result list selects nothing until the user picks a row.
+            comboBox.IsSynchronizedWithCurrentItem = false;
             comboBox.IsTabStop = false;
             comboBox.SelectionChanged += new SelectionChangedEventHandler(comboBox_SelectionChanged);
             comboBox.MinWidth = 10;
