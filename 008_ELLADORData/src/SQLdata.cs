@@ -794,7 +794,7 @@ namespace ELLADOR.Data
             Assembly ass = Assembly.GetExecutingAssembly();
             TextReader tr =
                new StreamReader(ass.GetManifestResourceStream("ELLADOR.Data.Script.mssql.txt"));
-            creator.Append(tr.ReadToEnd());
+            creator.Clear().Append(tr.ReadToEnd());
 
             cmdMssql.CommandText = creator.ToString();
             cmdMssql.ExecuteNonQuery();
