@@ -158,7 +158,7 @@ namespace ELLADOR.Data.Table
                 {
                     //只会查询附加字段
                     fram = System.Text.RegularExpressions.Regex.Match(sqlHeader, "[a-zA-z0-9]+\\.[a-zA-z0-9]+[\\s]+(as|AS)[\\s]+" + mat.Value.Trim().Remove(0, 1), System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
-                    whereString = whereString.Replace(mat.Value.Trim(), fram.Split(new string[] { " as " }, StringSplitOptions.None)[0]);
+                    whereString = whereString.Replace(mat.Value.Trim(), System.Text.RegularExpressions.Regex.Split(fram, "\\s+as\\s+", System.Text.RegularExpressions.RegexOptions.IgnoreCase)[0]);
                 }
                 strBuilder.Append(whereString);
             }
