@@ -34,6 +34,7 @@ namespace DrateNo.Tests
             var b = new ItDbS { Name = "路由器", Code = "IT002", Enable = ItDbS.EnumEnable.启用 };
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, a.Insert());
             Assert.Equal(DataTableS.EnumDatabaseStatus.操作成功, b.Insert());
+            Assert.Equal(DataTableS.EnumDatabaseStatus.编号已存在或为空, new ItDbS { Name = "防火墙", Code = "IT002" }.Insert());
             b.Code = "IT001";
             Assert.Equal(DataTableS.EnumDatabaseStatus.编号已存在或为空, b.Update());
 

@@ -57,13 +57,10 @@ namespace ELLADOR.Data.Table
             }
             else
             {
-                if (order.Id != -1)
+                var data = SQLdata.GetDataRow("select Id,Code from ItDbS where Code like '" + EscapeSql(order.Code) + "'", "Id", true);
+                if (data != null)
                 {
-                    var data = SQLdata.GetDataRow("select Id,Code from ItDbS where Code like '" + EscapeSql(order.Code) + "'", "Id", true);
-                    if (data != null)
-                    {
-                        if ((long)data["Id"] != order.Id) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
-                    }
+                    if ((long)data["Id"] != order.Id) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
                 }
             }
             return DataTableS.EnumDatabaseStatus.操作成功;
