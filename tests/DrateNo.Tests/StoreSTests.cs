@@ -55,6 +55,11 @@ namespace DrateNo.Tests
             Open();
             var issue = new StoreOrderS(StoreOrderS.EnumFlag.出库单) { StoreSId = store };
             issue.ProductSList.Add(TestDb.Line(product, 4, 9));
+            // 免库存商品随单出库，不建库存行。
+            var p = ProductS.GetObject(null, product);
+            var service = new ProductS { Name = "安装费", GroupSId = p.GroupSId, UnitId = p.UnitId, Flag = ProductS.EnumFlag.免库存 };
+            Assert.Equal(OK, service.Insert());
+            issue.ProductSList.Add(TestDb.Line(service.Id, 1, 50));
             Assert.Equal(OK, issue.Insert());
             Assert.Equal(10, Stock(store).Quantity);
             Assert.Equal(OK, StoreOrderS.GetObject(issue.OrderNO).ShenHe());
@@ -65,6 +70,12 @@ namespace DrateNo.Tests
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, saved.ShenHe());
             Assert.Equal(DataTableS.EnumDatabaseStatus.数据已入账_禁止操作, saved.ZuoFei());
             Assert.Equal(6, Stock(store).Quantity);
+
+            // 负库存入库到 0：平均成本取入库单价。
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.出库单, store2, product, 5, 4);
+            TestDb.PostStockOrder(StoreOrderS.EnumFlag.入库单, store2, product, 5, 6);
+            Assert.Equal(0, Stock(store2).Quantity);
+            Assert.Equal(6, Stock(store2).AveragePrice);
         }
 
         /// <summary>各仓库存窗口提交一行即保存上下限（没有库存行时新建）；自动补货按上下限补货时读出。</summary>

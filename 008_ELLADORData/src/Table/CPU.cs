@@ -1153,9 +1153,9 @@ namespace ELLADOR.Data.Table
                 {
                     var productInStoreS = CreateProductSInStoreS(p, storeSId, ruku);
                     // Stamps the movement rows of this document with the current time, the enabled
-                    // state and the average price just worked out.
+                    // state and the average price just worked out (0 for a product kept out of stock).
                     SQLdata.ExecuteNonQuery("update ProductSIO set OrderDateTime='" + DateTime.Now.ToString("yyyyMMddHHmmss")
-                        + "',Enable=1,AveragePrice=" + productInStoreS.AveragePrice + " where RelatedOrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
+                        + "',Enable=1,AveragePrice=" + (productInStoreS == null ? 0 : productInStoreS.AveragePrice) + " where RelatedOrderNO like '" + EscapeSql(ioOrderNO) + "' and ProductSId=" + p.Id);
                 }
             }
         }
@@ -1245,9 +1245,9 @@ namespace ELLADOR.Data.Table
                 var newQuantity = productInStoreS.Quantity + (ruku ? p._TempQuantity : -p._TempQuantity);
                 if (ruku)
                 {
-                    // With no stock on hand the incoming price becomes the average, so the formula
-                    // never divides old value by zero.
-                    if (productInStoreS.Quantity == 0)
+                    // With no stock on hand before or after the receipt the incoming price becomes
+                    // the average, so the formula never divides by zero.
+                    if (productInStoreS.Quantity == 0 || newQuantity == 0)
                         productInStoreS.AveragePrice = p._TempPrice;
                     else
                         productInStoreS.AveragePrice = (productInStoreS.AveragePrice * productInStoreS.Quantity + p._TempQuantity * p._TempPrice) / newQuantity;
