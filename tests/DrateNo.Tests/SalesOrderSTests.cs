@@ -40,13 +40,14 @@ namespace DrateNo.Tests
 
         /// <summary>
         /// 销售订单保存（PF 单号）、审核生成出库单；出库单选仓库审核后销售单入账、库存减少、生成整单金额的收款单。
-        /// 审核与入账的订单不能修改或作废。
+        /// 审核与入账的订单不能修改或作废；积分记给订单所填的会员。
         /// </summary>
         [Fact]
         public void AuditedSalesOrderIsPostedByItsIssueOrder()
         {
             Open();
-            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId };
+            var member = TestDb.Member();
+            var order = new SalesOrderS(SalesOrderS.EnumFlag.销售订单) { CorSId = DbDefine.posUserId, VipId = member.Id };
             Assert.Equal(DataTableS.EnumDatabaseStatus.明细记录不能为空, order.Insert());
             order.ProductSList.Add(TestDb.Line(product, 4, 8));
             Assert.Equal(OK, order.Insert());
@@ -64,6 +65,9 @@ namespace DrateNo.Tests
             var pay = PayS.GetObjectByRelatedOrderNO(order.OrderNO);
             Assert.Equal(PayS.EnumFlag.收款单, pay.Flag);
             Assert.Equal(32, pay.Money);
+            // 订单所填会员（不是客户）在收款审核后得积分。
+            Receive(order.OrderNO);
+            Assert.Equal(32, CorS.GetObject(member.Id).VipRemainIntegral);
         }
 
         /// <summary>

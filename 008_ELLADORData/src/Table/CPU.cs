@@ -1270,7 +1270,7 @@ namespace ELLADOR.Data.Table
             // Only sales orders earn points and only sales returns take them off. Points from a sales
             // document start unconfirmed and are confirmed when payment is approved.
             if (order.Flag == SalesOrderS.EnumFlag.销售订单 || order.Flag == SalesOrderS.EnumFlag.销售退货单)
-                CalcVipByProductS(order.ProductSList, order.CorSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.评估, order.Flag == SalesOrderS.EnumFlag.销售退货单);
+                CalcVipByProductS(order.ProductSList, corSId == -1 ? order.CorSId : corSId, order.OrderDateTime, order.OrderNO, VipIO.EnumEnable.评估, order.Flag == SalesOrderS.EnumFlag.销售退货单);
         }
 
         private static void CalcVip(PosOrderS order)
