@@ -169,6 +169,9 @@ namespace DrateNo.Tests
                     for (int i = 0; i < 100 && NetUtility.ServerHost == null; i++) Thread.Sleep(50);
 
                     Assert.Equal(new[] { "a.png", "b.png" }, NetUtility.GetFilesOnServer("GroupS").OrderBy(f => f));
+                    // Once the messenger is closed, the list is not asked of the server the closed client knew.
+                    NetUtility.CloseNet();
+                    Assert.Null(NetUtility.GetFilesOnServer("GroupS"));
                 }
                 finally
                 {

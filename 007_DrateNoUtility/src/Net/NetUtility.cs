@@ -213,13 +213,16 @@ namespace DrateNo.Utility.Net
         /// </summary>
         public static void CloseNet()
         {
-            // Does nothing when there is no client; afterwards StartNet builds a new one.
+            // Does nothing when there is no client; afterwards StartNet builds a new one, and the
+            // hosts the closed client knew are forgotten until they announce themselves to it.
             if (lanClient == null)
                 return;
 
             lanClient.OffLine();
             lanClient.Dispose();
             lanClient = null;
+            serverHost = null;
+            allHostButMe.Clear();
         }
 
         /// <summary>
