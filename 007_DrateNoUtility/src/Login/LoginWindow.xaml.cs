@@ -89,7 +89,10 @@ namespace DrateNo.Utility.Login
                 if (success)
                     InitSqlData(dc);
                 else
+                {
                     MessageWindow.Show("数据库连接失败,请检查数据库配置信息或增大超时值再尝试.");
+                    buttonLogin.IsEnabled = false;
+                }
             }
             catch (Exception ex)
             {
