@@ -101,6 +101,8 @@ namespace DrateNo.Tests
             var units = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通);
             Assert.Equal(new[] { "台" }, su.Search(units, "台", SearchFields(DataTableText.计量单位)).Cast<UniqueS>().Select(f => f.Name));
             Assert.Single(su.Search(CarS.GetList(), "粤B", SearchFields(DataTableText.车辆档案)));
+            // Rows of a type without a parameterless constructor are filtered the same way.
+            Assert.Single(su.Search(new[] { new { Name = "台" }, new { Name = "个" } }, "台", "Name"));
         }
 
         /// <summary>WorkArea.Print → PrintForm.ShowPrint: the order in its list's columns, its lines in the order window's.</summary>

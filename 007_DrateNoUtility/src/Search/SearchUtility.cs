@@ -24,9 +24,6 @@ namespace DrateNo.Utility.Search
         {
             System.Type type = source.GetType();
             System.Reflection.PropertyInfo[] pis = type.GetProperties();
-            // This creates a new instance by calling the type's parameterless constructor. A type
-            // without one throws MissingMethodException, even though the instance is never used.
-            object instance = type.InvokeMember("", System.Reflection.BindingFlags.CreateInstance, null, source, null);
             foreach (System.Reflection.PropertyInfo pi in pis)
             {
                 if (!searchField.Contains(pi.Name))
