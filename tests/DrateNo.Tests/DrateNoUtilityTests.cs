@@ -84,6 +84,26 @@ namespace DrateNo.Tests
             Assert.Equal(25, ConfigSerializer.LoadUserConfig(43).EmailPort);
         }
 
+        /// <summary>IoUtility without the LAN messenger: the file is copied into a folder of the program's folder, made when missing.</summary>
+        [Fact]
+        public void FileIsSavedIntoANewFolderOfTheProgramsFolder()
+        {
+            string dir = UseTempDirs();
+            string baseDir = DbDefine.baseDir;
+            DbDefine.baseDir = dir;
+            try
+            {
+                Directory.CreateDirectory(dir);
+                File.WriteAllText(dir + "a.txt", "a");
+                Assert.True(DrateNo.Utility.IO.IoUtility.SaveFile(dir + "a.txt", "Docs", "b.txt"));
+                Assert.Equal("a", File.ReadAllText(Path.Combine(dir, "Docs", "b.txt")));
+            }
+            finally
+            {
+                DbDefine.baseDir = baseDir;
+            }
+        }
+
         /// <summary>The columns WorkArea.SearchObjByText searches: those its list marks searchable.</summary>
         private static string[] SearchFields(DataTableText tableText)
         {

@@ -113,9 +113,10 @@ namespace DrateNo.Utility.IO
         {
             try
             {
-                if (!System.IO.Directory.Exists(directoryName))
+                // The folder is made under baseDir, where ToLocal puts the file and FromLocal looks for it.
+                if (!System.IO.Directory.Exists(ELLADOR.Data.DbDefine.baseDir + directoryName))
                 {
-                    System.IO.Directory.CreateDirectory(directoryName);
+                    System.IO.Directory.CreateDirectory(ELLADOR.Data.DbDefine.baseDir + directoryName);
                 }
             }
             catch (Exception ee)
