@@ -27,9 +27,9 @@ namespace DrateNo.Utility.Language
         {
             System.Diagnostics.Debug.Assert(control != null);
 
-            // The control's ToString() is the lookup key; with no matching entry that same text
-            // becomes the content.
-            control.Content = GetLangString(control.ToString());
+            // The caption is the lookup key; with no matching entry the caption stays.
+            if (control.Content is string)
+                control.Content = GetLangString((string)control.Content);
         }
 
         public static void LoadLang(string file)
@@ -43,13 +43,15 @@ namespace DrateNo.Utility.Language
 
             using (XmlReader reader = XmlReader.Create(file))
             {
+                string name = null;
                 while (reader.Read())
                 {
-                    // Every element name becomes a key and a repeated name overwrites the earlier
-                    // entry; Value of an element node is empty, so stored values are empty
-                    // strings.
+                    // An element's name is the key and its text the value; a repeated name
+                    // overwrites the earlier entry.
                     if (reader.NodeType == XmlNodeType.Element)
-                        lang[reader.Name] = reader.Value;
+                        name = reader.Name;
+                    else if (reader.NodeType == XmlNodeType.Text)
+                        lang[name] = reader.Value;
                 }
 
                 reader.Close();
