@@ -59,10 +59,9 @@ namespace DrateNo.Utility
             // is thrown.
             byte[] bitmapData = Convert.FromBase64String(text);
             System.IO.MemoryStream streamBitmap = new System.IO.MemoryStream(bitmapData);
+            // GDI+ reads the image from the stream as long as the image lives, so the stream is
+            // left open; a MemoryStream holds no handle and goes with the image.
             System.Drawing.Image img = System.Drawing.Image.FromStream((Stream)streamBitmap);
-            //对资源的有意识的释放 
-            streamBitmap.Close();
-            streamBitmap.Dispose();
             return img;
         }
 
