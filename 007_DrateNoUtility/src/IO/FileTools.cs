@@ -163,6 +163,13 @@ namespace DrateNo.Utility.IO
                 inParameters["Type"] = 0x0;
                 ManagementBaseObject outParams = managementClass.InvokeMethod("Create", inParameters, null);
                 #endregion
+                // Create does not throw when it fails (name taken, access denied, bad path): its
+                // ReturnValue is then other than 0.
+                if ((uint)outParams["ReturnValue"] != 0)
+                {
+                    MessageWindow.Show("共享目录初始化失败");
+                    return false;
+                }
                 return true;
             }
             catch
