@@ -19,7 +19,7 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// DrateNo.Utility without WPF: settings files, the login's user list, quick search, printing and the LAN file service.
+    /// DrateNo.Utility without WPF: settings files, the login's user list, quick search, printing, saving files locally and the LAN file service.
     /// </summary>
     public class DrateNoUtilityTests
     {
