@@ -19,7 +19,7 @@ using Xunit;
 namespace DrateNo.Tests
 {
     /// <summary>
-    /// DrateNo.Utility without WPF: settings files, the login's user list, quick search, printing and the LAN file service.
+    /// DrateNo.Utility without WPF: settings files, the login's user list, quick search, printing, saving files locally and the LAN file service.
     /// </summary>
     public class DrateNoUtilityTests
     {
@@ -84,6 +84,26 @@ namespace DrateNo.Tests
             Assert.Equal(25, ConfigSerializer.LoadUserConfig(43).EmailPort);
         }
 
+        /// <summary>IoUtility without the LAN messenger: the file is copied into a folder of the program's folder, made when missing.</summary>
+        [Fact]
+        public void FileIsSavedIntoANewFolderOfTheProgramsFolder()
+        {
+            string dir = UseTempDirs();
+            string baseDir = DbDefine.baseDir;
+            DbDefine.baseDir = dir;
+            try
+            {
+                Directory.CreateDirectory(dir);
+                File.WriteAllText(dir + "a.txt", "a");
+                Assert.True(DrateNo.Utility.IO.IoUtility.SaveFile(dir + "a.txt", "Docs", "b.txt"));
+                Assert.Equal("a", File.ReadAllText(Path.Combine(dir, "Docs", "b.txt")));
+            }
+            finally
+            {
+                DbDefine.baseDir = baseDir;
+            }
+        }
+
         /// <summary>The columns WorkArea.SearchObjByText searches: those its list marks searchable.</summary>
         private static string[] SearchFields(DataTableText tableText)
         {
@@ -101,6 +121,8 @@ namespace DrateNo.Tests
             var units = UniqueS.GetList(UniqueS.EnumFlag.计量单位, UniqueS.EnumEnable.普通);
             Assert.Equal(new[] { "台" }, su.Search(units, "台", SearchFields(DataTableText.计量单位)).Cast<UniqueS>().Select(f => f.Name));
             Assert.Single(su.Search(CarS.GetList(), "粤B", SearchFields(DataTableText.车辆档案)));
+            // Rows of a type without a parameterless constructor are filtered the same way.
+            Assert.Single(su.Search(new[] { new { Name = "台" }, new { Name = "个" } }, "台", "Name"));
         }
 
         /// <summary>WorkArea.Print → PrintForm.ShowPrint: the order in its list's columns, its lines in the order window's.</summary>
@@ -169,6 +191,9 @@ namespace DrateNo.Tests
                     for (int i = 0; i < 100 && NetUtility.ServerHost == null; i++) Thread.Sleep(50);
 
                     Assert.Equal(new[] { "a.png", "b.png" }, NetUtility.GetFilesOnServer("GroupS").OrderBy(f => f));
+                    // Once the messenger is closed, the list is not asked of the server the closed client knew.
+                    NetUtility.CloseNet();
+                    Assert.Null(NetUtility.GetFilesOnServer("GroupS"));
                 }
                 finally
                 {
