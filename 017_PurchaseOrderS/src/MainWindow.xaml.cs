@@ -257,6 +257,8 @@ namespace PurchaseOrderS
         //上一订单
         void OrderPre()
         {
+            // An unsaved new order with product lines is offered for saving before it is replaced.
+            if (!this.DataSaveOrCancel()) return;
             // Browsing is limited to orders of the same type as the current one.
             PurchaseOrderS temp = PurchaseOrderS.GetPreObject(order.Id, order.Flag);
             if (temp == null)
@@ -271,6 +273,7 @@ namespace PurchaseOrderS
         //下一订单
         void OrderNext()
         {
+            if (!this.DataSaveOrCancel()) return;
             PurchaseOrderS temp = PurchaseOrderS.GetNextObject(order.Id, order.Flag);
             if (temp == null)
                 MessageWindow.Show("没有下一条记录了");
