@@ -312,15 +312,18 @@ namespace PurchaseOrderS
 
         void OrderSave()
         {
-            // Value.Value throws if a date picker has been cleared, so both dates must be set
-            // before saving.
+            // A cleared date or advance box is refused with a message; the entries stay unsaved.
+            if (!this.dateTimeUpDownKaiDan.Value.HasValue || !this.dateTimeUpDownDaoHuo.Value.HasValue || !this.doubleUpDownAdvance.Value.HasValue)
+            {
+                MessageWindow.Show(DataTableS.EnumDatabaseStatus.数据字段验证不通过.ToString());
+                return;
+            }
             this.order.OrderDateTime = this.dateTimeUpDownKaiDan.Value.Value;
             this.order.ArrivalDateTime = this.dateTimeUpDownDaoHuo.Value.Value;
             this.order.OperatorerSId = this.userSelect1.SelectedObjectId;
             this.order.StoreSId = this.uCStoreS1.SelectedObjectId;
             this.order.Address = this.textBoxStoreAddress.Text;
             this.order.Note = this.textBoxNote.Text;
-            // Same for the advance: a cleared box throws here.
             this.order.Advance = this.doubleUpDownAdvance.Value.Value;
             this.order.InvoiceType = this.uCUniqueSInvoice.SelectedObjectId;
 
