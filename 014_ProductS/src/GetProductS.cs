@@ -264,6 +264,8 @@ namespace ProductS
                 buttonNew.Visibility = System.Windows.Visibility.Visible;
                 buttonOK.Visibility = System.Windows.Visibility.Visible;
                 listBox1.Visibility = System.Windows.Visibility.Visible;
+                checkBoxZeroQuantity.Visibility = System.Windows.Visibility.Visible;
+                buttonAll.Visibility = System.Windows.Visibility.Visible;
                 this.dataGridObject.Margin = dataGridObjectMargin;
                 this.Width = this.thisWidth;
                 this.Height = this.thisHeight;
