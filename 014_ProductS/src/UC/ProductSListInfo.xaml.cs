@@ -538,7 +538,7 @@ namespace ProductS.UC
                         else
                         {
                             //负数的情况下,需要检查存量是否够
-                            if (val < 0 && val + this.GetSelectedObject()._Quantity < 0)
+                            if (val < 0 && val + ((ELLADOR.Data.Table.ProductS)ee.Row.Item)._Quantity < 0)
                                 MessageWindow.Show("库存不足");
                             this.editTextBox.Text = val.ToString();
                         }
