@@ -184,7 +184,14 @@ namespace ProductS.UC
                 this.SumQuantity.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
                 this.SumQuantityText.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 
-                if (value) return;
+                // Shown again: the Auto columns removed on hiding come back, one per total text as
+                // laid out, and the totals, not computed while hidden, are brought up to date.
+                if (value)
+                {
+                    while (this.gridAll.ColumnDefinitions.Count < this.gridAll.Children.Count) this.gridAll.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                    this.CalcQuantityAndMoneyOnBottom();
+                    return;
+                }
                 while (this.gridAll.RowDefinitions.Count > 0) this.gridAll.RowDefinitions.RemoveAt(0);
                 while (this.gridAll.ColumnDefinitions.Count > 0) this.gridAll.ColumnDefinitions.RemoveAt(0);
             }
