@@ -76,13 +76,14 @@ namespace ProductS.UC
         {
             get
             {
-                return this.productSinObject;
+                return this.dataGridObject.ItemsSource;
             }
 
             set
             {
-                // Only the grid is rebound; the stored collection, its change handler and the
-                // totals stay on the previous list.
+                // The stored collection follows the shown list (empty when it holds no products),
+                // so counts, moves, clear and import act on it; the totals are not recalculated.
+                this.productSinObject = value as ObservableCollection<ELLADOR.Data.Table.ProductS> ?? new ObservableCollection<ELLADOR.Data.Table.ProductS>();
                 this.dataGridObject.ItemsSource = value;
             }
         }
