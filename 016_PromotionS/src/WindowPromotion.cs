@@ -81,15 +81,18 @@ namespace PromotionS {
             this.doubleUpDownZengSong.ValueChanged += (ss, ee) => {
                 ZengSongValueProperty();
             };
+            this.comboBoxFlag.SelectionChanged += (ss, ee) => {
+                ZengSongValueProperty();
+            };
         }
         /// <summary>
         /// 赠送价值属性切换
         /// </summary>
         void ZengSongValueProperty() {
             // Under 折扣 the value is kept between 0.01 and 1 in steps of 0.01, for example 0.85.
-            // Other ways allow any amount from 0 in whole steps. This runs when the value changes,
-            // not when the way changes.
-            if (this.comboBoxFlag.Text == ELLADOR.Data.Table.PromotionS.EnumFlag.折扣.ToString()) {
+            // Other ways allow any amount from 0 in whole steps. This runs when the value or the way
+            // changes; the selected item is read, as Text still holds the old way while it changes.
+            if ((this.comboBoxFlag.SelectedItem as string) == ELLADOR.Data.Table.PromotionS.EnumFlag.折扣.ToString()) {
                 this.doubleUpDownZengSong.Minimum = 0.01;
                 this.doubleUpDownZengSong.Increment = 0.01;
                 this.doubleUpDownZengSong.Maximum = 1;
