@@ -125,8 +125,13 @@ namespace PromotionS {
         /// </summary>
         void SaveOrder() {
             Debug.Assert(this.order != null);
+            // A cleared date or amount box is refused with a message before the casts below.
+            if (this.dateTimePickerStart.Value == null || this.dateTimePickerEnd.Value == null || this.doubleUpDownMoneyMin.Value == null || this.doubleUpDownMoneyMax.Value == null
+                || (this.doubleUpDownZengSong.Value == null && this.comboBoxFlag.Text != ELLADOR.Data.Table.PromotionS.EnumFlag.赠送.ToString())) {
+                MessageWindow.Show(DataTableS.EnumDatabaseStatus.数据字段验证不通过.ToString());
+                return;
+            }
             order.Name = this.textBoxName.Text;
-            // An empty picker makes this cast throw, so both dates must be set before saving.
             order.StartDateTime = (DateTime)this.dateTimePickerStart.Value;
             order.EndDateTime = (DateTime)this.dateTimePickerEnd.Value;
             order.MoneyMin = (double)this.doubleUpDownMoneyMin.Value;
