@@ -81,15 +81,18 @@ namespace PromotionS {
             this.doubleUpDownZengSong.ValueChanged += (ss, ee) => {
                 ZengSongValueProperty();
             };
+            this.comboBoxFlag.SelectionChanged += (ss, ee) => {
+                ZengSongValueProperty();
+            };
         }
         /// <summary>
         /// 赠送价值属性切换
         /// </summary>
         void ZengSongValueProperty() {
             // Under 折扣 the value is kept between 0.01 and 1 in steps of 0.01, for example 0.85.
-            // Other ways allow any amount from 0 in whole steps. This runs when the value changes,
-            // not when the way changes.
-            if (this.comboBoxFlag.Text == ELLADOR.Data.Table.PromotionS.EnumFlag.折扣.ToString()) {
+            // Other ways allow any amount from 0 in whole steps. This runs when the value or the way
+            // changes; the selected item is read, as Text still holds the old way while it changes.
+            if ((this.comboBoxFlag.SelectedItem as string) == ELLADOR.Data.Table.PromotionS.EnumFlag.折扣.ToString()) {
                 this.doubleUpDownZengSong.Minimum = 0.01;
                 this.doubleUpDownZengSong.Increment = 0.01;
                 this.doubleUpDownZengSong.Maximum = 1;
@@ -122,8 +125,13 @@ namespace PromotionS {
         /// </summary>
         void SaveOrder() {
             Debug.Assert(this.order != null);
+            // A cleared date or amount box is refused with a message before the casts below.
+            if (this.dateTimePickerStart.Value == null || this.dateTimePickerEnd.Value == null || this.doubleUpDownMoneyMin.Value == null || this.doubleUpDownMoneyMax.Value == null
+                || (this.doubleUpDownZengSong.Value == null && this.comboBoxFlag.Text != ELLADOR.Data.Table.PromotionS.EnumFlag.赠送.ToString())) {
+                MessageWindow.Show(DataTableS.EnumDatabaseStatus.数据字段验证不通过.ToString());
+                return;
+            }
             order.Name = this.textBoxName.Text;
-            // An empty picker makes this cast throw, so both dates must be set before saving.
             order.StartDateTime = (DateTime)this.dateTimePickerStart.Value;
             order.EndDateTime = (DateTime)this.dateTimePickerEnd.Value;
             order.MoneyMin = (double)this.doubleUpDownMoneyMin.Value;

@@ -76,13 +76,14 @@ namespace ProductS.UC
         {
             get
             {
-                return this.productSinObject;
+                return this.dataGridObject.ItemsSource;
             }
 
             set
             {
-                // Only the grid is rebound; the stored collection, its change handler and the
-                // totals stay on the previous list.
+                // The stored collection follows the shown list (empty when it holds no products),
+                // so counts, moves, clear and import act on it; the totals are not recalculated.
+                this.productSinObject = value as ObservableCollection<ELLADOR.Data.Table.ProductS> ?? new ObservableCollection<ELLADOR.Data.Table.ProductS>();
                 this.dataGridObject.ItemsSource = value;
             }
         }
@@ -184,7 +185,14 @@ namespace ProductS.UC
                 this.SumQuantity.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
                 this.SumQuantityText.Visibility = value ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 
-                if (value) return;
+                // Shown again: the Auto columns removed on hiding come back, one per total text as
+                // laid out, and the totals, not computed while hidden, are brought up to date.
+                if (value)
+                {
+                    while (this.gridAll.ColumnDefinitions.Count < this.gridAll.Children.Count) this.gridAll.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                    this.CalcQuantityAndMoneyOnBottom();
+                    return;
+                }
                 while (this.gridAll.RowDefinitions.Count > 0) this.gridAll.RowDefinitions.RemoveAt(0);
                 while (this.gridAll.ColumnDefinitions.Count > 0) this.gridAll.ColumnDefinitions.RemoveAt(0);
             }
@@ -538,7 +546,7 @@ namespace ProductS.UC
                         else
                         {
                             //负数的情况下,需要检查存量是否够
-                            if (val < 0 && val + this.GetSelectedObject()._Quantity < 0)
+                            if (val < 0 && val + ((ELLADOR.Data.Table.ProductS)ee.Row.Item)._Quantity < 0)
                                 MessageWindow.Show("库存不足");
                             this.editTextBox.Text = val.ToString();
                         }
