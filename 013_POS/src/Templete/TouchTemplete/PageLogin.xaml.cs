@@ -38,8 +38,11 @@ namespace POS.Templete.TouchTemplete
         void InitVar()
         {
             comboBoxName.DisplayMemberPath = "_LoginName";
-            comboBoxName.SelectedValuePath = "Password";
-            comboBoxName.ItemsSource = UserS.GetLoginUserForPos(App.Pos.PosNO);
+            comboBoxName.SelectedValuePath = "UserNO";
+            // 列表只用于选择收银员，密码在登录时按编号到数据库核对
+            var users = UserS.GetLoginUserForPos(App.Pos.PosNO);
+            foreach (var user in users) user.Password = string.Empty;
+            comboBoxName.ItemsSource = users;
             comboBoxName.Text = DrateNo.Utility.Configuration.DrateNoConfig.AppConfig.LastPosName;
             textBoxPwd.Focus();
         }
@@ -92,7 +95,9 @@ namespace POS.Templete.TouchTemplete
                 MessageWindow.Show("请选择用户");
                 return;
             }
-            else if ((string)comboBoxName.SelectedValue != textBoxPwd.Password)
+            var selectUser = UserS.GetObject((string)comboBoxName.SelectedValue, textBoxPwd.Password);
+            // SQL Server 比较文本时不分大小写，取回的密码再逐字核对
+            if (selectUser == null || selectUser.Password != textBoxPwd.Password)
             {
                 MessageWindow.Show("用户名或密码错误");
                 textBoxPwd.Clear();
@@ -100,7 +105,6 @@ namespace POS.Templete.TouchTemplete
                 return;
             }
 
-            var selectUser = (UserS)comboBoxName.SelectedItem;
             if (checkBoxPwd.IsChecked.Value)
             {
                 checkBoxPwd.IsChecked = false;

@@ -56,8 +56,11 @@ namespace POS.Templete.WuJinTemplete
         private void InitVar()
         {
             comboBoxName.DisplayMemberPath = "_LoginName";
-            comboBoxName.SelectedValuePath = "Password";
-            comboBoxName.ItemsSource = ELLADOR.Data.Table.UserS.GetLoginUserForPos(App.Pos.PosNO);
+            comboBoxName.SelectedValuePath = "UserNO";
+            // 列表只用于选择收银员，密码在登录时按编号到数据库核对
+            var users = ELLADOR.Data.Table.UserS.GetLoginUserForPos(App.Pos.PosNO);
+            foreach (var user in users) user.Password = string.Empty;
+            comboBoxName.ItemsSource = users;
             comboBoxName.Text = DrateNoConfig.AppConfig.LastPosName;
             textBoxPwd.Focus();
         }
@@ -109,7 +112,9 @@ namespace POS.Templete.WuJinTemplete
                 MessageWindow.Show("请选择用户");
                 return;
             }
-            if ((string)comboBoxName.SelectedValue != textBoxPwd.Password)
+            UserS user = UserS.GetObject((string)comboBoxName.SelectedValue, textBoxPwd.Password);
+            // SQL Server 比较文本时不分大小写，取回的密码再逐字核对
+            if (user == null || user.Password != textBoxPwd.Password)
             {
                 MessageWindow.Show("用户名或密码错误");
                 textBoxPwd.Clear();
@@ -120,14 +125,14 @@ namespace POS.Templete.WuJinTemplete
             {
                 checkBoxPwd.IsChecked = false;
                 ChangePwdWindow window = new ChangePwdWindow();
-                window.Init((UserS)comboBoxName.SelectedItem);
+                window.Init(user);
                 window.ShowDialog();
             }
 
             DrateNoConfig.AppConfig.LastPosName = comboBoxName.Text;
             textBoxPwd.Clear();
             if (db != null)
-                db((UserS)comboBoxName.SelectedItem, mode);
+                db(user, mode);
         }
         #endregion
     }
