@@ -169,15 +169,19 @@ namespace POS {
 				}
 			}
 
+			// A search that finds nothing, or a member search that finds a member past the last day
+			// of validity, keeps and returns the member already on the order (null when none).
 			if (!searchInGuaDan) {
-				if (cors == null)
+				if (cors == null) {
 					MessageWindow.Show("会员不存在");
-				else if (cors.VipDateEnd < DateTime.Now)
+					return vip;
+				} else if (cors.VipDateEnd < DateTime.Now.Date) {
 					MessageWindow.Show("会员已过期");
+					if (onlyVip)
+						return vip;
+				}
 			}
 
-			// Vip is assigned even when the search found nothing or the member has expired; the
-			// messages above only warn.
 			Vip = cors;
 			return cors;
 		}

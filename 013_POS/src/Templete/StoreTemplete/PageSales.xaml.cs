@@ -209,8 +209,8 @@ namespace POS.Templete.StoreTemplete
         }
 
         /// <summary>
-        /// No match clears the member labels but keeps the order's existing CorSId; a match writes
-        /// its Id to the order. Totals are recalculated either way.
+        /// No valid match returns the order's current member, so the labels are cleared only when it
+        /// has none; a match writes its Id to the order. Totals are recalculated either way.
         /// </summary>
         void GetCorS(string searchText, bool searchInGuaDan)
         {

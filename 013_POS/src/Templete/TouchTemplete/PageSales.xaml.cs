@@ -413,8 +413,8 @@ namespace POS.Templete.TouchTemplete
         }
         private void GetCorS(string searchText, bool searchInGuaDan)
         {
-            // The lookup result replaces the member shown; when nothing is found the labels are
-            // blanked but the order keeps its previous member id.
+            // The lookup result replaces the member shown; when no valid member is found the
+            // order's current member is returned, and the labels are blanked only when it has none.
             CorS cors = App.GetCorSBySearch(searchText, searchInGuaDan, true);
             textBoxInput.Clear();
 

@@ -285,8 +285,8 @@ namespace POS.Templete.TouchTempleteS
 
         private void GetCorS(String searchText, Boolean searchInGuaDan)
         {
-            // The text box is cleared and, when no member is found, the member labels are emptied,
-            // while App.Order.CorSId keeps its previous value.
+            // The text box is cleared; when no valid member is found the search returns the
+            // order's current member, so the labels are emptied only when the order has none.
             var cor = App.GetCorSBySearch(searchText, searchInGuaDan, true);
             this.textBoxInput.Clear();
             if (cor == null)

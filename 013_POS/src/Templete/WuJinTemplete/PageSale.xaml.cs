@@ -309,8 +309,8 @@ namespace POS.Templete.WuJinTemplete
         private void GetCorS(string searchText, bool searchInGuaDan)
         {
             CorS c = App.GetCorSBySearch(searchText, searchInGuaDan, false);
-            // The input is cleared even when no customer is found, and then the shown name is
-            // blanked.
+            // The input is cleared even when no customer is found; the search then returns the
+            // order's current customer, and the shown name is blanked only when it has none.
             this.textBoxInput.Clear();
             if (c == null)
                 this.textBlockCorS.Text = string.Empty;
