@@ -293,11 +293,11 @@ namespace POS.Templete.TouchTemplete
                     break;
                 case EnumMode.价格:
                     double dPrice = 0;
-                    double.TryParse(textBoxInput.Text, out dPrice);
-                    // An unparsable price is passed as 0, and a negative one is made positive.
-                    // Quantity is passed as 0 because the edit handler receives only the price for
-                    // this action.
-                    this.EditProduct(EnumEditProduct.编辑价格, productSListInfo1.GetSelectedObject(), 0, Math.Abs(dPrice));
+                    // An empty or unparsable price leaves the line unchanged, and a negative one is
+                    // made positive. Quantity is passed as 0 because the edit handler receives only
+                    // the price for this action.
+                    if (double.TryParse(textBoxInput.Text, out dPrice))
+                        this.EditProduct(EnumEditProduct.编辑价格, productSListInfo1.GetSelectedObject(), 0, Math.Abs(dPrice));
                     break;
                 case EnumMode.数量:
                     double dQuantity = 0;

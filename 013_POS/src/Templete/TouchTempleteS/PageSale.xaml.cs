@@ -205,10 +205,9 @@ namespace POS.Templete.TouchTempleteS
                     break;
                 case EnumMode.价格:
                     price = 0;
-                    // A failed parse leaves price at 0, so confirming an empty or malformed entry
-                    // sends a price of zero for the selected line.
-                    double.TryParse(textBoxInput.Text,out price);
-                    EditProduct(EnumEditProduct.编辑价格, productSListInfo1.GetSelectedObject(), 0, Math.Abs( price) );
+                    // An empty or malformed entry leaves the selected line's price unchanged.
+                    if (double.TryParse(textBoxInput.Text,out price))
+                        EditProduct(EnumEditProduct.编辑价格, productSListInfo1.GetSelectedObject(), 0, Math.Abs( price) );
                     break;
                 case EnumMode.数量:
                     num = 0;

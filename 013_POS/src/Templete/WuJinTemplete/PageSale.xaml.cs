@@ -215,10 +215,10 @@ namespace POS.Templete.WuJinTemplete
                 case EnumMode.价格:
                     //编辑当前选中行的价格
                     double price = 0;
-                    // An unparsable entry leaves price at 0, and a negative entry is made
-                    // positive.
-                    double.TryParse(this.textBoxInput.Text, out price);
-                    this.EditProduct(EnumEditProduct.编辑价格, this.productSListInfo1.GetSelectedObject(), 0, Math.Abs(price));
+                    // An empty or unparsable entry leaves the line unchanged, and a negative entry
+                    // is made positive.
+                    if (double.TryParse(this.textBoxInput.Text, out price))
+                        this.EditProduct(EnumEditProduct.编辑价格, this.productSListInfo1.GetSelectedObject(), 0, Math.Abs(price));
                     break;
                 case EnumMode.客户:
                     GetCorS(this.textBoxInput.Text, false);
