@@ -60,8 +60,9 @@ namespace POS
 
         private void ChangedPrintCount()
         {
-            // This does nothing until a printer has been selected in the list.
-            if (selectedPrinter != null) selectedPrinter.PrintCount = integerUpDownPrintCount.Value.Value;
+            // This does nothing until a printer has been selected in the list; an emptied box keeps
+            // the printer's count.
+            if (selectedPrinter != null) selectedPrinter.PrintCount = integerUpDownPrintCount.Value ?? selectedPrinter.PrintCount;
         }
 
         private void SelectedPrinter()
@@ -127,20 +128,21 @@ namespace POS
             DrateNoConfig.AppConfig.PosFullScreen = checkBoxFullScreen.IsChecked.Value;
             // Mode 1 means by sales volume; any other stored value loads as custom.
             if (radioButtonXiaoLiang.IsChecked.Value) DrateNoConfig.AppConfig.PosProductSMode = 1; else DrateNoConfig.AppConfig.PosProductSMode = 0;
-            DrateNoConfig.AppConfig.PosProductSCount = integerUpDownXiaoLiang.Value.Value;
+            DrateNoConfig.AppConfig.PosProductSCount = integerUpDownXiaoLiang.Value ?? DrateNoConfig.AppConfig.PosProductSCount;
             DrateNoConfig.AppConfig.PosBackgroundColor = colorPickerBackground.SelectedColorText;
             DrateNoConfig.AppConfig.PosForegroundColor = colorPickerForeground.SelectedColorText;
             DrateNoConfig.AppConfig.PosLed = comboBoxLed.Text;
             DrateNoConfig.AppConfig.PosIsPrintJiaoBan = checkBoxPrintJiaoBan.IsChecked.Value;
             DrateNoConfig.AppConfig.ShowCashboxMoney = checkBoxShowCashboxMoney.IsChecked.Value;
-            DrateNoConfig.AppConfig.PosProductFontSize = integerUpDownFontSize.Value.Value;
+            DrateNoConfig.AppConfig.PosProductFontSize = integerUpDownFontSize.Value ?? DrateNoConfig.AppConfig.PosProductFontSize;
             int val = 0;
             if (checkBoxShowImgNoText.IsChecked.Value) val = 1;
             if (checkBoxShowTextNoImg.IsChecked.Value) val += 2;
             // The value is a bit sum: image-only is 1 and text-only adds 2, so both checked stores
             // 3. On load, only 1 or 2 checks a box, so a stored 3 checks neither.
             DrateNoConfig.AppConfig.PosProductShowMode = val;
-            DrateNoConfig.AppConfig.PosJiaoBan = checkBoxJiaoBan.IsChecked.Value ? timePickerJiaoBan.Value.Value.ToString("HHmm") : string.Empty;
+            // Ticked with no time chosen, no handover time is stored.
+            DrateNoConfig.AppConfig.PosJiaoBan = checkBoxJiaoBan.IsChecked.Value && timePickerJiaoBan.Value != null ? timePickerJiaoBan.Value.Value.ToString("HHmm") : string.Empty;
             ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, ELLADOR.Data.DbDefine.appConfigFile, true);
             Close();
         }
