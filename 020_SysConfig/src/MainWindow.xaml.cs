@@ -405,7 +405,7 @@ namespace SysConfig
                 }
 
                 var login = UserS.LoginUser;
-                if (login.GetAuthority("数据库配置") >= Authority.ReadOnly)
+                if (login.GetAuthority("数据库配置") >= Authority.Edit)
                 {
                     InitDatabase(false);
                     InitModel(false);
@@ -416,7 +416,7 @@ namespace SysConfig
                     this.sysConfig.Update();
                 }
 
-                if (login.GetAuthority(DataTableText.系统配置) >= Authority.ReadOnly)
+                if (login.GetAuthority(DataTableText.系统配置) >= Authority.Edit)
                 {
                     InitAppConfig(false);
                     ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, DbDefine.appConfigFile, true);
