@@ -163,8 +163,8 @@ namespace AfterSaleServiceS
 
         private void Save()
         {
-            // Disabled first so a second click cannot save twice; it stays disabled when the save
-            // fails.
+            // Disabled first so a second click cannot save twice; a failed save enables it again so
+            // the form can be corrected.
             this.buttonSave.IsEnabled = false;
 
             this.order.CorSId = this.corSinfo1.SelectedObjectId;
@@ -177,7 +177,11 @@ namespace AfterSaleServiceS
             if (this.order.Id == -1) result = this.order.Insert();
             else result = this.order.Update();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else DrateNo.Utility.MessageWindow.Show(result.ToString());
+            else
+            {
+                DrateNo.Utility.MessageWindow.Show(result.ToString());
+                this.buttonSave.IsEnabled = true;
+            }
         }
 
         private void ShenHe()
