@@ -168,7 +168,7 @@ namespace AfterSaleServiceS
             this.buttonSave.IsEnabled = false;
 
             this.order.CorSId = this.corSinfo1.SelectedObjectId;
-            this.order.StartDateTime = this.dateTimePickerSongXiu.Value.Value;
+            this.order.StartDateTime = this.dateTimePickerSongXiu.Value ?? this.order.StartDateTime;
             this.order.Note = this.textBoxNote.Text;
             this.order.ProductInRepairSList = this.pList.ToList();
 
@@ -189,8 +189,8 @@ namespace AfterSaleServiceS
             // Completing writes only the end date and fee; other edits on the form are saved only
             // by Save.
             this.order.EndDateTime = this.dateTimePickerQuHui.Value;
-            // Throws if the fee box is empty, because Value is a nullable double.
-            this.order.Money = this.doubleUpDownKeHuFeiYong.Value.Value;
+            // An empty fee box completes the order without a fee.
+            this.order.Money = this.doubleUpDownKeHuFeiYong.Value ?? 0;
             var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
             result = this.order.ShenHe();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
