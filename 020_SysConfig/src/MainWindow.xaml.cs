@@ -110,9 +110,9 @@ namespace SysConfig
             }
             else
             {
-                sysConfig.DecimalPlaces = this.integerUpDownDecimalPlaces.Value.Value;
-                sysConfig.ScoreValue = this.doubleUpDownScore.Value.Value;
-                sysConfig.GroupDataCount = (uint)this.integerUpDownSearchDataByUserConfig.Value.Value;
+                sysConfig.DecimalPlaces = this.integerUpDownDecimalPlaces.Value ?? sysConfig.DecimalPlaces;
+                sysConfig.ScoreValue = this.doubleUpDownScore.Value ?? sysConfig.ScoreValue;
+                sysConfig.GroupDataCount = (uint)(this.integerUpDownSearchDataByUserConfig.Value ?? (int)sysConfig.GroupDataCount);
                 sysConfig.PosOfflineMode = this.comboBox1OfflineSale.SelectedIndex;
                 sysConfig.AutoAuditor = this.checkBoxAutoAuditor.IsChecked.Value;
                 sysConfig.AutoPost = this.checkBoxAutoPost.IsChecked.Value;
@@ -128,7 +128,7 @@ namespace SysConfig
                 sysConfig.CompanyTel = this.textBoxCompanyTel.Text;
                 sysConfig.CompanyWebSite = this.textBoxCompanyWebSite.Text;
                 sysConfig.JieZhuanMode = this.comboBoxJieZhuan.SelectedIndex + 1;
-                sysConfig.JieZhuanRi = this.integerUpDownJieZhuan.Value.Value;
+                sysConfig.JieZhuanRi = this.integerUpDownJieZhuan.Value ?? sysConfig.JieZhuanRi;
             }
         }
 
@@ -177,18 +177,18 @@ namespace SysConfig
                 this.sysConfig.PosShenHe = this.checkBoxPosShenHe.IsChecked.Value;
                 this.sysConfig.LockQuantityWherePanDian = this.checkBoxLockQuantityWherePandian.IsChecked.Value;
                 this.sysConfig.CheckBarcode = this.checkBoxCheckBarcode.IsChecked.Value;
-                this.sysConfig.RequestTime = this.integerUpDownRequestTime.Value.Value;
+                this.sysConfig.RequestTime = this.integerUpDownRequestTime.Value ?? this.sysConfig.RequestTime;
 
-                this.sysConfig.DefaultKaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value.Value;
-                this.sysConfig.WeiBaoAlertDay = this.integerUpDownWeiBaoAlertDay.Value.Value;
+                this.sysConfig.DefaultKaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value ?? this.sysConfig.DefaultKaoHeFenShu;
+                this.sysConfig.WeiBaoAlertDay = this.integerUpDownWeiBaoAlertDay.Value ?? this.sysConfig.WeiBaoAlertDay;
                 this.sysConfig.FanXiuHasSale = this.checkBoxBaoXiuHasSale.IsChecked.Value;
                 this.sysConfig.CalcMoneyAfterSaleServiceS = (ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable)this.comboBoxMoneyAfterSales.SelectedItem;
 
-                this.sysConfig.FuKuanAlertDay = this.integerUpDownMoneyAlertDayFu.Value.Value;
-                this.sysConfig.ShouKuanAlertDay = this.integerUpDownMoneyAlertDayShou.Value.Value;
+                this.sysConfig.FuKuanAlertDay = this.integerUpDownMoneyAlertDayFu.Value ?? this.sysConfig.FuKuanAlertDay;
+                this.sysConfig.ShouKuanAlertDay = this.integerUpDownMoneyAlertDayShou.Value ?? this.sysConfig.ShouKuanAlertDay;
 
-                DrateNoConfig.UserConfig.WorkStart = this.timePickerStart.Value.Value.ToString("HHmmss");
-                DrateNoConfig.UserConfig.WorkEnd = this.timePickerEnd.Value.Value.ToString("HHmmss");
+                DrateNoConfig.UserConfig.WorkStart = this.timePickerStart.Value?.ToString("HHmmss") ?? DrateNoConfig.UserConfig.WorkStart;
+                DrateNoConfig.UserConfig.WorkEnd = this.timePickerEnd.Value?.ToString("HHmmss") ?? DrateNoConfig.UserConfig.WorkEnd;
             }
         }
 
@@ -257,13 +257,13 @@ namespace SysConfig
             else
             {
                 DrateNoConfig.AppConfig.LocalIP = this.comboBoxIP.Text;
-                DrateNoConfig.AppConfig.ServerPort = this.integerUpDownServerPort.Value.Value;
-                DrateNoConfig.AppConfig.ReloadDataTime = this.integerUpDownReLoadTime.Value.Value;
+                DrateNoConfig.AppConfig.ServerPort = this.integerUpDownServerPort.Value ?? DrateNoConfig.AppConfig.ServerPort;
+                DrateNoConfig.AppConfig.ReloadDataTime = this.integerUpDownReLoadTime.Value ?? DrateNoConfig.AppConfig.ReloadDataTime;
                 DrateNoConfig.AppConfig.CheckUpdate = this.checkBoxAutoUpdate.IsChecked.Value;
                 DrateNoConfig.AppConfig.AutoLoadTabTip = this.checkBoxTabTip.IsChecked.Value;
                 DrateNoConfig.AppConfig.AutoRunServer = this.checkBoxAutoRunServer.IsChecked.Value;
-                DrateNoConfig.AppConfig.DelayTime = this.integerUpDownDelayTime.Value.Value;
-                DrateNoConfig.AppConfig.SearchThreshold = this.integerUpDownSearchThreshold.Value.Value;
+                DrateNoConfig.AppConfig.DelayTime = this.integerUpDownDelayTime.Value ?? DrateNoConfig.AppConfig.DelayTime;
+                DrateNoConfig.AppConfig.SearchThreshold = this.integerUpDownSearchThreshold.Value ?? DrateNoConfig.AppConfig.SearchThreshold;
             }
         }
 
@@ -319,13 +319,13 @@ namespace SysConfig
             {
                 DrateNoConfig.UserConfig.ScheduleSUseImageForFlag = this.checkBoxScheduleS.IsChecked.Value;
                 DrateNoConfig.UserConfig.ShowMessageWindow = this.checkBoxMessage.IsChecked.Value;
-                DrateNoConfig.UserConfig.AlertTime = this.integerUpDownAlertTimeByUserConfig.Value.Value;
+                DrateNoConfig.UserConfig.AlertTime = this.integerUpDownAlertTimeByUserConfig.Value ?? DrateNoConfig.UserConfig.AlertTime;
                 DrateNoConfig.UserConfig.SynchronousData = this.checkBoxSynchronousData.IsChecked.Value;
                 DrateNoConfig.UserConfig.EmailSmtp = this.textBoxSmtpAddress.Text;
                 DrateNoConfig.UserConfig.EmailName = this.textBoxEmailName.Text;
                 DrateNoConfig.UserConfig.EmailPwd = this.passwordBoxEmailPwd.Password;
                 DrateNoConfig.UserConfig.EmailSsl = this.checkBoxEmailSsl.IsChecked.Value;
-                DrateNoConfig.UserConfig.EmailPort = this.integerUpDownPort.Value.Value;
+                DrateNoConfig.UserConfig.EmailPort = this.integerUpDownPort.Value ?? DrateNoConfig.UserConfig.EmailPort;
                 DrateNoConfig.UserConfig.ProductPrice = this.comboBoxUserProductPrice.SelectedIndex;
 
                 if (this.comboBoxLanguage.SelectedItem != null)
