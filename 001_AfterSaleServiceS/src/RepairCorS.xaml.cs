@@ -163,12 +163,12 @@ namespace AfterSaleServiceS
 
         private void Save()
         {
-            // Disabled first so a second click cannot save twice; it stays disabled when the save
-            // fails.
+            // Disabled first so a second click cannot save twice; a failed save enables it again so
+            // the form can be corrected.
             this.buttonSave.IsEnabled = false;
 
             this.order.CorSId = this.corSinfo1.SelectedObjectId;
-            this.order.StartDateTime = this.dateTimePickerSongXiu.Value.Value;
+            this.order.StartDateTime = this.dateTimePickerSongXiu.Value ?? this.order.StartDateTime;
             this.order.Note = this.textBoxNote.Text;
             this.order.ProductInRepairSList = this.pList.ToList();
 
@@ -177,7 +177,11 @@ namespace AfterSaleServiceS
             if (this.order.Id == -1) result = this.order.Insert();
             else result = this.order.Update();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else DrateNo.Utility.MessageWindow.Show(result.ToString());
+            else
+            {
+                DrateNo.Utility.MessageWindow.Show(result.ToString());
+                this.buttonSave.IsEnabled = true;
+            }
         }
 
         private void ShenHe()
@@ -185,8 +189,8 @@ namespace AfterSaleServiceS
             // Completing writes only the end date and fee; other edits on the form are saved only
             // by Save.
             this.order.EndDateTime = this.dateTimePickerQuHui.Value;
-            // Throws if the fee box is empty, because Value is a nullable double.
-            this.order.Money = this.doubleUpDownKeHuFeiYong.Value.Value;
+            // An empty fee box completes the order without a fee.
+            this.order.Money = this.doubleUpDownKeHuFeiYong.Value ?? 0;
             var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
             result = this.order.ShenHe();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
