@@ -14,7 +14,7 @@ namespace ELLADOR.Data.Table
         public delegate void TableObject(IDataTable table);
         public static event TableObject InsertTableObject;
         public static event TableObject ShenHeTableObject;
-        public static event TableObject ZuoFEiTableObject;
+        public static event TableObject ZuoFeiTableObject;
         public static event TableObject ReloadTableList;
 
         /// <summary>
@@ -31,8 +31,8 @@ namespace ELLADOR.Data.Table
 
         internal static void ZuoFeiEvent(IDataTable table)
         {
-            if (ZuoFEiTableObject != null)
-                ZuoFEiTableObject(table);
+            if (ZuoFeiTableObject != null)
+                ZuoFeiTableObject(table);
         }
 
         #region PosRequestS
