@@ -385,7 +385,7 @@ namespace ELLADOR.Data.Table
             // Only a registered-state trip marks the car Enable=1. Voiding such a trip sets it
             // back to 0.
             if (order.Enable == CarDriveS.EnumEnable.登记受理)
-                SQLdata.ExecuteNonQuery("update CarS set Enable=" + 1 + " where Id=" + order.CarSId);
+                SQLdata.ExecuteNonQuery("update CarS set Enable=" + (long)CarS.EnumEnable.Plan + " where Id=" + order.CarSId);
             if (InsertTableObject != null)
                 InsertTableObject(order);
         }
@@ -393,7 +393,7 @@ namespace ELLADOR.Data.Table
         internal static void Update(CarDriveS order)
         {
             if (order.Enable == CarDriveS.EnumEnable.登记受理)
-                SQLdata.ExecuteNonQuery("update CarS set Enable=" + 1 + " where Id=" + order.CarSId);
+                SQLdata.ExecuteNonQuery("update CarS set Enable=" + (long)CarS.EnumEnable.Plan + " where Id=" + order.CarSId);
         }
 
         internal static void Insert(CarHealthS order)
@@ -424,18 +424,18 @@ namespace ELLADOR.Data.Table
 
         internal static void ShenHe(CarDriveS order)
         {
-            SQLdata.ExecuteNonQuery("update CarS set Enable=" + 0 + " where Id=" + order.CarSId);
+            SQLdata.ExecuteNonQuery("update CarS set Enable=" + (long)CarS.EnumEnable.Init + " where Id=" + order.CarSId);
         }
 
         internal static void Delete(CarHealthS order)
         {
             if (order.Enable == CarHealthS.EnumEnable.登记受理)
-                SQLdata.ExecuteNonQuery("update CarS set Enable=" + 0 + " where Id=" + order.CarSId);
+                SQLdata.ExecuteNonQuery("update CarS set Enable=" + (long)CarS.EnumEnable.Init + " where Id=" + order.CarSId);
         }
 
         internal static void ShenHe(CarHealthS order)
         {
-            SQLdata.ExecuteNonQuery("update CarS set Enable=" + 0 + " where Id=" + order.CarSId);
+            SQLdata.ExecuteNonQuery("update CarS set Enable=" + (long)CarS.EnumEnable.Init + " where Id=" + order.CarSId);
             NewPayS(order.CorSId, order.Money, order.OrderNO, order.DateEnd.Value,
                 PayS.EnumFlag.付款单, -1, false, order.Note, "400301",SysConfig.SysConfigParams.CarUsePaySShenHe);
         }
@@ -619,8 +619,8 @@ namespace ELLADOR.Data.Table
         {
             // The order can be deleted only when it is not in state 1 or 3. Its line items are
             // removed in that case.
-            var obj = SQLdata.ExecuteScalar("select Id from RepairS where Id=" + order.Id + " and (Enable=" + 1 +
-                " or Enable=" + 3 + ")");
+            var obj = SQLdata.ExecuteScalar("select Id from RepairS where Id=" + order.Id + " and (Enable=" + (long)RepairS.EnumEnable.客户坏件取回 +
+                " or Enable=" + (long)RepairS.EnumEnable.供应商坏件返回 + ")");
             if (obj == null)
             {
                 SQLdata.ExecuteNonQuery("delete from ProductSInRepairS where OrderNO like '" + EscapeSql(order.OrderNO) + "'");
@@ -1284,7 +1284,7 @@ namespace ELLADOR.Data.Table
             // type enabled in UniqueS Flag 16. Anyone else is skipped.
             var dataRow = SQLdata.GetDataRow("select  VipRemainIntegral from CorS where Id=" + corSId
                 + " and VipUsed=1 and   VipDateEnd  >='" + DateTime.Now.ToString("yyyyMMdd000000")
-                + "' and VipUniqueSId in (select Id from UniqueS where Flag=" + 16
+                + "' and VipUniqueSId in (select Id from UniqueS where Flag=" + (long)UniqueS.EnumFlag.会员分类
                 + " and BoolValue=1)");
             if (dataRow == null)
                 return;
@@ -1302,14 +1302,14 @@ namespace ELLADOR.Data.Table
         private static void CalcVipZuoFei(string orderNO)
         {
             // Voiding removes only the unconfirmed (Enable=0) point rows of the order.
-            SQLdata.ExecuteNonQuery("delete from VipIO where Enable=" + 0 + " and OrderNO like '" + EscapeSql(orderNO) + "'");
+            SQLdata.ExecuteNonQuery("delete from VipIO where Enable=" + (long)VipIO.EnumEnable.评估 + " and OrderNO like '" + EscapeSql(orderNO) + "'");
         }
 
         private static void CalcVipByProductS(IList<ProductS> productSList, long corSId, DateTime orderDateTime, string orderNO, VipIO.EnumEnable enable, bool isReturn)
         {
             var dataRow = SQLdata.GetDataRow("select  VipRemainIntegral from CorS where Id=" + corSId
                 + " and VipUsed=1 and   VipDateEnd    >='" + DateTime.Now.ToString("yyyyMMdd000000")
-                + "' and VipUniqueSId in (select Id from UniqueS where Flag=" + 16
+                + "' and VipUniqueSId in (select Id from UniqueS where Flag=" + (long)UniqueS.EnumFlag.会员分类
                 + " and BoolValue=1)");
             if (dataRow == null)
                 return;

@@ -83,7 +83,7 @@ namespace ELLADOR.Data.Table
         internal static DataTableS.EnumDatabaseStatus VerificationRequiredFields(WeiBaoS order, long oldEnableId)
         {
             if (EnableIsChanged(order.TableName, order.Id, oldEnableId)) return DataTableS.EnumDatabaseStatus.数据行被其它用户修改_请重新加载数据;
-            if (SQLdata.ExecuteScalar("select count(*) from WeiBaoS  where OrderNO like '" + EscapeSql(order.OrderNO) + "' and Enable<>" + 0L).ToString() != "0")
+            if (SQLdata.ExecuteScalar("select count(*) from WeiBaoS  where OrderNO like '" + EscapeSql(order.OrderNO) + "' and Enable<>" + (long)WeiBaoS.EnumEnable.评估).ToString() != "0")
                 return DataTableS.EnumDatabaseStatus.编号已存在或为空;
             if (string.IsNullOrEmpty(order.OrderNO)) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
             if (order.EndDateTime <= order.StartDateTime) return DataTableS.EnumDatabaseStatus.结束日期不能小于等于开始日期;
