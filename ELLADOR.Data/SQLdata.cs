@@ -592,7 +592,7 @@ namespace ELLADOR.Data
             if (!Paging) return GetDataRows(tableName, SqlHeader, whereSql, 0, 0, values);
             if (SysConfig.SysConfigParams.GroupDataCount != 0)
                 return GetDataRows(tableName, SqlHeader, whereSql,
-                   SysConfig.SysConfigParams._Temp_uint + 0, SysConfig.SysConfigParams.GroupDataCount, values);
+                   SysConfig.SysConfigParams._Temp_uint, SysConfig.SysConfigParams.GroupDataCount, values);
             else
                 return GetDataRows(tableName, SqlHeader, whereSql, 0, 0, values);
         }
@@ -838,7 +838,7 @@ namespace ELLADOR.Data
             sc.AutoMoney =false;
             sc.ScoreValue = 1;
             sc.WeiBaoAlertDay = 30;
-            sc.RequestTime = 0x18L;
+            sc.RequestTime = 24;
             sc.Ver = "50.3";
             sc.AutoAuditor = false;
             sc.AutoPost = false;
