@@ -639,12 +639,12 @@ namespace ELLADOR.Data
                         }
                         else
                         {
-                            var what = System.Text.RegularExpressions.Regex.Match(whereSql, @"\sorder\s+by\s+", RegexOptions.IgnoreCase);
-                            var filter = what.Success ? whereSql.Substring(0, what.Index) : whereSql;
+                            var orderByMatch = System.Text.RegularExpressions.Regex.Match(whereSql, @"\sorder\s+by\s+", RegexOptions.IgnoreCase);
+                            var filter = orderByMatch.Success ? whereSql.Substring(0, orderByMatch.Index) : whereSql;
                             sb.Append(filter);
                             sb.Append((Regex.IsMatch(filter, @"\bwhere\b", RegexOptions.IgnoreCase) ? " and " : " where ") + tableName + ".Id not in (select top " + index + " " + tableName + ".Id from " + tableName + " " +
                                       whereSql + ")");
-                            if (what.Success) sb.Append(whereSql.Substring(what.Index));
+                            if (orderByMatch.Success) sb.Append(whereSql.Substring(orderByMatch.Index));
                         }
                         break; 
                     case DataType.SQLITE:
