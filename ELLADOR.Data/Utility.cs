@@ -15,7 +15,7 @@ namespace ELLADOR.Data
         /// </summary>
         public static string GetFilePathStart(string root, string dir)
         {
-            long id = ((DataTableS)SysConfig.SysConfigParams).Id;
+            long id = SysConfig.SysConfigParams.Id;
             if (string.IsNullOrEmpty(root) && SQLdata.SqlConfig.DataType == DataType.MSSQL)
                 return "http://" + SQLdata.SqlConfig.IPorName + ":" + SQLdata.SqlConfig.HttpPort + "/" + id + "/" + (string.IsNullOrEmpty(dir) ? "" : dir + "/");
             return (string.IsNullOrEmpty(root) ? DbDefine.dataDir : root)

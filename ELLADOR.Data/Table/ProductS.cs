@@ -154,7 +154,7 @@ namespace ELLADOR.Data.Table
             var ids = new List<long>();
             foreach (DataRow row in SQLdata.GetDataRows("select ProductSId from ProductSIO where StoreSId=@p0 and Quantity<0 group by ProductSId order by sum(Quantity)", new object[] { storeSId }))
                 ids.Add((long)row[0]);
-            var all = GetListForPos(storeSId, (string)null);
+            var all = GetListForPos(storeSId, null);
             return new ObservableCollection<ProductS>(all.Where(p => ids.Contains(p.Id)).OrderBy(p => ids.IndexOf(p.Id)).Take(count));
         }
         /// <summary>

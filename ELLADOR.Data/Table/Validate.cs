@@ -74,7 +74,7 @@ namespace ELLADOR.Data.Table
             if (order.IsWuLiao)
             {
                 if (order._WuLiaoQingDan == null || order._WuLiaoQingDan.Count == 0) return DataTableS.EnumDatabaseStatus.物料清单明细不能为空;
-                if ((order.Flag == ProductS.EnumFlag.可采购 || (int)order.Flag == 0) && order._WuLiaoQingDan.FirstOrDefault(f => f.Flag == ProductS.EnumFlag.免库存) != null)
+                if ((order.Flag == ProductS.EnumFlag.可采购 || order.Flag == 0) && order._WuLiaoQingDan.FirstOrDefault(f => f.Flag == ProductS.EnumFlag.免库存) != null)
                     return DataTableS.EnumDatabaseStatus.可采购的物料清单不能包含免库存商品;
             }
             return DataTableS.EnumDatabaseStatus.操作成功;
