@@ -152,13 +152,13 @@ namespace ELLADOR.Data.Table
             StringBuilder strBuilder = new StringBuilder("select " + sqlHeader);
             if (whereString.TrimStart().StartsWith("where "))
             {
-                string fram;
+                string aliasDefinition;
                 System.Text.RegularExpressions.MatchCollection colls = System.Text.RegularExpressions.Regex.Matches(whereString, "\\s_[a-zA-z0-9]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 foreach (System.Text.RegularExpressions.Match mat in colls)
                 {
                     //只会查询附加字段
-                    fram = System.Text.RegularExpressions.Regex.Match(sqlHeader, "[a-zA-z0-9]+\\.[a-zA-z0-9]+[\\s]+(as|AS)[\\s]+" + mat.Value.Trim().Remove(0, 1), System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
-                    whereString = whereString.Replace(mat.Value.Trim(), System.Text.RegularExpressions.Regex.Split(fram, "\\s+as\\s+", System.Text.RegularExpressions.RegexOptions.IgnoreCase)[0]);
+                    aliasDefinition = System.Text.RegularExpressions.Regex.Match(sqlHeader, "[a-zA-z0-9]+\\.[a-zA-z0-9]+[\\s]+(as|AS)[\\s]+" + mat.Value.Trim().Remove(0, 1), System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
+                    whereString = whereString.Replace(mat.Value.Trim(), System.Text.RegularExpressions.Regex.Split(aliasDefinition, "\\s+as\\s+", System.Text.RegularExpressions.RegexOptions.IgnoreCase)[0]);
                 }
                 strBuilder.Append(whereString);
             }
