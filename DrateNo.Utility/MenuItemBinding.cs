@@ -30,10 +30,10 @@ namespace DrateNo.Utility
         /// </summary>
         public PageListView.EnumModeTemplete DataTempleteName
         {
-            get { return mode1; }
-            set { mode1 = value; }
+            get { return dataTempleteName; }
+            set { dataTempleteName = value; }
         }
-        private PageListView.EnumModeTemplete mode1 = PageListView.EnumModeTemplete.Null;
+        private PageListView.EnumModeTemplete dataTempleteName = PageListView.EnumModeTemplete.Null;
         private string tableName = string.Empty;
         /// <summary>
         /// 菜单表名
@@ -85,16 +85,16 @@ namespace DrateNo.Utility
         {
             get { return UserS.LoginUser.GetAuthority(TableText); }
         }
-        private DataTableText tt = DataTableText.Null;
+        private DataTableText tableText = DataTableText.Null;
         /// <summary>
         /// 数据库绑定表名称
         /// </summary>
         public DataTableText TableText
         {
-            get { return tt; }
+            get { return tableText; }
             set
             {
-                tt = value;
+                tableText = value;
                 this.Name = TableText.ToString();
                 UserUIparams t = DrateNoConfig.UserConfig.DataGridBinding.Find((f) => { return f.TableText == TableText; });
                 if (t == null)
@@ -120,14 +120,14 @@ namespace DrateNo.Utility
             get { return tag; }
             set { tag = value; }
         }
-        List<MenuItemBinding> tb = new List<MenuItemBinding>();
+        List<MenuItemBinding> subItems = new List<MenuItemBinding>();
         /// <summary>
         /// 子菜单
         /// </summary>
         public List<MenuItemBinding> SubItems
         {
-            get { return tb; }
-            set { tb = value; }
+            get { return subItems; }
+            set { subItems = value; }
         }
 
 

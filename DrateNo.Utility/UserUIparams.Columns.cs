@@ -10,7 +10,7 @@ namespace DrateNo.Utility
         private string chartColumnSeriesName = string.Empty;
         private List<DataGridColumnHeaderBinding> items = null;
         private string sortName = string.Empty;
-        private ListSortDirection lsd = ListSortDirection.Ascending;
+        private ListSortDirection sortDirection = ListSortDirection.Ascending;
 
         /// <summary>
         /// XmlSerializer 读 Items 时会把存下的列追加到 Items 懒加载出的默认列后面，

@@ -11,14 +11,14 @@ namespace DrateNo.Utility
         /// <summary>
         /// Backing field for TableText; the property adds no checks, so null may be stored.
         /// </summary>
-        private DataTableText bh;
+        private DataTableText tableText;
         /// <summary>
         /// 界面上绑定的控件关联数据库表bh
         /// </summary>
         public DataTableText TableText
         {
-            get { return bh; }
-            set { bh = value; }
+            get { return tableText; }
+            set { tableText = value; }
         }
 
         /// <summary>
@@ -91,8 +91,8 @@ namespace DrateNo.Utility
         /// </summary>
         public ListSortDirection SortDirection
         {
-            get { return lsd; }
-            set { lsd = value; }
+            get { return sortDirection; }
+            set { sortDirection = value; }
         }
     }
 }
