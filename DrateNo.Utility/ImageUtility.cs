@@ -61,8 +61,7 @@ namespace DrateNo.Utility
             System.IO.MemoryStream streamBitmap = new System.IO.MemoryStream(bitmapData);
             // GDI+ reads the image from the stream as long as the image lives, so the stream is
             // left open; a MemoryStream holds no handle and goes with the image.
-            System.Drawing.Image img = System.Drawing.Image.FromStream((Stream)streamBitmap);
-            return img;
+            return System.Drawing.Image.FromStream(streamBitmap);
         }
 
         public static ImageSource ChangeBitmapToImageSource(System.Drawing.Bitmap bitmap)

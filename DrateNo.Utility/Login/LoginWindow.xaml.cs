@@ -46,7 +46,7 @@ namespace DrateNo.Utility.Login
                 return;
 
             string appVer = labelVersion.Content.ToString().Remove(0,6);
-            string newVer = new Func<string, string, string>(FileTools.CheckVerByAssembly)(
+            string newVer = FileTools.CheckVerByAssembly(
                 "http://www.vendor.example/download/drateno.xml",
                 appVer);
 

@@ -56,9 +56,7 @@ namespace DrateNo.Utility.Net
                 // moment. The finally always closes the client, which also drops a connect still
                 // pending.
                 result.AsyncWaitHandle.WaitOne(millisecondsTimeout);
-                bool connected = client.Connected;
-
-                return connected;
+                return client.Connected;
             }
             catch
             {

@@ -105,7 +105,7 @@ namespace DrateNo.Utility.UC
                 userParams.SortName = eventArgs.Column.SortMemberPath;
                 // Read after base.OnSorting so the direction the column now shows is saved; a
                 // column with no direction is saved as Descending.
-                userParams.SortDirection = eventArgs.Column.SortDirection.HasValue ? (ListSortDirection)(int)eventArgs.Column.SortDirection.Value : ListSortDirection.Descending;
+                userParams.SortDirection = eventArgs.Column.SortDirection.HasValue ? eventArgs.Column.SortDirection.Value : ListSortDirection.Descending;
             }
             catch (Exception ex) { MessageBox.Show(ex.Message); }
         }

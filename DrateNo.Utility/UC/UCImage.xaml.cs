@@ -48,7 +48,7 @@ namespace DrateNo.Utility.UC
 
             // The remote folder is the system config Id followed by a backslash and the given
             // directory name.
-            NetUtility.SaveFile(imageFile, ((DataTableS)SysConfig.SysConfigParams).Id + @"\" + remoteDirectoryName, UploadFileName);
+            NetUtility.SaveFile(imageFile, SysConfig.SysConfigParams.Id + @"\" + remoteDirectoryName, UploadFileName);
         }
 
         public string ImageFile 
