@@ -187,10 +187,10 @@ namespace DrateNo.Utility.IO
         {
             try
             {
-                ObjectHandle a = Activator.CreateInstanceFrom(DbDefine.baseDir + "ELLADOR.Data.dll", "ELLADOR.Data.Table." + tableName);
+                ObjectHandle handle = Activator.CreateInstanceFrom(DbDefine.baseDir + "ELLADOR.Data.dll", "ELLADOR.Data.Table." + tableName);
                 // If the type exists but does not implement IDataImport, "as" yields null and no
                 // message is shown.
-                IDataImport dtImport = a.Unwrap() as IDataImport;
+                IDataImport dtImport = handle.Unwrap() as IDataImport;
                 return dtImport;
             }
             catch
