@@ -24,7 +24,7 @@ namespace POS.Templete.WuJinTemplete
     using GroupS = ELLADOR.Data.Table.GroupS;
 
     /// <summary>
-    /// PageSales.xaml 的交互逻辑
+    /// PageSale.xaml 的交互逻辑
     /// </summary>
     public partial class PageSale : Page, ISaleTemplete, IPayTemplete
     {

@@ -13,7 +13,7 @@ using Page = System.Windows.Controls.Page;
 namespace POS.Templete.StoreTemplete
 {
     /// <summary>
-    /// PageSales.xaml 的交互逻辑
+    /// PageSale.xaml 的交互逻辑
     /// </summary>
     public partial class PageSale : Page, ISaleTemplete
     {
