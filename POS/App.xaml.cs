@@ -282,14 +282,14 @@ namespace POS {
 
 			// The connection is tested before the mode is read, because mode 1 uses the result to
 			// choose between the server and the local store.
-			bool a = NetUtility.TestConnection(dataConfig);
+			bool connected = NetUtility.TestConnection(dataConfig);
 			// Without a PosNO the offline modes are not allowed, so a failed connection ends the
 			// program.
 			if (string.IsNullOrEmpty(DrateNoConfig.AppConfig.PosNO)) DrateNoConfig.AppConfig.PosOfflineMode = 0;
 
 			switch (DrateNoConfig.AppConfig.PosOfflineMode) {
 			case 0:
-				if (!a)//数据库连接失败
+				if (!connected)//数据库连接失败
 				{
 					MessageWindow.Show("数据库连接失败,请检查数据库配置信息或增大超时值再尝试.");
 					Environment.Exit(0);
@@ -307,7 +307,7 @@ namespace POS {
 			// Falls back to the local SQLite store when the server is unreachable or building its
 			// settings throws.
 			case 1:
-				if (a) {
+				if (connected) {
 					try {
 						SQLdata.SqlConfig = new SQLdata.SqlString(
 							(DataType)Enum.Parse(typeof(DataType), dataConfig.DataType),
