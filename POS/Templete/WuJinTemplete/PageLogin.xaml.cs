@@ -15,32 +15,7 @@ namespace POS.Templete.WuJinTemplete
     /// </summary>
     public partial class PageLogin : Page, ILoginTemplete
     {
-        private dLoginToSaleEvent db;
-        public event dLoginToSaleEvent Logined
-        {
-            add
-            {
-                dLoginToSaleEvent di;
-                dLoginToSaleEvent temp = db;
-                do
-                {
-                    di = temp;
-                    dLoginToSaleEvent s = (dLoginToSaleEvent)Delegate.Combine(di, value);
-                    temp = System.Threading.Interlocked.CompareExchange(ref db, s, di);
-                } while (temp != di);
-            }
-            remove
-            {
-                dLoginToSaleEvent di;
-                dLoginToSaleEvent temp = db;
-                do
-                {
-                    di = temp;
-                    dLoginToSaleEvent s = (dLoginToSaleEvent)Delegate.Remove(di, value);
-                    temp = System.Threading.Interlocked.CompareExchange(ref db, s, di);
-                } while (temp != di);
-            }
-        }
+        public event dLoginToSaleEvent Logined;
         #region 初始化
         public PageLogin()
         {
@@ -131,8 +106,8 @@ namespace POS.Templete.WuJinTemplete
 
             DrateNoConfig.AppConfig.LastPosName = comboBoxName.Text;
             textBoxPwd.Clear();
-            if (db != null)
-                db(user, mode);
+            if (Logined != null)
+                Logined(user, mode);
         }
         #endregion
     }
