@@ -101,9 +101,8 @@ namespace POS
         private void InitTemplete()
         {
             labelPosFlag.Content = App.Pos.Flag.ToString();
-            // Only templates whose PosFlag equals this station's flag are offered. The flag is
-            // converted by its name.
-            comboBoxTemplete.ItemsSource = App.AllTemplete.Where(f => f.PosFlag == (EnumFlag)Enum.Parse(typeof(EnumFlag), App.Pos.Flag.ToString()));
+            // Only templates whose PosFlag equals this station's flag are offered.
+            comboBoxTemplete.ItemsSource = App.AllTemplete.Where(f => f.PosFlag == App.Pos.Flag);
             comboBoxTemplete.DisplayMemberPath = "Text";
             comboBoxTemplete.SelectedValuePath = "Name";
             comboBoxTemplete.SelectedValue = DrateNoConfig.AppConfig.PosTempleteName;
