@@ -196,7 +196,7 @@ namespace POS.Templete.TouchTempleteS
             // subscribe before any input is confirmed.
             Debug.Assert(EditProduct != null);
 
-            Double num;
+            Double quantity;
             Double price;
             switch (mode)
             {
@@ -210,14 +210,14 @@ namespace POS.Templete.TouchTempleteS
                         EditProduct(EnumEditProduct.编辑价格, productSListInfo1.GetSelectedObject(), 0, Math.Abs( price) );
                     break;
                 case EnumMode.数量:
-                    num = 0;
-                    double.TryParse(textBoxInput.Text, out num);
-                    // An empty or unparsable entry leaves num at 0, which becomes 1, so confirming
+                    quantity = 0;
+                    double.TryParse(textBoxInput.Text, out quantity);
+                    // An empty or unparsable entry leaves quantity at 0, which becomes 1, so confirming
                     // with no digits sets the quantity to one; a typed "-3" is sent as 3 because
                     // of Math.Abs.
-                    if (num == 0)
-                        num = 1;
-                    EditProduct(EnumEditProduct.编辑数量, productSListInfo1.GetSelectedObject(), Math.Abs(num), 0);
+                    if (quantity == 0)
+                        quantity = 1;
+                    EditProduct(EnumEditProduct.编辑数量, productSListInfo1.GetSelectedObject(), Math.Abs(quantity), 0);
                     break;
                 default:
                     // With no mode selected, the input is treated as a product search and a match
