@@ -365,20 +365,20 @@ namespace DataExchange
             return sqlClass;
         }
 
-        private void UploadSqlClassDataButPosOrder(IEnumerable tc)
+        private void UploadSqlClassDataButPosOrder(IEnumerable sqlClasses)
         {
-            foreach (_SqlClass sc in tc)
+            foreach (_SqlClass sc in sqlClasses)
             {
                 SQLdata.ExecuteNonQuery(sc.UploadData.ToArray());
             }
         }
 
         //确认上传成功
-        private bool CheckUploadSqlClassData(IEnumerable tc)
+        private bool CheckUploadSqlClassData(IEnumerable sqlClasses)
         {
             var r = true;
 
-            foreach (_SqlClass sc in tc)
+            foreach (_SqlClass sc in sqlClasses)
             {
                 if (string.IsNullOrEmpty(sc.GuidStringList))
                 {
