@@ -474,8 +474,6 @@ namespace DataExchange
                 this.listBoxLog.Items.Insert(0, text);
             }));
 
-            var logFile = DbDefine.logDir + DateTime.Now.ToString("yyyyMMdd") + ".txt";
-
             ErrorS.WriteLogFile(text);
         }
 
