@@ -337,7 +337,7 @@ namespace DrateNo
         /// </summary>
         private void WuLiu(StoreOrderS order)
         {
-            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && (int)ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.仓库物流跟踪) > 1)
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.仓库物流跟踪) > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly)
                 pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "WuLiuS.dll", null, DataTableText.仓库物流跟踪, null, order.OrderNO);
         }
 
@@ -974,7 +974,7 @@ namespace DrateNo
                 DllFile = dllFile,
                 TableText = tableText,
                 TableName = tableName,
-                CanNew = ((int)haveAuthority > 1),
+                CanNew = (haveAuthority > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly),
             };
             subsubMenu.CanNew &= canNew;
             items.SubItems.Add(subsubMenu);
@@ -1380,18 +1380,18 @@ namespace DrateNo
                     var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
                     foreach (var x in schedule)
                     {
-                        switch ((int)x.Flag)
+                        switch (x.Flag)
                         {
-                            case 0:
+                            case ScheduleS.EnumFlag.普通:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage0;
                                 break;
-                            case 1:
+                            case ScheduleS.EnumFlag.重要:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage1;
                                 break;
-                            case 2:
+                            case ScheduleS.EnumFlag.紧急:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage2;
                                 break;
-                            case 3:
+                            case ScheduleS.EnumFlag.完成:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage3;
                                 break;
                         }
