@@ -1402,8 +1402,8 @@ namespace DrateNo
                     objItems = RoomS.GetList((long)selectedMenu.Tag, null, RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.楼层:
-                    var x1 = selectedMenu.Tag.ToString().Split('.');
-                    objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
+                    var houseAndFloor = selectedMenu.Tag.ToString().Split('.');
+                    objItems = RoomS.GetList(long.Parse(houseAndFloor[0]), long.Parse(houseAndFloor[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.硬件:
                     objItems = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
@@ -1679,19 +1679,19 @@ namespace DrateNo
 
             if (sysConfig.UseAfterSaleServiceS)
             {
-                var y = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
-                double d;
-                foreach (var x in y)
+                var requests = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
+                double hours;
+                foreach (var x in requests)
                 {
-                    var z = WeiBaoS.WeiBaoFlag(x.CorSId);
-                    if (z != null)
+                    var weiBaoFlag = WeiBaoS.WeiBaoFlag(x.CorSId);
+                    if (weiBaoFlag != null)
                     {
-                        d = z.DoubleValue;
-                        x._WeiBaoFlag = z.Name;
+                        hours = weiBaoFlag.DoubleValue;
+                        x._WeiBaoFlag = weiBaoFlag.Name;
                     }
                     else
-                        d = sysConfig.RequestTime;
-                    if (x.BaoXiuDateTime.AddHours(d) < DateTime.Now)
+                        hours = sysConfig.RequestTime;
+                    if (x.BaoXiuDateTime.AddHours(hours) < DateTime.Now)
                         allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.BaoXiuDateTime, Name = x._CorSName + " 售后超期未派单" });
                 }
 
