@@ -1159,8 +1159,7 @@ namespace DrateNo
             if (MessageWindow.Show("", "确定要作废选中项目吗?", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 return;
 
-            var tab = selectedMenu.TableText;
-            switch (tab)
+            switch (selectedMenu.TableText)
             {
                 case DataTableText.POS禁售商品:
                     var obj = uCPagePanel1.SelectedItem as ProductS;
