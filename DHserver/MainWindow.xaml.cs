@@ -394,13 +394,13 @@ namespace DHserver
                     NetUtility.RemoveFileOnLocal(delPath);
                     break;
                 case Consts.Commands.GETDIRFILES: //获得目录下文件列表     
-                    string d = DbDefine.dataDir + e.Message.NormalMsg;
-                    if (!IsInsideDataDir(d) || !Directory.Exists(d))
-                        listBoxLog.Items.Insert(0, d + " :目录不存在");
+                    string dir = DbDefine.dataDir + e.Message.NormalMsg;
+                    if (!IsInsideDataDir(dir) || !Directory.Exists(dir))
+                        listBoxLog.Items.Insert(0, dir + " :目录不存在");
                     else
                     {
-                        string[] ff = Directory.GetFiles(d);
-                        foreach (var file in ff)
+                        string[] files = Directory.GetFiles(dir);
+                        foreach (var file in files)
                         {
                             sb.Append(Path.GetFileName(file) + ";");
                         }
@@ -491,12 +491,12 @@ namespace DHserver
             int port = 80;
             if (dc != null)
                 port = dc.HttpPort;
-            string battle = DbDefine.baseDir + "WebDev.WebServer40.exe";
+            string webServer = DbDefine.baseDir + "WebDev.WebServer40.exe";
             string path = DbDefine.baseDir + "Data";
 
-            if (!File.Exists(battle))
+            if (!File.Exists(webServer))
             {
-                MessageWindow.Show("Web服务器丢失 " + battle + " 不存在");
+                MessageWindow.Show("Web服务器丢失 " + webServer + " 不存在");
                 imageWeb.Source = new System.Windows.Media.Imaging.BitmapImage(
                     new Uri("Pack://application:,,,/DHserver;component/Images/error_24.png"));
             }
@@ -508,8 +508,8 @@ namespace DHserver
             }
             else
             {
-                MessageBox.Show(battle + " /path:\"" + path + "\"  /port:" + port);
-                System.Diagnostics.Process.Start(battle, " /path:\"" + path + "\"  /port:" + port);
+                MessageBox.Show(webServer + " /path:\"" + path + "\"  /port:" + port);
+                System.Diagnostics.Process.Start(webServer, " /path:\"" + path + "\"  /port:" + port);
                 imageWeb.Source =
                     new System.Windows.Media.Imaging.BitmapImage(
                         new Uri("Pack://application:,,,/DHserver;component/Images/right_24.png"));
