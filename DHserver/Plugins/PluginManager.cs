@@ -53,8 +53,8 @@ namespace DHserver.Plugins
                 // Every DLL in the extension folder and its subfolders is tried; only those whose
                 // version resource carries the matching product name go further.
                 var dirInfo = new DirectoryInfo(DbDefine.extensionDir);
-                var fileName = dirInfo.GetFiles("*.dll", SearchOption.AllDirectories);
-                foreach (var fileInfo in fileName)
+                var files = dirInfo.GetFiles("*.dll", SearchOption.AllDirectories);
+                foreach (var fileInfo in files)
                     LoadDllFile("ExtensionForDHserver", fileInfo.FullName, null, DataTableText.Null, null,
                         null);
             }
@@ -173,13 +173,13 @@ namespace DHserver.Plugins
                 //建立扩展实例
                 info.Interface = CreatePluginInstance(info.FilePath, strTypeName);
 
-                var b = info.Interface.Initialize(m_host);
+                var succ = info.Interface.Initialize(m_host);
                 // Only plugins for this product are kept for later termination; other product
                 // names are initialized but never tracked.
-                if (b && productName == "ExtensionForDHserver")
+                if (succ && productName == "ExtensionForDHserver")
                     m_vPlugins.Add(info);
 
-                return b;
+                return succ;
             }
             catch (Exception ex)
             {
