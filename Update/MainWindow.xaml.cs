@@ -116,7 +116,7 @@ namespace Update
 
         private void UpdateCurrent()
         { 
-            // With no configured connection, a local SQLit entry is added so the lookup below can
+            // With no configured connection, a local SQLite entry is added so the lookup below can
             // still find one.
             if (DrateNoConfig.AppConfig.DataConfigItems.Count == 0)
             {
@@ -149,7 +149,7 @@ namespace Update
        
         private void UpdateLocal()
         {
-            // Local upgrade always targets the SQLit file DbDefine.dbFile, whatever the
+            // Local upgrade always targets the SQLite file DbDefine.dbFile, whatever the
             // configuration holds.
             SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, string.Empty, DbDefine.dbFile, 0, null, null, 0, 80);
             UpdateNow();
