@@ -193,8 +193,8 @@ namespace Update
             StringBuilder sb = new StringBuilder();
             // The last segment of the full type name becomes the table name, so ProductS yields
             // Name "ProductS" and ReferenceName "Data.ProductS".
-            string[] dd = table.GetType().ToString().Split('.');
-            sb.AppendLine("<TableDataSource Name=\"" + dd.Last() + "\" ReferenceName=\"Data." + dd.Last() +
+            string[] nameParts = table.GetType().ToString().Split('.');
+            sb.AppendLine("<TableDataSource Name=\"" + nameParts.Last() + "\" ReferenceName=\"Data." + nameParts.Last() +
                           "\" DataType=\"System.Int32\" Enabled=\"true\">");
 
             // Every public property is listed as a column, with its full CLR type name as
