@@ -1100,7 +1100,7 @@ namespace DrateNo
             int err = 0;
             int ok = 0;
             FileTools f = new FileTools();
-            foreach (System.Data.DataRow rows in dt1.Rows)
+            foreach (System.Data.DataRow row in dt1.Rows)
             {
                 var obj = f.CreateInstance(selectedMenu.TableName);
                 foreach (var x in obj.GetType().GetProperties())
@@ -1111,16 +1111,16 @@ namespace DrateNo
                         switch (x.PropertyType.ToString())
                         {
                             case "System.String":
-                                x.SetValue(obj, rows[x.Name], null);
+                                x.SetValue(obj, row[x.Name], null);
                                 break;
                             case "System.Int64":
-                                x.SetValue(obj, Convert.ToInt64(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToInt64(row[x.Name]), null);
                                 break;
                             case "System.Double":
-                                x.SetValue(obj, Convert.ToDouble(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToDouble(row[x.Name]), null);
                                 break;
                             case "System.Boolean":
-                                x.SetValue(obj, Convert.ToBoolean(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToBoolean(row[x.Name]), null);
                                 break;
                             default:
                                 break;
