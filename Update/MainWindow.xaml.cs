@@ -116,7 +116,7 @@ namespace Update
 
         private void UpdateCurrent()
         { 
-            // With no configured connection, a local SQLit entry is added so the lookup below can
+            // With no configured connection, a local SQLite entry is added so the lookup below can
             // still find one.
             if (DrateNoConfig.AppConfig.DataConfigItems.Count == 0)
             {
@@ -149,7 +149,7 @@ namespace Update
        
         private void UpdateLocal()
         {
-            // Local upgrade always targets the SQLit file DbDefine.dbFile, whatever the
+            // Local upgrade always targets the SQLite file DbDefine.dbFile, whatever the
             // configuration holds.
             SQLdata.SqlConfig = new SQLdata.SqlString(DataType.SQLITE, string.Empty, DbDefine.dbFile, 0, null, null, 0, 80);
             UpdateNow();
@@ -193,8 +193,8 @@ namespace Update
             StringBuilder sb = new StringBuilder();
             // The last segment of the full type name becomes the table name, so ProductS yields
             // Name "ProductS" and ReferenceName "Data.ProductS".
-            string[] dd = table.GetType().ToString().Split('.');
-            sb.AppendLine("<TableDataSource Name=\"" + dd.Last() + "\" ReferenceName=\"Data." + dd.Last() +
+            string[] nameParts = table.GetType().ToString().Split('.');
+            sb.AppendLine("<TableDataSource Name=\"" + nameParts.Last() + "\" ReferenceName=\"Data." + nameParts.Last() +
                           "\" DataType=\"System.Int32\" Enabled=\"true\">");
 
             // Every public property is listed as a column, with its full CLR type name as

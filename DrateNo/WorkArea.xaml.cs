@@ -337,7 +337,7 @@ namespace DrateNo
         /// </summary>
         private void WuLiu(StoreOrderS order)
         {
-            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && (int)ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.仓库物流跟踪) > 1)
+            if (ELLADOR.Data.Table.SysConfig.SysConfigParams.UseWuLiuS && ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(DataTableText.仓库物流跟踪) > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly)
                 pluginManager.LoadPlugin(ELLADOR.Data.DbDefine.baseDir + "WuLiuS.dll", null, DataTableText.仓库物流跟踪, null, order.OrderNO);
         }
 
@@ -974,7 +974,7 @@ namespace DrateNo
                 DllFile = dllFile,
                 TableText = tableText,
                 TableName = tableName,
-                CanNew = ((int)haveAuthority > 1),
+                CanNew = (haveAuthority > ELLADOR.Data.Table.UserS.EnumAuthority.ReadOnly),
             };
             subsubMenu.CanNew &= canNew;
             items.SubItems.Add(subsubMenu);
@@ -1100,7 +1100,7 @@ namespace DrateNo
             int err = 0;
             int ok = 0;
             FileTools f = new FileTools();
-            foreach (System.Data.DataRow rows in dt1.Rows)
+            foreach (System.Data.DataRow row in dt1.Rows)
             {
                 var obj = f.CreateInstance(selectedMenu.TableName);
                 foreach (var x in obj.GetType().GetProperties())
@@ -1111,16 +1111,16 @@ namespace DrateNo
                         switch (x.PropertyType.ToString())
                         {
                             case "System.String":
-                                x.SetValue(obj, rows[x.Name], null);
+                                x.SetValue(obj, row[x.Name], null);
                                 break;
                             case "System.Int64":
-                                x.SetValue(obj, Convert.ToInt64(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToInt64(row[x.Name]), null);
                                 break;
                             case "System.Double":
-                                x.SetValue(obj, Convert.ToDouble(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToDouble(row[x.Name]), null);
                                 break;
                             case "System.Boolean":
-                                x.SetValue(obj, Convert.ToBoolean(rows[x.Name]), null);
+                                x.SetValue(obj, Convert.ToBoolean(row[x.Name]), null);
                                 break;
                             default:
                                 break;
@@ -1159,8 +1159,7 @@ namespace DrateNo
             if (MessageWindow.Show("", "确定要作废选中项目吗?", MessageBoxButton.YesNo) == MessageBoxResult.No)
                 return;
 
-            var tab = selectedMenu.TableText;
-            switch (tab)
+            switch (selectedMenu.TableText)
             {
                 case DataTableText.POS禁售商品:
                     var obj = uCPagePanel1.SelectedItem as ProductS;
@@ -1380,18 +1379,18 @@ namespace DrateNo
                     var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
                     foreach (var x in schedule)
                     {
-                        switch ((int)x.Flag)
+                        switch (x.Flag)
                         {
-                            case 0:
+                            case ScheduleS.EnumFlag.普通:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage0;
                                 break;
-                            case 1:
+                            case ScheduleS.EnumFlag.重要:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage1;
                                 break;
-                            case 2:
+                            case ScheduleS.EnumFlag.紧急:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage2;
                                 break;
-                            case 3:
+                            case ScheduleS.EnumFlag.完成:
                                 x._Flag = DrateNoConfig.UserConfig.ScheduleImage3;
                                 break;
                         }
@@ -1402,8 +1401,8 @@ namespace DrateNo
                     objItems = RoomS.GetList((long)selectedMenu.Tag, null, RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.楼层:
-                    var x1 = selectedMenu.Tag.ToString().Split('.');
-                    objItems = RoomS.GetList(long.Parse(x1[0]), long.Parse(x1[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
+                    var houseAndFloor = selectedMenu.Tag.ToString().Split('.');
+                    objItems = RoomS.GetList(long.Parse(houseAndFloor[0]), long.Parse(houseAndFloor[1]), RoomS.EnumEnable.未删除, RoomS.EnumEnable.自用);
                     break;
                 case DataTableText.硬件:
                     objItems = ItDbS.GetList(ItDbS.EnumFlag.物理设备, ItDbS.EnumEnable.None, ItDbS.EnumEnable.启用, ItDbS.EnumEnable.自用);
@@ -1679,19 +1678,19 @@ namespace DrateNo
 
             if (sysConfig.UseAfterSaleServiceS)
             {
-                var y = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
-                double d;
-                foreach (var x in y)
+                var requests = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
+                double hours;
+                foreach (var x in requests)
                 {
-                    var z = WeiBaoS.WeiBaoFlag(x.CorSId);
-                    if (z != null)
+                    var weiBaoFlag = WeiBaoS.WeiBaoFlag(x.CorSId);
+                    if (weiBaoFlag != null)
                     {
-                        d = z.DoubleValue;
-                        x._WeiBaoFlag = z.Name;
+                        hours = weiBaoFlag.DoubleValue;
+                        x._WeiBaoFlag = weiBaoFlag.Name;
                     }
                     else
-                        d = sysConfig.RequestTime;
-                    if (x.BaoXiuDateTime.AddHours(d) < DateTime.Now)
+                        hours = sysConfig.RequestTime;
+                    if (x.BaoXiuDateTime.AddHours(hours) < DateTime.Now)
                         allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.BaoXiuDateTime, Name = x._CorSName + " 售后超期未派单" });
                 }
 
