@@ -39,7 +39,7 @@ namespace ReportS
                 // Both date bounds are passed as nullable values, so an unset picker reaches the
                 // query as null rather than a default date.
                 this.uCdataGrid1.Init(DrateNo.Utility.DataTableText.POS记账明细表,
-                                 PosOrderS.GetListForNoPay(uCDateTime1.StartDateTime as DateTime?, uCDateTime1.EndDateTime as DateTime?,   DrateNo.Utility.NormalUtility.FormatStringToInt64(checkComboBoxCorS.SelectedValue) ,  DrateNo.Utility.NormalUtility.FormatStringToInt64(  checkComboBoxUser.SelectedValue)),
+                                 PosOrderS.GetListForNoPay(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime,   DrateNo.Utility.NormalUtility.FormatStringToInt64(checkComboBoxCorS.SelectedValue) ,  DrateNo.Utility.NormalUtility.FormatStringToInt64(  checkComboBoxUser.SelectedValue)),
                                  false,
                                  new UC.CharProperty() { Series = new System.Windows.Controls.DataVisualization.Charting.LineSeries(), ValueTitle = "金额", ValueName = "Money" }
                                  );

@@ -50,7 +50,7 @@ namespace ReportS
         {
             // The store selection is reduced to a single 64-bit id, and only records whose state
             // is 启用 are listed.
-            var productSIOs = ELLADOR.Data.Table.ProductSIO.GetList(this.uCDateTime1.StartDateTime as DateTime?, this.uCDateTime1.EndDateTime as DateTime?, null, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), this.productS, ELLADOR.Data.Table.ProductSIO.EnumEnable.启用);
+            var productSIOs = ELLADOR.Data.Table.ProductSIO.GetList(this.uCDateTime1.StartDateTime, this.uCDateTime1.EndDateTime, null, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), this.productS, ELLADOR.Data.Table.ProductSIO.EnumEnable.启用);
             uCdataGrid1.Init(DataTableText.商品出入库明细表, productSIOs);
         }
     }

@@ -62,8 +62,8 @@ namespace ReportS
 
 		private void FillData()
 		{
-			DateTime? startTime = new DateTime?(uCDateTime1.StartDateTime);
-			DateTime? endTime = new DateTime?(uCDateTime1.EndDateTime);
+			DateTime? startTime = uCDateTime1.StartDateTime;
+			DateTime? endTime = uCDateTime1.EndDateTime;
 			long[] corS = NormalUtility.FormatStringToInt64(checkComboBoxCorS.SelectedValue);
 			IEnumerable<SalesOrderS> enumerable = from SalesOrderS f
 				in SalesOrderS.GetList(startTime, endTime, new SalesOrderS.EnumFlag[]
@@ -95,14 +95,14 @@ namespace ReportS
 					TempClass._BaoXiu = item.BaoXiu;
 					if (p < 0)
 					{
-						TempClass._BaoXiuBe = (double)(-(double)p);
+						TempClass._BaoXiuBe = -p;
 						TempClass._BaoXiuOver = 0;
 						list.Add(TempClass);
 					}
 					else
 					{
 						TempClass._BaoXiuBe = 0;
-						TempClass._BaoXiuOver = (double)p;
+						TempClass._BaoXiuOver = p;
 						list.Add(TempClass);
 					}
 				}

@@ -74,8 +74,8 @@ namespace ReportS
 						flags.Add((PayS.EnumFlag)Enum.Parse(typeof(PayS.EnumFlag), item));
 					}
 				}
-				IList plist = PayS.GetList(PayS.EnumEnable.作废, new DateTime?(this.uCDateTime1.StartDateTime), new DateTime?(this.uCDateTime1.EndDateTime), NormalUtility.FormatStringToInt64(this.checkComboBoxBank.SelectedValue), NormalUtility.FormatStringToInt64(this.checkComboBoxCorS.SelectedValue), flags.ToArray());
-				IList posS = PosOrderS.GetListForNoPay(new DateTime?(this.uCDateTime1.StartDateTime), new DateTime?(this.uCDateTime1.EndDateTime), null, null);
+				IList plist = PayS.GetList(PayS.EnumEnable.作废, this.uCDateTime1.StartDateTime, this.uCDateTime1.EndDateTime, NormalUtility.FormatStringToInt64(this.checkComboBoxBank.SelectedValue), NormalUtility.FormatStringToInt64(this.checkComboBoxCorS.SelectedValue), flags.ToArray());
+				IList posS = PosOrderS.GetListForNoPay(this.uCDateTime1.StartDateTime, this.uCDateTime1.EndDateTime, null, null);
 				List<TempFunction> list = new List<TempFunction>();
 				this.PayOrderData(list, plist);
 				this.PosOrderData(list, posS);
