@@ -101,15 +101,15 @@ namespace ReportS
 
         private void Filter(ObservableCollection<PosOrderS> obj)
         {
-            IEnumerable<TempClass> enum2 = null;
+            IEnumerable<TempClass> rows = null;
 
             // If no grouping is checked, the chain falls through to grouping by date period.
-            if (this.radioButtonFlag.IsChecked.Value) enum2 = FilterByFlag(obj);
-            else if (this.radioButtonStoreS.IsChecked.Value) enum2 = FilterByStoreS(obj);
-            else if (this.radioButtonUserS.IsChecked.Value) enum2 = FilterByUserS(obj);
-            else if (this.radioButtonPosNO.IsChecked.Value) enum2 = FilterByPosNO(obj);
-            else enum2 = FilterByDate(obj);
-            this.uCdataGrid1.Init(DataTableText.零售统计表, enum2, true
+            if (this.radioButtonFlag.IsChecked.Value) rows = FilterByFlag(obj);
+            else if (this.radioButtonStoreS.IsChecked.Value) rows = FilterByStoreS(obj);
+            else if (this.radioButtonUserS.IsChecked.Value) rows = FilterByUserS(obj);
+            else if (this.radioButtonPosNO.IsChecked.Value) rows = FilterByPosNO(obj);
+            else rows = FilterByDate(obj);
+            this.uCdataGrid1.Init(DataTableText.零售统计表, rows, true
             , new CharProperty { Series = new LineSeries(), ValueTitle = "金额", ValueName = "_Money" });
         }
 

@@ -79,7 +79,7 @@ namespace ReportS
 			List<TempClass> list = new List<TempClass>();
 			foreach (SalesOrderS item in enumerable)
 			{
-				int p = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
+				int daysOver = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
 				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList.Where(f => this.productS == null || this.productS.Contains(f.Id)))
 				{
 					TempClass TempClass = new TempClass();
@@ -93,16 +93,16 @@ namespace ReportS
 					TempClass._Quantity = productS._TempQuantity;
 					TempClass._TempPrice = productS._TempPrice;
 					TempClass._BaoXiu = item.BaoXiu;
-					if (p < 0)
+					if (daysOver < 0)
 					{
-						TempClass._BaoXiuBe = -p;
+						TempClass._BaoXiuBe = -daysOver;
 						TempClass._BaoXiuOver = 0;
 						list.Add(TempClass);
 					}
 					else
 					{
 						TempClass._BaoXiuBe = 0;
-						TempClass._BaoXiuOver = p;
+						TempClass._BaoXiuOver = daysOver;
 						list.Add(TempClass);
 					}
 				}
