@@ -60,11 +60,11 @@ namespace PayS
             if (buttonOK.IsEnabled)
             {
                 //客户预收款余额
-                var s = ELLADOR.Data.Table.CorS.GetMoney(customerSinfo1.SelectedObjectId);
-                labelCorSMoney.Content = s;
+                var balance = ELLADOR.Data.Table.CorS.GetMoney(customerSinfo1.SelectedObjectId);
+                labelCorSMoney.Content = balance;
                 // The advance balance option is shown only when the balance's sign matches the
                 // bill direction: positive for receivables, negative for payables.
-                if ((s < 0 && TableText == DataTableText.付款单) || (s > 0 && TableText == DataTableText.收款单))
+                if ((balance < 0 && TableText == DataTableText.付款单) || (balance > 0 && TableText == DataTableText.收款单))
                     checkBoxCorSMoney.Visibility = Visibility.Visible;
                 else
                 {
