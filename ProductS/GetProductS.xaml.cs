@@ -300,14 +300,14 @@ namespace ProductS
             ObservableCollection<GroupS> groupS = new ObservableCollection<GroupS>(GroupS.GetList(GroupS.EnumFlag.商品分类, GroupS.EnumEnable.普通));
             //顶级组
             //获取顶级组成员，获取此组的下级组再获取下级组的下级组
-            GroupSBinding groupU;
+            GroupSBinding topGroup;
             // GroupSId -1 marks a top-level group. The parent links must form a tree, because a
             // cycle would recurse until the stack overflows.
             foreach (GroupS group in groupS.Where(f => f.GroupSId == -1))
             {
-                groupU = new GroupSBinding { Id = group.Id, Name = group.Name, GroupSId = group.GroupSId, GroupSBindings = new List<GroupSBinding>() };
-                groupSBindings.Add(groupU);
-                FindGroup(groupU, groupS);
+                topGroup = new GroupSBinding { Id = group.Id, Name = group.Name, GroupSId = group.GroupSId, GroupSBindings = new List<GroupSBinding>() };
+                groupSBindings.Add(topGroup);
+                FindGroup(topGroup, groupS);
             }
             this.treeView1.ItemsSource = groupSBindings;
         }
@@ -319,10 +319,10 @@ namespace ProductS
         private void FindGroup(GroupSBinding group, ObservableCollection<GroupS> allGroup)
         {
             // Scans the whole group list for each node, O(n²) in the number of groups.
-            var bindings = allGroup.Where(f => f.GroupSId == group.Id);
-            if (bindings == null) return;
+            var children = allGroup.Where(f => f.GroupSId == group.Id);
+            if (children == null) return;
             GroupSBinding groupSBinding;
-            foreach (GroupS groupS in bindings)
+            foreach (GroupS groupS in children)
             {
                 groupSBinding = new GroupSBinding { Id = groupS.Id, Name = groupS.Name, GroupSId = groupS.GroupSId, GroupSBindings = new List<GroupSBinding>() };
                 group.GroupSBindings.Add(groupSBinding);
