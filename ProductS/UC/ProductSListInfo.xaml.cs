@@ -608,7 +608,7 @@ namespace ProductS.UC
             // tells the typing handler to stop.
             if (this.mustHasStoreS && this.storeS is null)
             {
-                MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
+                MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败.ToString());
                 return false;
             }
 
@@ -786,7 +786,7 @@ namespace ProductS.UC
                 // requirement as the picker applies.
                 if (this.mustHasStoreS && this.storeS is null)
                 {
-                    MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
+                    MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败.ToString());
                     return;
                 }
 
