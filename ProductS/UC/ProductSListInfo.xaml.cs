@@ -418,9 +418,9 @@ namespace ProductS.UC
         /// <summary>
         ///初始化 每一个自定义 DataGridColumn 的 ItemsSources
         /// </summary>
-        private void InitDataGridObjectItemSources(ObservableCollection<ELLADOR.Data.Table.ProductS> obj)
+        private void InitDataGridObjectItemSources(ObservableCollection<ELLADOR.Data.Table.ProductS> items)
         {
-            productSinObject = obj;
+            productSinObject = items;
 
             // A handler is added to every collection assigned here and none is ever removed, so an
             // earlier collection still triggers recalculation if it is changed later.
