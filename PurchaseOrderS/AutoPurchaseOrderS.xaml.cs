@@ -178,7 +178,7 @@ namespace PurchaseOrderS
                 prop.ProductSName = product.Name;
                 prop.Standard = product.Standard;
                 prop.UniqueS = product._UnitName;
-                prop.StoreSName = ((DataTableS)product).GetNameById("StoreS", ps.StoreSId);
+                prop.StoreSName = product.GetNameById("StoreS", ps.StoreSId);
 
                 double total = 0;
 
@@ -238,7 +238,7 @@ namespace PurchaseOrderS
                 prop.ProductSName = product.Name;
                 prop.Standard = product.Standard;
                 prop.UniqueS = product._UnitName;
-                prop.StoreSName = ((DataTableS)product).GetNameById("StoreS", ps.StoreSId);
+                prop.StoreSName = product.GetNameById("StoreS", ps.StoreSId);
 
                 // Target level is half the gap between the limits. For example, max 100 and min 20
                 // give a target of 40.
