@@ -25,9 +25,9 @@ namespace PurchaseOrderS
 
             if (base.TableText == DataTableText.自动补货)
             {
-                letPO = new AutoPurchaseOrderS();
-                letPO.Init(host);
-                letPO.ShowDialog();
+                autoPurchaseOrderS = new AutoPurchaseOrderS();
+                autoPurchaseOrderS.Init(host);
+                autoPurchaseOrderS.ShowDialog();
             }
             else
             {
@@ -59,12 +59,12 @@ namespace PurchaseOrderS
             if (this.window != null)
                 this.window.Close();
 
-            if (this.letPO != null)
-                this.letPO.Close();
+            if (this.autoPurchaseOrderS != null)
+                this.autoPurchaseOrderS.Close();
         }
 
         private DrateNo.Plugins.IPluginHost ihost = null;
         private MainWindow window = null;
-        private AutoPurchaseOrderS letPO = null;
+        private AutoPurchaseOrderS autoPurchaseOrderS = null;
     }
 }
