@@ -25,13 +25,13 @@ namespace PromotionS {
                 case DataTableText.优惠券:
                     coupons = new WindowCoupons();
                     coupons.Init(this.DataTable as CouponsS);
-                    coupons.Owner = (Window)host.WorkAreaWindow;
+                    coupons.Owner = host.WorkAreaWindow;
                     coupons.Show();
                     break;
                 case DataTableText.促销方案:
                     promotion = new WindowPromotion();
                     promotion.Init(this.DataTable as ELLADOR.Data.Table.PromotionS);
-                    promotion.Owner = (Window)host.WorkAreaWindow;
+                    promotion.Owner = host.WorkAreaWindow;
                     promotion.Show();
                     break;
             }
