@@ -418,9 +418,9 @@ namespace ProductS.UC
         /// <summary>
         ///初始化 每一个自定义 DataGridColumn 的 ItemsSources
         /// </summary>
-        private void InitDataGridObjectItemSources(ObservableCollection<ELLADOR.Data.Table.ProductS> obj)
+        private void InitDataGridObjectItemSources(ObservableCollection<ELLADOR.Data.Table.ProductS> items)
         {
-            productSinObject = obj;
+            productSinObject = items;
 
             // A handler is added to every collection assigned here and none is ever removed, so an
             // earlier collection still triggers recalculation if it is changed later.
@@ -608,7 +608,7 @@ namespace ProductS.UC
             // tells the typing handler to stop.
             if (this.mustHasStoreS && this.storeS is null)
             {
-                MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
+                MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败.ToString());
                 return false;
             }
 
@@ -786,7 +786,7 @@ namespace ProductS.UC
                 // requirement as the picker applies.
                 if (this.mustHasStoreS && this.storeS is null)
                 {
-                    MessageWindow.Show(((ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus)ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败).ToString());
+                    MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.仓库验证失败.ToString());
                     return;
                 }
 
