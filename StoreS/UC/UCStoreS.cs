@@ -29,15 +29,15 @@ namespace StoreS.UC
             if (HasItems) SelectedIndex = 0;
         }
 
-        private Selected c;
+        private Selected selectedObjectEvent;
         private void InitEvent()
         {
             SelectionChanged += (ss, ee) =>
             {
                 // Fires only for a real selection; clearing ItemsSource sets SelectedItem to null
                 // and is not forwarded.
-                if (c != null && SelectedItem != null)
-                    c((ELLADOR.Data.Table.StoreS)SelectedItem);
+                if (selectedObjectEvent != null && SelectedItem != null)
+                    selectedObjectEvent((ELLADOR.Data.Table.StoreS)SelectedItem);
             };
         }
 
@@ -51,8 +51,8 @@ namespace StoreS.UC
         /// </summary>
         public event Selected SelectedObjectEvent
         {
-            add { c += value; }
-            remove { c -= value; }
+            add { selectedObjectEvent += value; }
+            remove { selectedObjectEvent -= value; }
         }
         public delegate void Selected(ELLADOR.Data.Table.StoreS obj);//选中的对象发生变化
 
