@@ -72,10 +72,10 @@ namespace StoreS
                     ioWin = new StoreSIO(host);
                     // A product line carries its stock order's number as its related order
                     // number, and the stock order is loaded from it.
-                    ProductSIO pif = base.DataTable as ProductSIO;
-                    System.Diagnostics.Debug.Assert(pif != null);
-                    StoreOrderS olist = StoreOrderS.GetObject(pif.RelatedOrderNO);
-                    ioWin.Init(olist, base.TableText);
+                    ProductSIO productLine = base.DataTable as ProductSIO;
+                    System.Diagnostics.Debug.Assert(productLine != null);
+                    StoreOrderS storeOrder = StoreOrderS.GetObject(productLine.RelatedOrderNO);
+                    ioWin.Init(storeOrder, base.TableText);
                     ioWin.Owner = (Window)host.WorkAreaWindow;
                     ioWin.Show();
                     break;
