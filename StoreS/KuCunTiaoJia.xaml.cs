@@ -79,12 +79,12 @@ namespace StoreS
             // Throws if the date picker is empty.
             order.OrderDateTime = dateTimeUpDownKaiDan.Value.Value;
             order.StoreSId = uCStoreS1.SelectedObjectId;
-            var flag = order.Insert();
+            var result = order.Insert();
 
-            if (flag == DataTableS.EnumDatabaseStatus.操作成功)
+            if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
 
-            else MessageWindow.Show(flag.ToString());
+            else MessageWindow.Show(result.ToString());
             
         }
     }
