@@ -58,11 +58,11 @@ namespace StoreS
                     // A missing order is replaced by a new one of the matching flag, so the code
                     // below never sees null.
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.入库单);
-                    InitOrder2();
+                    InitManualOrder();
                     break;
                 case DataTableText.非销售出库单:
                     order = order ?? new StoreOrderS(StoreOrderS.EnumFlag.出库单);
-                    InitOrder2();
+                    InitManualOrder();
                     break;
                 case DataTableText.仓库单据出库单:
                 case DataTableText.仓库单据入库单:
@@ -71,7 +71,7 @@ namespace StoreS
                     // Stock orders made from other orders, listed by order or by product line,
                     // fall back to a new order of the list's flag when none is given.
                     order = order ?? new StoreOrderS(tableText == DataTableText.仓库单据入库单 || tableText == DataTableText.仓库商品入库单 ? StoreOrderS.EnumFlag.入库单 : StoreOrderS.EnumFlag.出库单);
-                    InitOrder1();
+                    InitGeneratedOrder();
                     break;              
                 default: break;
             }
@@ -82,7 +82,7 @@ namespace StoreS
             buttonDelete.IsEnabled = buttonSave.IsEnabled;
         }
 
-        private void InitOrder2()
+        private void InitManualOrder()
         {
             // An audited (posted) order is shown read-only.
             if (order.Enable == StoreOrderS.EnumEnable.审核)
@@ -125,7 +125,7 @@ namespace StoreS
         /// <summary>
         /// These orders only get posted here, so every field except the note number is locked.
         /// </summary>
-        private void InitOrder1()
+        private void InitGeneratedOrder()
         {
             
             if (order.Flag != StoreOrderS.EnumFlag.入库单)
