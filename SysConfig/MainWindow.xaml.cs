@@ -20,9 +20,9 @@ namespace SysConfig
         private System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS> groupS
              = new System.Collections.ObjectModel.ObservableCollection<ELLADOR.Data.Table.GroupS>(ELLADOR.Data.Table.GroupS.GetList(ELLADOR.Data.Table.GroupS.EnumFlag.操作员分类, ELLADOR.Data.Table.GroupS.EnumEnable.普通));
 
-        /// <summary> 当前选择的用户组索引
+        /// <summary> 当前选择的用户组Id
         /// </summary>
-        private long selectedGroupIndex = -1;
+        private long selectedGroupId = -1;
 
         public MainWindow()
         {
@@ -501,8 +501,8 @@ namespace SysConfig
         {
             if (this.listBoxGroup.SelectedItem != null)
             {
-                this.selectedGroupIndex = (long)this.listBoxGroup.SelectedValue;
-                this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+                this.selectedGroupId = (long)this.listBoxGroup.SelectedValue;
+                this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupId);
             }
         }
 
@@ -538,7 +538,7 @@ namespace SysConfig
             var wuser = new WindowUser();
             wuser.Init(null);
             wuser.ShowDialog();
-            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupId);
         }
 
         private void EditOperator()
@@ -547,7 +547,7 @@ namespace SysConfig
             var wuser = new WindowUser();
             wuser.Init(this.listViewUser.SelectedItem as ELLADOR.Data.Table.UserS);
             wuser.ShowDialog();
-            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupIndex);
+            this.listViewUser.ItemsSource = ELLADOR.Data.Table.UserS.GetList(this.selectedGroupId);
         }
 
         private void DeleteOperator()
