@@ -652,18 +652,15 @@ namespace SysConfig
             row.Authority.Clear();
             foreach (UC.UCauthority.Authority item in this.uCauthoritySystem.Items)
             {
-                var ii = item;
-                row.Authority.Add(ii.DataTableText, ii.EA);
+                row.Authority.Add(item.DataTableText, item.EA);
             }
             foreach (UC.UCauthority.Authority item in this.uCauthorityReport.Items)
             {
-                var ii = item;
-                row.Authority.Add(ii.DataTableText, ii.EA);
+                row.Authority.Add(item.DataTableText, item.EA);
             }
             foreach (UC.UCauthority.Authority item in this.uCauthorityPos.Items)
             {
-                var ii = item;
-                row.Authority.Add(ii.DataTableText, ii.EA);
+                row.Authority.Add(item.DataTableText, item.EA);
             }
 
             MessageWindow.Show(row.UpdateAuthority().ToString());
