@@ -31,12 +31,12 @@ namespace UniqueS
 
         private void Save()
         {
-            double d;
-            if (textBoxName.Text.Trim().Length == 0 || !double.TryParse(textBoxValue.Text, out d))
+            double value;
+            if (textBoxName.Text.Trim().Length == 0 || !double.TryParse(textBoxValue.Text, out value))
                 return;
             order.Name = textBoxName.Text.Trim();
             order.StringValue = textBoxCode.Text;
-            order.DoubleValue = d;
+            order.DoubleValue = value;
             order.BoolValue = checkBoxBool.IsChecked == true;
             order.Note = textBoxNote.Text;
             var result = order.Id == -1 ? order.Insert() : order.Update();
