@@ -34,10 +34,10 @@ namespace GroupS
         {
             group.Name = textBoxName.Text;
             bool isNew = group.Id == -1;
-            var s = isNew ? group.Insert() : group.Update();
-            if (s != DataTableS.EnumDatabaseStatus.操作成功)
+            var result = isNew ? group.Insert() : group.Update();
+            if (result != DataTableS.EnumDatabaseStatus.操作成功)
             {
-                MessageWindow.Show(s.ToString());
+                MessageWindow.Show(result.ToString());
                 return;
             }
             if (isNew) NewGroupS = group;
