@@ -18,24 +18,24 @@ namespace PosUtility
                     var product = DataTable as ProductS;
                     if (product == null) return false;
                     // 禁售标记为一段说明文字；空文字即移出禁售列表
-                    var w = new TextInputWindow { Owner = host.WorkAreaWindow };
-                    w.Init("POS禁售 " + product.Name + "（清空即移出禁售列表）", "禁售");
-                    w.ShowDialog();
-                    if (w.GetText != null)
-                        MessageWindow.Show(product.UpdatePosCanNotUseList(w.GetText).ToString());
+                    var input = new TextInputWindow { Owner = host.WorkAreaWindow };
+                    input.Init("POS禁售 " + product.Name + "（清空即移出禁售列表）", "禁售");
+                    input.ShowDialog();
+                    if (input.GetText != null)
+                        MessageWindow.Show(product.UpdatePosCanNotUseList(input.GetText).ToString());
                     break;
                 case DataTableText.POS操作员:
                     var pos = DataTable as PosS;
                     if (pos == null) return false;
-                    var c = new ShouYinYuan { Owner = host.WorkAreaWindow };
-                    c.Init(pos);
-                    c.ShowDialog();
+                    var shouYinYuan = new ShouYinYuan { Owner = host.WorkAreaWindow };
+                    shouYinYuan.Init(pos);
+                    shouYinYuan.ShowDialog();
                     break;
                 case DataTableText.POS请货单:
                 case DataTableText.POS配送单:
-                    var q = new QingHuoDan { Owner = host.WorkAreaWindow };
-                    q.Init(DataTable as PosRequestS ?? new PosRequestS(PosRequestS.EnumFlag.配送单));
-                    q.ShowDialog();
+                    var qingHuoDan = new QingHuoDan { Owner = host.WorkAreaWindow };
+                    qingHuoDan.Init(DataTable as PosRequestS ?? new PosRequestS(PosRequestS.EnumFlag.配送单));
+                    qingHuoDan.ShowDialog();
                     break;
             }
             return true;
