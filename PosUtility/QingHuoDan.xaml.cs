@@ -73,9 +73,9 @@ namespace PosUtility
         private void PeiSong()
         {
             var ps = new PosRequestS(PosRequestS.EnumFlag.配送单) { RelatedOrderNO = order.OrderNO, ShopFlag = order.ShopFlag, ProductSList = order.ProductSList, Note = order.Note };
-            var r = ps.Insert();
-            MessageWindow.Show(r == DataTableS.EnumDatabaseStatus.操作成功 ? "配送单 " + ps.OrderNO + " 已生成" : r.ToString());
-            if (r == DataTableS.EnumDatabaseStatus.操作成功)
+            var result = ps.Insert();
+            MessageWindow.Show(result == DataTableS.EnumDatabaseStatus.操作成功 ? "配送单 " + ps.OrderNO + " 已生成" : result.ToString());
+            if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 Init(ps);
         }
 
@@ -101,16 +101,16 @@ namespace PosUtility
         {
             dataGridOrder.CommitEdit(DataGridEditingUnit.Row, true);
             order.Note = textBoxNote.Text;
-            var r = order.Id == -1 ? order.Insert() : order.Update();
-            MessageWindow.Show(r == DataTableS.EnumDatabaseStatus.操作成功 ? (order.Flag == PosRequestS.EnumFlag.配送单 ? "配送单 " : "请货单 ") + order.OrderNO + " 已保存" : r.ToString());
+            var result = order.Id == -1 ? order.Insert() : order.Update();
+            MessageWindow.Show(result == DataTableS.EnumDatabaseStatus.操作成功 ? (order.Flag == PosRequestS.EnumFlag.配送单 ? "配送单 " : "请货单 ") + order.OrderNO + " 已保存" : result.ToString());
             buttonShenHe.IsEnabled = order.Id != -1;
         }
 
         private void ShenHe()
         {
-            var r = order.ShenHe();
-            MessageWindow.Show(r.ToString());
-            if (r == DataTableS.EnumDatabaseStatus.操作成功)
+            var result = order.ShenHe();
+            MessageWindow.Show(result.ToString());
+            if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 Close();
         }
     }

@@ -35,9 +35,9 @@ namespace PosUtility
         {
             if (user == null) return;
             user.Enable = enable;
-            var r = user.Update();
-            if (r != DataTableS.EnumDatabaseStatus.操作成功)
-                MessageWindow.Show(r.ToString());
+            var result = user.Update();
+            if (result != DataTableS.EnumDatabaseStatus.操作成功)
+                MessageWindow.Show(result.ToString());
             BindData();
         }
     }
