@@ -48,14 +48,14 @@ namespace SalesOrderS
         //初始化跟订单类型有关的界面
         void InitVar()
         {
-            bool th = order.Flag == SalesOrderS.EnumFlag.销售退货单;
-            this.labelDate.Content = th ? "退货日期" : "交货日期";
-            if (th) this.productSListInfoObject.Foreground = Brushes.Red;
+            bool tuiHuo = order.Flag == SalesOrderS.EnumFlag.销售退货单;
+            this.labelDate.Content = tuiHuo ? "退货日期" : "交货日期";
+            if (tuiHuo) this.productSListInfoObject.Foreground = Brushes.Red;
             else this.productSListInfoObject.ClearValue(Control.ForegroundProperty);
-            this.buttonNew.Content = th ? "退货单（新）" : "销售单（新）";
-            string str = order.Flag.ToString();
-            this.Title = str;
-            this.labelTitle.Content = str;
+            this.buttonNew.Content = tuiHuo ? "退货单（新）" : "销售单（新）";
+            string title = order.Flag.ToString();
+            this.Title = title;
+            this.labelTitle.Content = title;
         }
 
         void InitOrder()
@@ -99,10 +99,10 @@ namespace SalesOrderS
         {
             this.Closing += (ss, ee) => ee.Cancel = !this.DataSaveOrCancel();
             // 选定客户即写入单据，并带出其地址
-            this.corSelect1.CorSChanged += (ee) =>
+            this.corSelect1.CorSChanged += (cor) =>
             {
                 this.order.CorSId = this.corSelect1.SelectedObjectId;
-                if (ee != null) this.textBoxAddress.Text = ee.Address;
+                if (cor != null) this.textBoxAddress.Text = cor.Address;
             };
             this.doubleUpDownDefault.ValueChanged += (ss, ee) => this.ChangeQuantity();
             this.checkBoxDefault.Checked += (ss, ee) => this.ChangeQuantity();
