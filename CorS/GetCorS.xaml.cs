@@ -19,12 +19,12 @@ namespace CorS
 		/// suppliers.
 		/// </summary>
 		private bool? isCustomerS = true;
-		private ELLADOR.Data.Table.CorS customer = null;
+		private ELLADOR.Data.Table.CorS selectedCorS = null;
 
-		public GetCorS(bool? customer, bool multiSelect)
+		public GetCorS(bool? isCustomer, bool multiSelect)
 		{
 			InitializeComponent();
-			isCustomerS = customer;
+			isCustomerS = isCustomer;
 
 			isSelected.Visibility = (multiSelect) ?
 				System.Windows.Visibility.Visible :
@@ -86,7 +86,7 @@ namespace CorS
 		{
 			if (dataGridObject.SelectedItem == null) return;
 			// Selected stays null if the window closes without a double-click on a row.
-			customer = dataGridObject.SelectedItem as ELLADOR.Data.Table.CorS;
+			selectedCorS = dataGridObject.SelectedItem as ELLADOR.Data.Table.CorS;
 			Close();
 		}
 
@@ -152,7 +152,7 @@ namespace CorS
 			}
 		}
 
-		public ELLADOR.Data.Table.CorS Selected { get { return customer; } }
+		public ELLADOR.Data.Table.CorS Selected { get { return selectedCorS; } }
 
 		private void TextBoxSearch(string searchText, long? groupSId)
 		{

@@ -90,9 +90,9 @@ namespace CorS
         {
             GetCorS cs = new GetCorS(isCustomer, false); //不允许输入
             // Places the dialog near the pointer, in screen coordinates.
-            Point ss = this.PointToScreen(Mouse.GetPosition(ee.Source as FrameworkElement));
-            cs.Left = ss.X;
-            cs.Top = ss.Y;
+            Point position = this.PointToScreen(Mouse.GetPosition(ee.Source as FrameworkElement));
+            cs.Left = position.X;
+            cs.Top = position.Y;
             cs.ShowDialog();
             // A dialog closed without a choice leaves the current selection untouched.
             if (cs.Selected != null)
@@ -102,11 +102,11 @@ namespace CorS
                 if (CorSChanged != null) CorSChanged(this.CorS);
             }
         }
-        private void TextBoxExtTextSelectedRow(DataRow ee)
+        private void TextBoxExtTextSelectedRow(DataRow row)
         {
             // Unlike the browse path, AfterSelectedCorS is not called, so the text box keeps the
             // text TextBoxExt put there.
-            this.CorS = CorS.GetObject((long)ee["Id"]);
+            this.CorS = CorS.GetObject((long)row["Id"]);
             if (CorSChanged != null) CorSChanged(this.CorS);
         }
         //支持手动输入

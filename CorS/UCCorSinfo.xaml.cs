@@ -182,13 +182,13 @@ namespace CorS
             // With no SelectedValuePath, SelectedValue is the selected item. A typed name that
             // matches no item is added as a new contact; otherwise the chosen contact is edited in
             // place.
-            var UserS = comboBoxContact.SelectedValue as UserS;
-            if (UserS == null)
+            var contact = comboBoxContact.SelectedValue as UserS;
+            if (contact == null)
                 this.CorS.AllContact.Add(new UserS() { Name = comboBoxContact.Text, Phone = textBoxCustomerSPhone.Text });
             else
             {
-                UserS.Name = comboBoxContact.Text;
-                UserS.Phone = textBoxCustomerSPhone.Text;
+                contact.Name = comboBoxContact.Text;
+                contact.Phone = textBoxCustomerSPhone.Text;
             }
             // Shows the result of the update as text.
             MessageWindow.Show(this.CorS.UpdateCorSInfo().ToString());

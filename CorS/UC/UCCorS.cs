@@ -32,24 +32,24 @@ namespace CorS.UC
         public  void Init(params CorS.EnumFlag[] flag)
         {
             // With no flags the query has no where clause and loads every row.
-            StringBuilder sbSaleTable = new StringBuilder("select Id,Name from CorS ");
+            StringBuilder sbSql = new StringBuilder("select Id,Name from CorS ");
             int iFlag;
             if (flag.Length>0)
             {
-                sbSaleTable.Append(" where ");
+                sbSql.Append(" where ");
                 foreach (CorS.EnumFlag item in flag)
                 {
                     iFlag = (int)item;
                     // For example, flags with values 1 and 3 give " where  Flag=1 or  Flag=3 or ".
                     // The Remove below then cuts the trailing "or ".
-                    sbSaleTable.Append(" Flag=" + iFlag + " or ");
+                    sbSql.Append(" Flag=" + iFlag + " or ");
                 }
                 //去掉最后一个or
-                sbSaleTable.Remove(sbSaleTable.Length - 3, 3);
+                sbSql.Remove(sbSql.Length - 3, 3);
             }
 
             var result = new System.Collections.Generic.List<NameAndValue>();
-            foreach (System.Data.DataRow item in SQLdata.GetDataRows(sbSaleTable.ToString()))
+            foreach (System.Data.DataRow item in SQLdata.GetDataRows(sbSql.ToString()))
             {
                 // Unboxing Id needs a 64-bit column, or it throws InvalidCastException. A DBNull
                 // name becomes null.
