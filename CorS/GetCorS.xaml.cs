@@ -73,8 +73,7 @@ namespace CorS
 			if (treeViewGroup.SelectedItem == null) return;
 			var selected = (GroupUtil.GroupSBinding)treeViewGroup.SelectedItem;
 
-			var groupId = selected.Id;
-			TextBoxSearch(string.Empty, groupId);
+			TextBoxSearch(string.Empty, selected.Id);
 		}
 
 		private void SearchByEnter(System.Windows.Input.KeyEventArgs ee)
@@ -94,7 +93,7 @@ namespace CorS
 		{
 			var win = new MainWindow();
 
-			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, (ELLADOR.Data.Table.CorS)null, isCustomerS == false);
+			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, null, isCustomerS == false);
 			win.ShowDialog();
 		}
 
