@@ -12,7 +12,7 @@ namespace AfterSaleServiceS
     {
         private Window form = null;
         private ITweiBao weiBao = null;
-        private RepairCorS customer = null;
+        private RepairCorS repairCorS = null;
 
         /// <summary>
         /// Returns false only for a service record whose state has no form; every other path shows
@@ -26,10 +26,10 @@ namespace AfterSaleServiceS
                 case DataTableText.供应商坏件返回:
                 case DataTableText.客户坏件送修:
                 case DataTableText.供应商坏件送修:
-                    customer = new RepairCorS();
-                    customer.Init(base.TableText, this.DataTable as ELLADOR.Data.Table.RepairS);
-                    customer.Owner = host.WorkAreaWindow;
-                    customer.Show();
+                    repairCorS = new RepairCorS();
+                    repairCorS.Init(base.TableText, this.DataTable as ELLADOR.Data.Table.RepairS);
+                    repairCorS.Owner = host.WorkAreaWindow;
+                    repairCorS.Show();
                     break;
                 case DataTableText.外包合同:
                     weiBao = new ITweiBao();
@@ -83,7 +83,7 @@ namespace AfterSaleServiceS
         {
             if (form != null) form.Close();
             if (weiBao != null) weiBao.Close();
-            if (customer != null) customer.Close();
+            if (repairCorS != null) repairCorS.Close();
         }
     }
 }

@@ -82,8 +82,8 @@ namespace AfterSaleServiceS
             this.dateTimePickerSongXiu.Value = this.order.StartDateTime;
             this.doubleUpDownKeHuFeiYong.Value = this.order.Money;
             this.corSinfo1.SelectedObjectId = this.order.CorSId;
-            foreach (var i in this.order.ProductInRepairSList)
-                this.pList.Add(i);
+            foreach (var product in this.order.ProductInRepairSList)
+                this.pList.Add(product);
         }
         private void InitEvent()
         {
@@ -113,9 +113,9 @@ namespace AfterSaleServiceS
             var gp = new ProductS.GetProductS();
             gp.Init(ProductS.GetProductS.EnumProductS.单选, null);
             // Places the picker at the mouse pointer in screen coordinates.
-            var p = this.PointToScreen(Mouse.GetPosition(ee.Source as FrameworkElement));
-            gp.Left = p.X;
-            gp.Top = p.Y;
+            var position = this.PointToScreen(Mouse.GetPosition(ee.Source as FrameworkElement));
+            gp.Left = position.X;
+            gp.Top = position.Y;
             gp.ShowDialog();
             if (gp.Selected == null) return;
 
