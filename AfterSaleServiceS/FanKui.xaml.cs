@@ -25,12 +25,12 @@ namespace AfterSaleServiceS
                 // The casts and .Value throw if the date, user, amount or rating is left empty.
                 this.order.HuiFangDateTime = this.dateTimePickerHuiFangDateTime.Value.Value;
                 this.order.HuiFangUserSId = (long)this.uCuserSelect1.SelectedValue;
-                this.order.FuWuFeiHeShi = (double)this.doubleUpDownShiShouJinE.Value.Value;
+                this.order.FuWuFeiHeShi = this.doubleUpDownShiShouJinE.Value.Value;
                 this.order.KeHuPingJiaHeShi = (long)this.comboBoxKeHuPingJiaHeShi.SelectedValue;
                 this.order.KeHuYiJian = this.textBoxKeHuYiJian.Text;
 
-                // Update(3) stores the follow-up fields; the window closes only on success.
-                var result = this.order.Update(3);
+                // Update(回访反馈) stores the follow-up fields; the window closes only on success.
+                var result = this.order.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.回访反馈);
                 if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
                 else DrateNo.Utility.MessageWindow.Show(result.ToString());
             };

@@ -35,16 +35,16 @@ namespace AfterSaleServiceS
              {
                  // Score and opinion are written before the update call in both branches, so a
                  // voided job also stores them.
-                 ass.KaoHeFenShu = (double)this.doubleUpDownKaoHeFenShu.Value.Value;
+                 ass.KaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value.Value;
                  ass.KaoHeYiJian = this.textBoxKaoHeYiJian.Text;
 
                  var result = DataTableS.EnumDatabaseStatus.操作成功;
-                 // Update(5) is used when voiding and Update(4) when scoring; the window closes
+                 // Update(作废) is used when voiding and Update(员工评价) when scoring; the window closes
                  // only on success.
                  if (this.checkBoxZuoFei.IsChecked == true)
-                     result = ass.Update(5);
+                     result = ass.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.作废);
                  else
-                     result = ass.Update(4);
+                     result = ass.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.员工评价);
 
                  if (result == DataTableS.EnumDatabaseStatus.操作成功)
                      this.Close();

@@ -191,8 +191,7 @@ namespace AfterSaleServiceS
             this.order.EndDateTime = this.dateTimePickerQuHui.Value;
             // An empty fee box completes the order without a fee.
             this.order.Money = this.doubleUpDownKeHuFeiYong.Value ?? 0;
-            var result = ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功;
-            result = this.order.ShenHe();
+            var result = this.order.ShenHe();
             if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功) Close();
             else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }

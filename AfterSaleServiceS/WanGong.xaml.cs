@@ -71,14 +71,14 @@ namespace AfterSaleServiceS
             order.DaoDaDateTime = this.dateTimePickerDaoDaDateTime.Value.Value;
             order.WanChengDateTime = this.dateTimePickerWanGongDateTime.Value.Value;
             order.JieJueFangFa = this.textBoxJieJueFangfa.Text;
-            order.FuWuFei = (double)this.doubleUpDownFuWuFei.Value.Value;
-            order.JiaoTongFei = (double)this.doubleUpDownJiaoTongFei.Value.Value;
+            order.FuWuFei = this.doubleUpDownFuWuFei.Value.Value;
+            order.JiaoTongFei = this.doubleUpDownJiaoTongFei.Value.Value;
             order.FuWuPingJia = this.uCUniqueS1.SelectedObjectId;
             order.RelatedBill = this.textBoxOtherBill.Text;
 
-            // Update(2) is used for recording completion, unlike the plain Update used when the
+            // Update(维护完工) is used for recording completion, unlike the plain Update used when the
             // report is saved.
-            DataTableS.EnumDatabaseStatus result = order.Update(2);
+            DataTableS.EnumDatabaseStatus result = order.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.维护完工);
             if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
