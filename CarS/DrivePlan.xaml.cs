@@ -192,20 +192,20 @@ namespace CarS
             // A failed parse leaves selectedId at -1, which GetObject is then asked for; the null
             // check below covers a missing car.
             long.TryParse(comboBoxCar.SelectedValue.ToString(), out selectedId);
-            var orderS = ELLADOR.Data.Table.CarS.GetObject(selectedId);
-            if (null == orderS) return;
+            var car = ELLADOR.Data.Table.CarS.GetObject(selectedId);
+            if (null == car) return;
             // Selecting a rent type or car overwrites any rent typed by hand with that car's
             // daily, hourly or monthly rate; None leaves the amount unchanged.
             switch ((ELLADOR.Data.Table.CarDriveS.EnumFlag)comboBoxZuLinType.SelectedItem)
             {
                 case ELLADOR.Data.Table.CarDriveS.EnumFlag.Day:
-                    doubleUpDownMoney.Value = orderS.RentDay;
+                    doubleUpDownMoney.Value = car.RentDay;
                     break;
                 case ELLADOR.Data.Table.CarDriveS.EnumFlag.Hour:
-                    doubleUpDownMoney.Value = orderS.RentHour;
+                    doubleUpDownMoney.Value = car.RentHour;
                     break;
                 case ELLADOR.Data.Table.CarDriveS.EnumFlag.Month:
-                    doubleUpDownMoney.Value = orderS.RentMonth;
+                    doubleUpDownMoney.Value = car.RentMonth;
                     break;
                 default:
                     break;
