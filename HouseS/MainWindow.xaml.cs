@@ -186,9 +186,8 @@ namespace HouseS
                         TempClass floorTempClass = new TempClass();
                         floorTempClass.Name = "第" + i + "层";
                         floorTempClass.HouseSId = item.Id;
-                        // For floor nodes, RoomSId carries the floor number, not a room id.
                         // ChangedFloor passes it to RoomS.GetList as the floor.
-                        floorTempClass.RoomSId = i;
+                        floorTempClass.FloorId = i;
                         tempClass.SubItems.Add(floorTempClass);
                     }
                     tempClasses.Add(tempClass);
@@ -205,9 +204,9 @@ namespace HouseS
                 return;
 
             TempClass tempclass = treeViewLeftMenu.SelectedItems[0] as TempClass;
-            // The first selected node may be a building or a floor. The pair HouseSId and RoomSId
+            // The first selected node may be a building or a floor. The pair HouseSId and FloorId
             // selects which rooms are listed.
-            this.allRoomS = RoomS.GetList(tempclass.HouseSId, tempclass.RoomSId, RoomS.EnumEnable.未删除);
+            this.allRoomS = RoomS.GetList(tempclass.HouseSId, tempclass.FloorId, RoomS.EnumEnable.未删除);
             // A null result is replaced with an empty collection. SaveRoom adds newly inserted
             // rooms to allRoomS, so the grid and that Add both need a live collection.
             if (allRoomS == null)
