@@ -30,18 +30,18 @@ namespace ItDbS
 					// If DataTable is not an ItDbS, the cast gives null and the editor starts a
 					// new record.
 					hardware.Init(this.DataTable as ItDbS);
-					hardware.Owner = (Window)host.WorkAreaWindow;
+					hardware.Owner = host.WorkAreaWindow;
 					hardware.Show();
 					break;
 				case DataTableText.软件:
 					software = new Software();
 					software.Init(this.DataTable as ItDbS);
-					software.Owner = (Window)host.WorkAreaWindow;
+					software.Owner = host.WorkAreaWindow;
 					software.Show();
 					break;
 				case DataTableText.采购订单:
 					// 按订单导入: 输入采购订单号, 其商品成为资产记录
-					var input = new TextInputWindow() { Owner = (Window)host.WorkAreaWindow };
+					var input = new TextInputWindow() { Owner = host.WorkAreaWindow };
 					input.Init("按订单导入 采购订单号", null);
 					input.ShowDialog();
 					if (string.IsNullOrWhiteSpace(input.GetText))
@@ -54,7 +54,7 @@ namespace ItDbS
 					break;
 				default:
 					search = new SearchWindow();
-					search.Owner = (Window)host.WorkAreaWindow;
+					search.Owner = host.WorkAreaWindow;
 					search.Show();
 					break;
 			}
