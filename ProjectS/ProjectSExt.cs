@@ -19,12 +19,12 @@ namespace ProjectS
                 case DataTableText.项目列表:
                     window = new MainWindow();
                     window.Init(DataTable as ELLADOR.Data.Table.ProjectS);
-                    window.Owner = (Window)host.WorkAreaWindow;
+                    window.Owner = host.WorkAreaWindow;
                     window.ShowDialog();
                     break;
                 case DataTableText.任务跟踪:
                 case DataTableText.问题反馈:
-                    var w = new TaskWindow { Owner = (Window)host.WorkAreaWindow };
+                    var w = new TaskWindow { Owner = host.WorkAreaWindow };
                     if (TableText == DataTableText.任务跟踪)
                         w.Init(DataTable as ELLADOR.Data.Table.ScheduleInProjectS ?? new ELLADOR.Data.Table.ScheduleInProjectS());
                     else
