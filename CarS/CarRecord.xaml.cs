@@ -53,7 +53,7 @@ namespace CarS
         private void Save()
         {
             long carSId = comboBoxCar.SelectedValue is long ? (long)comboBoxCar.SelectedValue : -1;
-            DataTableS.EnumDatabaseStatus r;
+            DataTableS.EnumDatabaseStatus result;
             if (oil != null)
             {
                 oil.CarSId = carSId;
@@ -62,7 +62,7 @@ namespace CarS
                 oil.OrderNO = textBoxOrderNO.Text.Trim();
                 oil.OrderDateTime = datePicker1.SelectedDate ?? DateTime.Now;
                 oil.Note = textBoxNote.Text;
-                r = oil.Insert();
+                result = oil.Insert();
             }
             else
             {
@@ -72,15 +72,15 @@ namespace CarS
                 health.OrderNO = textBoxOrderNO.Text.Trim();
                 health.DateEnd = datePicker1.SelectedDate;
                 health.Note = textBoxNote.Text;
-                r = health.Insert();
+                result = health.Insert();
             }
-            Done(r);
+            Done(result);
         }
 
-        private void Done(DataTableS.EnumDatabaseStatus r)
+        private void Done(DataTableS.EnumDatabaseStatus result)
         {
-            if (r == DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else DrateNo.Utility.MessageWindow.Show(r.ToString());
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) Close();
+            else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
     }
 }

@@ -32,9 +32,9 @@ namespace CarS
             car.RentDay = doubleUpDownRentDay.Value ?? 0;
             car.RentHour = doubleUpDownRentHour.Value ?? 0;
             car.RentMonth = doubleUpDownRentMonth.Value ?? 0;
-            var r = car.Insert();
-            if (r == DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else DrateNo.Utility.MessageWindow.Show(r.ToString());
+            var result = car.Insert();
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) Close();
+            else DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
     }
 }
