@@ -24,12 +24,12 @@ namespace ProjectS
                     break;
                 case DataTableText.任务跟踪:
                 case DataTableText.问题反馈:
-                    var w = new TaskWindow { Owner = host.WorkAreaWindow };
+                    var taskWindow = new TaskWindow { Owner = host.WorkAreaWindow };
                     if (TableText == DataTableText.任务跟踪)
-                        w.Init(DataTable as ELLADOR.Data.Table.ScheduleInProjectS ?? new ELLADOR.Data.Table.ScheduleInProjectS());
+                        taskWindow.Init(DataTable as ELLADOR.Data.Table.ScheduleInProjectS ?? new ELLADOR.Data.Table.ScheduleInProjectS());
                     else
-                        w.Init(DataTable as ELLADOR.Data.Table.FeedbackInProjectS ?? new ELLADOR.Data.Table.FeedbackInProjectS());
-                    w.ShowDialog();
+                        taskWindow.Init(DataTable as ELLADOR.Data.Table.FeedbackInProjectS ?? new ELLADOR.Data.Table.FeedbackInProjectS());
+                    taskWindow.ShowDialog();
                     break;
             }
             Terminate();

@@ -79,10 +79,10 @@ namespace ProjectS
             }
         }
 
-        private void Done(DataTableS.EnumDatabaseStatus r)
+        private void Done(DataTableS.EnumDatabaseStatus result)
         {
-            if (r == DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else MessageWindow.Show(r.ToString());
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) Close();
+            else MessageWindow.Show(result.ToString());
         }
     }
 }
