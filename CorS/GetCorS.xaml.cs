@@ -19,12 +19,12 @@ namespace CorS
 		/// suppliers.
 		/// </summary>
 		private bool? isCustomerS = true;
-		private ELLADOR.Data.Table.CorS customer = null;
+		private ELLADOR.Data.Table.CorS selectedCorS = null;
 
-		public GetCorS(bool? customer, bool multiSelect)
+		public GetCorS(bool? isCustomer, bool multiSelect)
 		{
 			InitializeComponent();
-			isCustomerS = customer;
+			isCustomerS = isCustomer;
 
 			isSelected.Visibility = (multiSelect) ?
 				System.Windows.Visibility.Visible :
@@ -73,8 +73,7 @@ namespace CorS
 			if (treeViewGroup.SelectedItem == null) return;
 			var selected = (GroupUtil.GroupSBinding)treeViewGroup.SelectedItem;
 
-			var groupId = selected.Id;
-			TextBoxSearch(string.Empty, groupId);
+			TextBoxSearch(string.Empty, selected.Id);
 		}
 
 		private void SearchByEnter(System.Windows.Input.KeyEventArgs ee)
@@ -86,7 +85,7 @@ namespace CorS
 		{
 			if (dataGridObject.SelectedItem == null) return;
 			// Selected stays null if the window closes without a double-click on a row.
-			customer = dataGridObject.SelectedItem as ELLADOR.Data.Table.CorS;
+			selectedCorS = dataGridObject.SelectedItem as ELLADOR.Data.Table.CorS;
 			Close();
 		}
 
@@ -94,7 +93,7 @@ namespace CorS
 		{
 			var win = new MainWindow();
 
-			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, (ELLADOR.Data.Table.CorS)null, isCustomerS == false);
+			win.Init((isCustomerS.HasValue) ? isCustomerS.Value : true, null, isCustomerS == false);
 			win.ShowDialog();
 		}
 
@@ -152,7 +151,7 @@ namespace CorS
 			}
 		}
 
-		public ELLADOR.Data.Table.CorS Selected { get { return customer; } }
+		public ELLADOR.Data.Table.CorS Selected { get { return selectedCorS; } }
 
 		private void TextBoxSearch(string searchText, long? groupSId)
 		{
