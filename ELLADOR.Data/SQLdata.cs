@@ -271,12 +271,8 @@ namespace ELLADOR.Data
                     case DataType.MSSQL:
                         if (!SqlOpen())
                             return -1;
-                        int changes = -1;
-                        {
-                            cmdMssql.CommandText = sqlString;
-                            changes = cmdMssql.ExecuteNonQuery();
-                        }
-                        return changes;
+                        cmdMssql.CommandText = sqlString;
+                        return cmdMssql.ExecuteNonQuery();
 
                     default:
                         cmdSqlite.CommandText = sqlString;
@@ -361,12 +357,8 @@ namespace ELLADOR.Data
                     case DataType.MSSQL:
                         if (!SqlOpen())
                             return null;
-                        object val = null;
-                        {
-                            cmdMssql.CommandText = sqlString;
-                            val = cmdMssql.ExecuteScalar();
-                        }
-                        return val;
+                        cmdMssql.CommandText = sqlString;
+                        return cmdMssql.ExecuteScalar();
 
                     case DataType.SQLITE:
                         cmdSqlite.CommandText = sqlString;
@@ -555,8 +547,7 @@ namespace ELLADOR.Data
         /// <returns></returns>
         public static DataRowCollection GetDataRows(string sqlString)
         {
-            var dt = GetDataTable(sqlString);
-            return dt.Rows;
+            return GetDataTable(sqlString).Rows;
         }
         /// <summary>
         /// 执行 sql 语句，返回结果集 。
