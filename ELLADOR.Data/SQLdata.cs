@@ -750,10 +750,10 @@ namespace ELLADOR.Data
             Assembly ass = Assembly.GetExecutingAssembly();
             TextReader tr =
                new StreamReader(ass.GetManifestResourceStream("ELLADOR.Data.Script.sqlite.txt"));
-            string temp = String.Empty;
-            while ((temp = tr.ReadLine()) != null)
+            string line;
+            while ((line = tr.ReadLine()) != null)
             {
-                cmdSqlite.CommandText = temp;
+                cmdSqlite.CommandText = line;
                 cmdSqlite.ExecuteNonQuery();
             }
             tr.Dispose();
@@ -847,8 +847,8 @@ namespace ELLADOR.Data
             Assembly ass = Assembly.GetExecutingAssembly();
             TextReader tr =
                 new StreamReader(ass.GetManifestResourceStream("ELLADOR.Data.Script.DefaultData.txt"));
-            string temp = String.Empty;
-            while ((temp = tr.ReadLine()) != null) iniSql.Add(temp);
+            string line;
+            while ((line = tr.ReadLine()) != null) iniSql.Add(line);
             if (iniSql.Count == 0) return;
             ExecuteNonQuery(iniSql.ToArray());
         }
