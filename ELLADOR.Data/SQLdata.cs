@@ -796,32 +796,32 @@ namespace ELLADOR.Data
         /// </summary>
         private static void InitDb()
         {
-            GroupS gs = new GroupS(GroupS.EnumFlag.操作员分类);
-            gs.Name = "管理员组";
-            gs.Insert();
+            GroupS adminGroup = new GroupS(GroupS.EnumFlag.操作员分类);
+            adminGroup.Name = "管理员组";
+            adminGroup.Insert();
 
-            GroupS gs1 = new GroupS(GroupS.EnumFlag.操作员分类);
-            gs1.Name = "收银员组";
-            gs1.Insert();
+            GroupS cashierGroup = new GroupS(GroupS.EnumFlag.操作员分类);
+            cashierGroup.Name = "收银员组";
+            cashierGroup.Insert();
 
-            GroupS gs2 = new GroupS(GroupS.EnumFlag.客商分类);
-            gs2.Name = "未命名客商分类";
-            gs2.Insert();
+            GroupS defaultCorSGroup = new GroupS(GroupS.EnumFlag.客商分类);
+            defaultCorSGroup.Name = "未命名客商分类";
+            defaultCorSGroup.Insert();
 
-            GroupS gs3 = new GroupS(GroupS.EnumFlag.客商分类);
-            gs3.Name = "零售客户";
-            gs3.Insert();
+            GroupS retailGroup = new GroupS(GroupS.EnumFlag.客商分类);
+            retailGroup.Name = "零售客户";
+            retailGroup.Insert();
 
-            ExecuteNonQuery("insert into CorS(Code,Name,GroupSId,Enable,Flag) values('000001','零售客户',"+gs3.Id + ",0,0)");
+            ExecuteNonQuery("insert into CorS(Code,Name,GroupSId,Enable,Flag) values('000001','零售客户',"+retailGroup.Id + ",0,0)");
 
-            GroupS gs4 = new GroupS(GroupS.EnumFlag.商品分类);
-            gs4.Name = "未命名商品分类";
-            gs4.Insert();
+            GroupS defaultProductGroup = new GroupS(GroupS.EnumFlag.商品分类);
+            defaultProductGroup.Name = "未命名商品分类";
+            defaultProductGroup.Insert();
 
             var us = new UserS(UserS.EnumFlag.操作员);
             us.UserNO = "root";
             us.Name = "系统管理员";
-            us.GroupSId = gs.Id;
+            us.GroupSId = adminGroup.Id;
             us.Enable = UserS.EnumEnable.启用;
             us.Insert();
 
