@@ -226,23 +226,23 @@ namespace ELLADOR.Data.Table
             for (var i = count - 1; i > -1; i--)
             {
                 var p = order._WuLiaoQingDan[i];
-                var f = new ProductSInWuLiaoS();
-                f.ProductSId = p.Id;
-                f.WuLiaoId = order.Id;
-                f.Quantity = p._TempQuantity;
-                f.Percent = p._TempPrice;
+                var productInWuLiaoS = new ProductSInWuLiaoS();
+                productInWuLiaoS.ProductSId = p.Id;
+                productInWuLiaoS.WuLiaoId = order.Id;
+                productInWuLiaoS.Quantity = p._TempQuantity;
+                productInWuLiaoS.Percent = p._TempPrice;
                 // A negative share counts as 0. A share that would push the total past 1 is cut to
                 // what is left.
-                if (f.Percent < 0)
-                    f.Percent = 0;
-                else if (f.Percent + totalPercent >= 1)
-                    f.Percent = 1 - totalPercent;
-                totalPercent += f.Percent;
+                if (productInWuLiaoS.Percent < 0)
+                    productInWuLiaoS.Percent = 0;
+                else if (productInWuLiaoS.Percent + totalPercent >= 1)
+                    productInWuLiaoS.Percent = 1 - totalPercent;
+                totalPercent += productInWuLiaoS.Percent;
                 // Only the first component, which is handled last, receives any shortfall below 1.
                 if (i == 0)
                     if (totalPercent < 1)
-                        f.Percent += 1 - totalPercent;
-                f.Insert();
+                        productInWuLiaoS.Percent += 1 - totalPercent;
+                productInWuLiaoS.Insert();
             }
             if (InsertTableObject != null)
                 InsertTableObject(order);
