@@ -216,12 +216,10 @@ namespace ELLADOR.Data.Table
             Type type = this.GetType();
             System.Reflection.PropertyInfo[] infos = type.GetProperties();
             object obj = type.InvokeMember("", System.Reflection.BindingFlags.CreateInstance, null, this, args);
-            object pvalue;
             foreach (System.Reflection.PropertyInfo info in infos)
                 if (info.CanWrite)
                 {
-                    pvalue = info.GetValue(this, null);
-                    info.SetValue(obj, pvalue, null);
+                    info.SetValue(obj, info.GetValue(this, null), null);
                 }
             return obj;
         }
@@ -242,19 +240,17 @@ namespace ELLADOR.Data.Table
         {
             if (id == null || id.Length == 0) return string.Empty;
             StringBuilder strBuilder = new StringBuilder("select Name from " + tableName + " where ");
-            string tempId;
-            foreach (string temp in id)
+            foreach (string itemId in id)
             {
-                tempId = temp;
-                strBuilder.Append(" Id=" + long.Parse(tempId) + " or ");
+                strBuilder.Append(" Id=" + long.Parse(itemId) + " or ");
             }
             System.Data.DataRowCollection rows = SQLdata.GetDataRows(strBuilder.Remove(strBuilder.Length - 3, 3).ToString());
             strBuilder.Clear();
             foreach (System.Data.DataRow row in rows)
             {
-                tempId = row["Name"] as string;
-                if (string.IsNullOrEmpty(tempId)) continue;
-                strBuilder.Append(tempId + ";");
+                var name = row["Name"] as string;
+                if (string.IsNullOrEmpty(name)) continue;
+                strBuilder.Append(name + ";");
             }
             if (strBuilder.Length == 0) return string.Empty;
             return strBuilder.Remove(strBuilder.Length - 1, 1).ToString();
