@@ -259,11 +259,11 @@ namespace ELLADOR.Data.Table
         /// The row the query returns is taken as the latest number for the header. Its suffix is
         /// incremented and padded to at least four digits: AB0012 gives AB0013, no row gives
         /// AB0001, and 9999 gives 10000. A query failure gives an empty string. A non-numeric
-        /// suffix leaves i at 0, giving the header plus 0000.
+        /// suffix leaves number at 0, giving the header plus 0000.
         /// </summary>
         protected string GetNextOrderNO(string tableName, string orderNOHeader)
         {
-            int i = 0;
+            int number = 0;
             System.Data.DataRow row = null;
             try
             {
@@ -272,15 +272,15 @@ namespace ELLADOR.Data.Table
                     "Id", false);
             }
             catch { return string.Empty; }
-            if (row == null) i = 1;
+            if (row == null) number = 1;
             else
             {
-                if (int.TryParse(row["OrderNO"].ToString().Replace(orderNOHeader, string.Empty), out i))//编号处理方式
-                    i++;
+                if (int.TryParse(row["OrderNO"].ToString().Replace(orderNOHeader, string.Empty), out number))//编号处理方式
+                    number++;
                 else
                     System.Diagnostics.Debug.Assert(false);
             }
-            return orderNOHeader + i.ToString("D4");
+            return orderNOHeader + number.ToString("D4");
         }
         
         //1=录入者部门权限修改 2=录入者本人权限修改 其它=不限制
