@@ -178,8 +178,8 @@ namespace ELLADOR.Data
                 sql = value;
                 CreateSqliteDb();
                 if (!InitSqlData()) return;
-                var ids=ExecuteScalar("select Id from SysConfig");
-                if(ids==null)
+                var sysConfigId=ExecuteScalar("select Id from SysConfig");
+                if(sysConfigId==null)
                     InitDb();
                 InitSqlVar();
             }
