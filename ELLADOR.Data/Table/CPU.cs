@@ -752,14 +752,14 @@ namespace ELLADOR.Data.Table
 
         internal static void ShenHe(StoreOrderS order)
         {
-            string relExp = null;
+            string prefix = null;
             if (!string.IsNullOrEmpty(order.RelatedOrderNO))
-                relExp = order.RelatedOrderNO.Substring(0, 2);
+                prefix = order.RelatedOrderNO.Substring(0, 2);
             // The first two characters of the related order number choose the follow-up. "CG"
             // orders are purchases, "PF" orders are sales, "LS" orders are shop requests, and
             // anything else, including no related order, only moves stock. The number must have at
             // least two characters.
-            switch (relExp)
+            switch (prefix)
             {
                 case "CG":
                     var purchaseOrderS = PurchaseOrderS.GetObject(order.RelatedOrderNO);
@@ -824,12 +824,12 @@ namespace ELLADOR.Data.Table
         internal static DataTableS.EnumDatabaseStatus ZuoFei(StoreOrderS order)
         {
             DataRow dataRow = null;
-            string relExp = null;
+            string prefix = null;
             if (!string.IsNullOrEmpty(order.RelatedOrderNO))
-                relExp = order.RelatedOrderNO.Substring(0, 2);
+                prefix = order.RelatedOrderNO.Substring(0, 2);
             // The logistics check runs before any change is made. When it fails, the method
             // returns without deleting the stock order.
-            switch (relExp)
+            switch (prefix)
             {
                 case "LS":
                     SQLdata.ExecuteNonQuery("update PosRequestS set Enable=0 where OrderNO like '" + EscapeSql(order.RelatedOrderNO) + "'");
