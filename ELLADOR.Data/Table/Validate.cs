@@ -250,10 +250,10 @@ namespace ELLADOR.Data.Table
                 case UserS.EnumFlag.POS操作员:
                     {
                         if (string.IsNullOrEmpty(order.UserNO)) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
-                        var data = SQLdata.ExecuteScalar("select Id from UserS where UserNO like '" + EscapeSql(order.UserNO) + "'");
-                        if (data != null)
+                        var existingId = SQLdata.ExecuteScalar("select Id from UserS where UserNO like '" + EscapeSql(order.UserNO) + "'");
+                        if (existingId != null)
                         {
-                            if ((long)data != order.Id) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
+                            if ((long)existingId != order.Id) return DataTableS.EnumDatabaseStatus.编号已存在或为空;
                         }
                     }
                     break;
