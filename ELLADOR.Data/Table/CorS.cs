@@ -157,8 +157,8 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static double GetMoney(long corSId)
         {
-            var v = SQLdata.ExecuteScalar("select Money from CorS where Id=@p0", new object[] { corSId });
-            return v == null || v is DBNull ? 0 : Convert.ToDouble(v);
+            var balance = SQLdata.ExecuteScalar("select Money from CorS where Id=@p0", new object[] { corSId });
+            return balance == null || balance is DBNull ? 0 : Convert.ToDouble(balance);
         }
         /// <summary>
         /// 没有查找文本时分页读取；有查找文本时（会员卡号、名称、编号、电话、拼音）一次读取。

@@ -91,15 +91,15 @@ namespace ELLADOR.Data.Table
         /// </summary>
         private static string Header(string storeSIdParam, bool onlyInStoreS = false)
         {
-            var h = "ProductS.*,u.Name as _UnitName,b.Name as _BrandName,pl.Name as _PlaceName,";
-            h += storeSIdParam == null
+            var header = "ProductS.*,u.Name as _UnitName,b.Name as _BrandName,pl.Name as _PlaceName,";
+            header += storeSIdParam == null
                 ? "(select sum(Quantity) from ProductSInStoreS where ProductSId=ProductS.Id) as _Quantity," +
                   "(select sum(Quantity*AveragePrice)/nullif(sum(Quantity),0) from ProductSInStoreS where ProductSId=ProductS.Id) as _AveragePrice"
                 : "s.Quantity as _Quantity,s.AveragePrice as _AveragePrice";
-            h += " from ProductS left join UniqueS u on u.Id=ProductS.UnitId left join UniqueS b on b.Id=ProductS.BrandId left join UniqueS pl on pl.Id=ProductS.PlaceId ";
+            header += " from ProductS left join UniqueS u on u.Id=ProductS.UnitId left join UniqueS b on b.Id=ProductS.BrandId left join UniqueS pl on pl.Id=ProductS.PlaceId ";
             if (storeSIdParam != null)
-                h += (onlyInStoreS ? "inner" : "left") + " join ProductSInStoreS s on s.ProductSId=ProductS.Id and s.StoreSId=" + storeSIdParam + " ";
-            return h;
+                header += (onlyInStoreS ? "inner" : "left") + " join ProductSInStoreS s on s.ProductSId=ProductS.Id and s.StoreSId=" + storeSIdParam + " ";
+            return header;
         }
         private const string searchText = "(ProductS.Code like @p1 or ProductS.Barcode like @p1 or ProductS.Name like @p1)";
         /// <summary>

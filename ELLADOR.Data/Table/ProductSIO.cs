@@ -75,8 +75,8 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static double GetQuantityIn(long storeSId, long productSId)
         {
-            var v = SQLdata.ExecuteScalar("select sum(Quantity) from ProductSIO where StoreSId=@p0 and ProductSId=@p1 and Enable=0 and Quantity>0", new object[] { storeSId, productSId });
-            return v == null || v is DBNull ? 0 : Convert.ToDouble(v);
+            var quantity = SQLdata.ExecuteScalar("select sum(Quantity) from ProductSIO where StoreSId=@p0 and ProductSId=@p1 and Enable=0 and Quantity>0", new object[] { storeSId, productSId });
+            return quantity == null || quantity is DBNull ? 0 : Convert.ToDouble(quantity);
         }
         /// <summary>
         /// 单据的商品行：_TempQuantity 为数量的绝对值，_TempPrice 为单价。

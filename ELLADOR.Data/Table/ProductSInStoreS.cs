@@ -59,8 +59,8 @@ namespace ELLADOR.Data.Table
             var ids = new List<long>();
             foreach (var p in lines)
             {
-                var s = GetObject(p.Id, storeSId);
-                if (s != null && s.quantity >= p._TempQuantity) ids.Add(p.Id);
+                var stock = GetObject(p.Id, storeSId);
+                if (stock != null && stock.quantity >= p._TempQuantity) ids.Add(p.Id);
             }
             return ids;
         }

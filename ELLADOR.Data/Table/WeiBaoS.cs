@@ -84,8 +84,8 @@ namespace ELLADOR.Data.Table
         /// </summary>
         public static UniqueS WeiBaoFlag(long corSId)
         {
-            var w = IsWeiBaoNow(corSId);
-            return w == null ? null : UniqueS.GetList(UniqueS.EnumFlag.服务级别定义).FirstOrDefault(u => u.Id == w.uniqueSId);
+            var weiBao = IsWeiBaoNow(corSId);
+            return weiBao == null ? null : UniqueS.GetList(UniqueS.EnumFlag.服务级别定义).FirstOrDefault(u => u.Id == weiBao.uniqueSId);
         }
         private static ObservableCollection<WeiBaoS> GetList(SqlWhere where)
         {
