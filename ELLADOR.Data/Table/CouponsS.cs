@@ -66,14 +66,14 @@ namespace ELLADOR.Data.Table
             int i = noStart.Length, j = string.IsNullOrEmpty(noEnd) ? 0 : noEnd.Length;
             while (i > 0 && char.IsDigit(noStart[i - 1])) i--;
             while (j > 0 && char.IsDigit(noEnd[j - 1])) j--;
-            long a, b;
+            long first, last;
             if (string.IsNullOrEmpty(noEnd) || i == noStart.Length || noStart.Substring(0, i) != noEnd.Substring(0, j)
-                || !long.TryParse(noStart.Substring(i), out a) || !long.TryParse(noEnd.Substring(j), out b) || b < a)
+                || !long.TryParse(noStart.Substring(i), out first) || !long.TryParse(noEnd.Substring(j), out last) || last < first)
             {
                 yield return noStart;
                 yield break;
             }
-            for (var n = a; n <= b; n++)
+            for (var n = first; n <= last; n++)
                 yield return noStart.Substring(0, i) + n.ToString().PadLeft(noStart.Length - i, '0');
         }
         /// <summary>

@@ -118,9 +118,9 @@ namespace ELLADOR.Data.Table
             foreach (var item in text.Split(';'))
             {
                 var i = item.LastIndexOf('=');
-                int v;
-                if (i > 0 && int.TryParse(item.Substring(i + 1), out v))
-                    authority[item.Substring(0, i)] = (EnumAuthority)v;
+                int level;
+                if (i > 0 && int.TryParse(item.Substring(i + 1), out level))
+                    authority[item.Substring(0, i)] = (EnumAuthority)level;
             }
         }
         #endregion
