@@ -36,20 +36,20 @@ namespace DrateNo.Utility.Configuration
         public static bool SaveConfig(UserConfig userConfigEx, long userId)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(UserConfig));
-            Stream stream1 = null;
-            stream1 = new FileStream(ELLADOR.Data.DbDefine.appConfigDir + userId.ToString() + ".xml", FileMode.Create);
-            XmlWriterSettings settings1 = new XmlWriterSettings();
-            settings1.Encoding = Encoding.UTF8;
-            settings1.Indent = true;
-            settings1.IndentChars = "\t";
-            XmlWriter writer2 = XmlWriter.Create(stream1, settings1);
-            serializer.Serialize(writer2, userConfigEx);
-            writer2.Flush();
-            writer2.Close();
-            if (stream1 != null)
+            Stream stream = null;
+            stream = new FileStream(ELLADOR.Data.DbDefine.appConfigDir + userId.ToString() + ".xml", FileMode.Create);
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Encoding = Encoding.UTF8;
+            settings.Indent = true;
+            settings.IndentChars = "\t";
+            XmlWriter writer = XmlWriter.Create(stream, settings);
+            serializer.Serialize(writer, userConfigEx);
+            writer.Flush();
+            writer.Close();
+            if (stream != null)
             {
-                stream1.Close();
-                stream1 = null;
+                stream.Close();
+                stream = null;
             }
             return true;
         }
@@ -122,23 +122,23 @@ namespace DrateNo.Utility.Configuration
             else
             {
                 XmlSerializer serializer = new XmlSerializer(config.GetType());
-                Stream stream1 = null;
-                stream1 = new FileStream(file, FileMode.Create);
+                Stream stream = null;
+                stream = new FileStream(file, FileMode.Create);
 
-                XmlWriterSettings settings1 = new XmlWriterSettings();
-                settings1.Encoding = Encoding.UTF8;
-                settings1.Indent = true;
-                settings1.IndentChars = "\t";
+                XmlWriterSettings settings = new XmlWriterSettings();
+                settings.Encoding = Encoding.UTF8;
+                settings.Indent = true;
+                settings.IndentChars = "\t";
 
-                XmlWriter writer2 = XmlWriter.Create(stream1, settings1);
-                serializer.Serialize(writer2, config);
-                writer2.Flush();
-                writer2.Close();
+                XmlWriter writer = XmlWriter.Create(stream, settings);
+                serializer.Serialize(writer, config);
+                writer.Flush();
+                writer.Close();
 
-                if (stream1 != null)
+                if (stream != null)
                 {
-                    stream1.Close();
-                    stream1 = null;
+                    stream.Close();
+                    stream = null;
                 }
             }
             return true;
