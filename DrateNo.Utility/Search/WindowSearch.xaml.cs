@@ -224,7 +224,7 @@ namespace DrateNo.Utility.Search
             Close();
         }
 
-        void AddObjectCheckFlagOrEnable(PropertyInfo info, IList vr, List<object> result)
+        void AddObjectCheckFlagOrEnable(PropertyInfo info, IList rows, List<object> result)
         {
             if (info == null)
                 return;
@@ -233,13 +233,13 @@ namespace DrateNo.Utility.Search
             // text names a member of the property's enum type; otherwise every row is kept.
             if (Enum.GetNames(info.PropertyType).Contains(selectedMenu.TableText.ToString()))
             {
-                foreach (object o in vr)
+                foreach (object o in rows)
                     if (info.GetValue(o, null).ToString() == selectedMenu.TableText.ToString())
                         result.Add(o);
             }
             else
             {
-                foreach (object o in vr)
+                foreach (object o in rows)
                     result.Add(o);
             }
         }
@@ -334,16 +334,16 @@ namespace DrateNo.Utility.Search
 
             // Unmatched brackets are balanced: missing ")" go at the end, missing "(" at the
             // start, before " where " is added.
-            int count = tclass.Count(l => l._Flag == Flag.左括号);
-            int count1 = tclass.Count(r => r._Flag == Flag.右括号);
-            if (count > count1)
+            int openCount = tclass.Count(l => l._Flag == Flag.左括号);
+            int closeCount = tclass.Count(r => r._Flag == Flag.右括号);
+            if (openCount > closeCount)
             {
-                for (int i = 0; i < count - count1; i++)
+                for (int i = 0; i < openCount - closeCount; i++)
                     sb.Append(")");
             }
-            else if (count < count1)
+            else if (openCount < closeCount)
             {
-                for (int i = 0; i < count1 - count; i++)
+                for (int i = 0; i < closeCount - openCount; i++)
                     sb.Insert(0, "(");
             }
 
