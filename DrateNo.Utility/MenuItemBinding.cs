@@ -96,10 +96,10 @@ namespace DrateNo.Utility
             {
                 tableText = value;
                 this.Name = TableText.ToString();
-                UserUIparams t = DrateNoConfig.UserConfig.DataGridBinding.Find((f) => { return f.TableText == TableText; });
-                if (t == null)
-                    DrateNoConfig.UserConfig.DataGridBinding.Add(t = new UserUIparams { TableText = TableText });
-                column = t;
+                UserUIparams uip = DrateNoConfig.UserConfig.DataGridBinding.Find((f) => { return f.TableText == TableText; });
+                if (uip == null)
+                    DrateNoConfig.UserConfig.DataGridBinding.Add(uip = new UserUIparams { TableText = TableText });
+                userParams = uip;
             }
         }
         private DataTableS dataTable = null;
@@ -131,13 +131,13 @@ namespace DrateNo.Utility
         }
 
 
-        private UserUIparams column = null; 
+        private UserUIparams userParams = null; 
         /// <summary>
         /// 数据显示列绑定
         /// </summary>
         public UserUIparams UserParams
         {
-            get { return column; }
+            get { return userParams; }
         }
     }
 }
