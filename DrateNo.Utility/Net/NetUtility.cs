@@ -83,10 +83,8 @@ namespace DrateNo.Utility.Net
                 poption.DontFragment = true;
                 string data = "";
                 byte[] buffer = Encoding.UTF8.GetBytes(data);
-                int timeout = timeOut;
-                PingReply preply = ping.Send(ipOrName, timeout, buffer, poption);
-                string ss = preply.Status.ToString();
-                if (ss == "Success")
+                PingReply preply = ping.Send(ipOrName, timeOut, buffer, poption);
+                if (preply.Status == IPStatus.Success)
                 {
                     return true;
                 }
