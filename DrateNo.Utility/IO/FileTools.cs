@@ -190,8 +190,7 @@ namespace DrateNo.Utility.IO
                 ObjectHandle handle = Activator.CreateInstanceFrom(DbDefine.baseDir + "ELLADOR.Data.dll", "ELLADOR.Data.Table." + tableName);
                 // If the type exists but does not implement IDataImport, "as" yields null and no
                 // message is shown.
-                IDataImport dtImport = handle.Unwrap() as IDataImport;
-                return dtImport;
+                return handle.Unwrap() as IDataImport;
             }
             catch
             {
@@ -235,8 +234,7 @@ namespace DrateNo.Utility.IO
                 return null;
             }
 
-            DataTable dt = iFile.ImportFileToDataTable();
-            return dt;
+            return iFile.ImportFileToDataTable();
         }
 
         /// <summary>
