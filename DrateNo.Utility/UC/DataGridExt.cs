@@ -474,8 +474,7 @@ namespace DrateNo.Utility.UC
             // A hyperlink column has no Binding (only ContentBinding), so no entry is found for it
             // and its search and alignment items do nothing.
             if (selectedDataGridBoundColumn == null || !(selectedDataGridBoundColumn.Binding is Binding) || columns == null) return null;
-            DataGridColumnHeaderBinding item = columns.Find(f => f.BindingName == ((Binding)selectedDataGridBoundColumn.Binding).Path.Path);
-            return item;
+            return columns.Find(f => f.BindingName == ((Binding)selectedDataGridBoundColumn.Binding).Path.Path);
         }
         #endregion
     }
