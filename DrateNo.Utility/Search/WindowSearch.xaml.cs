@@ -251,14 +251,14 @@ namespace DrateNo.Utility.Search
             TempClass tc = tclass.LastOrDefault();
             if (tc == null) return string.Empty;
 
-            Flag f = tc._Flag;
+            Flag lastFlag = tc._Flag;
             // Trailing "(" and and/or are removed from the list itself, so they also disappear
             // from the dialog before the query is built.
-            while (f != Flag.栏目 && f != Flag.右括号)
+            while (lastFlag != Flag.栏目 && lastFlag != Flag.右括号)
             {
                 tclass.RemoveAt(tclass.Count - 1);
                 if (listBoxResult.HasItems)
-                    f = tclass.LastOrDefault()._Flag;
+                    lastFlag = tclass.LastOrDefault()._Flag;
                 else
                 {
                     break;
