@@ -235,8 +235,8 @@ namespace DrateNo.Utility
             List<DataGridColumnHeaderBinding> list = new List<DataGridColumnHeaderBinding>();
             foreach (string column in spec.Split(','))
             {
-                string[] s = column.Split(':');
-                list.Add(new DataGridColumnHeaderBinding { BindingName = s[0], Header = s[1], IsReadOnly = s.Length < 3, Index = list.Count, CanSearch = s[0] == "Name" || s[0] == "Code" || s[0] == "OrderNO" });
+                string[] parts = column.Split(':');
+                list.Add(new DataGridColumnHeaderBinding { BindingName = parts[0], Header = parts[1], IsReadOnly = parts.Length < 3, Index = list.Count, CanSearch = parts[0] == "Name" || parts[0] == "Code" || parts[0] == "OrderNO" });
             }
             if (!list.Exists(f => f.CanSearch))
                 list.ForEach(f => f.CanSearch = true);

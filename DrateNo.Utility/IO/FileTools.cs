@@ -247,9 +247,9 @@ namespace DrateNo.Utility.IO
                 fileName = GetFile(isOpen, new string[] { ".xls", ".csv", ".txt" });
             if (string.IsNullOrEmpty(fileName))
                 return iFile;
-            string ex = System.IO.Path.GetExtension(fileName);
+            string extension = System.IO.Path.GetExtension(fileName);
             // The match is case-sensitive and exact, so ".XLS" or ".xlsx" gives no tool.
-            switch (ex)
+            switch (extension)
             {
                 case ".csv":
                     iFile = new CsvTool();

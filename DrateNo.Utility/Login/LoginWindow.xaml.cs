@@ -105,9 +105,9 @@ namespace DrateNo.Utility.Login
             labelDbVer.Content += "50.3";
 
             string ver = this.GetType().Assembly.GetName().Version.ToString();
-            FileVersionInfo ofv = FileVersionInfo.GetVersionInfo(DbDefine.baseDir + "DrateNo.Utility.dll");
+            FileVersionInfo fileVersion = FileVersionInfo.GetVersionInfo(DbDefine.baseDir + "DrateNo.Utility.dll");
             labelVersion.Content += ver.Remove(ver.Length - 1) + 
-                ofv.FileMinorPart.ToString() + ofv.FileBuildPart.ToString() + ofv.FilePrivatePart.ToString();
+                fileVersion.FileMinorPart.ToString() + fileVersion.FileBuildPart.ToString() + fileVersion.FilePrivatePart.ToString();
             textBoxPwd.Focus();
 
             //缩小数据设置UI

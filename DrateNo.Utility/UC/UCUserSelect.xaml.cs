@@ -61,12 +61,12 @@ namespace DrateNo.Utility.UC
         {
             get
             {
-                UserS pu = SelectedItem as UserS;
+                UserS user = SelectedItem as UserS;
                 // An item with Id -1 counts as no selection.
-                if (pu == null || pu.Id == -1)
+                if (user == null || user.Id == -1)
                     return null;
                 else
-                    return pu;
+                    return user;
             }
             set
             {
