@@ -52,11 +52,11 @@ namespace DrateNo.Utility.UC
         {
             foreach (Ellipse dot in dots.Children.OfType<Ellipse>())
             {
-                Point c = dot.TranslatePoint(new Point(dot.ActualWidth / 2, dot.ActualHeight / 2), grid);
-                if ((c - p).Length > dot.ActualWidth || input.ToString().Contains((string)dot.Tag)) continue;
+                Point center = dot.TranslatePoint(new Point(dot.ActualWidth / 2, dot.ActualHeight / 2), grid);
+                if ((center - p).Length > dot.ActualWidth || input.ToString().Contains((string)dot.Tag)) continue;
                 input.Append((string)dot.Tag);
                 dot.Fill = Brushes.DodgerBlue;
-                line.Points.Add(c);
+                line.Points.Add(center);
             }
         }
 
