@@ -170,15 +170,15 @@ namespace DrateNo.Utility.UC
 
                     if (textBox.Text.Length >= searchThreshold)
                     {
-                        string strcol = "(";
+                        string condition = "(";
                         foreach (string col in searchColumn)
                         {
-                            strcol += col + " like '%" + this.Text.Replace("'", "''") + "%' or ";//模糊查询
+                            condition += col + " like '%" + this.Text.Replace("'", "''") + "%' or ";//模糊查询
                         }
-                        strcol = strcol.Remove(strcol.Length - 3);
-                        strcol += ")";
+                        condition = condition.Remove(condition.Length - 3);
+                        condition += ")";
                         allRow.Clear();
-                        foreach (DataRow row in SQLdata.GetDataRows(sqlString + strcol))
+                        foreach (DataRow row in SQLdata.GetDataRows(sqlString + condition))
                             allRow.Add(new FormatDisplay(displayColumn) { Row = row });
                         comboBox.ItemsSource = allRow;
                         comboBox.IsDropDownOpen = comboBox.HasItems;
