@@ -167,8 +167,8 @@ namespace DrateNo.Utility.Net
             {
 
                 //创建服务端地址
-                IPAddress[] list = Dns.GetHostAddresses(Dns.GetHostName());//获取本机全部IP
-                if (list == null)
+                IPAddress[] localAddresses = Dns.GetHostAddresses(Dns.GetHostName());//获取本机全部IP
+                if (localAddresses == null)
                     return;
 
                 // TryParse sets ipAddress to null when LocalIP does not parse, and Contains then
@@ -176,7 +176,7 @@ namespace DrateNo.Utility.Net
                 // machine; otherwise the client binds to loopback.
                 IPAddress ipAddress = IPAddress.Loopback;
                 IPAddress.TryParse(DrateNoConfig.AppConfig.LocalIP, out ipAddress);
-                if (!list.Contains(ipAddress))
+                if (!localAddresses.Contains(ipAddress))
                     ipAddress = IPAddress.Loopback;
 
                 try
