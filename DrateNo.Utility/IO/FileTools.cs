@@ -190,8 +190,7 @@ namespace DrateNo.Utility.IO
                 ObjectHandle handle = Activator.CreateInstanceFrom(DbDefine.baseDir + "ELLADOR.Data.dll", "ELLADOR.Data.Table." + tableName);
                 // If the type exists but does not implement IDataImport, "as" yields null and no
                 // message is shown.
-                IDataImport dtImport = handle.Unwrap() as IDataImport;
-                return dtImport;
+                return handle.Unwrap() as IDataImport;
             }
             catch
             {
@@ -235,8 +234,7 @@ namespace DrateNo.Utility.IO
                 return null;
             }
 
-            DataTable dt = iFile.ImportFileToDataTable();
-            return dt;
+            return iFile.ImportFileToDataTable();
         }
 
         /// <summary>
@@ -249,9 +247,9 @@ namespace DrateNo.Utility.IO
                 fileName = GetFile(isOpen, new string[] { ".xls", ".csv", ".txt" });
             if (string.IsNullOrEmpty(fileName))
                 return iFile;
-            string ex = System.IO.Path.GetExtension(fileName);
+            string extension = System.IO.Path.GetExtension(fileName);
             // The match is case-sensitive and exact, so ".XLS" or ".xlsx" gives no tool.
-            switch (ex)
+            switch (extension)
             {
                 case ".csv":
                     iFile = new CsvTool();

@@ -83,10 +83,8 @@ namespace DrateNo.Utility.Net
                 poption.DontFragment = true;
                 string data = "";
                 byte[] buffer = Encoding.UTF8.GetBytes(data);
-                int timeout = timeOut;
-                PingReply preply = ping.Send(ipOrName, timeout, buffer, poption);
-                string ss = preply.Status.ToString();
-                if (ss == "Success")
+                PingReply preply = ping.Send(ipOrName, timeOut, buffer, poption);
+                if (preply.Status == IPStatus.Success)
                 {
                     return true;
                 }
@@ -169,8 +167,8 @@ namespace DrateNo.Utility.Net
             {
 
                 //创建服务端地址
-                IPAddress[] list = Dns.GetHostAddresses(Dns.GetHostName());//获取本机全部IP
-                if (list == null)
+                IPAddress[] localAddresses = Dns.GetHostAddresses(Dns.GetHostName());//获取本机全部IP
+                if (localAddresses == null)
                     return;
 
                 // TryParse sets ipAddress to null when LocalIP does not parse, and Contains then
@@ -178,7 +176,7 @@ namespace DrateNo.Utility.Net
                 // machine; otherwise the client binds to loopback.
                 IPAddress ipAddress = IPAddress.Loopback;
                 IPAddress.TryParse(DrateNoConfig.AppConfig.LocalIP, out ipAddress);
-                if (!list.Contains(ipAddress))
+                if (!localAddresses.Contains(ipAddress))
                     ipAddress = IPAddress.Loopback;
 
                 try
