@@ -108,8 +108,8 @@ namespace POS {
 				vip = value;
 				// Only lines whose _Tag is null are repriced for the new member; tagged lines keep
 				// their current price.
-				foreach (var f in order.ProductSList.Where(f => f._Tag == null))
-					f.InitPrice(value);
+				foreach (var product in order.ProductSList.Where(f => f._Tag == null))
+					product.InitPrice(value);
 			}
 		}
 		#endregion
@@ -235,8 +235,8 @@ namespace POS {
 		protected override void OnStartup(StartupEventArgs e) {
 			// The list includes this process, so more than one entry means another copy is already
 			// running.
-			var ps = Process.GetProcessesByName("POS");
-			if (ps.Length > 1) {
+			var processes = Process.GetProcessesByName("POS");
+			if (processes.Length > 1) {
 				MessageBox.Show("当前程序已运行");
 				Environment.Exit(0);
 			}
@@ -345,9 +345,9 @@ namespace POS {
 			if (ELLADOR.Data.Table.SysConfig.SysConfigParams.PosOfflineMode == 0)//非离线模式
 				return;
 
-			var ps = Process.GetProcessesByName("DataExchange");
+			var processes = Process.GetProcessesByName("DataExchange");
 			// Only one helper is started; an already running one is reused.
-			if (ps.Length != 0)//已启动
+			if (processes.Length != 0)//已启动
 				return;
 
 			string path = DbDefine.baseDir + "DataExchange.exe";
