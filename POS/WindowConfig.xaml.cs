@@ -94,8 +94,8 @@ namespace POS
 
         private void InitPrinter()
         {
-            foreach (var pkInstallPrinter in PrinterSettings.InstalledPrinters)
-                listBoxPrinter.Items.Add(pkInstallPrinter);
+            foreach (var printerName in PrinterSettings.InstalledPrinters)
+                listBoxPrinter.Items.Add(printerName);
         }
 
         private void InitTemplete()
@@ -112,10 +112,9 @@ namespace POS
         {
             // "无" is always the first item. If it is chosen, Save stores it as the port text.
             comboBoxLed.Items.Add("无");
-            var ports = SerialPort.GetPortNames();
-            foreach (var p in ports)
+            foreach (var portName in SerialPort.GetPortNames())
             {
-                comboBoxLed.Items.Add(p);
+                comboBoxLed.Items.Add(portName);
             }
             comboBoxLed.Text = DrateNoConfig.AppConfig.PosLed;
         }
@@ -134,12 +133,12 @@ namespace POS
             DrateNoConfig.AppConfig.PosIsPrintJiaoBan = checkBoxPrintJiaoBan.IsChecked.Value;
             DrateNoConfig.AppConfig.ShowCashboxMoney = checkBoxShowCashboxMoney.IsChecked.Value;
             DrateNoConfig.AppConfig.PosProductFontSize = integerUpDownFontSize.Value ?? DrateNoConfig.AppConfig.PosProductFontSize;
-            int val = 0;
-            if (checkBoxShowImgNoText.IsChecked.Value) val = 1;
-            if (checkBoxShowTextNoImg.IsChecked.Value) val += 2;
+            int showMode = 0;
+            if (checkBoxShowImgNoText.IsChecked.Value) showMode = 1;
+            if (checkBoxShowTextNoImg.IsChecked.Value) showMode += 2;
             // The value is a bit sum: image-only is 1 and text-only adds 2, so both checked stores
             // 3. On load, only 1 or 2 checks a box, so a stored 3 checks neither.
-            DrateNoConfig.AppConfig.PosProductShowMode = val;
+            DrateNoConfig.AppConfig.PosProductShowMode = showMode;
             // Ticked with no time chosen, no handover time is stored.
             DrateNoConfig.AppConfig.PosJiaoBan = checkBoxJiaoBan.IsChecked.Value && timePickerJiaoBan.Value != null ? timePickerJiaoBan.Value.Value.ToString("HHmm") : string.Empty;
             ConfigSerializer.SaveConfig(DrateNoConfig.AppConfig, ELLADOR.Data.DbDefine.appConfigFile, true);
