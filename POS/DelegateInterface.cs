@@ -19,14 +19,14 @@ namespace POS
 
     #region 零售模块
     public delegate void dNoParams();
-    public delegate void dEditProduct(EnumEditProduct eep,ProductS product,double quantity,double price);
+    public delegate void dEditProduct(EnumEditProduct edit,ProductS product,double quantity,double price);
 
     public delegate void dZengSong();
 
     /// <summary>
     /// 挂单
     /// </summary>
-    public delegate void dGuaDan(bool isTemp,bool addOrRemove,string flag);
+    public delegate void dGuaDan(bool isTemp,bool addOrRemove,string note);
 
     public delegate void dSaleToPayEvent();
 

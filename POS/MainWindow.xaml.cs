@@ -115,10 +115,10 @@ namespace POS
             App.Mode = mode;
             if (App.CurrentShift == null || App.CurrentShift.UserSId != user.Id)
             {
-                var w = new JiaoBanWindow { Owner = this };
-                w.Init(true, false);
-                w.ShowDialog();
-                if (!w.Ensure)
+                var jiaoBanWindow = new JiaoBanWindow { Owner = this };
+                jiaoBanWindow.Init(true, false);
+                jiaoBanWindow.ShowDialog();
+                if (!jiaoBanWindow.Ensure)
                 {
                     UserS.LoginUser = null;
                     return;
@@ -160,11 +160,11 @@ namespace POS
         /// <summary>
         /// 添加已有的商品时累加数量；新行按当前会员定价并放在首行。
         /// </summary>
-        private void EditProduct(EnumEditProduct eep, ProductS product, double quantity, double price)
+        private void EditProduct(EnumEditProduct edit, ProductS product, double quantity, double price)
         {
             if (product == null) return;
             var list = App.Order.ProductSList;
-            switch (eep)
+            switch (edit)
             {
                 case EnumEditProduct.添加:
                     if (quantity <= 0) quantity = 1;
@@ -219,8 +219,8 @@ namespace POS
             order.Flag = App.Mode == EnumMode.退货模式 ? PosOrderS.EnumFlag.POS退货单 : PosOrderS.EnumFlag.POS销售单;
             order.IsPay = isPayed && !onAccount;
             order.ZengSongList.Clear();
-            foreach (var p in order.ProductSList.Where(f => Equals(f._Tag, "赠送")))
-                order.ZengSongList.Add(new ProductSInZengSongS { ProductSId = p.Id, Quantity = p._TempQuantity });
+            foreach (var gift in order.ProductSList.Where(f => Equals(f._Tag, "赠送")))
+                order.ZengSongList.Add(new ProductSInZengSongS { ProductSId = gift.Id, Quantity = gift._TempQuantity });
             var status = order.Insert();
             if (status != DataTableS.EnumDatabaseStatus.操作成功)
             {
@@ -243,9 +243,9 @@ namespace POS
         /// <summary>
         /// 挂单：有商品时以输入的文字为备注挂起当前单；取单：按备注或最后挂起的单取回。
         /// </summary>
-        private void GuaDan(bool isTemp, bool addOrRemove, string flag)
+        private void GuaDan(bool isTemp, bool addOrRemove, string note)
         {
-            var found = flag == null ? null : guaDanList.FirstOrDefault(f => f.Note == flag);
+            var found = note == null ? null : guaDanList.FirstOrDefault(f => f.Note == note);
             if (addOrRemove || found != null)
             {
                 var order = found ?? guaDanList.LastOrDefault();
@@ -259,7 +259,7 @@ namespace POS
             else
             {
                 if (App.Order.ProductSList.Count == 0) { MessageWindow.Show("当前订单没有商品"); return; }
-                App.Order.Note = flag;
+                App.Order.Note = note;
                 guaDanList.Add(App.Order);
                 NewOrder();
             }
@@ -281,10 +281,10 @@ namespace POS
         /// </summary>
         private void ZengSong()
         {
-            var p = App.Order.ProductSList.FirstOrDefault();
-            if (p == null) return;
-            p._Tag = "赠送";
-            p._TempPrice = 0;
+            var product = App.Order.ProductSList.FirstOrDefault();
+            if (product == null) return;
+            product._Tag = "赠送";
+            product._TempPrice = 0;
             App.Order.ZengSongUserSId = UserS.LoginUser.Id;
             sale.ProductCalcFinish();
         }
@@ -303,10 +303,10 @@ namespace POS
         private void JiaoBan(bool force)
         {
             if (App.CurrentShift == null) return;
-            var w = new JiaoBanWindow { Owner = this };
-            w.Init(false, force);
-            w.ShowDialog();
-            if (!w.Ensure) return;
+            var jiaoBanWindow = new JiaoBanWindow { Owner = this };
+            jiaoBanWindow.Init(false, force);
+            jiaoBanWindow.ShowDialog();
+            if (!jiaoBanWindow.Ensure) return;
             SaveConfig();
             if (DrateNoConfig.AppConfig.PosIsPrintJiaoBan)
                 PrintForm.ShowPrint(App.CurrentShift, DataTableText.交班明细表, "交班单.frx");
