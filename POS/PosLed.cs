@@ -34,8 +34,8 @@ namespace POS
         {
             if (!port.IsOpen) Open();
             port.Write(new byte[] { 0x1B, 0x73, (byte)lamp }, 0, 3);
-            byte[] text = Encoding.ASCII.GetBytes("\x1BQA" + money + "\r");
-            port.Write(text, 0, text.Length);
+            byte[] command = Encoding.ASCII.GetBytes("\x1BQA" + money + "\r");
+            port.Write(command, 0, command.Length);
         }
     }
 }
