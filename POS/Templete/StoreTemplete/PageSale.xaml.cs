@@ -162,12 +162,12 @@ namespace POS.Templete.StoreTemplete
             }
             else
             {
-                var pd = App.GetProductSBySearch(textBoxInput.Text.Trim());
-                if (pd == null)
+                var product = App.GetProductSBySearch(textBoxInput.Text.Trim());
+                if (product == null)
                     MessageWindow.Show("商品不存在");
                 else
                 {
-                    EditProduct(EnumEditProduct.添加, pd, 0, 0);
+                    EditProduct(EnumEditProduct.添加, product, 0, 0);
                     productSListInfo1.SelectedIndex = 0;
                 }
 
@@ -187,12 +187,12 @@ namespace POS.Templete.StoreTemplete
         /// </summary>
         private void ChangedQuantity()
         {
-            ELLADOR.Data.Table.ProductS pd = productSListInfo1.GetSelectedObject();
-            if (pd == null) return;
+            ELLADOR.Data.Table.ProductS product = productSListInfo1.GetSelectedObject();
+            if (product == null) return;
             double value = 0;
             if (!double.TryParse(textBoxInput.Text.Remove(0, 2), out value)) return;
             if (value == 0) return;
-            EditProduct(EnumEditProduct.编辑数量, pd, Math.Abs(value), 0);
+            EditProduct(EnumEditProduct.编辑数量, product, Math.Abs(value), 0);
         }
 
         /// <summary>
@@ -201,11 +201,11 @@ namespace POS.Templete.StoreTemplete
         /// </summary>
         private void ChangedPrice()
         {
-            ELLADOR.Data.Table.ProductS pd = productSListInfo1.GetSelectedObject();
-            if (pd == null) return;
+            ELLADOR.Data.Table.ProductS product = productSListInfo1.GetSelectedObject();
+            if (product == null) return;
             double value = 0;
             if (!double.TryParse(textBoxInput.Text.Remove(0, 2), out value)) return;
-            EditProduct(EnumEditProduct.编辑价格, pd, 0, Math.Abs(value));
+            EditProduct(EnumEditProduct.编辑价格, product, 0, Math.Abs(value));
         }
 
         /// <summary>

@@ -227,13 +227,13 @@ namespace POS.Templete.WuJinTemplete
                     // With no mode chosen, empty input adds nothing, but Clear and CalcMoney below
                     // still run.
                     if (string.IsNullOrEmpty(this.textBoxInput.Text)) break;
-                    ProductS p = App.GetProductSBySearch(this.textBoxInput.Text.Trim());
-                    if (p == null) MessageWindow.Show("商品不存在");
+                    ProductS product = App.GetProductSBySearch(this.textBoxInput.Text.Trim());
+                    if (product == null) MessageWindow.Show("商品不存在");
                     else
                     {
                         // The found product goes to the top row and is selected, so a following
                         // quantity or price edit applies to it.
-                        this.EditProduct(EnumEditProduct.添加, p, 1, 0);
+                        this.EditProduct(EnumEditProduct.添加, product, 1, 0);
                         this.productSListInfo1.SelectedIndex = 0;
                     }
                     if (this.productSListInfo1.Count > 0)
@@ -254,21 +254,21 @@ namespace POS.Templete.WuJinTemplete
             this.textBoxInput.Clear();
         }
 
-        void UCPagePanelItemDoubleClick(object ee)
+        void UCPagePanelItemDoubleClick(object item)
         {
             //双击商品,加入一个商品
             Debug.Assert(this.EditProduct != null, "商品编辑事件不能为空");
-            ProductS p = ee as ProductS;
-            Debug.Assert(p != null);
+            ProductS product = item as ProductS;
+            Debug.Assert(product != null);
             // A panel product new to the order is reset to its price with a quantity of 1 before it
             // is added, so repeated double-clicks add one unit each.
-            if (!this.productSListInfo1.ItemsSource.Contains(p))
+            if (!this.productSListInfo1.ItemsSource.Contains(product))
             {
-                p.InitPrice(null);
-                p._TempQuantity = 1;
+                product.InitPrice(null);
+                product._TempQuantity = 1;
             }
 
-            this.EditProduct(EnumEditProduct.添加, p, 1, 0);
+            this.EditProduct(EnumEditProduct.添加, product, 1, 0);
             this.productSListInfo1.SelectedIndex = 0;
             if (this.productSListInfo1.Count > 0)
                 this.productSListInfo1.SelectedIndex = 0;
@@ -308,16 +308,16 @@ namespace POS.Templete.WuJinTemplete
 
         private void GetCorS(string searchText, bool searchInGuaDan)
         {
-            CorS c = App.GetCorSBySearch(searchText, searchInGuaDan, false);
+            CorS cors = App.GetCorSBySearch(searchText, searchInGuaDan, false);
             // The input is cleared even when no customer is found; the search then returns the
             // order's current customer, and the shown name is blanked only when it has none.
             this.textBoxInput.Clear();
-            if (c == null)
+            if (cors == null)
                 this.textBlockCorS.Text = string.Empty;
             else
             {
-                this.textBlockCorS.Text = c.Name;
-                App.Order.CorSId = c.Id;
+                this.textBlockCorS.Text = cors.Name;
+                App.Order.CorSId = cors.Id;
             }
         }
 
