@@ -352,10 +352,10 @@ namespace POS.Templete.TouchTemplete
         /// <summary>
         /// 双击选择连击，双击前增加数量
         /// </summary>
-        private void UCPagePanelItemDoubleClick(object ee)
+        private void UCPagePanelItemDoubleClick(object item)
         {
             Debug.Assert(this.EditProduct != null, "商品编辑事件不能为空");
-            var product = ee as ELLADOR.Data.Table.ProductS;
+            var product = item as ELLADOR.Data.Table.ProductS;
             Debug.Assert(product != null);
 
             //增加数量

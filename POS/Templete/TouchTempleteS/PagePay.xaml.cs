@@ -27,9 +27,9 @@ namespace POS.Templete.TouchTempleteS
         {
             Background = App.BackgroundBrush;
             Foreground = App.ForegroundBrush;
-            foreach (var c in mainGrid.Children)
+            foreach (var child in mainGrid.Children)
             {
-                var con = c as Control;
+                var con = child as Control;
                 if (con == null) continue;
                 con.Background = App.BackgroundBrush;
                 con.Foreground = App.ForegroundBrush;

@@ -252,11 +252,11 @@ namespace POS.Templete.TouchTempleteS
             textBoxInput.Clear();
         }
 
-        private void UCPagePanelItemDoubleClick(Object ee)
+        private void UCPagePanelItemDoubleClick(Object item)
         {
             Debug.Assert(EditProduct != null, "商品编辑事件不能为空");
           
-            var product = ee as ELLADOR.Data.Table.ProductS;
+            var product = item as ELLADOR.Data.Table.ProductS;
             Debug.Assert(product != null);
 
             // The tapped product is already in the order, so its quantity is raised by one in
