@@ -63,18 +63,18 @@ namespace DataExchange
 
             if (!string.IsNullOrEmpty(dataConfig.PosOffLineDataIndex))
             {
-                foreach (var s in dataConfig.PosOffLineDataIndex.Split(';'))
+                foreach (var entry in dataConfig.PosOffLineDataIndex.Split(';'))
                 {
-                    if (string.IsNullOrEmpty(s))
+                    if (string.IsNullOrEmpty(entry))
                         continue;
-                    var ss = s.Split(':');
-                    if (ss.Length == 2)
+                    var tableAndId = entry.Split(':');
+                    if (tableAndId.Length == 2)
                     {
-                        int i = -1;
-                        var parsed = int.TryParse(ss[1], out i);
+                        int id = -1;
+                        var parsed = int.TryParse(tableAndId[1], out id);
                         Debug.Assert(parsed);
 
-                        this.dataIndex.Add(ss[0], i);
+                        this.dataIndex.Add(tableAndId[0], id);
                     }
                 }
             }
@@ -131,12 +131,12 @@ namespace DataExchange
             LoadLocalDbFile();
 
             this.cmdSqlite.CommandText = "select count(*) from PosShiftS where EndDateTime not like '' order by Id desc limit 50 ";
-            var r = cmdSqlite.ExecuteScalar();
+            var count = cmdSqlite.ExecuteScalar();
 
             DisposeLocalDbFile();
 
-            if (r != null)
-                MessageBox.Show("交班记录存在 " + r.ToString() + " 条异常");
+            if (count != null)
+                MessageBox.Show("交班记录存在 " + count.ToString() + " 条异常");
         }
 
         private void RefreshDataNow()
@@ -204,11 +204,11 @@ namespace DataExchange
 
         private bool CheckServerSuccess()
         {
-            var r = NetUtility.TestConnection(dataConfig.DataAddress, dataConfig.Port, dataConfig.TimeOut);
-            if (!r)
+            var connected = NetUtility.TestConnection(dataConfig.DataAddress, dataConfig.Port, dataConfig.TimeOut);
+            if (!connected)
                 AddLog(DateTime.Now + ":远程服务器连接失败");
 
-            return r;
+            return connected;
         }
 
         private void BackupRemote()
@@ -376,7 +376,7 @@ namespace DataExchange
         //确认上传成功
         private bool CheckUploadSqlClassData(IEnumerable sqlClasses)
         {
-            var r = true;
+            var allUploaded = true;
 
             foreach (_SqlClass sc in sqlClasses)
             {
@@ -386,7 +386,7 @@ namespace DataExchange
                 }
                 else if (SQLdata.ExecuteScalar("select Id from " + sc.TableName + " where  cast(GuidString as varchar(50)) in (" + sc.GuidStringList + ")") == null)
                 {   
-                    r = false;
+                    allUploaded = false;
 
                     sc.UploadSuccess = false;
                     AddLog(DateTime.Now + ":" + sc.TableName + "->" + "上传失败");
@@ -399,12 +399,12 @@ namespace DataExchange
                 }
             }
 
-            return r;
+            return allUploaded;
         }
 
-        private void UploadPosOrderClassData(_SqlClass c)
+        private void UploadPosOrderClassData(_SqlClass posOrderClass)
         {
-            foreach (DataRow row in c.Table.Rows)
+            foreach (DataRow row in posOrderClass.Table.Rows)
             {
                 var posOrder = PosOrderS.RowToClass(row, true);
                 posOrder.InsertOffLine();
@@ -427,11 +427,11 @@ namespace DataExchange
 
         private DataTable GetLocalTable(string sqlString)
         {
-            var da = new SQLiteDataAdapter(sqlString, conSqlite);
-            var t = new DataTable();
+            var adapter = new SQLiteDataAdapter(sqlString, conSqlite);
+            var table = new DataTable();
             try
             {
-                da.Fill(t);
+                adapter.Fill(table);
             }
             catch
             {
@@ -439,9 +439,9 @@ namespace DataExchange
             }
             finally
             {
-                da.Dispose();
+                adapter.Dispose();
             }
-            return t;
+            return table;
         }
 
         private void FormatRowToSqlString(DataColumnCollection dcc, DataRow row, ref StringBuilder sbName, ref StringBuilder sbValue, bool containsId)
