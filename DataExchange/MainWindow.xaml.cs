@@ -339,16 +339,16 @@ namespace DataExchange
             var orderNO = new StringBuilder();
             foreach (DataRow row in sqlClass.Table.Rows)
             {
-                var GuidString = row["GuidString"] as string;
-                if (string.IsNullOrEmpty(GuidString))
+                var guid = row["GuidString"] as string;
+                if (string.IsNullOrEmpty(guid))
                     continue;
 
-                guidString.Append("\'" + EscapeSql(GuidString) + "\',");
+                guidString.Append("\'" + EscapeSql(guid) + "\',");
 
                 if (sqlClass.Table.Columns.Contains("OrderNO"))
                     orderNO.Append("\'" + EscapeSql(row["OrderNO"].ToString()) + "\',");
 
-                var sbName = new StringBuilder("if  not exists (select Id from " + tableName + " where GuidString like '" + EscapeSql(GuidString) + "')  insert into " + tableName + "(");
+                var sbName = new StringBuilder("if  not exists (select Id from " + tableName + " where GuidString like '" + EscapeSql(guid) + "')  insert into " + tableName + "(");
                 var sbValue = new StringBuilder(" values (");
                 FormatRowToSqlString(sqlClass.Table.Columns, row, ref sbName, ref sbValue, false);
                 sqlClass.UploadData.Add(sbName.ToString() + sbValue.ToString());
