@@ -278,14 +278,14 @@ namespace DrateNo
 
         void LoadUserUIparams()
         {
-            var x = DrateNoConfig.UserConfig.DataGridBinding.Find(f => f.TableText == DataTableText.待办事项);
-            if (x != null)
+            var scheduleParams = DrateNoConfig.UserConfig.DataGridBinding.Find(f => f.TableText == DataTableText.待办事项);
+            if (scheduleParams != null)
             {
-                var x1 = x.Items.Find(f => f.BindingName.Contains("Flag"));
-                if (x1 != null)
+                var flagColumn = scheduleParams.Items.Find(f => f.BindingName.Contains("Flag"));
+                if (flagColumn != null)
                 {
-                    x1.BindingName = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "_Flag" : "Flag";
-                    x1.ColumnType = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "Image" : "";
+                    flagColumn.BindingName = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "_Flag" : "Flag";
+                    flagColumn.ColumnType = DrateNoConfig.UserConfig.ScheduleSUseImageForFlag ? "Image" : "";
                 }
             }
         }
@@ -959,10 +959,10 @@ namespace DrateNo
         }
         private MenuItemBinding AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, DrateNo.Utility.UC.PagePanel.PageListView.EnumModeTemplete tem, bool canNew = true)
         {
-            var x = AddMenuItem(items, dllFile, tableText, null, ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(tableText), canNew);
-            if (x != null)
-                x.DataTempleteName = tem;
-            return x;
+            var menuItem = AddMenuItem(items, dllFile, tableText, null, ELLADOR.Data.Table.UserS.LoginUser.GetAuthority(tableText), canNew);
+            if (menuItem != null)
+                menuItem.DataTempleteName = tem;
+            return menuItem;
         }
 
         private MenuItemBinding AddMenuItem(MenuItemBinding items, string dllFile, DataTableText tableText, string tableName, ELLADOR.Data.Table.UserS.EnumAuthority haveAuthority, bool canNew = true)
@@ -1004,12 +1004,12 @@ namespace DrateNo
                 }
 
                 IDataTable table = (IDataTable)uCPagePanel1.SelectedItems[0];
-                IDataTable table1 = (IDataTable)uCPagePanel1.SelectedItems[1];
+                IDataTable target = (IDataTable)uCPagePanel1.SelectedItems[1];
 
                 if (MessageWindow.Show("", "确定要合并吗?", MessageBoxButton.YesNo) == MessageBoxResult.No)
                     return;
                 ELLADOR.Data.Utility utility = new ELLADOR.Data.Utility();
-                utility.MergeProperty(table.TableName + "Id", table.Id, table1.Id);
+                utility.MergeProperty(table.TableName + "Id", table.Id, target.Id);
                 SQLdata.ExecuteNonQuery("delete from " + table.TableName + " where Id=" + table.Id);
                 MessageWindow.Show(ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功.ToString());
             };
@@ -1095,32 +1095,32 @@ namespace DrateNo
             FileTools ft = new FileTools();
             if (selectedMenu == null)
                 return;
-            var dt1 = ft.ImportFileToDataTable(selectedMenu.TableName);
-            if (dt1 == null) return;
+            var imported = ft.ImportFileToDataTable(selectedMenu.TableName);
+            if (imported == null) return;
             int err = 0;
             int ok = 0;
-            FileTools f = new FileTools();
-            foreach (System.Data.DataRow row in dt1.Rows)
+            FileTools tools = new FileTools();
+            foreach (System.Data.DataRow row in imported.Rows)
             {
-                var obj = f.CreateInstance(selectedMenu.TableName);
-                foreach (var x in obj.GetType().GetProperties())
+                var obj = tools.CreateInstance(selectedMenu.TableName);
+                foreach (var property in obj.GetType().GetProperties())
                 {
-                    if (!dt1.Columns.Contains(x.Name)) continue;
+                    if (!imported.Columns.Contains(property.Name)) continue;
                     try
                     {
-                        switch (x.PropertyType.ToString())
+                        switch (property.PropertyType.ToString())
                         {
                             case "System.String":
-                                x.SetValue(obj, row[x.Name], null);
+                                property.SetValue(obj, row[property.Name], null);
                                 break;
                             case "System.Int64":
-                                x.SetValue(obj, Convert.ToInt64(row[x.Name]), null);
+                                property.SetValue(obj, Convert.ToInt64(row[property.Name]), null);
                                 break;
                             case "System.Double":
-                                x.SetValue(obj, Convert.ToDouble(row[x.Name]), null);
+                                property.SetValue(obj, Convert.ToDouble(row[property.Name]), null);
                                 break;
                             case "System.Boolean":
-                                x.SetValue(obj, Convert.ToBoolean(row[x.Name]), null);
+                                property.SetValue(obj, Convert.ToBoolean(row[property.Name]), null);
                                 break;
                             default:
                                 break;
@@ -1169,9 +1169,9 @@ namespace DrateNo
                     }
                     break;
                 default:
-                    var t = uCPagePanel1.SelectedItem as IDataTable;
-                    if (t != null)
-                        MessageWindow.Show(t.ZuoFei().ToString());
+                    var table = uCPagePanel1.SelectedItem as IDataTable;
+                    if (table != null)
+                        MessageWindow.Show(table.ZuoFei().ToString());
                     break;
             }
             BeginBindData();
@@ -1222,12 +1222,12 @@ namespace DrateNo
         /// </summary>
         private void PrintConfig()
         {
-            var x = new DrateNo.Utility.Print.PrintConfig();
+            var window = new DrateNo.Utility.Print.PrintConfig();
             var config = DrateNoConfig.AppConfig.PrintConfigItems.FirstOrDefault(f => f.TableText == selectedMenu.TableText.ToString());
             if (config == null)
                 DrateNoConfig.AppConfig.PrintConfigItems.Add(config = new DrateNo.Utility.Configuration.PrintConfig() { TableText = selectedMenu.TableText.ToString() });
-            x.Init(config);
-            x.ShowDialog();
+            window.Init(config);
+            window.ShowDialog();
         }
 
         /// <summary>
@@ -1246,8 +1246,8 @@ namespace DrateNo
         /// </summary>
         private void Print()
         {
-            var x = this.uCPagePanel1.SelectedItem as IOrder;
-            if (x == null)
+            var order = this.uCPagePanel1.SelectedItem as IOrder;
+            if (order == null)
             {
                 MessageWindow.Show("请选择需要打印的单据");
             }
@@ -1271,14 +1271,14 @@ namespace DrateNo
                 case DataTableText.采购物流跟踪:
                 case DataTableText.仓库物流跟踪:
                 case DataTableText.批发物流跟踪:
-                    var x = item as WuLiuS;
-                    if (x != null)
-                        System.Diagnostics.Process.Start(x._Http);
+                    var wuLiu = item as WuLiuS;
+                    if (wuLiu != null)
+                        System.Diagnostics.Process.Start(wuLiu._Http);
                     break;
                 case DataTableText.项目列表:
-                    var y = item as ProjectS;
-                    if (y != null)
-                        System.Diagnostics.Process.Start(y.Url);
+                    var project = item as ProjectS;
+                    if (project != null)
+                        System.Diagnostics.Process.Start(project.Url);
                     break;
                 default:
                     break;
@@ -1680,30 +1680,30 @@ namespace DrateNo
             {
                 var requests = AfterSaleServiceS.GetList(null, null, null, new AfterSaleServiceS.EnumEnable[] { AfterSaleServiceS.EnumEnable.客户报修 });
                 double hours;
-                foreach (var x in requests)
+                foreach (var request in requests)
                 {
-                    var weiBaoFlag = WeiBaoS.WeiBaoFlag(x.CorSId);
+                    var weiBaoFlag = WeiBaoS.WeiBaoFlag(request.CorSId);
                     if (weiBaoFlag != null)
                     {
                         hours = weiBaoFlag.DoubleValue;
-                        x._WeiBaoFlag = weiBaoFlag.Name;
+                        request._WeiBaoFlag = weiBaoFlag.Name;
                     }
                     else
                         hours = sysConfig.RequestTime;
-                    if (x.BaoXiuDateTime.AddHours(hours) < DateTime.Now)
-                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.BaoXiuDateTime, Name = x._CorSName + " 售后超期未派单" });
+                    if (request.BaoXiuDateTime.AddHours(hours) < DateTime.Now)
+                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = request, OrderDateTime = request.BaoXiuDateTime, Name = request._CorSName + " 售后超期未派单" });
                 }
 
                 if (sysConfig.WeiBaoAlertDay != 0)
-                    foreach (var x in WeiBaoS.GetListWhereWillEnd(WeiBaoS.EnumFlag.维护中, sysConfig.WeiBaoAlertDay))
-                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = x, OrderDateTime = x.EndDateTime, Name = x._CorSName + " 维保即将到期" });
+                    foreach (var weiBao in WeiBaoS.GetListWhereWillEnd(WeiBaoS.EnumFlag.维护中, sysConfig.WeiBaoAlertDay))
+                        allMessageS.Add(new MessageS() { _Tag = "AfterSaleServiceS.dll", _Table = weiBao, OrderDateTime = weiBao.EndDateTime, Name = weiBao._CorSName + " 维保即将到期" });
             }
             if (sysConfig.UsePayS)
             {
 
-                PayS nos = new PayS();
-                nos.GetList(true, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未付款" }));
-                nos.GetList(false, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未收款" }));
+                PayS pay = new PayS();
+                pay.GetList(true, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未付款" }));
+                pay.GetList(false, true).ToList().ForEach(f => allMessageS.Add(new MessageS() { _Tag = "PayS.dll", _Table = f, OrderDateTime = DateTime.Now, Name = f._CorSName + " 超期未收款" }));
             }
             return allMessageS;
         }
