@@ -91,8 +91,8 @@ namespace DrateNo.Plugins
             Debug.Assert(m_host != null);
             try 
             {
-                var path = new DirectoryInfo(DbDefine.extensionDir);
-                var files = path.GetFiles("*.dll", SearchOption.AllDirectories);
+                var dirInfo = new DirectoryInfo(DbDefine.extensionDir);
+                var files = dirInfo.GetFiles("*.dll", SearchOption.AllDirectories);
                 // Every DLL found under the extension folder, including subfolders, is tried as an
                 // extension. Files that fail the product-name or type checks are skipped without a
                 // message.
@@ -136,10 +136,10 @@ namespace DrateNo.Plugins
             } else typeName = strTypeName + "." + strTypeName + "Ext";
             try
             {
-                ObjectHandle h = Activator.CreateInstanceFrom(strFilePath, typeName);
-                var p = h.Unwrap() as Plugin;
-                if (p == null) throw new FileLoadException();
-                return p;
+                ObjectHandle handle = Activator.CreateInstanceFrom(strFilePath, typeName);
+                var plugin = handle.Unwrap() as Plugin;
+                if (plugin == null) throw new FileLoadException();
+                return plugin;
             } catch { return null; } 
         }
 
