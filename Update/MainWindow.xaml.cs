@@ -88,8 +88,7 @@ namespace Update
 
             // The version write is always queued, so a count of one means no upgrade step added
             // anything.
-            int len = sqlString.Count - 1;
-            if (len == 0)
+            if (sqlString.Count == 1)
             {
                 MessageBox.Show("没有可用的更新");
             }
