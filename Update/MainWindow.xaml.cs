@@ -96,8 +96,8 @@ namespace Update
             {
                 // Statements run one by one with no transaction; a failure midway leaves earlier
                 // columns added while Ver still holds the old value.
-                foreach (string str in sqlString)
-                    SQLdata.ExecuteNonQuery(str);
+                foreach (string sql in sqlString)
+                    SQLdata.ExecuteNonQuery(sql);
                 MessageBox.Show("更新完成");
             }
             
@@ -198,9 +198,9 @@ namespace Update
 
             // Every public property is listed as a column, with its full CLR type name as
             // DataType.
-            foreach (PropertyInfo p in table.GetType().GetProperties())
+            foreach (PropertyInfo property in table.GetType().GetProperties())
             {
-                sb.AppendLine("<Column Name=\"" + p.Name + "\" DataType=\"" + p.PropertyType +
+                sb.AppendLine("<Column Name=\"" + property.Name + "\" DataType=\"" + property.PropertyType +
                               "\" PropName=\"Column\"/>");
             }
             sb.AppendLine("</TableDataSource>");            
