@@ -138,14 +138,14 @@ namespace DHserver
         {
             if (string.IsNullOrEmpty(textBoxMessage.Text))
                 return;
-            List<Host> hs = dataGridExtStation.SelectedItems.Cast<StationStruct>().Select(
+            List<Host> hosts = dataGridExtStation.SelectedItems.Cast<StationStruct>().Select(
                                         ss => ss.Host).ToList();
 
-            if (hs.Count == 0)
+            if (hosts.Count == 0)
                 MessageWindow.Show("请选择需要发送消息的站点");
             else
             {
-                SendMessageToLan(textBoxMessage.Text, hs.ToArray());
+                SendMessageToLan(textBoxMessage.Text, hosts.ToArray());
                 MessageWindow.Show("发送成功");
             }
             textBoxMessage.Clear();
@@ -244,13 +244,13 @@ namespace DHserver
 
                 var jz = new JieZhuanS();
                 jz.OrderDateTime = dateTimePickerStart.Value.Value.Date;
-                var re = jz.Insert();
-                if (re == DataTableS.EnumDatabaseStatus.操作成功)
+                var result = jz.Insert();
+                if (result == DataTableS.EnumDatabaseStatus.操作成功)
                 {
                     labelTitle.Content = $"上一个结转日:{DbDefine.JieZhuan.Value}";
                     buttonJieZhuan.Content = "结转";
                 }
-                MessageWindow.Show(re.ToString());
+                MessageWindow.Show(result.ToString());
 
             }
         }
@@ -320,8 +320,8 @@ namespace DHserver
 
         private void ExtensionConfig(object sender, RoutedEventArgs e)
         {
-            PluginInfo pd = ((FrameworkElement)sender).DataContext as PluginInfo;
-            pd?.Interface.ShowConfigWindow();
+            PluginInfo plugin = ((FrameworkElement)sender).DataContext as PluginInfo;
+            plugin?.Interface.ShowConfigWindow();
         }
 
         private void ZuoFeiCouponsS()
@@ -387,8 +387,8 @@ namespace DHserver
                 case Consts.Commands.DELMSG:
                     if (e.Message.NormalMsg.Contains(":\\")) return; //不容许绝对路径
 
-                    int j = e.Message.NormalMsg.IndexOf("/", 7);
-                    sb.Append(DbDefine.dataDir + e.Message.NormalMsg.Substring(j + 1));
+                    int slashIndex = e.Message.NormalMsg.IndexOf("/", 7);
+                    sb.Append(DbDefine.dataDir + e.Message.NormalMsg.Substring(slashIndex + 1));
                     string delPath = sb.Replace('/', '\\').ToString();
                     if (!IsInsideDataDir(delPath)) return;
                     NetUtility.RemoveFileOnLocal(delPath);
@@ -472,10 +472,10 @@ namespace DHserver
             lanClient = null;
         }
 
-        public void SendMessageToLan(string text, params Host[] host)
+        public void SendMessageToLan(string text, params Host[] hosts)
         {
-            foreach (Host h in host)
-                lanClient.Commander.SendTextMessage(h, text, false, false, false, false);
+            foreach (Host host in hosts)
+                lanClient.Commander.SendTextMessage(host, text, false, false, false, false);
         }
 
         #endregion 网络部分
@@ -519,9 +519,9 @@ namespace DHserver
         private void StopWeb()
         {
             if (!DrateNoConfig.AppConfig.UseBuilt_InWeb) return;
-            var ps = System.Diagnostics.Process.GetProcessesByName("WebDev.WebServer40");
-            foreach (var p in ps)
-                p.Kill();
+            var processes = System.Diagnostics.Process.GetProcessesByName("WebDev.WebServer40");
+            foreach (var process in processes)
+                process.Kill();
         }
 
         #endregion WEB服务器

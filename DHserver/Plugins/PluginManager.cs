@@ -131,8 +131,8 @@ namespace DHserver.Plugins
             {
                 // Loads the assembly into the current domain; it cannot be unloaded later, so
                 // Clear only drops the references.
-                var h = Activator.CreateInstanceFrom(strFilePath, strClassName);
-                var extension = h.Unwrap() as Plugin;
+                var handle = Activator.CreateInstanceFrom(strFilePath, strClassName);
+                var extension = handle.Unwrap() as Plugin;
                 if (extension == null)
                     throw new FileLoadException();
 
