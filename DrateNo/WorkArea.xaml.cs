@@ -1377,21 +1377,21 @@ namespace DrateNo
                     break;
                 case DataTableText.待办事项:
                     var schedule = ScheduleS.GetList(ELLADOR.Data.Table.UserS.LoginUser.Id);
-                    foreach (var x in schedule)
+                    foreach (var scheduleItem in schedule)
                     {
-                        switch (x.Flag)
+                        switch (scheduleItem.Flag)
                         {
                             case ScheduleS.EnumFlag.普通:
-                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage0;
+                                scheduleItem._Flag = DrateNoConfig.UserConfig.ScheduleImage0;
                                 break;
                             case ScheduleS.EnumFlag.重要:
-                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage1;
+                                scheduleItem._Flag = DrateNoConfig.UserConfig.ScheduleImage1;
                                 break;
                             case ScheduleS.EnumFlag.紧急:
-                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage2;
+                                scheduleItem._Flag = DrateNoConfig.UserConfig.ScheduleImage2;
                                 break;
                             case ScheduleS.EnumFlag.完成:
-                                x._Flag = DrateNoConfig.UserConfig.ScheduleImage3;
+                                scheduleItem._Flag = DrateNoConfig.UserConfig.ScheduleImage3;
                                 break;
                         }
                     }
