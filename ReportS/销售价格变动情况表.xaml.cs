@@ -64,34 +64,34 @@ namespace ReportS
                 foreach (string str in this.checkComboBoxCorS.SelectedValue.Split(','))
                     corIdAs.Add(int.Parse(str));
 
-            List<TempClass> listAS = new List<TempClass>();
+            List<TempClass> prices = new List<TempClass>();
             // Only examined or posted sales orders are read, and empty store or customer arrays are passed
             // through when nothing is checked.
-            foreach (var tt in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核, (int)SalesOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
+            foreach (var order in SalesOrderS.GetList(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, new int[] { (int)SalesOrderS.EnumFlag.销售订单}, new int[] { (int)UserS.EnumExamined.已审核, (int)SalesOrderS.EnumEnable.入账 }, storeIdAs.ToArray(), corIdAs.ToArray() ))
             {
-                foreach(var ttt in tt.ProductSList  )
+                foreach(var product in order.ProductSList  )
                 {
                     TempClass item = new TempClass();
                     // Id and _ProductSId both hold the product id, so the sort and the change test
                     // below compare by product.
-                    item._ProductSId = ttt.Id;
-                    item.Id = ttt.Id;
-                    item._CorSName = tt._CorSName;
-                    item._Money = ttt._TempPrice;
-                    item._OrderDateTime = tt.OrderDateTime;
-                    item._ProductSName = ttt.Name;
-                    item._OperatorerSName = tt._OperatorerSName;
-                    listAS.Add(item);
+                    item._ProductSId = product.Id;
+                    item.Id = product.Id;
+                    item._CorSName = order._CorSName;
+                    item._Money = product._TempPrice;
+                    item._OrderDateTime = order.OrderDateTime;
+                    item._ProductSName = product.Name;
+                    item._OperatorerSName = order._OperatorerSName;
+                    prices.Add(item);
                 }
             }
             if (this.productS != null)
-                listAS = listAS.FindAll(f =>  this.productS.Contains(f._ProductSId));
+                prices = prices.FindAll(f =>  this.productS.Contains(f._ProductSId));
 
-            List<TempClass> listBS = new List<TempClass>();
-            if (listAS.Count > 0)
+            List<TempClass> changes = new List<TempClass>();
+            if (prices.Count > 0)
             {
                 // Sorts by product id, descending, and the rows of one product by date.
-                listAS.Sort((TempClass f1, TempClass f2) =>
+                prices.Sort((TempClass f1, TempClass f2) =>
                 {
                     if (f1.Id < f2.Id)
                         return 1;
@@ -103,12 +103,12 @@ namespace ReportS
 
                 // The first row is always kept; after that a row is kept only when the product or
                 // the price differs from the row before it.
-                listBS.Add(listAS[0]);
-                int count = listAS.Count - 1;
-                for (int xx = 0; xx < count; xx++)
+                changes.Add(prices[0]);
+                int count = prices.Count - 1;
+                for (int i = 0; i < count; i++)
                 {
-                    TempClass aTempClass = listAS[xx];
-                    TempClass bTempClass = listAS[xx + 1];
+                    TempClass aTempClass = prices[i];
+                    TempClass bTempClass = prices[i + 1];
 
                     // Example: prices 10, 10, 12 for one product keep the first 10 and the 12.
                     // Equal doubles are compared exactly.
@@ -117,11 +117,11 @@ namespace ReportS
 
                     }
                     else
-                        listBS.Add(bTempClass);
+                        changes.Add(bTempClass);
                 }
             }
 
-            this.uCdataGrid1.Init(DataTableText.销售价格变动情况表, listBS, false, new UC.CharProperty[0]);
+            this.uCdataGrid1.Init(DataTableText.销售价格变动情况表, changes, false, new UC.CharProperty[0]);
         }
 
         class TempClass
