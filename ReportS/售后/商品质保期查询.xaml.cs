@@ -82,28 +82,28 @@ namespace ReportS
 				int daysOver = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
 				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList.Where(f => this.productS == null || this.productS.Contains(f.Id)))
 				{
-					TempClass TempClass = new TempClass();
-					TempClass._ProductSName = productS.Name;
-					TempClass._CorSName = item._CorSName;
-					TempClass._CorSTel = item._CorSTel;
-					TempClass._OrderDateTime = item.OrderDateTime;
-					TempClass._OrderNO = item.OrderNO;
-					TempClass._OperatorerSName = item._OperatorerSName;
-					TempClass._UserSName = item._UserSName;
-					TempClass._Quantity = productS._TempQuantity;
-					TempClass._TempPrice = productS._TempPrice;
-					TempClass._BaoXiu = item.BaoXiu;
+					TempClass row = new TempClass();
+					row._ProductSName = productS.Name;
+					row._CorSName = item._CorSName;
+					row._CorSTel = item._CorSTel;
+					row._OrderDateTime = item.OrderDateTime;
+					row._OrderNO = item.OrderNO;
+					row._OperatorerSName = item._OperatorerSName;
+					row._UserSName = item._UserSName;
+					row._Quantity = productS._TempQuantity;
+					row._TempPrice = productS._TempPrice;
+					row._BaoXiu = item.BaoXiu;
 					if (daysOver < 0)
 					{
-						TempClass._BaoXiuBe = -daysOver;
-						TempClass._BaoXiuOver = 0;
-						list.Add(TempClass);
+						row._BaoXiuBe = -daysOver;
+						row._BaoXiuOver = 0;
+						list.Add(row);
 					}
 					else
 					{
-						TempClass._BaoXiuBe = 0;
-						TempClass._BaoXiuOver = daysOver;
-						list.Add(TempClass);
+						row._BaoXiuBe = 0;
+						row._BaoXiuOver = daysOver;
+						list.Add(row);
 					}
 				}
 			}
