@@ -121,11 +121,11 @@ namespace ReportS
             // groups.
             foreach (var ps in obj.Distinct(new NormalUtility.Compare<PosOrderS>((x, y) => x.Flag == y.Flag)))
             {
-                TempClass tempcalss = new TempClass();
-                tempcalss._Name = ps.Flag.ToString();
-                tempcalss._Money = obj.Where(w => w.Flag == ps.Flag).Sum(f => f._SalesMoney);
+                TempClass row = new TempClass();
+                row._Name = ps.Flag.ToString();
+                row._Money = obj.Where(w => w.Flag == ps.Flag).Sum(f => f._SalesMoney);
 
-                list.Add(tempcalss);
+                list.Add(row);
             }
             return list;
         }
@@ -135,12 +135,12 @@ namespace ReportS
             List<TempClass> list = new List<TempClass>();
             foreach (var ps in obj.Distinct(new NormalUtility.Compare<PosOrderS>((x, y) => x.StoreSId == y.StoreSId)))
             {
-                TempClass tempcalss = new TempClass();
+                TempClass row = new TempClass();
                 // The store name is taken from the first order seen for that StoreSId. Orders that
                 // share an id but carry a different _StoreSName are shown under this name.
-                tempcalss._Name = ps._StoreSName;
-                tempcalss._Money = obj.Where(w => w.StoreSId == ps.StoreSId).Sum(f => f._SalesMoney);
-                list.Add(tempcalss);
+                row._Name = ps._StoreSName;
+                row._Money = obj.Where(w => w.StoreSId == ps.StoreSId).Sum(f => f._SalesMoney);
+                list.Add(row);
             }
             return list;
         }
@@ -150,11 +150,11 @@ namespace ReportS
             List<TempClass> list = new List<TempClass>();
             foreach (var ps in obj.Distinct(new NormalUtility.Compare<PosOrderS>((x, y) => x.UserSId == y.UserSId)))
             {
-                TempClass tempcalss = new TempClass();
+                TempClass row = new TempClass();
                 // As with stores, the cashier name comes from the first order of that UserSId.
-                tempcalss._Name = ps._UserSName;
-                tempcalss._Money = obj.Where(w => w.UserSId == ps.UserSId).Sum(f => f._SalesMoney);
-                list.Add(tempcalss);
+                row._Name = ps._UserSName;
+                row._Money = obj.Where(w => w.UserSId == ps.UserSId).Sum(f => f._SalesMoney);
+                list.Add(row);
             }
             return list;
         }
@@ -164,10 +164,10 @@ namespace ReportS
             List<TempClass> list = new List<TempClass>();
             foreach (var ps in obj.Distinct(new NormalUtility.Compare<PosOrderS>((x, y) => x.PosNO == y.PosNO)))
             {
-                TempClass tempcalss = new TempClass();
-                tempcalss._Name = ps.PosNO;
-                tempcalss._Money = obj.Where(w => w.PosNO == ps.PosNO).Sum(f => f._SalesMoney);
-                list.Add(tempcalss);
+                TempClass row = new TempClass();
+                row._Name = ps.PosNO;
+                row._Money = obj.Where(w => w.PosNO == ps.PosNO).Sum(f => f._SalesMoney);
+                list.Add(row);
             }
             return list;
         }
@@ -180,14 +180,14 @@ namespace ReportS
             var dic = this.uCDateTime1.FilterData(obj);
             if (dic != null)
             {
-                TempClass tempcalss;
+                TempClass row;
                 foreach (var item in dic)
                 {
-                    tempcalss = new TempClass();
-                    tempcalss._Name = item.Key;
+                    row = new TempClass();
+                    row._Name = item.Key;
                     foreach (PosOrderS ps in item.Value)
-                        tempcalss._Money += ps._SalesMoney;
-                    list.Add(tempcalss);
+                        row._Money += ps._SalesMoney;
+                    list.Add(row);
                 }
             }
             return list;
