@@ -8,7 +8,7 @@ using System.Windows;
 namespace ReportS
 {
     /// <summary>
-    /// 客商欠款表.xaml 的交互逻辑
+    /// 客商余额表.xaml 的交互逻辑
     /// </summary>
     public partial class 客商余额表: Window
     {
