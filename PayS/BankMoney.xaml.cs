@@ -125,16 +125,16 @@ namespace PayS
         /// </summary>
         void CheckCellEditValue(DataGridCellEditEndingEventArgs ee)
         {
-            double i = 0;
+            double money = 0;
             switch (ee.Column.Header.ToString())
             {
                 case "金额":
                     TextBox ctb = (TextBox)ee.EditingElement;
-                    if (!(double.TryParse(ctb.Text, out i)))
+                    if (!(double.TryParse(ctb.Text, out money)))
                         ctb.Undo();
                     else
                     {
-                        if (i < 0)
+                        if (money < 0)
                             ctb.Undo();
                     }
                     break;
