@@ -7,7 +7,7 @@ namespace PayS
     using System.Windows.Controls;
 
     /// <summary>
-    /// 其它费用单.xaml 的交互逻辑
+    /// OtherBill.xaml 的交互逻辑
     /// </summary>
     public partial class OtherBill : Window 
     {
