@@ -80,18 +80,18 @@ namespace ReportS
 			foreach (SalesOrderS item in enumerable)
 			{
 				int daysOver = (DateTime.Now.Date - item.OrderDateTime.AddDays(item.BaoXiu).Date).Days;
-				foreach (ELLADOR.Data.Table.ProductS productS in item.ProductSList.Where(f => this.productS == null || this.productS.Contains(f.Id)))
+				foreach (ELLADOR.Data.Table.ProductS product in item.ProductSList.Where(f => this.productS == null || this.productS.Contains(f.Id)))
 				{
 					TempClass row = new TempClass();
-					row._ProductSName = productS.Name;
+					row._ProductSName = product.Name;
 					row._CorSName = item._CorSName;
 					row._CorSTel = item._CorSTel;
 					row._OrderDateTime = item.OrderDateTime;
 					row._OrderNO = item.OrderNO;
 					row._OperatorerSName = item._OperatorerSName;
 					row._UserSName = item._UserSName;
-					row._Quantity = productS._TempQuantity;
-					row._TempPrice = productS._TempPrice;
+					row._Quantity = product._TempQuantity;
+					row._TempPrice = product._TempPrice;
 					row._BaoXiu = item.BaoXiu;
 					if (daysOver < 0)
 					{
