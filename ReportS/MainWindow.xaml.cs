@@ -33,11 +33,11 @@ namespace ReportS
         public void Init(string[] args)
         {
             var items = DrateNoConfig.AppConfig.DataConfigItems;
-            DataConfig dc = items.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag) ?? items.FirstOrDefault();
-            if (dc == null)
+            DataConfig dataConfig = items.FirstOrDefault(f => f.Flag == DrateNoConfig.AppConfig.DataFlag) ?? items.FirstOrDefault();
+            if (dataConfig == null)
                 Exit("数据库配置为空");
-            SQLdata.SqlConfig = new SQLdata.SqlString((DataType)Enum.Parse(typeof(DataType), dc.DataType),
-                dc.DataAddress, dc.DataName, dc.Port, dc.DataUser, dc.DataPassword, dc.TimeOut, dc.HttpPort);
+            SQLdata.SqlConfig = new SQLdata.SqlString((DataType)Enum.Parse(typeof(DataType), dataConfig.DataType),
+                dataConfig.DataAddress, dataConfig.DataName, dataConfig.Port, dataConfig.DataUser, dataConfig.DataPassword, dataConfig.TimeOut, dataConfig.HttpPort);
             UserS.LoginUser = args.Length < 2 ? null : UserS.GetObject(args[0], args[1]);
             if (UserS.LoginUser == null)
                 Exit("用户名或密码错误");
@@ -72,31 +72,31 @@ namespace ReportS
         /// <summary>
         /// 报表所属模块是否启用，模块的报表范围同系统配置的权限设置
         /// </summary>
-        private static bool InModel(SysConfig c, DataTableText t)
+        private static bool InModel(SysConfig config, DataTableText report)
         {
-            if (t >= DataTableText.采购统计表 && t <= DataTableText.采购价格变动情况表) return c.UsePurchaseOrderS;
-            if (t >= DataTableText.销售统计表 && t <= DataTableText.销售价格变动情况表) return c.UseSalesOrderS;
-            if (t >= DataTableText.交班明细表 && t <= DataTableText.零售明细表) return c.UsePos;
-            if (t >= DataTableText.售后统计表 && t <= DataTableText.故障库) return c.UseAfterSaleServiceS;
-            if (t >= DataTableText.账户余额表 && t <= DataTableText.发票明细表) return c.UsePayS;
-            if (t == DataTableText.车辆成本) return c.UseCarS;
+            if (report >= DataTableText.采购统计表 && report <= DataTableText.采购价格变动情况表) return config.UsePurchaseOrderS;
+            if (report >= DataTableText.销售统计表 && report <= DataTableText.销售价格变动情况表) return config.UseSalesOrderS;
+            if (report >= DataTableText.交班明细表 && report <= DataTableText.零售明细表) return config.UsePos;
+            if (report >= DataTableText.售后统计表 && report <= DataTableText.故障库) return config.UseAfterSaleServiceS;
+            if (report >= DataTableText.账户余额表 && report <= DataTableText.发票明细表) return config.UsePayS;
+            if (report == DataTableText.车辆成本) return config.UseCarS;
             return true;
         }
 
         /// <summary>
         /// 报表窗口的类名即报表名
         /// </summary>
-        private static Type ReportType(DataTableText t)
+        private static Type ReportType(DataTableText report)
         {
-            return typeof(MainWindow).Assembly.GetType("ReportS." + t);
+            return typeof(MainWindow).Assembly.GetType("ReportS." + report);
         }
 
         private void OpenReport()
         {
             if (listBoxReport.SelectedItem == null) return;
-            Window w = (Window)Activator.CreateInstance(ReportType((DataTableText)listBoxReport.SelectedItem));
-            w.Owner = this;
-            w.Show();
+            Window window = (Window)Activator.CreateInstance(ReportType((DataTableText)listBoxReport.SelectedItem));
+            window.Owner = this;
+            window.Show();
         }
 
         /// <summary>
@@ -104,10 +104,10 @@ namespace ReportS
         /// </summary>
         public static long[] GetProductSId(ProductS.GetProductS.EnumProductS type)
         {
-            var w = new ProductS.GetProductS();
-            w.Init(type, null);
-            w.ShowDialog();
-            return w.Selected.Count == 0 ? null : w.Selected.Select(f => f.Id).ToArray();
+            var picker = new ProductS.GetProductS();
+            picker.Init(type, null);
+            picker.ShowDialog();
+            return picker.Selected.Count == 0 ? null : picker.Selected.Select(f => f.Id).ToArray();
         }
 
         /// <summary>
