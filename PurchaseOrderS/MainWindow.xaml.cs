@@ -100,22 +100,22 @@ namespace PurchaseOrderS
             Debug.Assert(order != null);
             // True means the order is locked: only 未审核 orders can be edited, saved or audited
             // (Validate refuses the others); 未审核 and 预付款 orders can be voided.
-            bool enable = order.Enable != PurchaseOrderS.EnumEnable.未审核;
-            this.dateTimeUpDownKaiDan.IsReadOnly = enable;
-            this.dateTimeUpDownDaoHuo.IsReadOnly = enable;
-            this.corSelect1.IsEnabled = !enable;
-            this.userSelect1.IsReadOnly = enable;
-            this.textBoxNote.IsReadOnly = enable;
-            this.uCStoreS1.IsEnabled = !enable;
-            this.checkBoxDefault.IsEnabled = !enable;
-            this.buttonZuoFei.IsEnabled = !enable || order.Enable == PurchaseOrderS.EnumEnable.预付款;
-            this.buttonSave.IsEnabled = !enable;
-            this.buttonShenHe.IsEnabled = !enable;
-            this.uCUniqueSInvoice.IsEnabled = !enable;
+            bool locked = order.Enable != PurchaseOrderS.EnumEnable.未审核;
+            this.dateTimeUpDownKaiDan.IsReadOnly = locked;
+            this.dateTimeUpDownDaoHuo.IsReadOnly = locked;
+            this.corSelect1.IsEnabled = !locked;
+            this.userSelect1.IsReadOnly = locked;
+            this.textBoxNote.IsReadOnly = locked;
+            this.uCStoreS1.IsEnabled = !locked;
+            this.checkBoxDefault.IsEnabled = !locked;
+            this.buttonZuoFei.IsEnabled = !locked || order.Enable == PurchaseOrderS.EnumEnable.预付款;
+            this.buttonSave.IsEnabled = !locked;
+            this.buttonShenHe.IsEnabled = !locked;
+            this.uCUniqueSInvoice.IsEnabled = !locked;
             // Advance payment is editable only on 采购订单, and only while unlocked; every other type
             // keeps it disabled.
             if (order.Flag == PurchaseOrderS.EnumFlag.采购订单)
-                this.doubleUpDownAdvance.IsEnabled = !enable;
+                this.doubleUpDownAdvance.IsEnabled = !locked;
             else
                 this.doubleUpDownAdvance.IsEnabled = false;
 
@@ -236,12 +236,12 @@ namespace PurchaseOrderS
             this.expanderNew.MouseLeave += (ss, ee) => this.expanderNew.IsExpanded = false;
         }
 
-        void ChangedStoreS(ELLADOR.Data.Table.StoreS ee)
+        void ChangedStoreS(ELLADOR.Data.Table.StoreS store)
         {
             if (order.Flag == PurchaseOrderS.EnumFlag.采购退货单)
-                this.productSListInfoObject.StoreS = ee;
+                this.productSListInfoObject.StoreS = store;
             // Selecting a store overwrites any address typed by hand.
-            this.textBoxStoreAddress.Text = ee.Address;
+            this.textBoxStoreAddress.Text = store.Address;
         }
 
         //如果要统一调整全部商品的数量则用到这个方法
