@@ -156,21 +156,21 @@ namespace PurchaseOrderS
                 , ProductSIO.EnumEnable.启用
                 );
 
-            foreach (var ps in sio_list)
+            foreach (var movement in sio_list)
             {
                 // One row per product, and the first movement's store becomes the row's store. The
                 // sold total below covers every selected store, while Quantity and QuantityIn are
                 // for the row's store only.
-                if (this.items.Count(f => f.ProductSId == ps.ProductSId) >= 1)
+                if (this.items.Count(f => f.ProductSId == movement.ProductSId) >= 1)
                     continue;
 
-                ELLADOR.Data.Table.ProductS product = ELLADOR.Data.Table.ProductS.GetObject(null, ps.ProductSId);
+                ELLADOR.Data.Table.ProductS product = ELLADOR.Data.Table.ProductS.GetObject(null, movement.ProductSId);
                 Debug.Assert(product != null);
 
                 BindingProperty prop = new BindingProperty();
 
-                prop.ProductSId = ps.ProductSId;
-                prop.StoreSId = ps.StoreSId;
+                prop.ProductSId = movement.ProductSId;
+                prop.StoreSId = movement.StoreSId;
                 prop.Barcode = product.Barcode;
                 prop.Brand = product._BrandName;
                 prop.Code = product.Code;
@@ -178,12 +178,12 @@ namespace PurchaseOrderS
                 prop.ProductSName = product.Name;
                 prop.Standard = product.Standard;
                 prop.UniqueS = product._UnitName;
-                prop.StoreSName = product.GetNameById("StoreS", ps.StoreSId);
+                prop.StoreSName = product.GetNameById("StoreS", movement.StoreSId);
 
                 double total = 0;
 
                 //取一段时间内卖出的数量
-                var sio_list2 = sio_list.Where(f => f.ProductSId == ps.ProductSId);
+                var sio_list2 = sio_list.Where(f => f.ProductSId == movement.ProductSId);
                 foreach (var item in sio_list2)
                 {
                     // Outgoing movements carry negative quantities, so negating them gives units
@@ -191,8 +191,8 @@ namespace PurchaseOrderS
                     total -= item.Quantity;
                 }
 
-                prop.Quantity = ProductSInStoreS.GetQuantity(ps.ProductSId, new long[] { ps.StoreSId });
-                prop.QuantityIn = ProductSIO.GetQuantityIn(ps.StoreSId, ps.ProductSId);
+                prop.Quantity = ProductSInStoreS.GetQuantity(movement.ProductSId, new long[] { movement.StoreSId });
+                prop.QuantityIn = ProductSIO.GetQuantityIn(movement.StoreSId, movement.ProductSId);
 
                 // The suggestion never goes below zero. With total 8 and 2 in transit it is 6;
                 // with 10 in transit it is 0.
@@ -219,18 +219,18 @@ namespace PurchaseOrderS
 
             var list = ProductSInStoreS.GetListWhereSetQuantityMax(GetStoreSId());
 
-            foreach (var ps in list)
+            foreach (var stock in list)
             {
-                if (this.items.Count(f => f.ProductSId == ps.ProductSId) >= 1)
+                if (this.items.Count(f => f.ProductSId == stock.ProductSId) >= 1)
                     continue;
 
-                ELLADOR.Data.Table.ProductS product = ELLADOR.Data.Table.ProductS.GetObject(null, ps.ProductSId);
+                ELLADOR.Data.Table.ProductS product = ELLADOR.Data.Table.ProductS.GetObject(null, stock.ProductSId);
                 Debug.Assert(product != null);
 
                 BindingProperty prop = new BindingProperty();
 
-                prop.ProductSId = ps.ProductSId;
-                prop.StoreSId = ps.StoreSId;
+                prop.ProductSId = stock.ProductSId;
+                prop.StoreSId = stock.StoreSId;
                 prop.Barcode = product.Barcode;
                 prop.Brand = product._BrandName;
                 prop.Code = product.Code;
@@ -238,21 +238,21 @@ namespace PurchaseOrderS
                 prop.ProductSName = product.Name;
                 prop.Standard = product.Standard;
                 prop.UniqueS = product._UnitName;
-                prop.StoreSName = product.GetNameById("StoreS", ps.StoreSId);
+                prop.StoreSName = product.GetNameById("StoreS", stock.StoreSId);
 
                 // Target level is half the gap between the limits. For example, max 100 and min 20
                 // give a target of 40.
-                double max_quan = (ps.QuantityMax - ps.QuantityMin) / 2;
+                double target = (stock.QuantityMax - stock.QuantityMin) / 2;
 
-                prop.Quantity = ProductSInStoreS.GetQuantity(ps.ProductSId, new long[] { ps.StoreSId });
-                prop.QuantityIn = ProductSIO.GetQuantityIn(ps.StoreSId, ps.ProductSId);
+                prop.Quantity = ProductSInStoreS.GetQuantity(stock.ProductSId, new long[] { stock.StoreSId });
+                prop.QuantityIn = ProductSIO.GetQuantityIn(stock.StoreSId, stock.ProductSId);
 
                 // With a target of 40, stock of 25 and 5 in transit, the suggestion is 10. Once
                 // stock plus transit exceeds the target, it is 0.
-                if ((prop.QuantityIn + prop.Quantity) > max_quan)
+                if ((prop.QuantityIn + prop.Quantity) > target)
                     prop.QuantitySuggest = 0;
                 else
-                    prop.QuantitySuggest = max_quan - prop.QuantityIn - prop.Quantity;
+                    prop.QuantitySuggest = target - prop.QuantityIn - prop.Quantity;
 
                 prop.QuantityConfirm = prop.QuantitySuggest;
 
@@ -268,10 +268,10 @@ namespace PurchaseOrderS
         {
             ObservableCollection<long> list = new ObservableCollection<long>();
 
-            var items = this.checkComboBoxStore.SelectedValue.Split(new char[] { ',' });
-            for (int i = 0; i < items.Length; i++)
+            var parts = this.checkComboBoxStore.SelectedValue.Split(new char[] { ',' });
+            for (int i = 0; i < parts.Length; i++)
             {
-                var item = items[i];
+                var item = parts[i];
                 list.Add(long.Parse(item));
             }
 
