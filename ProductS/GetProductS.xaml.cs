@@ -397,22 +397,22 @@ namespace ProductS
         {
             // Walks the grid's current rows, so only what the active search and filters list is
             // added.
-            foreach (ProductS obj in this.dataGridObject.Items) AddProductSToSelected(obj);
+            foreach (ProductS product in this.dataGridObject.Items) AddProductSToSelected(product);
         }
 
         /// <summary>
         /// 处理选择列表，判断是否已经存在，不存在则加入否则跳过
         /// </summary>
-        /// <param name="obj"></param>
-        private void AddProductSToSelected(ProductS obj)
+        /// <param name="product"></param>
+        private void AddProductSToSelected(ProductS product)
         {
             // Duplicates are detected by Id, not by reference. The first pick of a product is kept
             // and later ones are skipped.
-            if (selected.FirstOrDefault(f => f.Id == obj.Id) == null)
+            if (selected.FirstOrDefault(f => f.Id == product.Id) == null)
             {
                 // Only items added through this path get _TempQuantity set to -1.
-                obj._TempQuantity = -1;
-                selected.Add(obj);
+                product._TempQuantity = -1;
+                selected.Add(product);
             }
         }
     }

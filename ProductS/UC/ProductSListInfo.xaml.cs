@@ -299,14 +299,14 @@ namespace ProductS.UC
         /// <summary>
         /// 添加一个项目
         /// </summary>
-        /// <param name="obj"></param>
-        public void InsertItem(int index, ELLADOR.Data.Table.ProductS obj)
+        /// <param name="product"></param>
+        public void InsertItem(int index, ELLADOR.Data.Table.ProductS product)
         {
-            Debug.Assert(obj != null);
+            Debug.Assert(product != null);
             // Lines are expected to carry a non-zero quantity; this is only checked in debug
             // builds.
-            Debug.Assert(obj._TempQuantity != 0d);
-            this.productSinObject.Insert(index, obj);
+            Debug.Assert(product._TempQuantity != 0d);
+            this.productSinObject.Insert(index, product);
         }
 
         public void Init(UserUIparams userParams)
@@ -692,8 +692,8 @@ namespace ProductS.UC
         /// <summary>
         /// 库房发生变化,重置当前的数量
         /// </summary>
-        /// <param name="obj"></param>
-        private void ChangedStoreS(StoreS obj)
+        /// <param name="store"></param>
+        private void ChangedStoreS(StoreS store)
         {
             // Nothing is checked or reset when a warehouse is optional or negative sales are
             // allowed; the lines keep their previous quantities.
@@ -701,20 +701,20 @@ namespace ProductS.UC
 
             // With no warehouse, or the placeholder warehouse (Id -1), every line is dropped
             // because no stock can be checked against it.
-            if (obj is null || obj.Id == -1) { this.productSinObject.Clear(); return; }
+            if (store is null || store.Id == -1) { this.productSinObject.Clear(); return; }
 
-            var ids = ELLADOR.Data.Table.ProductSInStoreS.CheckQuantity(obj.Id, this.productSinObject.ToArray());
+            var ids = ELLADOR.Data.Table.ProductSInStoreS.CheckQuantity(store.Id, this.productSinObject.ToArray());
             if (!(ids is null))
             {
                 // The stock check returns the ids with enough stock; every row not flagged deleted
                 // whose Id is not among them is removed.
-                foreach (var i in this.productSinObject.Where(f => f.Flag != ELLADOR.Data.Table.ProductS.EnumFlag.Del && !ids.Contains(f.Id)).ToList())
-                    this.productSinObject.Remove(i);
+                foreach (var product in this.productSinObject.Where(f => f.Flag != ELLADOR.Data.Table.ProductS.EnumFlag.Del && !ids.Contains(f.Id)).ToList())
+                    this.productSinObject.Remove(product);
             }
 
             // The source is reassigned before quantities are reloaded for the chosen warehouse.
             this.dataGridObject.ItemsSource = this.productSinObject;
-            ELLADOR.Data.Table.ProductS.InitQuantity(this.productSinObject, obj.Id);
+            ELLADOR.Data.Table.ProductS.InitQuantity(this.productSinObject, store.Id);
         }
 
         /// <summary>
