@@ -85,8 +85,8 @@ namespace PromotionS {
             // keeps its previous value, and the check keeps Remove off an empty builder.
             if (this.listBoxProductSIdList.HasItems) {
                 StringBuilder builder = new StringBuilder();
-                foreach (ELLADOR.Data.Table.ProductS ds in this.listBoxProductSIdList.ItemsSource) {
-                    builder.Append(ds.Id + ",");
+                foreach (ELLADOR.Data.Table.ProductS product in this.listBoxProductSIdList.ItemsSource) {
+                    builder.Append(product.Id + ",");
                 }
                 order.ProductSIdList = builder.Remove(builder.Length - 1, 1).ToString();
             }

@@ -142,8 +142,8 @@ namespace PromotionS {
                 // FlagValue keeps its previous value.
                 if (this.listBoxZengSong.HasItems) {
                     StringBuilder builder = new StringBuilder();
-                    foreach (ELLADOR.Data.Table.ProductS ds in this.listBoxZengSong.ItemsSource) {
-                        builder.Append(ds.Id + ",");
+                    foreach (ELLADOR.Data.Table.ProductS product in this.listBoxZengSong.ItemsSource) {
+                        builder.Append(product.Id + ",");
                     }
                     // Drops the trailing comma, so ids 3 and 7 become "3,7".
                     order.FlagValue = builder.Remove(builder.Length - 1, 1).ToString();
@@ -155,8 +155,8 @@ namespace PromotionS {
             order.Note = this.textBoxNote.Text;
             if (this.listBoxProductSIdList.HasItems) {
                 StringBuilder builder = new StringBuilder();
-                foreach (ELLADOR.Data.Table.ProductS ds in this.listBoxProductSIdList.ItemsSource) {
-                    builder.Append(ds.Id + ",");
+                foreach (ELLADOR.Data.Table.ProductS product in this.listBoxProductSIdList.ItemsSource) {
+                    builder.Append(product.Id + ",");
                 }
                 order.ProductSIdList = builder.Remove(builder.Length - 1, 1).ToString();
             }
@@ -188,10 +188,10 @@ namespace PromotionS {
                 return null;
             List<long> list = new List<long>();
             foreach (string value in idString.Split(',')) {
-                long i = 0;
+                long id = 0;
                 // Pieces that are not numbers are skipped, so "3,,x,7" gives ids 3 and 7.
-                if (long.TryParse(value, out i))
-                    list.Add(i);
+                if (long.TryParse(value, out id))
+                    list.Add(id);
             }
             return ELLADOR.Data.Table.ProductS.GetListInStoreSById(null, list.ToArray());
         }
