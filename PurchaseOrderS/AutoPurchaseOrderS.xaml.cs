@@ -65,12 +65,12 @@ namespace PurchaseOrderS
             if (tb == null)
                 return;
 
-            double d = 0;
+            double quantity = 0;
 
             // Text that is not a number, or is below zero, is reverted with TextBox.Undo.
-            if (!double.TryParse(tb.Text, out d))
+            if (!double.TryParse(tb.Text, out quantity))
                 tb.Undo();
-            else if (d < 0)
+            else if (quantity < 0)
                 tb.Undo();
         }
 

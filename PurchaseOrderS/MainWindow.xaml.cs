@@ -168,8 +168,8 @@ namespace PurchaseOrderS
         #region 事件
         void InitEvent()
         {
-            this.uCStoreS1.SelectedObjectEvent += (ELLADOR.Data.Table.StoreS ee) =>
-                this.ChangedStoreS(ee);
+            this.uCStoreS1.SelectedObjectEvent += (ELLADOR.Data.Table.StoreS store) =>
+                this.ChangedStoreS(store);
 
             // Cancelling the save prompt keeps the window open.
             this.Closing += (ss, ee) =>
