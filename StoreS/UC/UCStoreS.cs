@@ -44,7 +44,7 @@ namespace StoreS.UC
         /// <summary>
         /// 数据源
         /// </summary>
-        private EnumType et = EnumType.仓库;
+        private EnumType objectType = EnumType.仓库;
         /// <summary>
         /// Subscribers are kept in the private delegate so the SelectionChanged handler can call
         /// them with the typed object.
@@ -59,11 +59,11 @@ namespace StoreS.UC
         public enum EnumType { 仓库,连锁门店,仓库和连锁门店 };
         public EnumType ObjectType
         {
-            get { return et; }
+            get { return objectType; }
             set
             {
                 // Setting the type reloads the list at once, which drops the current selection.
-                et = value;
+                objectType = value;
                 SetItemSource();
             }
         }
@@ -100,13 +100,13 @@ namespace StoreS.UC
         {
             // null asks GetList for both kinds; false only warehouses, true only chain stores.
             // Only Normal entries are listed.
-            bool? bf = null;
-            switch (et)
+            bool? isShop = null;
+            switch (objectType)
             {
-                case EnumType.仓库: bf = false; break;
-                case EnumType.连锁门店: bf = true; break;
+                case EnumType.仓库: isShop = false; break;
+                case EnumType.连锁门店: isShop = true; break;
             }
-            ItemsSource = ELLADOR.Data.Table.StoreS.GetList(bf, new ELLADOR.Data.Table.StoreS.EnumEnable[] { ELLADOR.Data.Table.StoreS.EnumEnable.未删除 });
+            ItemsSource = ELLADOR.Data.Table.StoreS.GetList(isShop, ELLADOR.Data.Table.StoreS.EnumEnable.未删除);
         }
     }
 }
