@@ -116,28 +116,28 @@ namespace StoreS
 				return;
 			}
 
-			PanDianStart panDianStart = new PanDianStart();
-			panDianStart.ShowDialog();
+			PanDianStart dateDialog = new PanDianStart();
+			dateDialog.ShowDialog();
 
 			// Closing the date dialog without confirming leaves OrderDateTime null. The count is
 			// then not started and nothing is written.
-			if (!panDianStart.OrderDateTime.HasValue)
+			if (!dateDialog.OrderDateTime.HasValue)
 				return;
 
-			this.order.OrderDateTime = panDianStart.OrderDateTime.Value;
+			this.order.OrderDateTime = dateDialog.OrderDateTime.Value;
 			this.order.StoreSId = this.uCStoreS1.SelectedObjectId;
 
 			// Each line records the book quantity and average price as they stood when the list
 			// was queried. Later stock changes do not alter the baseline.
 			this.order.ProductSList.Clear();
-			foreach (TempClass _p in this.productInList)
+			foreach (TempClass item in this.productInList)
 			{
 				this.order.ProductSList.Add(new ProductSInCheckStoreS
 				{
 					OrderNO = this.order.OrderNO,
-					ProductSId = _p._ProductSId,
-					QuantityOld = _p._QuantityOld,
-					AveragePrice=_p._AveragePrice
+					ProductSId = item._ProductSId,
+					QuantityOld = item._QuantityOld,
+					AveragePrice=item._AveragePrice
 				});
 			}
 
@@ -160,8 +160,8 @@ namespace StoreS
 			this.flag = Flag.开始盘点;
 			this.labelTitle.Content = this.flag.ToString();
 			List<long> _ids = new List<long>();
-			foreach (ProductSInCheckStoreS _o in this.order.ProductSList)
-				_ids.Add(_o.ProductSId);
+			foreach (ProductSInCheckStoreS line in this.order.ProductSList)
+				_ids.Add(line.ProductSId);
 
 			// In counting mode the list is rebuilt from the order's own product ids. The currently
 			// checked brand, group and origin filters are applied again in FillProductS.
@@ -169,8 +169,8 @@ namespace StoreS
 			
 			// Restores counted quantities already saved on the order. First throws if a reloaded
 			// product has no matching order line.
-			this.productInList.ForEach(_f=>{
-				_f._QuantityNew = this.order.ProductSList.First((_f2) => _f2.ProductSId == _f._ProductSId).QuantityNew;
+			this.productInList.ForEach(item=>{
+				item._QuantityNew = this.order.ProductSList.First((line) => line.ProductSId == item._ProductSId).QuantityNew;
 			});
 			
 			this.productSListInfo1.ItemsSourceNoCalc = this.productInList;
@@ -235,18 +235,18 @@ namespace StoreS
 						this.SearchText();
 					else
 					{
-						IEnumerable<TempClass> _t = from f in this.productInList select f;
+						IEnumerable<TempClass> filtered = from f in this.productInList select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxBrand.SelectedValue))
-							_t = from f in _t where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f._BrandId.ToString()) select f;
+							filtered = from f in filtered where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f._BrandId.ToString()) select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxGroupS.SelectedValue))
-							_t = from f in _t where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f._GroupSId.ToString()) select f;
+							filtered = from f in filtered where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f._GroupSId.ToString()) select f;
 
 						if (!string.IsNullOrEmpty(this.checkComboBoxPlace.SelectedValue))
-							_t = from f in _t where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f._PlaceId.ToString()) select f;
+							filtered = from f in filtered where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f._PlaceId.ToString()) select f;
 
-						this.productSListInfo1.ItemsSourceNoCalc = _t;
+						this.productSListInfo1.ItemsSourceNoCalc = filtered;
 					}
 					break;
 
@@ -265,10 +265,10 @@ namespace StoreS
 		/// </summary>
 		private void SearchText()
 		{
-			IEnumerable<TempClass> _t = from f in this.productInList where 
+			IEnumerable<TempClass> matches = from f in this.productInList where 
  f._Name.Contains(this.textBoxSearch.Text) || f._Code.Contains(this.textBoxSearch.Text) || f._Barcode.Contains(this.textBoxSearch.Text) select f;
 
-			this.productSListInfo1.ItemsSourceNoCalc = _t;
+			this.productSListInfo1.ItemsSourceNoCalc = matches;
 			// The box is cleared, so the next press of 查询 falls back to the checked filters.
 			this.textBoxSearch.Clear();
 		}
@@ -282,20 +282,20 @@ namespace StoreS
 			if (productS == null)
 				return null;
 
-			IEnumerable<ELLADOR.Data.Table.ProductS> _f = from f in productS select f;
+			IEnumerable<ELLADOR.Data.Table.ProductS> filtered = from f in productS select f;
 			if (!string.IsNullOrEmpty(this.checkComboBoxBrand.SelectedValue))
-				_f = from f in _f where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f.BrandId.ToString()) select f;
+				filtered = from f in filtered where this.checkComboBoxBrand.SelectedValue.Split(',').Contains(f.BrandId.ToString()) select f;
 
 			if (!string.IsNullOrEmpty(this.checkComboBoxGroupS.SelectedValue))
-				_f = from f in _f where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f.GroupSId.ToString()) select f;
+				filtered = from f in filtered where this.checkComboBoxGroupS.SelectedValue.Split(',').Contains(f.GroupSId.ToString()) select f;
 
 			if (!string.IsNullOrEmpty(this.checkComboBoxPlace.SelectedValue))
-				_f = from f in _f where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f.PlaceId.ToString()) select f;
+				filtered = from f in filtered where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f.PlaceId.ToString()) select f;
 
 			List<TempClass> _result = new List<TempClass> { };
-			foreach (ELLADOR.Data.Table.ProductS p in _f)
+			foreach (ELLADOR.Data.Table.ProductS p in filtered)
 			{
-				TempClass _o = new TempClass
+				TempClass item = new TempClass
 				{
 					_QuantityOld = p._Quantity,
 					_Name = p.Name,
@@ -314,7 +314,7 @@ namespace StoreS
 
 				};
 
-				_result.Add(_o);
+				_result.Add(item);
 			}
 			return _result;
 		}
