@@ -64,12 +64,12 @@ namespace StoreS
         }
 
 
-        private void ChangeStoreSId(ELLADOR.Data.Table.StoreS ss)
+        private void ChangeStoreSId(ELLADOR.Data.Table.StoreS store)
         {
             // Lines belong to one store, so switching store empties a new order's list; a stored
             // order only gets its own store selected.
             if (order.Id == -1) order.ProductSList.Clear();
-            productSListInfo1.StoreS = ss;
+            productSListInfo1.StoreS = store;
         }
         private void Save()
         {

@@ -220,12 +220,12 @@ namespace StoreS
 
             // Paging stays within orders of the same flag; InitOrder reloads every control for the
             // new order.
-            StoreOrderS ss = StoreOrderS.GetPreObject(order.Id, order.Flag);
-            if (ss == null)
+            StoreOrderS preOrder = StoreOrderS.GetPreObject(order.Id, order.Flag);
+            if (preOrder == null)
                 MessageWindow.Show("没有上一条记录了");
             else
             {
-                order = ss;
+                order = preOrder;
                 InitOrder();
             }
         }
@@ -235,12 +235,12 @@ namespace StoreS
         /// </summary>
         private void OrderNext()
         {
-            StoreOrderS ss = StoreOrderS.GetNextObject(order.Id, order.Flag);
-            if (ss == null)
+            StoreOrderS nextOrder = StoreOrderS.GetNextObject(order.Id, order.Flag);
+            if (nextOrder == null)
                 MessageWindow.Show("没有下一条记录了");
             else
             {
-                order = ss;
+                order = nextOrder;
                 InitOrder();
             }
         }
