@@ -46,7 +46,7 @@ namespace SysConfig
             this.textBoxAddress.Text = order.Address;
             this.textBoxNote.Text = order.Note;
             
-            this.checkBoxEnable.IsChecked = order.Enable == ELLADOR.Data.Table.UserS.EnumEnable.启用 ? true : false;
+            this.checkBoxEnable.IsChecked = order.Enable == ELLADOR.Data.Table.UserS.EnumEnable.启用;
 
             // Must run after the role is selected and before the root lock below, because it sets
             // the number box's IsEnabled and would otherwise re-enable it for root.
@@ -100,14 +100,14 @@ namespace SysConfig
             order.Enable = this.checkBoxEnable.IsChecked == false ? ELLADOR.Data.Table.UserS.EnumEnable.否 : ELLADOR.Data.Table.UserS.EnumEnable.启用;
             // An Id of -1 marks a record not yet stored, so it is inserted; any other Id is
             // updated.
-            ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus s = order.Id == -1 ? order.Insert() : order.Update();
+            ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus result = order.Id == -1 ? order.Insert() : order.Update();
 
             // On failure the dialog stays open with the entered values, and the status name is
             // shown.
-            if (s == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功)
+            if (result == ELLADOR.Data.Table.DataTableS.EnumDatabaseStatus.操作成功)
                 this.Close();
             else
-                DrateNo.Utility.MessageWindow.Show(s.ToString());
+                DrateNo.Utility.MessageWindow.Show(result.ToString());
         }
 
     }
