@@ -238,8 +238,8 @@ namespace SysConfig
         {
             if (init)
             {
-                var hostEntry = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName());
-                foreach (var item in hostEntry)
+                var addresses = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName());
+                foreach (var item in addresses)
                 {
                     if (item.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         this.comboBoxIP.Items.Add(item.ToString());
@@ -445,20 +445,20 @@ namespace SysConfig
         /// </summary>
         private void InitContextMenu()
         {
-            var cmAdd = new ContextMenu();
+            var cmGroup = new ContextMenu();
             var miAdd = new MenuItem();
             miAdd.Header = "新增用户组";
             miAdd.Click += (ss, ee) => { NewOperatorGroup(); };
-            cmAdd.Items.Add(miAdd);
+            cmGroup.Items.Add(miAdd);
             var miEdit = new MenuItem();
             miEdit.Header = "编辑用户组";
             miEdit.Click += (ss, ee) => { EditOperatorGroup(); };
-            cmAdd.Items.Add(miEdit);
+            cmGroup.Items.Add(miEdit);
             var miDel = new MenuItem();
             miDel.Header = "删除用户组";
             miDel.Click += (ss, ee) => { DeleteOperatorGroup(); };
-            cmAdd.Items.Add(miDel);
-            this.listBoxGroup.ContextMenu = cmAdd;
+            cmGroup.Items.Add(miDel);
+            this.listBoxGroup.ContextMenu = cmGroup;
 
             var cmUser = new ContextMenu();
             var miAddUser = new MenuItem();
