@@ -31,16 +31,16 @@ namespace SysConfig.UC
             private readonly CheckBox checkBox;
             private readonly ComboBox comboBox;
 
-            public Authority(string name, UserS.EnumAuthority ea, bool check)
+            public Authority(string name, UserS.EnumAuthority authority, bool check)
             {
                 DataTableText = name;
                 if (check)
                 {
-                    checkBox = new CheckBox { Content = name, IsChecked = ea >= UserS.EnumAuthority.ReadOnly };
+                    checkBox = new CheckBox { Content = name, IsChecked = authority >= UserS.EnumAuthority.ReadOnly };
                     this.Children.Add(checkBox);
                     return;
                 }
-                comboBox = new ComboBox { Width = 100, ItemsSource = Enum.GetValues(typeof(UserS.EnumAuthority)).Cast<UserS.EnumAuthority>().Distinct(), SelectedItem = ea };
+                comboBox = new ComboBox { Width = 100, ItemsSource = Enum.GetValues(typeof(UserS.EnumAuthority)).Cast<UserS.EnumAuthority>().Distinct(), SelectedItem = authority };
                 this.Children.Add(comboBox);
                 this.Children.Add(new Label { Content = name });
             }
