@@ -62,9 +62,9 @@ namespace StoreS
             order.StoreSOutId = uCStoreSOut.SelectedObjectId;
             order.StoreSInId = uCStoreSIn.SelectedObjectId;
             order.Note = textBoxNote.Text;
-            var eds = order.Id == -1 ? order.Insert() : order.Update();
-            if (eds == DataTableS.EnumDatabaseStatus.操作成功) InitOrder();
-            else MessageWindow.Show(eds.ToString());
+            var result = order.Id == -1 ? order.Insert() : order.Update();
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) InitOrder();
+            else MessageWindow.Show(result.ToString());
         }
 
         private void ShenHe()
@@ -74,18 +74,18 @@ namespace StoreS
                 MessageWindow.Show("请先保存单据");
                 return;
             }
-            var eds = order.ShenHe();
-            if (eds == DataTableS.EnumDatabaseStatus.操作成功) InitOrder();
-            MessageWindow.Show(eds.ToString());
+            var result = order.ShenHe();
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) InitOrder();
+            MessageWindow.Show(result.ToString());
         }
 
         private void ZuoFei()
         {
             if (order.Id == -1) return;
             if (MessageWindow.Show("", "确定要作废此单据吗?", MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
-            var eds = order.ZuoFei();
-            if (eds == DataTableS.EnumDatabaseStatus.操作成功) Close();
-            else MessageWindow.Show(eds.ToString());
+            var result = order.ZuoFei();
+            if (result == DataTableS.EnumDatabaseStatus.操作成功) Close();
+            else MessageWindow.Show(result.ToString());
         }
     }
 }

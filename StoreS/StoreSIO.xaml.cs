@@ -182,13 +182,13 @@ namespace StoreS
         {
             order.StoreSId = uCStoreS1.SelectedObjectId;
 
-            DataTableS.EnumDatabaseStatus eds;
+            DataTableS.EnumDatabaseStatus result;
             // Stored orders, and every order of the other lists, already exist and are only posted;
             // a new manual receipt or issue is inserted first and posted only if the insert succeeded.
             if (order.Id != -1 || (tableText != DataTableText.非采购入库单  && tableText != DataTableText.非销售出库单))
             {
                 order.NoteNO=textBoxNoteNO.Text;
-                eds = order.ShenHe();
+                result = order.ShenHe();
             }
             else
             {
@@ -201,14 +201,14 @@ namespace StoreS
                 order.CorSId = corSelect1.SelectedObjectId;
 
                 //保存 StoreOrderS
-                eds = order.Insert();
+                result = order.Insert();
                 
                 //入帐
-                if (eds == DataTableS.EnumDatabaseStatus.操作成功)
-                    eds = order.ShenHe();
+                if (result == DataTableS.EnumDatabaseStatus.操作成功)
+                    result = order.ShenHe();
             }
-            MessageBox.Show(eds.ToString ());
-            if (eds != DataTableS.EnumDatabaseStatus.操作成功) return;
+            MessageBox.Show(result.ToString ());
+            if (result != DataTableS.EnumDatabaseStatus.操作成功) return;
             buttonSave.IsEnabled = false;
         }
 
@@ -250,16 +250,16 @@ namespace StoreS
         /// </summary>
         private void OrderDelete()
         {
-            var mbr = MessageWindow.Show("", "确定要删除此单据吗", MessageBoxButton.YesNo);
-            if (mbr == MessageBoxResult.Yes)
+            var answer = MessageWindow.Show("", "确定要删除此单据吗", MessageBoxButton.YesNo);
+            if (answer == MessageBoxResult.Yes)
             {
                 // 删除 voids the order instead of removing it, and the window closes only on
                 // success.
-                DataTableS.EnumDatabaseStatus eds = order.ZuoFei();
-                if (eds == DataTableS.EnumDatabaseStatus.操作成功)
+                DataTableS.EnumDatabaseStatus result = order.ZuoFei();
+                if (result == DataTableS.EnumDatabaseStatus.操作成功)
                     this.Close();
                 else
-                    MessageWindow.Show(eds.ToString());
+                    MessageWindow.Show(result.ToString());
             }
         }
     }
