@@ -142,10 +142,10 @@ namespace StoreS
 			}
 
 			// Any status other than 操作成功 is shown, and the window stays in preparation mode.
-			DataTableS.EnumDatabaseStatus _result = this.order.Insert();
-			if (_result != DataTableS.EnumDatabaseStatus.操作成功)
+			DataTableS.EnumDatabaseStatus result = this.order.Insert();
+			if (result != DataTableS.EnumDatabaseStatus.操作成功)
 			{
-				MessageWindow.Show(_result.ToString());
+				MessageWindow.Show(result.ToString());
 			}
 			else
 			{
@@ -159,13 +159,13 @@ namespace StoreS
 			this.buttonPrint.Content = "保存";
 			this.flag = Flag.开始盘点;
 			this.labelTitle.Content = this.flag.ToString();
-			List<long> _ids = new List<long>();
+			List<long> ids = new List<long>();
 			foreach (ProductSInCheckStoreS line in this.order.ProductSList)
-				_ids.Add(line.ProductSId);
+				ids.Add(line.ProductSId);
 
 			// In counting mode the list is rebuilt from the order's own product ids. The currently
 			// checked brand, group and origin filters are applied again in FillProductS.
-			this.productInList = FillProductS(ELLADOR.Data.Table.ProductS.GetListInStoreSById(null, _ids.ToArray()));
+			this.productInList = FillProductS(ELLADOR.Data.Table.ProductS.GetListInStoreSById(null, ids.ToArray()));
 			
 			// Restores counted quantities already saved on the order. First throws if a reloaded
 			// product has no matching order line.
@@ -292,7 +292,7 @@ namespace StoreS
 			if (!string.IsNullOrEmpty(this.checkComboBoxPlace.SelectedValue))
 				filtered = from f in filtered where this.checkComboBoxPlace.SelectedValue.Split(',').Contains(f.PlaceId.ToString()) select f;
 
-			List<TempClass> _result = new List<TempClass> { };
+			List<TempClass> result = new List<TempClass> { };
 			foreach (ELLADOR.Data.Table.ProductS p in filtered)
 			{
 				TempClass item = new TempClass
@@ -314,9 +314,9 @@ namespace StoreS
 
 				};
 
-				_result.Add(item);
+				result.Add(item);
 			}
-			return _result;
+			return result;
 		}
 
 		#endregion
