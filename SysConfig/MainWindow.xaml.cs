@@ -671,11 +671,11 @@ namespace SysConfig
         /// </summary>
         /// <param name="start"></param>
         /// <param name="end"></param>
-        /// <param name="dtt"></param>
-        private void SearchAuthority(DataTableText start, DataTableText end, System.Collections.Generic.List<DataTableText> dtt)
+        /// <param name="list"></param>
+        private void SearchAuthority(DataTableText start, DataTableText end, System.Collections.Generic.List<DataTableText> list)
         {
             for (var dt = start; dt <= end; dt++)
-                dtt.Add(dt);
+                list.Add(dt);
         }
         #endregion
     }
