@@ -12,7 +12,7 @@ namespace StoreS
         private MainWindow mainWin = null;
         private StoreSIO ioWin = null;
         private DiaoBo diaoBo = null;
-        private KuCunTiaoJia kuCun = null;
+        private KuCunTiaoJia kuCunTiaoJia = null;
         private PanDian panDian = null;
 
         private IPluginHost ihost = null;
@@ -56,9 +56,9 @@ namespace StoreS
                     diaoBo.Show();
                     break;
                 case DataTableText.库存调价单:
-                    kuCun = new KuCunTiaoJia();
-                    kuCun.Init(base.DataTable as AdjustAveragePriceS);
-                    kuCun.ShowDialog();
+                    kuCunTiaoJia = new KuCunTiaoJia();
+                    kuCunTiaoJia.Init(base.DataTable as AdjustAveragePriceS);
+                    kuCunTiaoJia.ShowDialog();
                     break;
 
                 case DataTableText.仓库:
@@ -94,7 +94,7 @@ namespace StoreS
             if (mainWin != null) mainWin.Close();
             if (ioWin != null) ioWin.Close();
             if (panDian != null) panDian.Close();
-            if (kuCun != null) kuCun.Close();
+            if (kuCunTiaoJia != null) kuCunTiaoJia.Close();
             if (diaoBo != null) diaoBo.Close();
         }
     }
