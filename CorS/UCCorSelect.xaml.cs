@@ -18,22 +18,22 @@ namespace CorS
         #region 变量
         //供应商还是会员
         private bool isCustomer = true;
-        private CorS CorS = null;
+        private CorS selectedCorS = null;
         #endregion
 
         #region 委托
-        public delegate void ChangedCorS(CorS CorS);
+        public delegate void ChangedCorS(CorS corS);
         public event ChangedCorS CorSChanged;
         #endregion
 
         #region 属性
         public CorS SelectedObject
         {
-            get { return this.CorS; }
+            get { return this.selectedCorS; }
             set
             {
                 // Setting this updates the text box but does not raise CorSChanged.
-                this.CorS = value;
+                this.selectedCorS = value;
                 AfterSelectedCorS();
             }
         }
@@ -44,8 +44,8 @@ namespace CorS
         {
             get
             {
-                if (this.CorS == null) return -1;
-                else return CorS.Id;
+                if (this.selectedCorS == null) return -1;
+                else return selectedCorS.Id;
             }
             set
             {
@@ -97,25 +97,25 @@ namespace CorS
             // A dialog closed without a choice leaves the current selection untouched.
             if (cs.Selected != null)
             {
-                this.CorS = cs.Selected;
+                this.selectedCorS = cs.Selected;
                 AfterSelectedCorS();
-                if (CorSChanged != null) CorSChanged(this.CorS);
+                if (CorSChanged != null) CorSChanged(this.selectedCorS);
             }
         }
         private void TextBoxExtTextSelectedRow(DataRow row)
         {
             // Unlike the browse path, AfterSelectedCorS is not called, so the text box keeps the
             // text TextBoxExt put there.
-            this.CorS = CorS.GetObject((long)row["Id"]);
-            if (CorSChanged != null) CorSChanged(this.CorS);
+            this.selectedCorS = CorS.GetObject((long)row["Id"]);
+            if (CorSChanged != null) CorSChanged(this.selectedCorS);
         }
         //支持手动输入
         private void TextBoxExtTextLostFocus()
         {
             // On leaving, free text with no selection is discarded, and an emptied box clears the
             // selection. Neither case raises CorSChanged.
-            if (this.CorS == null) textBoxExtText.Text = string.Empty;
-            else if (string.IsNullOrEmpty(textBoxExtText.Text)) this.CorS = null;
+            if (this.selectedCorS == null) textBoxExtText.Text = string.Empty;
+            else if (string.IsNullOrEmpty(textBoxExtText.Text)) this.selectedCorS = null;
         }
         #endregion
 
@@ -123,10 +123,10 @@ namespace CorS
         //选择客户/或清除客户后
         private void AfterSelectedCorS()
         {
-            if (this.CorS == null) textBoxExtText.Text = string.Empty;
+            if (this.selectedCorS == null) textBoxExtText.Text = string.Empty;
             else
             {
-                textBoxExtText.Text = this.CorS.Name;
+                textBoxExtText.Text = this.selectedCorS.Name;
                 // Focus returns to the text box after a pick.
                 this.textBoxExtText.Focus();
 

@@ -21,7 +21,7 @@ namespace CorS
         /// Stays false until Init runs.
         /// </summary>
         private bool isCustomer = false;
-        private CorS CorS = null;
+        private CorS selectedCorS = null;
         #endregion
 
         #region 委托
@@ -41,11 +41,11 @@ namespace CorS
         /// </summary>
         public CorS SelectedObject
         {
-            get { return this.CorS; }
+            get { return this.selectedCorS; }
             set
             {
-                this.CorS = value;
-                corSelect1.SelectedObject = this.CorS;
+                this.selectedCorS = value;
+                corSelect1.SelectedObject = this.selectedCorS;
                 SelectedCorS();
             }
         }
@@ -56,8 +56,8 @@ namespace CorS
         {
             get
             {
-                if (this.CorS == null) return -1;
-                else return CorS.Id;
+                if (this.selectedCorS == null) return -1;
+                else return selectedCorS.Id;
             }
             set
             {
@@ -132,7 +132,7 @@ namespace CorS
         /// </summary>
         private void SelectCorS(CorS ee)
         {
-            this.CorS = ee;
+            this.selectedCorS = ee;
             SelectedCorS();
             if (CorSChanged != null) CorSChanged(ee);
         }
@@ -148,20 +148,20 @@ namespace CorS
         private void SelectedCorS()
         {
             // A null selection leaves the previous values in the controls.
-            if (this.CorS == null) return;
+            if (this.selectedCorS == null) return;
 
-            comboBoxContact.ItemsSource = this.CorS.AllContact;
+            comboBoxContact.ItemsSource = this.selectedCorS.AllContact;
             comboBoxContact.DisplayMemberPath = "Name";
             // Selecting the first contact also fills the phone box through SelectionChanged.
             if (comboBoxContact.HasItems) comboBoxContact.SelectedIndex = 0;
-            textBoxCustomerSAddress.Text = this.CorS.Address;
-            textBoxCustomerSTel.Text = this.CorS.Tel;
-            uCUniqueSArea.SelectedObjectId = this.CorS.AreaSId;
-            checkComboBoxKeHuXingZhi.SelectedValue = this.CorS.KeHuXingZhi;
+            textBoxCustomerSAddress.Text = this.selectedCorS.Address;
+            textBoxCustomerSTel.Text = this.selectedCorS.Tel;
+            uCUniqueSArea.SelectedObjectId = this.selectedCorS.AreaSId;
+            checkComboBoxKeHuXingZhi.SelectedValue = this.selectedCorS.KeHuXingZhi;
 
             // When this is off, the contract panel keeps whatever visibility it had.
             if (!showWeiBao) return;
-            WeiBaoS weibao = WeiBaoS.IsWeiBaoNow(CorS.Id);
+            WeiBaoS weibao = WeiBaoS.IsWeiBaoNow(selectedCorS.Id);
             if (weibao == null) uCweiBao1.Visibility = System.Windows.Visibility.Collapsed;
             else
             {
@@ -172,26 +172,26 @@ namespace CorS
         }
         private void UpdateCorS()
         {
-            if (this.CorS == null) return;
+            if (this.selectedCorS == null) return;
 
-            this.CorS.Name = corSelect1.textBoxExtText.Text;
-            this.CorS.Tel = textBoxCustomerSTel.Text;
-            this.CorS.Address = textBoxCustomerSAddress.Text;
-            this.CorS.AreaSId = uCUniqueSArea.SelectedObjectId;
-            this.CorS.KeHuXingZhi = checkComboBoxKeHuXingZhi.SelectedValue;
+            this.selectedCorS.Name = corSelect1.textBoxExtText.Text;
+            this.selectedCorS.Tel = textBoxCustomerSTel.Text;
+            this.selectedCorS.Address = textBoxCustomerSAddress.Text;
+            this.selectedCorS.AreaSId = uCUniqueSArea.SelectedObjectId;
+            this.selectedCorS.KeHuXingZhi = checkComboBoxKeHuXingZhi.SelectedValue;
             // With no SelectedValuePath, SelectedValue is the selected item. A typed name that
             // matches no item is added as a new contact; otherwise the chosen contact is edited in
             // place.
             var contact = comboBoxContact.SelectedValue as UserS;
             if (contact == null)
-                this.CorS.AllContact.Add(new UserS() { Name = comboBoxContact.Text, Phone = textBoxCustomerSPhone.Text });
+                this.selectedCorS.AllContact.Add(new UserS() { Name = comboBoxContact.Text, Phone = textBoxCustomerSPhone.Text });
             else
             {
                 contact.Name = comboBoxContact.Text;
                 contact.Phone = textBoxCustomerSPhone.Text;
             }
             // Shows the result of the update as text.
-            MessageWindow.Show(this.CorS.UpdateCorSInfo().ToString());
+            MessageWindow.Show(this.selectedCorS.UpdateCorSInfo().ToString());
         }
         #endregion
     }
