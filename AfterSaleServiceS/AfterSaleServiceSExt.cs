@@ -41,29 +41,29 @@ namespace AfterSaleServiceS
                 // one opens an empty registration form.
                 case DataTableText.客户报修:
                 default:
-                    var Services = this.DataTable as ELLADOR.Data.Table.AfterSaleServiceS;
-                    if (Services == null)
+                    var order = this.DataTable as ELLADOR.Data.Table.AfterSaleServiceS;
+                    if (order == null)
                         form = new BaoZhang(null);
                     else
                     {
-                        switch (Services.Enable)
+                        switch (order.Enable)
                         {
                             case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.客户报修:
                                 // A registered record opens for editing only when Tag is "Edit";
                                 // otherwise it goes to the next step.
                                 if (this.Tag != null && this.Tag.ToString() == "Edit")
-                                    form = new BaoZhang(Services);
+                                    form = new BaoZhang(order);
                                 else
-                                    form = new XiaDan(Services);
+                                    form = new XiaDan(order);
                                 break;
                             case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.售后派单:
-                                form = new WanGong(Services);
+                                form = new WanGong(order);
                                 break;
                             case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.维护完工:
-                                form = new FanKui(Services);
+                                form = new FanKui(order);
                                 break;
                             case ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.回访反馈:
-                                form = new PingJia(Services);
+                                form = new PingJia(order);
                                 break;
                             default:
                                 return false;

@@ -11,17 +11,17 @@ namespace AfterSaleServiceS
     /// </summary>
     public partial class PingJia : Window
     {
-        public PingJia(ELLADOR.Data.Table.AfterSaleServiceS ass)
+        public PingJia(ELLADOR.Data.Table.AfterSaleServiceS order)
             : base()
         {
             InitializeComponent();
             this.doubleUpDownKaoHeFenShu.Value = ELLADOR.Data.Table.SysConfig.SysConfigParams.DefaultKaoHeFenShu;
 
             this.textBoxKaoHeYiJian.Focus();
-            InitEvent(ass);
+            InitEvent(order);
         }
 
-        void InitEvent(ELLADOR.Data.Table.AfterSaleServiceS ass)
+        void InitEvent(ELLADOR.Data.Table.AfterSaleServiceS order)
         {
             this.checkBoxZuoFei.Click += (ss, ee) =>
                 {
@@ -35,16 +35,16 @@ namespace AfterSaleServiceS
              {
                  // Score and opinion are written before the update call in both branches, so a
                  // voided job also stores them.
-                 ass.KaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value.Value;
-                 ass.KaoHeYiJian = this.textBoxKaoHeYiJian.Text;
+                 order.KaoHeFenShu = this.doubleUpDownKaoHeFenShu.Value.Value;
+                 order.KaoHeYiJian = this.textBoxKaoHeYiJian.Text;
 
                  var result = DataTableS.EnumDatabaseStatus.操作成功;
                  // Update(作废) is used when voiding and Update(员工评价) when scoring; the window closes
                  // only on success.
                  if (this.checkBoxZuoFei.IsChecked == true)
-                     result = ass.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.作废);
+                     result = order.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.作废);
                  else
-                     result = ass.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.员工评价);
+                     result = order.Update((int)ELLADOR.Data.Table.AfterSaleServiceS.EnumEnable.员工评价);
 
                  if (result == DataTableS.EnumDatabaseStatus.操作成功)
                      this.Close();
