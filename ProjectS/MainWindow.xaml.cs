@@ -111,27 +111,27 @@ namespace ProjectS
         }
         private void Export()
         {
-            FileTools f = new FileTools();
+            FileTools fileTools = new FileTools();
             // An empty file name is passed on to FileTools.
-            f.ExportDataGridToFile(dataGridExt1, string.Empty);
+            fileTools.ExportDataGridToFile(dataGridExt1, string.Empty);
         }
 
         private void SelectProductS()
         {
-            ProductS.GetProductS f = new ProductS.GetProductS();
-            f.Init(GetProductS.EnumProductS.可销售商品, null);
-            f.ShowDialog();
+            ProductS.GetProductS getProductS = new ProductS.GetProductS();
+            getProductS.Init(GetProductS.EnumProductS.可销售商品, null);
+            getProductS.ShowDialog();
 
             ProductSInProjectS obj;
             // Each confirmed product is added as a new line even if it is already listed, so
             // picking the same product twice gives two lines.
-            foreach (ELLADOR.Data.Table.ProductS v in f.Selected)
+            foreach (ELLADOR.Data.Table.ProductS product in getProductS.Selected)
             {
                 obj = new ELLADOR.Data.Table.ProductSInProjectS();
-                obj.ProductSId = v.Id;
-                obj._ProductSBrand = v._BrandName;
-                obj._ProductSModel = v.Model;
-                obj._ProductSName = v.Name;
+                obj.ProductSId = product.Id;
+                obj._ProductSBrand = product._BrandName;
+                obj._ProductSModel = product.Model;
+                obj._ProductSName = product.Name;
                 order.ProductSList.Add(obj);
             }
         }
