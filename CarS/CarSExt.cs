@@ -32,14 +32,14 @@ namespace CarS
                     drivePlan.Show();
                     return true;
                 case DataTableText.车辆档案:
-                    var car = new CarWindow { Owner = host.WorkAreaWindow };
-                    car.Init(this.DataTable as ELLADOR.Data.Table.CarS ?? new ELLADOR.Data.Table.CarS());
-                    car.ShowDialog();
+                    var carWindow = new CarWindow { Owner = host.WorkAreaWindow };
+                    carWindow.Init(this.DataTable as ELLADOR.Data.Table.CarS ?? new ELLADOR.Data.Table.CarS());
+                    carWindow.ShowDialog();
                     return true;
                 case DataTableText.油票记录:
-                    var oil = new CarRecord { Owner = host.WorkAreaWindow };
-                    oil.Init(this.DataTable as CarOilS ?? new CarOilS());
-                    oil.ShowDialog();
+                    var oilWindow = new CarRecord { Owner = host.WorkAreaWindow };
+                    oilWindow.Init(this.DataTable as CarOilS ?? new CarOilS());
+                    oilWindow.ShowDialog();
                     return true;
                 case DataTableText.违章处罚:
                 case DataTableText.事故赔偿:
@@ -48,9 +48,9 @@ namespace CarS
                 case DataTableText.年审记录:
                     // 菜单次序即 CarHealthS.EnumFlag 的值：驾驶证、事故赔偿、维修保养、保险、年审记录，与 WorkArea 列出各菜单记录所用的类别一致
                     var flag = (CarHealthS.EnumFlag)Array.IndexOf(new[] { DataTableText.违章处罚, DataTableText.事故赔偿, DataTableText.维修保养, DataTableText.投保记录, DataTableText.年审记录 }, this.TableText);
-                    var health = new CarRecord { Owner = host.WorkAreaWindow };
-                    health.Init(this.DataTable as CarHealthS ?? new CarHealthS() { Flag = flag }, this.TableText.ToString());
-                    health.ShowDialog();
+                    var healthWindow = new CarRecord { Owner = host.WorkAreaWindow };
+                    healthWindow.Init(this.DataTable as CarHealthS ?? new CarHealthS() { Flag = flag }, this.TableText.ToString());
+                    healthWindow.ShowDialog();
                     return true;
                 default:
                     return false;
