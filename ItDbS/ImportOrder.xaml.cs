@@ -30,20 +30,20 @@ namespace ItDbS
 			var order = (PurchaseOrderS)table;
 			this.Title += " " + order.OrderNO;
 			int n = 0;
-			foreach (ProductS p in order.ProductSList)
+			foreach (ProductS product in order.ProductSList)
 			{
-				for (int i = 0; i < Math.Ceiling(p._TempQuantity); i++)
+				for (int i = 0; i < Math.Ceiling(product._TempQuantity); i++)
 				{
 					lines.Add(new ItDbS()
 					{
-						Name = p.Name,
-						Model = p.Model,
-						Standard = p.Standard,
-						BrandId = p.BrandId,
+						Name = product.Name,
+						Model = product.Model,
+						Standard = product.Standard,
+						BrandId = product.BrandId,
 						Code = order.OrderNO + "-" + (++n),
 						PurchaseOrderNO = order.OrderNO,
 						PurchaseDate = order.OrderDateTime,
-						PurchasePrice = p._TempPrice,
+						PurchasePrice = product._TempPrice,
 						OperatorId = order.OperatorerSId,
 						Enable = ItDbS.EnumEnable.启用,
 					});

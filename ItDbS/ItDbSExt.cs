@@ -88,9 +88,9 @@ namespace ItDbS
 		/// <param name="table">需要导入的订单对象</param>
 		public void ImportByOrder(ELLADOR.Data.Interface.IDataTable table)
 		{
-			ImportOrder io = new ImportOrder();
-			io.Init(table);
-			io.ShowDialog();
+			ImportOrder importOrder = new ImportOrder();
+			importOrder.Init(table);
+			importOrder.ShowDialog();
 		} 
 		#endregion
 	}
