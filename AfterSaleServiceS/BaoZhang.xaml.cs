@@ -12,7 +12,7 @@ using DrateNo.Utility.Print;
 namespace AfterSaleServiceS
 {
     /// <summary>
-    /// 报障.xaml 的交互逻辑
+    /// BaoZhang.xaml 的交互逻辑
     /// </summary>
     public partial class BaoZhang : Window
     {

@@ -7,7 +7,7 @@ using DrateNo.Utility;
 namespace AfterSaleServiceS
 {
     /// <summary>
-    /// 维修记录.xaml 的交互逻辑
+    /// PingJia.xaml 的交互逻辑
     /// </summary>
     public partial class PingJia : Window
     {
