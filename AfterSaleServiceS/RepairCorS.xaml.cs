@@ -125,18 +125,18 @@ namespace AfterSaleServiceS
             if (ELLADOR.Data.Table.SysConfig.SysConfigParams.FanXiuHasSale)
                 saleRecords = AfterSaleServiceSUtility.SaleRecord.GetList(corSinfo1.SelectedObjectId);
 
-            foreach (var ps in gp.Selected)
+            foreach (var product in gp.Selected)
             {
                 var doit = true;
                 // A product with no sale to the chosen party by that name asks for confirmation,
                 // and No skips only that product.
                 if (saleRecords != null)
-                    if (saleRecords.Count(f => f.Name == ps.Name) == 0)
-                        if (DrateNo.Utility.MessageWindow.Show("", "没有'" + ps.Name + "'的销售记录,是否继续?",
+                    if (saleRecords.Count(f => f.Name == product.Name) == 0)
+                        if (DrateNo.Utility.MessageWindow.Show("", "没有'" + product.Name + "'的销售记录,是否继续?",
                             MessageBoxButton.YesNo) == MessageBoxResult.No)
                             doit = false;
                 if (doit)
-                    this.pList.Add(new ELLADOR.Data.Table.ProductSInRepairS() { ProductSId = ps.Id, _ProductSName = ps.Name });
+                    this.pList.Add(new ELLADOR.Data.Table.ProductSInRepairS() { ProductSId = product.Id, _ProductSName = product.Name });
             }
         }
 
