@@ -160,9 +160,9 @@ namespace CarS
             // customer was chosen.
             buttonCustomerS.Click += (ss, ee) =>
             {
-                CorS.GetCorS cor = new CorS.GetCorS(true, false) { Left = PointToScreen(System.Windows.Input.Mouse.GetPosition(ee.Source as FrameworkElement)).X, Top = PointToScreen(System.Windows.Input.Mouse.GetPosition(ee.Source as FrameworkElement)).Y };
-                cor.ShowDialog();
-                var selected = cor.Selected;
+                CorS.GetCorS getCorS = new CorS.GetCorS(true, false) { Left = PointToScreen(System.Windows.Input.Mouse.GetPosition(ee.Source as FrameworkElement)).X, Top = PointToScreen(System.Windows.Input.Mouse.GetPosition(ee.Source as FrameworkElement)).Y };
+                getCorS.ShowDialog();
+                var selected = getCorS.Selected;
                 if (null != selected)
                 {
                     orderS.CorSId = selected.Id;
