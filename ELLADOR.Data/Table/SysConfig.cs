@@ -93,14 +93,14 @@ namespace ELLADOR.Data.Table
         private object[] Values()
         {
             return new object[] {
-                Ver, DecimalPlaces, ScoreValue, (long)GroupDataCount, Bit(AutoAuditor), Bit(AutoPost), Bit(AutoMoney), Bit(ProductRow), Bit(PrintAfterSaveOrder),
-                Bit(MoreCoupons), Bit(CanNotDeleteStoreOrderS), PosOfflineMode, CompanyName, CompanyAddress, CompanyFax, CompanyTel,
-                CompanyWebSite, CompanyEmail, EditMode, JieZhuanMode, JieZhuanRi, Bit(CarUsePaySShenHe), Bit(LastPurchasePrice),
-                Bit(NegativeSales), Bit(PosShenHe), Bit(LockQuantityWherePanDian), Bit(CheckBarcode), RequestTime, DefaultKaoHeFenShu,
-                WeiBaoAlertDay, Bit(FanXiuHasSale), Convert.ToInt64(CalcMoneyAfterSaleServiceS), FuKuanAlertDay, ShouKuanAlertDay, SqlParts.Date(LastLoginDate),
-                Bit(ForceVerificationDate), Bit(UseCarRentS), string.Join(",", models.Where(f => f.Used).Select(f => (int)f.ModelText)), Note };
+                Ver, DecimalPlaces, ScoreValue, (long)GroupDataCount, B(AutoAuditor), B(AutoPost), B(AutoMoney), B(ProductRow), B(PrintAfterSaveOrder),
+                B(MoreCoupons), B(CanNotDeleteStoreOrderS), PosOfflineMode, CompanyName, CompanyAddress, CompanyFax, CompanyTel,
+                CompanyWebSite, CompanyEmail, EditMode, JieZhuanMode, JieZhuanRi, B(CarUsePaySShenHe), B(LastPurchasePrice),
+                B(NegativeSales), B(PosShenHe), B(LockQuantityWherePanDian), B(CheckBarcode), RequestTime, DefaultKaoHeFenShu,
+                WeiBaoAlertDay, B(FanXiuHasSale), Convert.ToInt64(CalcMoneyAfterSaleServiceS), FuKuanAlertDay, ShouKuanAlertDay, SqlParts.Date(LastLoginDate),
+                B(ForceVerificationDate), B(UseCarRentS), string.Join(",", models.Where(f => f.Used).Select(f => (int)f.ModelText)), Note };
         }
-        private static long Bit(bool b) { return b ? 1 : 0; }
+        private static long B(bool b) { return b ? 1 : 0; }
 
         private static SysConfig RowToClass(DataRow row)
         {
