@@ -162,21 +162,21 @@ namespace PayS
 
         void CheckCellEditValue(DataGridCellEditEndingEventArgs ee)
         {
-            var tb = ee.Column as DataGridTextColumn;
-            if (tb == null)
+            var column = ee.Column as DataGridTextColumn;
+            if (column == null)
                 return;
-            string path = ((Binding)tb.Binding).Path.Path;
-            double tmp = 0;
-            ELLADOR.Data.Table.PayS p = ee.Row.Item as ELLADOR.Data.Table.PayS;
-            Debug.Assert(p != null);
+            string path = ((Binding)column.Binding).Path.Path;
+            double money = 0;
+            ELLADOR.Data.Table.PayS bill = ee.Row.Item as ELLADOR.Data.Table.PayS;
+            Debug.Assert(bill != null);
             switch (path)
             {
                 case "RealMoney":
                     TextBox ctb = (TextBox)ee.EditingElement;
                     // The edit is reverted unless the text parses to a non-negative number and the
                     // bill is not an advance. Advance bills keep their amount.
-                    if (!(double.TryParse(ctb.Text, out tmp) && (tmp >= 0) && !p.Advance))
-                        ctb.Text = p.RealMoney.ToString();
+                    if (!(double.TryParse(ctb.Text, out money) && (money >= 0) && !bill.Advance))
+                        ctb.Text = bill.RealMoney.ToString();
                     break;
             }
         }
