@@ -56,23 +56,23 @@ namespace ReportS
             foreach (var item in ProductSIO.GetListOfSales(uCDateTime1.StartDateTime, uCDateTime1.EndDateTime, NormalUtility.FormatStringToInt64(checkComboBoxStoreS.SelectedValue), productS))
             {
 
-                TempClass tc = new TempClass();
-                tc._GrossProfit = item._GrossProfit;
-                tc._ProductSName = item._ProductSName;
-                tc._StoreSName = item._StoreSName;
-                tc.AveragePrice = item.AveragePrice;
-                tc.WholesalePrice = item.Price;
-                tc.OrderDateTime = item.OrderDateTime;
-                tc.OrderNO = item.RelatedOrderNO;
-                tc.Quantity = item.Quantity;
-                list.Add(tc);
+                TempClass row = new TempClass();
+                row._GrossProfit = item._GrossProfit;
+                row._ProductSName = item._ProductSName;
+                row._StoreSName = item._StoreSName;
+                row.AveragePrice = item.AveragePrice;
+                row.WholesalePrice = item.Price;
+                row.OrderDateTime = item.OrderDateTime;
+                row.OrderNO = item.RelatedOrderNO;
+                row.Quantity = item.Quantity;
+                list.Add(row);
             }
             // The totals row is appended after all sales rows. Each total is rounded to the
             // configured decimal places; quantities 1.25 and 2.5 with one place give 3.8.
-            TempClass temp = new TempClass() { _ProductSName = "合计", WholesalePrice = Math.Round(list.Sum(w => w.WholesalePrice), SysConfigParams.DecimalPlaces), Quantity = Math.Round(list.Sum(q => q.Quantity), SysConfigParams.DecimalPlaces), AveragePrice = Math.Round(list.Sum(w => w.AveragePrice), SysConfigParams.DecimalPlaces) };
+            TempClass total = new TempClass() { _ProductSName = "合计", WholesalePrice = Math.Round(list.Sum(w => w.WholesalePrice), SysConfigParams.DecimalPlaces), Quantity = Math.Round(list.Sum(q => q.Quantity), SysConfigParams.DecimalPlaces), AveragePrice = Math.Round(list.Sum(w => w.AveragePrice), SysConfigParams.DecimalPlaces) };
             // The totals row's gross profit is the rounded sum of the rows' gross profit.
-            temp._GrossProfit = Math.Round(list.Sum(g => g._GrossProfit), SysConfigParams.DecimalPlaces);
-            list.Add(temp);
+            total._GrossProfit = Math.Round(list.Sum(g => g._GrossProfit), SysConfigParams.DecimalPlaces);
+            list.Add(total);
 
 
             uCdataGrid1.Init(DataTableText.商品毛利表, list);
