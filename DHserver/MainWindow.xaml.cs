@@ -446,21 +446,21 @@ namespace DHserver
         private void OnlineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
         {
             if (e.Host == lanClient.Host) return;
-            StationStruct ss = new StationStruct();
-            ss.Host = e.Host;
-            ss.LastLoginDateTime = DateTime.Now;
-            ss.OperatorerName = e.Host.HostSub.UserName;
-            ss.StationName = e.Host.HostSub.HostName;
-            ss.StationType = e.Host.NickName;
-            ss.StationIP = e.Host.HostSub.Ipv4Address.ToString();
-            allStation.Add(ss);
+            StationStruct station = new StationStruct();
+            station.Host = e.Host;
+            station.LastLoginDateTime = DateTime.Now;
+            station.OperatorerName = e.Host.HostSub.UserName;
+            station.StationName = e.Host.HostSub.HostName;
+            station.StationType = e.Host.NickName;
+            station.StationIP = e.Host.HostSub.Ipv4Address.ToString();
+            allStation.Add(station);
         }
 
         private void OfflineHost(FSLib.IPMessager.Entity.OnlineHost.HostEventArgs e)
         {
-            StationStruct ss = allStation.FirstOrDefault(f => f.Host == e.Host);
-            if (ss != null)
-                allStation.Remove(ss);
+            StationStruct station = allStation.FirstOrDefault(f => f.Host == e.Host);
+            if (station != null)
+                allStation.Remove(station);
         }
 
         private void StopNet()
